@@ -1,0 +1,17 @@
+using System.Xml.Serialization;
+
+
+
+namespace Syriren.Core.Types.RemoteViewing
+{
+	/// <summary>
+	/// NoStream is 0, so an unset stream type defaults to no stream.
+	/// </summary>
+	[XmlType(Namespace = "http://www.videovendor.example/schemas/WerksService/")]
+	public enum StreamType
+	{
+		NoStream = 0,
+		PushStream = 1,
+		PullStream = 2
+	}
+}

@@ -1,0 +1,11 @@
+namespace Syriren.Core.Types.VideoSearch
+{
+    /// <summary>
+    /// ASC is 0, so a default-initialised direction sorts ascending.
+    /// </summary>
+    public enum FieldSortDirection
+	{
+		ASC		= 0,
+		DESC	= 1
+	}
+}

@@ -1,0 +1,15 @@
+using SyriRen.Evrotec.Interop;
+
+namespace SyriRen.Evrotec.RemoteViewing
+{
+    /// <summary>
+    /// The method is virtual so the internet check can be replaced.
+    /// </summary>
+    public class InternetChecker
+    {
+        public virtual bool CheckInternet()
+        {
+            return CCamMaint.CheckInternet();
+        }
+    }
+}
