@@ -13,6 +13,18 @@ namespace Calbelia.Brarenia.MeldeTo
     public interface IMeldeToNetworkInterfaceHomePlug
     {
         /// <summary>
+        /// The link quality that FindHomePlugRemoteDeviceInfo gives as remoteDeviceQuality.
+        /// </summary>
+        public enum PlChannelQuality : int
+        {
+            PhysicalLinkDown = 0,
+            PoorQuality = 1,
+            FairQuality = 2,
+            GoodQuality = 3,
+            ExcellentQuality = 4,
+        }
+
+        /// <summary>
         /// NetworkInterfaceName
         /// </summary>
         string NetworkInterfaceName

@@ -89,6 +89,14 @@ namespace Calbelia.Brarenia.MeldeTo
         LNR_E_VALUE_TOO_SMALL = 0x812A0010, // -2127953904 - input value cannot be processed because it is too small
         LNR_E_VALUE_TOO_LARGE = 0x812A0011, // -2127953903 - input value cannot be processed because it is too large
         LNR_E_CONVERT_FAILED = 0x812A0012, // -2127953902 - input value cannot be converted to the desired output value 
+        //
+        // Other names for the values above
+        //
+        LNR_OK = LNR_S_OK,
+        LN_S_OK = LNR_S_OK,
+        LN_E_NOTIMPL = LNR_E_NOTIMPL,
+        LN_E_FAIL = LNR_E_FAIL,
+        LN_E_INTERNAL_FAILURE = LNR_E_FAIL,
     }
 
     /// <summary>
@@ -118,6 +126,7 @@ namespace Calbelia.Brarenia.MeldeTo
         FactoryDefaults = 10,
         // Reformat the SD Card
         ReformatSdCard = 11,
+        NvrResetTypeMediaStore = ReformatSdCard,
         // The 2 operations above combined
         FactoryDefaultsAndReformatSdCard = 12,
         // Resets device into assembly test mode
@@ -173,6 +182,16 @@ namespace Calbelia.Brarenia.MeldeTo
         // optical disk types
         //
         OpticalMask = 0x0F000000,
+        //
+        // other names for the values above
+        //
+        Optical = OpticalDisk,
+        Ram = RamDisk,
+        MediaTypeUsb = USBMassStorage,
+        MediaTypeSd = SD,
+        MediaTypeSdhc = SDHC,
+        MediaTypeSdxc = SDXC,
+        MediaTypeNamePart = RemovableMask,
     }
 
     public enum LowLightPref : int
@@ -249,6 +268,8 @@ namespace Calbelia.Brarenia.MeldeTo
         Manual = 1,
         Self = 2,
         Client = 3,
+        // the time of the computer running the commander application, which is the client
+        CommanderComputerTime = Client,
         Ntp = 4,
         /// <summary>
         /// Last marks the highest valid value; move it when a source is added after Ntp.
@@ -275,6 +296,8 @@ namespace Calbelia.Brarenia.MeldeTo
     /// </summary>
     public enum LogLevel
     {
+        Off           = -200, // as a filter level, passes no message
+        Unconditional = -100, // a message at this level passes every filter but Off
         Fatal         =   0,
         Alert         = 100,
         Critical      = 200,

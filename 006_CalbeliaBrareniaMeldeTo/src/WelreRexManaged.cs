@@ -26,6 +26,11 @@ namespace Calbelia.Brarenia.MeldeTo
         False = 0,
         True = 1,
         Other = 2,
+        FALSE = False,
+        UNDEFINED = Other,
+        Disabled = False,
+        Enabled = True,
+        Auto = Other,
     }
 
     public enum MediaStreamFunction : int
@@ -56,6 +61,10 @@ namespace Calbelia.Brarenia.MeldeTo
         Unknown = 0,
         Match = 1,
         Mismatch = 2,
+        MeldeToSecurityKeyMatch = Match,
+        MeldeToSecurityKeyMismatch = Mismatch,
+        PasswordMatches = Match,
+        PasswordMismatches = Mismatch,
         /// <summary>
         /// Values 3 to 6 mean the check could not run, which is not the same as Mismatch.
         /// </summary>
@@ -144,6 +153,19 @@ namespace Calbelia.Brarenia.MeldeTo
         LowFreeSpace                     = 0x00000064,
         DiskQuota                        = 0x00000032,                              // reached maximum time
         DayQuota                         = 0x00000033,                              // time of day should be deleted
+
+        // Other names for the reasons above
+        DeletedByUser                    = User,
+        UserAction                       = User,
+        UserInitiatedTotal               = User,
+        Admin                            = User,
+        LowDiskSpace                     = LowFreeSpace,
+        FreeSpaceLimitExceeded           = LowFreeSpace,
+        DiskQuotaExceeded                = DiskQuota,
+        OverQuota                        = DiskQuota,
+        InternalVideoSegBufferQuotaBuild = DiskQuota,
+        DayQuotaExceeded                 = DayQuota,
+        TimedOutWaitingForDownloadRecording = DayQuota,
     }
 
     public enum MediaRecordingSearchFieldType : uint
@@ -173,6 +195,13 @@ namespace Calbelia.Brarenia.MeldeTo
 
         ListMultiType           /*14=*/ = 0x0000000e,
         TextType                /*15=*/ = 0x0000000f,
+
+        // A field that is only named, e.g. a field to return.
+        DataField                       = FieldNameOnly,
+        // A field whose value must be one of its Values.
+        EqualSearch                     = StringType,
+        // A field whose value must lie in its range, e.g. after MinInclusiveAsString.
+        GreaterThanSearch               = DateTimeType,
     }
 
     public enum MediaRecordingSearchSortDirection : uint

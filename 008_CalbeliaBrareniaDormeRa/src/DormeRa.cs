@@ -61,7 +61,9 @@ namespace Calbelia.Brarenia.DormeRa {
 	public enum ChangeSecurityKeyMode
 	{
 		LocalAndRemote						= 0,
-		LocalOnly							= 1
+		LocalOnly							= 1,
+		HpgpNetworkSecurityKey				= 2,
+		ChangeEncryptionPassword			= LocalOnly
 	}
 
 	/// <summary>
@@ -82,7 +84,15 @@ namespace Calbelia.Brarenia.DormeRa {
 		Background							= 1,
 		Restart,
 		Force,
-		DeviceIdAndNetworkAddress
+		DeviceIdAndNetworkAddress,
+
+		Default								= Background,
+		BackgroundSearch					= Background,
+		NewCamerasSearch					= Background,
+		RestartSearch						= Restart,
+		ExistingCamerasCheck				= Force,
+		SearchByAddress						= DeviceIdAndNetworkAddress,
+		Ids									= DeviceIdAndNetworkAddress
 	}
 
 

@@ -1,0 +1,6 @@
+namespace Calbelia.Brarenia.MeldeTo
+{
+    public enum DataRateType : int
+    {
+    }
+}
