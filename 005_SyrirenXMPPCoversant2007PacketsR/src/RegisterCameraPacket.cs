@@ -4,7 +4,6 @@ using Coversant.SoapBox.Base;
 using Coversant.SoapBox.Core;
 using Coversant.SoapBox.Core.IQ;
 using Syriren.Core.Interfaces;
-using Syriren.Core.Interfaces.XMPP;
 using Syriren.Core.Types;
 using Syriren.Core.Types.XMPP;
 using Syriren.Core.Interfaces.RemoteViewing;

@@ -4,13 +4,7 @@ using System.Xml;
 
 using Coversant.SoapBox.Base;
 using Coversant.SoapBox.Core;
-using Coversant.SoapBox.Core.Types;
-using Coversant.SoapBox.Core.SASL.MD5;
-using Coversant.SoapBox.Core.SASL;
 using Coversant.SoapBox.Core.IQ;
-using Coversant.SoapBox.Core.IQ.Properties;
-using Coversant.SoapBox.Core.IQ.Register;
-using Coversant.SoapBox.Core.IQ.Roster;
 
 using Syriren.Core.Interfaces;
 using Syriren.Core.Interfaces.Device;

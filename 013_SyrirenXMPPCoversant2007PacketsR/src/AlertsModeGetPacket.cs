@@ -1,7 +1,6 @@
 using Coversant.SoapBox.Base;
 using Coversant.SoapBox.Core.IQ;
 using Coversant.SoapBox.Core;
-using Coversant.SoapBox.JEP;
 using System.Xml;
 
 namespace Syriren.XMPP.Coversant2007.Packets.RemoteViewing

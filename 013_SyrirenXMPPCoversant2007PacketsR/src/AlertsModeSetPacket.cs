@@ -1,7 +1,6 @@
 using Coversant.SoapBox.Base;
 using Coversant.SoapBox.Core;
 using Coversant.SoapBox.Core.IQ;
-using Coversant.SoapBox.JEP;
 using System.Xml;
 using Syriren.Core.Types.XMPP;
 

@@ -6,12 +6,10 @@ using Coversant.SoapBox.Core;
 using System.Diagnostics;
 using Coversant.SoapBox.Core.IQ;
 using Coversant.SoapBox.Core.Message;
-using Coversant.SoapBox.Core.Schema;
 using Coversant.Trace;
 using Syriren.Core;
 using Syriren.Core.Types.RemoteViewing;
 using Syriren.Core.Types.XMPP;
-using Syriren.Core.Types.XMPP.UserProperties;
 
 namespace Syriren.XMPP.Coversant2007.Packets.RemoteViewing
 {

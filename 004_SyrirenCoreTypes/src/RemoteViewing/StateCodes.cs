@@ -16,6 +16,7 @@ namespace Syriren.Core.Types.RemoteViewing
         StreamingFinished = 2,
         Streaming = 1,
         StreamingRequested = 0,
+        Success = 3,
         /// <summary>
         /// Each resource key follows StateCodes_&lt;member&gt;_Description, so renaming a member
         /// means renaming its key to match.

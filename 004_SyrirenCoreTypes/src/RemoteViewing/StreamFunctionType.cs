@@ -13,6 +13,10 @@ namespace Syriren.Core.Types.RemoteViewing
 		CycleCameras = 1,
 		HollywoodSquares = 2,
 		Files = 3,
-		SmartCycle = 4
+		SmartCycle = 4,
+		/// <summary>
+		/// Recorded viewing, the name callers use for playing files.
+		/// </summary>
+		RECORD = Files,
 	}
 }

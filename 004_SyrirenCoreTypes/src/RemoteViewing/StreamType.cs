@@ -12,6 +12,14 @@ namespace Syriren.Core.Types.RemoteViewing
 	{
 		NoStream = 0,
 		PushStream = 1,
-		PullStream = 2
+		PullStream = 2,
+		/// <summary>
+		/// Names callers use for the streaming modes: a relayed stream is pushed to the relay, a
+		/// direct one pulled from the listening port.
+		/// </summary>
+		NOT_STREAMING = NoStream,
+		NotStreaming = NoStream,
+		RELAYED = PushStream,
+		DIRECT = PullStream,
 	}
 }

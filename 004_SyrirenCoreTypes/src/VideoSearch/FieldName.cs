@@ -11,11 +11,11 @@ namespace Syriren.Core.Types.VideoSearch
     public enum FieldName
 	{
 		/// <summary>
-		/// Mac is searched as a multi-select list rather than as free text.
+		/// Camera is searched as a multi-select list of MAC addresses rather than as free text.
 		/// </summary>
 		[VideoSearchFieldTypeEnum(FieldType.ListMultiType)]
 		[VideoSearchFieldLabel("Mac Address")]
-		Mac							= 0,
+		Camera						= 0,
 		[VideoSearchFieldTypeEnum(FieldType.StringType)]
 		[VideoSearchFieldLabel("Camera Name")]
 		CameraName					= 1,

@@ -6,6 +6,13 @@ namespace Syriren.Core.Types.VideoSearch
     public enum FieldSortDirection
 	{
 		ASC		= 0,
-		DESC	= 1
+		DESC	= 1,
+		/// <summary>
+		/// Other names callers use for the two directions.
+		/// </summary>
+		Ascending	= ASC,
+		Descending	= DESC,
+		eSortForward	= ASC,
+		eSortReverse	= DESC,
 	}
 }

@@ -1,0 +1,7 @@
+namespace Syriren.Core.Types.Products
+{
+    public enum ProductLimitType
+    {
+        CloudStorage = 0,
+    }
+}
