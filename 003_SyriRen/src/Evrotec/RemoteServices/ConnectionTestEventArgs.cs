@@ -32,11 +32,11 @@ public class ConnectionTestEventArgs : RegisterEventArgs
 	public bool FirewallConfigured => _firewallConfigured;
 
 	/// <summary>
-	/// The response is converted by numeric value into EvrotecService.ResponseType, so both enums
+	/// The response is converted by numeric value into WerksService.ResponseType, so both enums
 	/// need the same value for each member.
 	/// </summary>
-	public ConnectionTestEventArgs(SyriRen.Evrotec.RemoteServices.com.selnevik.services_3.ConnectionTest.ResponseType response, bool canceled, bool firewallDetected, bool firewallConfigured, int videoPort, bool videoOpen)
-		: base((SyriRen.Evrotec.RemoteServices.com.selnevik.services_3.EvrotecService.ResponseType)response, canceled)
+	public ConnectionTestEventArgs(SyriRen.Werks.RemoteServices.com.selnevik.services_3.ConnectionTest.ResponseType response, bool canceled, bool firewallDetected, bool firewallConfigured, int videoPort, bool videoOpen)
+		: base((SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService.ResponseType)response, canceled)
 	{
 		_videoOpen = videoOpen;
 		_videoPort = videoPort;

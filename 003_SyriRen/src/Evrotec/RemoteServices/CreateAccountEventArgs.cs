@@ -1,5 +1,4 @@
 using System;
-using SyriRen.Evrotec.RemoteServices.com.selnevik.services_3;
 
 namespace SyriRen.Evrotec.RemoteServices;
 
@@ -22,7 +21,7 @@ public class CreateAccountEventArgs : EventArgs
 
 	private bool _canceled;
 
-	private SyriRen.Evrotec.RemoteServices.com.selnevik.services_3.EvrotecService.AccountResponse _result;
+	private SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService.AccountResponse _result;
 
 	private EventTypes _eventType;
 
@@ -50,7 +49,7 @@ public class CreateAccountEventArgs : EventArgs
 		}
 	}
 
-	public SyriRen.Evrotec.RemoteServices.com.selnevik.services_3.EvrotecService.AccountResponse Result
+	public SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService.AccountResponse Result
 	{
 		get
 		{
@@ -82,11 +81,11 @@ public class CreateAccountEventArgs : EventArgs
 	{
 		_error = null;
 		_canceled = false;
-		_result = SyriRen.Evrotec.RemoteServices.com.selnevik.services_3.EvrotecService.AccountResponse.Success;
+		_result = SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService.AccountResponse.Success;
 		_eventType = EventTypes.Undefined;
 	}
 
-	public CreateAccountEventArgs(Exception error, bool canceled, SyriRen.Evrotec.RemoteServices.com.selnevik.services_3.EvrotecService.AccountResponse result, EventTypes eventType)
+	public CreateAccountEventArgs(Exception error, bool canceled, SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService.AccountResponse result, EventTypes eventType)
 	{
 		_error = error;
 		_canceled = canceled;

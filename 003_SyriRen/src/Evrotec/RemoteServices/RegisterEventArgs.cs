@@ -8,7 +8,7 @@ namespace SyriRen.Evrotec.RemoteServices;
 /// </summary>
 public class RegisterEventArgs : EventArgs
 {
-	protected SyriRen.Evrotec.RemoteServices.com.selnevik.services_3.EvrotecService.ResponseType _response;
+	protected SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService.ResponseType _response;
 
 	protected bool _canceled;
 
@@ -24,7 +24,7 @@ public class RegisterEventArgs : EventArgs
 		}
 	}
 
-	public SyriRen.Evrotec.RemoteServices.com.selnevik.services_3.EvrotecService.ResponseType Response
+	public SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService.ResponseType Response
 	{
 		get
 		{
@@ -36,7 +36,7 @@ public class RegisterEventArgs : EventArgs
 		}
 	}
 
-	public RegisterEventArgs(SyriRen.Evrotec.RemoteServices.com.selnevik.services_3.EvrotecService.ResponseType response, bool canceled)
+	public RegisterEventArgs(SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService.ResponseType response, bool canceled)
 	{
 		_response = response;
 		_canceled = canceled;

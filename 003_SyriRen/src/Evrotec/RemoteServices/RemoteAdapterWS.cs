@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Security.Cryptography;
 using System.Diagnostics;
-using SyriRen.Evrotec.RemoteServices.com.selnevik.services_3.EvrotecService;
+using SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService;
 using SyriRen.Logging;
 
 namespace SyriRen.Evrotec.RemoteServices
@@ -22,8 +22,8 @@ namespace SyriRen.Evrotec.RemoteServices
     #endregion
 
     #region Fields
-    private readonly string iv64 = "TICKET_AES_IV_BASE64_PLACEHOLDER";
-    private readonly string key64 = "TICKET_AES_KEY_BASE64_PLACEHOLDER";
+    private readonly string iv64 = System.Configuration.ConfigurationManager.AppSettings["ticketIV64"];
+    private readonly string key64 = System.Configuration.ConfigurationManager.AppSettings["ticketKey64"];
     private object _lockObj = new object();
     private const int MAX_INTERVAL = 15000;
     
@@ -31,7 +31,7 @@ namespace SyriRen.Evrotec.RemoteServices
     private string _username;
     private string _password;
     private Guid _siteGuid;
-    private EvrotecService30 _service;
+    private WerksService30 _service;
     private Timer _timer;
     private int _major;
     private int _minor;
@@ -73,7 +73,7 @@ namespace SyriRen.Evrotec.RemoteServices
       };
 
       // create the web service
-      _service = new EvrotecService30();
+      _service = new WerksService30();
       _wsUrl = System.Configuration.ConfigurationManager.AppSettings["wsUrl"];
       if (_wsUrl == null)
       {
@@ -109,7 +109,7 @@ namespace SyriRen.Evrotec.RemoteServices
         CreateAccountEventArgs newE = new CreateAccountEventArgs(
           e.Error,
           e.Cancelled,
-          e.Result,
+          e.Error == null && !e.Cancelled ? e.Result : AccountResponse.Success,
           CreateAccountEventArgs.EventTypes.AccountValidity);
         if (e.Cancelled == true && _evrotecLog != null)
         {
@@ -173,7 +173,7 @@ namespace SyriRen.Evrotec.RemoteServices
         CreateAccountEventArgs newE = new CreateAccountEventArgs(
           e.Error,
           e.Cancelled,
-          e.Result,
+          e.Error == null && !e.Cancelled ? e.Result : AccountResponse.Success,
           CreateAccountEventArgs.EventTypes.AccountAvailability);
         if (e.Cancelled == true && _evrotecLog != null)
         {
@@ -223,7 +223,7 @@ namespace SyriRen.Evrotec.RemoteServices
         CreateAccountEventArgs newE = new CreateAccountEventArgs(
           e.Error,
           e.Cancelled,
-          e.Result,
+          e.Error == null && !e.Cancelled ? e.Result : AccountResponse.Success,
           CreateAccountEventArgs.EventTypes.AccountCreation);
         if (e.Cancelled == true)
         {

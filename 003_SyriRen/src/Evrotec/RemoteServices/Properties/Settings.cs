@@ -1,4 +1,4 @@
-namespace SyriRen.Evrotec.RemoteServices.Properties;
+namespace SyriRen.Werks.RemoteServices.Properties;
 
 [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "10.0.0.0")]
 internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase
@@ -19,7 +19,7 @@ internal sealed class Settings : global::System.Configuration.ApplicationSetting
 	[global::System.Diagnostics.DebuggerNonUserCode]
 	[global::System.Configuration.DefaultSettingValue("https://services-3.example/werksservice30.asmx")]
 	[global::System.Configuration.SpecialSetting(global::System.Configuration.SpecialSetting.WebServiceUrl)]
-	public string RemoteServices_com_selnevik_services_3_EvrotecService_EvrotecService30 => (string)this["RemoteServices_com_selnevik_services_3_EvrotecService_EvrotecService30"];
+	public string RemoteServices_com_selnevik_services_3_WerksService_WerksService30 => (string)this["RemoteServices_com_selnevik_services_3_WerksService_WerksService30"];
 
 	/// <summary>
 	/// The connection test has its own endpoint, with a URL that can be overridden separately.

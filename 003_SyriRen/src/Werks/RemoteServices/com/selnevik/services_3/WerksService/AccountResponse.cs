@@ -1,0 +1,14 @@
+namespace SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService {
+    
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.selnevik.com/schemas/werksservice/")]
+    public enum AccountResponse {
+        
+        Success,
+        
+        MissingOrInvalidTicket,
+        
+        AccountAlreadyExists,
+        
+        InvalidCredentials,
+    }
+}

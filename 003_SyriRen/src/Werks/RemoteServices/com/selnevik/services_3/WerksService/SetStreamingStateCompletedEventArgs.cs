@@ -1,0 +1,21 @@
+namespace SyriRen.Werks.RemoteServices.com.selnevik.services_3.WerksService {
+    
+    public delegate void SetStreamingStateCompletedEventHandler(object sender, SetStreamingStateCompletedEventArgs e);
+    
+    public partial class SetStreamingStateCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        internal SetStreamingStateCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        public ResponseType Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((ResponseType)(this.results[0]));
+            }
+        }
+    }
+}
