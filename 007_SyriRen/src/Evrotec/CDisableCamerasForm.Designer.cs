@@ -1,4 +1,4 @@
-namespace SyriRen.Evrotec
+namespace SyriRen.Werks
 {
     using System;
     using System.Windows.Forms;

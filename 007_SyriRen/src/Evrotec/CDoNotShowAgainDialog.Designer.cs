@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace SyriRen.Evrotec
+namespace SyriRen.Werks
 {
     public class CDoNotShowAgainDialog : System.Windows.Forms.Form
     {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Globalization;
 
-namespace SyriRen.Evrotec
+namespace SyriRen.Werks
 {
     //This class defines the packing schemes of the values read from and written to commander.ini
     //It also defines helper functions for writing, reading and verifying the file format

@@ -6,7 +6,7 @@ using SyriRen.Interop;
 using static SyriRen.Interop.Gdi32;
 using static SyriRen.Interop.User32;
 
-namespace SyriRen.Evrotec
+namespace SyriRen.Werks
 {
     /// <summary>
     /// Layered, click-through popup window placed over the target area in screen coordinates.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Globalization;
+using EventSystemLib;
 using SyriRen.Werks;
 using SyriRen.Werks.Utilities;
 
@@ -194,7 +195,7 @@ namespace SyriRen.Interop
 			public void SubscribeToLogonEvent(string id, string method)
 			{
 				// subscribe to the SENS LogonNotify event
-				EventSystemLib.IEventSubscription objSubscription = new EventSubcription() as EventSystemLib.IEventSubscription;		// create a new subscription
+				EventSystemLib.IEventSubscription objSubscription = new EventSubscription() as EventSystemLib.IEventSubscription;		// create a new subscription
 				if (objSubscription != null ) 
 				{
 					objSubscription.PublisherID = "{5FEE1BD6-5B9B-11D1-8DD2-00AA004ABD5E}"; // CATID_SensEvents
@@ -467,7 +468,7 @@ namespace SyriRen.Interop
 		private void SubscribeToLogon2Event(string id, string method)
 		{
 			// subscribe to the SENS LogonNotify event
-			EventSystemLib.IEventSubscription objSubscription = new EventSubcription() as EventSystemLib.IEventSubscription;		// create a new subscription
+			EventSystemLib.IEventSubscription objSubscription = new EventSubscription() as EventSystemLib.IEventSubscription;		// create a new subscription
 			if (objSubscription != null ) 
 			{
 				objSubscription.PublisherID = "{5FEE1BD6-5B9B-11D1-8DD2-00AA004ABD5E}"; // CATID_SensEvents

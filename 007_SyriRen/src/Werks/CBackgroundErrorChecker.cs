@@ -804,7 +804,7 @@ namespace SyriRen.Werks
             if (fwt != null)
             {
                 fwt.OnNonWindowsFirewallTestEvent -= new CFirewallTest.NonWindowsFirewallTestEventHandler(fwt_OnNonWindowsFirewallTestEvent);
-                if (e.EventType == NonWindowsFirewallTestEventType.SettingsTestPassed)
+                if (e.EventType == CFirewallTest.NonWindowsFirewallTestEventArgs.EventTypes.Success)
                 {
                     m_Test_Firewall.bTestResult = true;
                 }
@@ -1243,7 +1243,7 @@ namespace SyriRen.Werks
         {
             if (m_mainForm.InvokeRequired)
             {
-                return (DialogResult)m_mainForm.Invoke(new ShowSecurityKeyMismatchRetryDialog_Delegate(ShowSecurityKeyMismatchRetryDialog));
+                return (DialogResult)m_mainForm.Invoke(new ShowSecurityKeyMismatchRetryDialog_Delegate(ShowSecurityKeyMismatchRetryDialog), null);
             }
             else
             {

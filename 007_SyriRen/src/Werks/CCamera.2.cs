@@ -8,10 +8,10 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml.Serialization;
-using iOviconApplication;
 using Calbelia.Brarenia.MeldeTo;
 using Calbelia.Brarenia.DormeRa;
 using SyriRen.Logging;
+using LogLevel = SyriRen.Logging.LogLevel;
 using SyriRen.Werks.Interop;
 using SyriRen.Werks.PanTiltZoom;
 using SyriRen.Werks.RecordedVideo;
@@ -24,10 +24,7 @@ using System.Net.NetworkInformation;
 using System.Collections.Generic;
 using DeviceInfoExtensions = SyriRen.Werks.Utilities.DeviceInfoExtensions;
 using FirmwareUpdateResult = SyriRen.Werks.Interop.FirmwareUpdateResult;
-using SyriRen.Werks.Xmpp;
 using System.Linq;
-using SyriRen.Core;
-using SyriRen.Werks.Logging;
 using Caching = System.Web.Caching;
 using DateTime = System.DateTime;
 using TimeSpan = System.TimeSpan;
@@ -545,25 +542,25 @@ namespace SyriRen.Werks
         {
             // Events are forwarded asynchronously, so the SDK callback thread is not blocked by
             // subscribers.
-            EventHelper.FireEventAsync(kg, this, e, G.WerksEventLog);
+            EventHelper.FireEventAsync(MediaRecordingStartingEvent, this, e, G.WerksEventLog);
         }
 
         private void WasatchCameraEventHandler_MediaRecordingStartedEvent(object sender,
                                                                           MediaRecordingStartedEventArgs e)
         {
-            EventHelper.FireEventAsync(kh, this, e, G.WerksEventLog);
+            EventHelper.FireEventAsync(MediaRecordingStartedEvent, this, e, G.WerksEventLog);
         }
 
         private void WasatchCameraEventHandler_MediaRecordingMotionDetectedAlertEvent(
             object sender,
             MediaRecordingMotionDetectedAlertEventArgs e)
         {
-            EventHelper.FireEventAsync(ki, this, e, G.WerksEventLog);
+            EventHelper.FireEventAsync(MediaRecordingMotionDetectedAlertEvent, this, e, G.WerksEventLog);
         }
 
         private void WasatchCameraEventHandler_MediaRecordingEndedEvent(object sender, MediaRecordingEndedEventArgs e)
         {
-            EventHelper.FireEventAsync(kj, this, e, G.WerksEventLog);
+            EventHelper.FireEventAsync(MediaRecordingEndedEvent, this, e, G.WerksEventLog);
         }
 
         private void WasatchCameraEventHandler_AudioEnabledChangedEvent(object sender, BoolPropertyChangedEventArgs e)
@@ -582,17 +579,17 @@ namespace SyriRen.Werks
                 StartVideoStream(0L);
             }
 
-            EventHelper.FireEventAsync(kk, this, e, G.WerksEventLog);
+            EventHelper.FireEventAsync(AudioEnabledChangedEvent, this, e, G.WerksEventLog);
         }
 
         private void WasatchCameraEventHandler_VideoFlipChangedEvent(object sender, BoolPropertyChangedEventArgs e)
         {
-            EventHelper.FireEventAsync(kl, this, e, G.WerksEventLog);
+            EventHelper.FireEventAsync(m_videoFlipChangedEvent, this, e, G.WerksEventLog);
         }
 
         private void WasatchCameraEventHandler_VideoMirrorChangedEvent(object sender, BoolPropertyChangedEventArgs e)
         {
-            EventHelper.FireEventAsync(km, this, e, G.WerksEventLog);
+            EventHelper.FireEventAsync(m_videoMirrorChangedEvent, this, e, G.WerksEventLog);
         }
 
         #region Member Variables
@@ -640,18 +637,21 @@ namespace SyriRen.Werks
         /// </summary>
         private TimeSpan m_minMotionForMotionDetectedEvent = new TimeSpan(0, 0, 1);
 
+        private EventHandler<BoolPropertyChangedEventArgs> m_videoFlipChangedEvent;
+        private EventHandler<BoolPropertyChangedEventArgs> m_videoMirrorChangedEvent;
+
         #endregion Member Variables
 
         public event EventHandler<BoolPropertyChangedEventArgs> VideoFlipChangedEvent
         {
-            add { kl += value; }
-            remove { kl -= value; }
+            add { m_videoFlipChangedEvent += value; }
+            remove { m_videoFlipChangedEvent -= value; }
         }
 
         public event EventHandler<BoolPropertyChangedEventArgs> VideoMirrorChangedEvent
         {
-            add { km += value; }
-            remove { km -= value; }
+            add { m_videoMirrorChangedEvent += value; }
+            remove { m_videoMirrorChangedEvent -= value; }
         }
 
         private PersObj m_PersObj = PersObj.Camera;

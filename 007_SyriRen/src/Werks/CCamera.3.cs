@@ -14,8 +14,8 @@ using SyriRen.Werks.Properties;
 using SyriRen.Werks.RecordedVideo;
 using SyriRen.Werks.Utilities;
 using SyriRen.Logging;
+using LogLevel = SyriRen.Logging.LogLevel;
 using SyriRen.Werks.Wasatch;
-using SyriRen.Werks.WebServer;
 using Calbelia.Brarenia.MeldeTo;
 using Calbelia.Brarenia.MeldeTo.Interop;
 
@@ -467,7 +467,7 @@ namespace SyriRen.Werks
                     }
 
                     // This event fires for any change of window, including a change to null.
-                    EventHelper.FireEventAsync(kf, this, EventArgs.Empty, G.WerksEventLog);
+                    EventHelper.FireEventAsync(WindowChanged, this, EventArgs.Empty, G.WerksEventLog);
                 }
             }
         }
@@ -586,7 +586,7 @@ namespace SyriRen.Werks
                         }
                     }
 
-                    EventHelper.FireEventAsync(jy, this, null, G.WerksEventLog);
+                    EventHelper.FireEventAsync<CameraEnabledLiveChangedEvent, CameraEventArgs>(OnCameraEnabledLiveChanged, this, null, G.WerksEventLog);
                 }
             }
         }
@@ -604,7 +604,7 @@ namespace SyriRen.Werks
                 {
                     m_bStreamingActive = value;
 
-                    EventHelper.FireEventAsync(jr, this, null, G.WerksEventLog);
+                    EventHelper.FireEventAsync<CameraStreamingStatusChangedEvent, CameraEventArgs>(OnCameraStreamingStatusChanged, this, null, G.WerksEventLog);
                 }
             }
         }
@@ -622,7 +622,7 @@ namespace SyriRen.Werks
                 {
                     m_OverlayTextAlign = value;
 
-                    EventHelper.FireEventAsync(jw, this, null, G.WerksEventLog);
+                    EventHelper.FireEventAsync<CameraOverlayTextAlignmentChangedEvent, CameraEventArgs>(OnCameraOverlayTextAlignmentChanged, this, null, G.WerksEventLog);
                 }
             }
         }
@@ -657,7 +657,7 @@ namespace SyriRen.Werks
                 {
                     m_s32OverlayTextColor_0BGR = value;
 
-                    EventHelper.FireEventAsync(jx, this, null, G.WerksEventLog);
+                    EventHelper.FireEventAsync<CameraOverlayTextColorChangedEvent, CameraEventArgs>(OnCameraOverlayTextColorChanged, this, null, G.WerksEventLog);
                 }
             }
         }
@@ -691,11 +691,11 @@ namespace SyriRen.Werks
                     m_isSdCardReady = value;
                     // With no subscribers, the event arguments are not allocated and nothing
                     // fires, but the value is still stored.
-                    if (jt != null)
+                    if (OnCameraSDCardReadyChanged != null)
                     {
                         SDCardEventArgs e = new SDCardEventArgs(m_isSdCardReady);
 
-                        EventHelper.FireEventAsync(jt, this, e, G.WerksEventLog);
+                        EventHelper.FireEventAsync(OnCameraSDCardReadyChanged, this, e, G.WerksEventLog);
                     }
                 }
             }
@@ -802,7 +802,7 @@ namespace SyriRen.Werks
                         m_wasatchCameraEventHandler.TrackNameChanges = false;
                     }
 
-                    EventHelper.FireEventAsync(js, this, null, G.WerksEventLog);
+                    EventHelper.FireEventAsync<CameraNameChangedEvent, CameraEventArgs>(OnCameraNameChanged, this, null, G.WerksEventLog);
                 }
             }
         }
@@ -842,7 +842,7 @@ namespace SyriRen.Werks
 
                 // The event carries both the old and the new value. It fires right away, before
                 // the device is updated.
-                EventHelper.FireEventAsync(kk, this, new BoolPropertyChangedEventArgs(oldAudioEnabledValue, value), G.WerksEventLog);
+                EventHelper.FireEventAsync(AudioEnabledChangedEvent, this, new BoolPropertyChangedEventArgs(oldAudioEnabledValue, value), G.WerksEventLog);
             }
         }
 
@@ -1154,7 +1154,7 @@ namespace SyriRen.Werks
                 {
                     bool bAlertsArmed = m_wasatchCamera.AlertSettings.EmailAlertsEnabled;
                     // Only the manual armed and unarmed states are produced here.
-                    AlertsArmedStatus = (bAlertsArmed ? AlertsArmed.ArmedState_Manual : AlertsArmed.UnarmedState_Manual);
+                    AlertsArmedStatus = (bAlertsArmed ? AlertsArmed.ArmedManually : AlertsArmed.AlertsManuallyDisabled);
                 }
             }
             catch (Exception e)
@@ -1176,7 +1176,7 @@ namespace SyriRen.Werks
                 if (m_AlertsArmedStatus != value)
                 {
                     m_AlertsArmedStatus = value;
-                    EventHelper.FireEventAsync(ke, this, EventArgs.Empty, G.WerksEventLog);
+                    EventHelper.FireEventAsync(OnAlertsAreArmedStatusChanged, this, EventArgs.Empty, G.WerksEventLog);
                 }
             }
         }
@@ -1186,7 +1186,7 @@ namespace SyriRen.Werks
             get
             {
                 // Status is a flag set. Any armed reason counts as armed.
-                return ((m_AlertsArmedStatus & AlertsArmed.Armed_AnyReason) != AlertsArmed.Nil);
+                return ((m_AlertsArmedStatus & AlertsArmed.Armed_AnyReason) != AlertsArmed.NotSet);
             }
         }
         #endregion

@@ -11,6 +11,7 @@ using System.Xml.Serialization;
 using Calbelia.Brarenia.MeldeTo;
 using Calbelia.Brarenia.DormeRa;
 using SyriRen.Logging;
+using LogLevel = SyriRen.Logging.LogLevel;
 using SyriRen.Werks.FirmwareUpdate;
 using SyriRen.Werks.Interop;
 using SyriRen.Werks.Site;
@@ -404,7 +405,6 @@ namespace SyriRen.Werks {
         }
 
 
-        private delegate void FwUpdater(string strFirmwareFileName);
 
         private void DoFirmwareUpdate_NewThread(string strFirmwareFileName) {
             SyriRenCultureManager.SetThreadCulture();

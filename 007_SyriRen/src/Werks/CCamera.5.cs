@@ -487,7 +487,7 @@ namespace SyriRen.Werks
 
           // Update the settings window, WiDgetSettings
 
-          ju.FireEventAsync( this, null , G.WerksEventLog );
+          OnCameraMDRectsChanged.FireEventAsync<CameraMDRectsChangedEvent, CameraEventArgs>( this, null , G.WerksEventLog );
         }
       }
     }
@@ -514,7 +514,7 @@ namespace SyriRen.Werks
               CMail.RecipientsType.AlertsRecipients,
               true );
 
-          if ( emailResult != CMail.EmailSetupResult.Success )
+          if ( emailResult != CMail.EmailSetupResult.NoErrors )
           {
             m_AlertAction_Manual = AlertActions.DoNothing;
             if ( value != AlertActions.DoNothing )
@@ -522,7 +522,7 @@ namespace SyriRen.Werks
               // the user assigned an email action with invalid email setups
 
               // SYRIREN-1193
-              kd.FireEventAsync( this , System.EventArgs.Empty , G.WerksEventLog );
+              OnAlertActionChanged.FireEventAsync( this , System.EventArgs.Empty , G.WerksEventLog );
 
               throw new Exception( Resources.Camera_Email_EmailSetupException );
             }
@@ -530,7 +530,7 @@ namespace SyriRen.Werks
 
           m_AlertAction_Manual = value;
           // SYRIREN-1193
-          kd.FireEventAsync( this , System.EventArgs.Empty , G.WerksEventLog );
+          OnAlertActionChanged.FireEventAsync( this , System.EventArgs.Empty , G.WerksEventLog );
         }
       }
     }
@@ -586,7 +586,7 @@ namespace SyriRen.Werks
         Overlay_ClearAllMotionZones();
 
         // FireEventAsync() to update the gui
-        ju.FireEventAsync( this, null, G.WerksEventLog );
+        OnCameraMDRectsChanged.FireEventAsync<CameraMDRectsChangedEvent, CameraEventArgs>( this, null, G.WerksEventLog );
       }
     }
 
@@ -793,7 +793,7 @@ namespace SyriRen.Werks
       if ( bUpdateGui )
       {
         // FireEventAsync() to update the gui
-        ju.FireEventAsync( this, null, G.WerksEventLog );
+        OnCameraMDRectsChanged.FireEventAsync<CameraMDRectsChangedEvent, CameraEventArgs>( this, null, G.WerksEventLog );
       }
 
       return fResultOK;
@@ -894,7 +894,7 @@ namespace SyriRen.Werks
       Overlay_DeleteMotionZone( s8RectID );
 
       // FireEventAsync() of the MD rects changed event to update the gui
-      ju.FireEventAsync( this, null, G.WerksEventLog );
+      OnCameraMDRectsChanged.FireEventAsync<CameraMDRectsChangedEvent, CameraEventArgs>( this, null, G.WerksEventLog );
 
       if ( !IsWasatchCamera )
       {
@@ -954,7 +954,7 @@ namespace SyriRen.Werks
             Overlay_SetMotionZoneSelected( s8i, selected );
           }
           // FireEventAsync() of the selected MD rect changed event to update the gui
-          jv.FireEventAsync( this, null, G.WerksEventLog );
+          OnCameraSelectedMDRectChanged.FireEventAsync<CameraSelectedMDRectChangedEvent, CameraEventArgs>( this, null, G.WerksEventLog );
 
         }
       }

@@ -15,11 +15,8 @@ using System.Xml.XPath;
 using SyriRen.Werks.Wasatch;
 using System.Resources;
 using System.Drawing.Text;
-using SyriRen.Werks.Relay;
 using SyriRen.Werks.PanTiltZoom;
 using SyriRen.Werks.RecordedVideo;
-using Calbelia.Brarenia.WelreRex;
-using SyriRen.Werks.UPnP;
 
 
 namespace SyriRen.Werks
@@ -156,8 +153,8 @@ namespace SyriRen.Werks
             if (CPers.GetParamsFromNextLine(sr, out sClass, out sSubClass, out sIndex, out sData))      // Retrieve 
             {
                 // Enum.Parse here is case-sensitive. Unknown text falls back to TopLeft.
-                try { OverlayTextAlign = (CCamera.TextAlign)Enum.Parse(typeof(CCamera.TextAlign), sData); }
-                catch { OverlayTextAlign = CCamera.TextAlign.TopLeft; }
+                try { OverlayTextAlign = (TextAlign)Enum.Parse(typeof(TextAlign), sData); }
+                catch { OverlayTextAlign = TextAlign.TopLeft; }
             }
 
             // In these older files only the presence of the two lines matters. The stored text is
@@ -449,7 +446,7 @@ namespace SyriRen.Werks
                     //This only logically happens if the camera isn't in the window manager but we fire the event either way just in case
                     WindowChanged += CCamera_WindowChanged;
                     // Fired asynchronously so listeners don't run inside the property setter.
-                    EventHelper.FireEventAsync<CameraEnabledSearchChangedEvent, CameraEventArgs>(OfficialEvent_CameraEnabledSearchChanged, this, null, G.WerksEventLog);
+                    EventHelper.FireEventAsync<CameraEnabledSearchChangedEvent, CameraEventArgs>(OnCameraEnabledSearchChanged, this, null, G.WerksEventLog);
                 }
             }
         }
@@ -819,7 +816,7 @@ namespace SyriRen.Werks
             // to the caller without an event.
             if (ret != null)
             {
-                EventHelper.FireEventAsync(OfficialEvent_CameraNewSegmentCreated, this, new CameraEventArgs(ret, this), G.WerksEventLog);
+                EventHelper.FireEventAsync(OnCameraNewSegmentCreated, this, new CameraEventArgs(ret, this), G.WerksEventLog);
             }
 
             return ret;
@@ -860,7 +857,7 @@ namespace SyriRen.Werks
                     }
 
                     // Asynchronous so subscribers don't block the discovery thread.
-                    EventHelper.FireEventAsync<CameraDiscoveryStatusChangedEvent, CameraEventArgs>(OfficialEvent_CameraDiscoveryStatusChanged, this, null, G.WerksEventLog);
+                    EventHelper.FireEventAsync<CameraDiscoveryStatusChangedEvent, CameraEventArgs>(OnCameraDiscoveryStatusChanged, this, null, G.WerksEventLog);
                 }
             }
 
@@ -973,7 +970,7 @@ namespace SyriRen.Werks
                 // The first salient point when a new camera is found is when this function is called
                 // Look at the video window layout and assignments, and pick the best ones given the new
                 // number of cameras
-                if (G.MainForm.DvssMode == DvssModeType.Normal)
+                if (G.MainForm.DvssMode == DvssModes.LiveView)
                 {
                     G.WindowMgr.PickBestWindowLayoutForNumberOfCameras();  // This function internally can cause more discovery (when it assigns cameras to windows)
                     G.WindowMgr.ComputeWindowAssignmentsForActiveLayout(true);

@@ -14,18 +14,9 @@ using System.Web;
 using ICSharpCode.SharpZipLib.Zip;
 
 using SyriRen.Logging;
-using SyriRen.Utilities;
-using SyriRen.Databases;
 
 using SyriRen.Werks.Utilities;
 using SyriRen.Werks.Properties;
-using SyriRen.Werks.MonitoringEventLog;
-using SyriRen.Web;
-using SyriRen.Email;
-using ToastNotifications;
-using SyriRen.PushNotification;
-using SyriRen.IFTTT;
-using ApplePushNotification;
 using SyriRen.Werks.RemoteViewing;
 using SyriRen.Werks.Diagnostics;
 
@@ -51,7 +42,7 @@ namespace SyriRen.Werks
             // Any one of these conditions stops live video, and it also resets the retry back-off
             // so a later start begins from the first interval.
             if (DiscoveryState != DiscovState.DetectedAndReady
-                || G.MainForm.DvssMode != DvssMode.Live
+                || G.MainForm.DvssMode != DvssModes.LiveView
                 || G.MainForm.WindowState == FormWindowState.Minimized
                 || G.MainForm.UserHidden
                 || !bEnabled_Live
@@ -165,25 +156,6 @@ namespace SyriRen.Werks
         #endregion
 
         #region Camera
-        /// <summary>
-        /// The Camera Discovery State enum.
-        /// </summary>
-        public enum DiscovState
-        {
-            /// <summary>
-            /// Camera NOT yet detected.
-            /// </summary>
-            NotDetected = 0x00,
-            /// <summary>
-            /// Camera detected and ready.
-            /// </summary>
-            DetectedAndReady = 0x01,
-            /// <summary>
-            /// Cancel is in progress.
-            /// </summary>
-            CancelInProgress = 0x03
-        }
-
         /// <summary>
         /// Raised when clearing the UPnP detection of this camera has completed.
         /// </summary>
@@ -740,13 +712,6 @@ namespace SyriRen.Werks
             }
         }
 
-        /// <summary>
-        /// Enum containing possible States of the camera's IR LED illuminator.
-        /// </summary>
-        public enum Illumination
-        {
-            Auto = 0, ColorOnly = 1, BlackAndWhiteOnly = 2
-        }
 
         /// <summary>
         /// Gets and sets the illumination mode.

@@ -11,6 +11,7 @@ using System.Drawing;
 using System.Xml.Serialization;
 using Calbelia.Brarenia.MeldeTo;
 using SyriRen.Logging;
+using LogLevel = SyriRen.Logging.LogLevel;
 using SyriRen.Werks.Interop;
 using SyriRen.Werks.RecordedVideo;
 using SyriRen.Werks.Utilities;
@@ -373,7 +374,7 @@ namespace SyriRen.Werks
               var oldValue = m_ptzPosition;
               m_ptzPosition = ptzPosition;
 
-              EventHelper.FireEventAsync(kb, this, new PtzPositionEventArgs(oldValue, ptzPosition), G.WerksEventLog);
+              EventHelper.FireEventAsync(OnCameraPtzPositionChanged, this, new PtzPositionEventArgs(oldValue, ptzPosition), G.WerksEventLog);
               return true;
             }
 
@@ -411,7 +412,7 @@ namespace SyriRen.Werks
 
         PtzPositionEventArgs e = new PtzPositionEventArgs(oldValue, newValue);
 
-        EventHelper.FireEventAsync(kb, this, e, G.WerksEventLog);
+        EventHelper.FireEventAsync(OnCameraPtzPositionChanged, this, e, G.WerksEventLog);
       }
     }
 

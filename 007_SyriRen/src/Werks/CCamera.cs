@@ -3,7 +3,6 @@ using System.Threading;
 using System.Timers;
 using System.IO;
 
-using LA_Commander;
 
 using SyriRen.Logging;
 using SyriRen.Werks.RecordedVideo;

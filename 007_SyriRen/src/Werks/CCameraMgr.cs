@@ -10,11 +10,11 @@ namespace SyriRen.Werks
 	using System.Threading;
 	using System.Windows.Forms;
 
-	using Calbelia.Brarenia.MeldeTo.CommonDomain;
 	using Calbelia.Brarenia.MeldeTo;
 	using Calbelia.Brarenia.MeldeTo.Interop;
 	using Calbelia.Brarenia.DormeRa;
 	using SyriRen.Logging;
+	using LogLevel = SyriRen.Logging.LogLevel;
 	using SyriRen.Werks.Utilities;
 	using System.Collections.Specialized;
 	using System.Linq;
@@ -380,11 +380,11 @@ namespace SyriRen.Werks
 				m_PersObj = PersObj.CameraMgr;
 				m_InhibitCameraDiscovery_RefCount = 0;
 
-				m_Cameras = new CCamera[C.u8MaxNumCameras];
+				m_Cameras = new CCamera[C.s8MaxSyriRenCams];
 				m_Lock_NewCameraAssignment = new object();
 				// Removed cameras are kept in a pool three times the size of the active array so
 				// they can be restored by MAC address later.
-				m_DeletedCameras = new CCamera[3 * C.u8MaxNumCameras];
+				m_DeletedCameras = new CCamera[3 * C.s8MaxSyriRenCams];
 
 				m_bDisplayMotDetRects = true;
 				m_bNewMotDetRectExcludedAreaTranslucent = false;
@@ -392,8 +392,8 @@ namespace SyriRen.Werks
 				m_u8NumCameras_Detected = 0;
 				lock (m_Lock_CamDetected)
 				{
-					m_bCamDetected = new bool[C.u8MaxNumCameras];
-					for (sbyte i = 0; i < C.u8MaxNumCameras; i++)
+					m_bCamDetected = new bool[C.s8MaxSyriRenCams];
+					for (sbyte i = 0; i < C.s8MaxSyriRenCams; i++)
 					{
 						m_bCamDetected[i] = false;
 					}
@@ -401,8 +401,8 @@ namespace SyriRen.Werks
 
 				// Both maps have one slot more than the camera count so that camera numbers 1..max
 				// index the number map directly. Slot 0 of that map is never a valid number.
-				m_s8CamNum2CamIndex = new sbyte[(sbyte)(C.u8MaxNumCameras + 1)];
-				m_s8CamIndex2CamNum = new sbyte[(sbyte)(C.u8MaxNumCameras + 1)];
+				m_s8CamNum2CamIndex = new sbyte[(sbyte)(C.s8MaxSyriRenCams + 1)];
+				m_s8CamIndex2CamNum = new sbyte[(sbyte)(C.s8MaxSyriRenCams + 1)];
 				// Expecting one camera means that, until state is restored, all cameras count as
 				// found only after the first one is detected.
 				m_u8NumCamerasExpected = 1;
@@ -500,7 +500,7 @@ namespace SyriRen.Werks
 			get
 			{
 				Byte u8Count = 0;
-				for (SByte i = 0; i < C.u8MaxNumCameras; i++)
+				for (SByte i = 0; i < C.s8MaxSyriRenCams; i++)
 				{
 					if (m_Cameras[i] != null)
 					{
@@ -520,7 +520,7 @@ namespace SyriRen.Werks
 			get
 			{
 				Byte u8Count = 0;
-				for (SByte i = 0; i < (C.u8MaxNumCameras * 3); i++)
+				for (SByte i = 0; i < (C.s8MaxSyriRenCams * 3); i++)
 				{
 					// check if there is a camera object in this deleted cameras array item
 					CCamera deletedCam = m_DeletedCameras[i];
@@ -579,7 +579,7 @@ namespace SyriRen.Werks
 
 		/// <summary>
 		/// This is idempotent per index: a second call for an index already marked detected changes
-		/// nothing. The counter is capped at C.u8MaxNumCameras.
+		/// nothing. The counter is capped at C.s8MaxSyriRenCams.
 		/// </summary>
 		public void SetCameraDetected(sbyte s8CamIndex)
 		{
@@ -594,7 +594,7 @@ namespace SyriRen.Werks
 				// update the detected camera flag
 				m_bCamDetected[s8CamIndex] = true;
 
-				if (m_u8NumCameras_Detected < C.u8MaxNumCameras)
+				if (m_u8NumCameras_Detected < C.s8MaxSyriRenCams)
 				{
 					m_u8NumCameras_Detected++;
 					G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "SetCameraDetected, m_u8NumCameras_Detected increased by one to {0}", m_u8NumCameras_Detected), false);
@@ -634,7 +634,7 @@ namespace SyriRen.Werks
 		/// The two maps are kept as exact inverses. Any index already holding the new number loses
 		/// it, and any number pointing at this camera's index is freed; then both directions are
 		/// written. Numbers below 1 and a null camera are ignored. The number must not exceed
-		/// C.u8MaxNumCameras, because it is used directly as an array index.
+		/// C.s8MaxSyriRenCams, because it is used directly as an array index.
 		/// </summary>
 		public void SetCameraNumber(ICamera aCamera, sbyte s8NewCamNum)
 		{
@@ -654,7 +654,7 @@ namespace SyriRen.Werks
 
 				sbyte s8CamIndex;
 
-				for (s8CamIndex = 0; s8CamIndex < C.u8MaxNumCameras; s8CamIndex++)
+				for (s8CamIndex = 0; s8CamIndex < C.s8MaxSyriRenCams; s8CamIndex++)
 				{
 					if (m_s8CamIndex2CamNum[s8CamIndex] == s8NewCamNum)
 					{
@@ -664,7 +664,7 @@ namespace SyriRen.Werks
 
 				sbyte s8CamNum;
 				// Clear the able entry of the used camera number
-				for (s8CamNum = 1; s8CamNum <= C.u8MaxNumCameras; s8CamNum++)
+				for (s8CamNum = 1; s8CamNum <= C.s8MaxSyriRenCams; s8CamNum++)
 				{
 					if (m_s8CamNum2CamIndex[s8CamNum] == aCamera.s8Index)
 					{
@@ -704,7 +704,7 @@ namespace SyriRen.Werks
 		public sbyte GetNextAvailableCameraNumber()
 		{
 			// Find the lowest open entry to use as the new camera number.
-			for (sbyte s8Num = 1; s8Num <= C.u8MaxNumCameras; s8Num++)
+			for (sbyte s8Num = 1; s8Num <= C.s8MaxSyriRenCams; s8Num++)
 			{
 				if (!CameraNumberIsAssigned(s8Num))
 				{
@@ -815,11 +815,11 @@ namespace SyriRen.Werks
 			// Find the total number of cameras that we are waiting for to finish clearing before we think we're done.
 			m_s8NumCamerasWaitingForClear = 0;
 			string camList = "";
-			for (SByte i = 0; i < C.u8MaxNumCameras; i++)
+			for (SByte i = 0; i < C.s8MaxSyriRenCams; i++)
 			{
 				CCamera aCamera = m_Cameras[i];
 				if (aCamera != null &&
-					 aCamera.DiscoveryState != CCamera.DiscovState.Undetected)
+					 aCamera.DiscoveryState != CCamera.DiscovState.NotDetected)
 				{
 					// The handler is attached before UPnPDetected_Clear is called, so a completion
 					// raised synchronously inside that call is still counted.
@@ -885,13 +885,13 @@ namespace SyriRen.Werks
 		{
 			sbyte s8Idx;
 			// initialize the camera object
-			for (s8Idx = 0; s8Idx < C.u8MaxNumCameras; s8Idx++)
+			for (s8Idx = 0; s8Idx < C.s8MaxSyriRenCams; s8Idx++)
 			{
 				ClearCameraObject(s8Idx);
 			}
 
 			// initialize the camera index array
-			for (s8Idx = 0; s8Idx < C.u8MaxNumCameras; s8Idx++)
+			for (s8Idx = 0; s8Idx < C.s8MaxSyriRenCams; s8Idx++)
 			{
 				lock (m_CamMgrLock)
 				{
@@ -904,7 +904,7 @@ namespace SyriRen.Werks
 					}
 				}
 			}
-			// After the loop the index equals C.u8MaxNumCameras. This clears the extra last slot
+			// After the loop the index equals C.s8MaxSyriRenCams. This clears the extra last slot
 			// of the number map, which holds the highest camera number.
 			m_s8CamNum2CamIndex[s8Idx] = -1;
 		}
@@ -980,7 +980,7 @@ namespace SyriRen.Werks
 			sbyte s8NewDelCamIndex = -1;
 
 			CCamera existingDeletedCamera = null;
-			for (sbyte s8DeletedIdx = 0; s8DeletedIdx < 3 * C.u8MaxNumCameras; s8DeletedIdx++)
+			for (sbyte s8DeletedIdx = 0; s8DeletedIdx < 3 * C.s8MaxSyriRenCams; s8DeletedIdx++)
 			{
 				existingDeletedCamera = m_DeletedCameras[s8DeletedIdx];
 
@@ -1002,7 +1002,7 @@ namespace SyriRen.Werks
 			// Next, if camera wasn't found in deleted cameras, find first open deleted cameras array index.
 			if (s8NewDelCamIndex < 0)
 			{
-				for (sbyte s8DeletedIdx = 0; s8DeletedIdx < 3 * C.u8MaxNumCameras; s8DeletedIdx++)
+				for (sbyte s8DeletedIdx = 0; s8DeletedIdx < 3 * C.s8MaxSyriRenCams; s8DeletedIdx++)
 				{
 					existingDeletedCamera = m_DeletedCameras[s8DeletedIdx];
 
@@ -1063,7 +1063,7 @@ namespace SyriRen.Werks
 		{
 			long leastTimeStamp = DateTime.Now.Ticks;
 			sbyte oldestIndex = -1;
-			for (sbyte deletedIdx = 0; deletedIdx < 3 * C.u8MaxNumCameras; deletedIdx++)
+			for (sbyte deletedIdx = 0; deletedIdx < 3 * C.s8MaxSyriRenCams; deletedIdx++)
 			{
 				CCamera existingDeletedCamera = m_DeletedCameras[deletedIdx];
 				if (existingDeletedCamera == null)
@@ -1370,7 +1370,7 @@ namespace SyriRen.Werks
 					SetCameraNumber(aNextCamera, s8NextCamNum);
 				}
 				s8CurCamNum++;
-				if (s8CurCamNum >= C.u8MaxNumCameras)
+				if (s8CurCamNum >= C.s8MaxSyriRenCams)
 				{
 					b8WeAreDone = true;
 				}
@@ -1380,12 +1380,12 @@ namespace SyriRen.Werks
 
 		private CCamera GetNextCameraNumberStartingAt(sbyte s8StartCamNumber)
 		{
-			if ((s8StartCamNumber > C.u8MaxNumCameras) || (s8StartCamNumber < 0))
+			if ((s8StartCamNumber > C.s8MaxSyriRenCams) || (s8StartCamNumber < 0))
 			{
 				return null;
 			}
 
-			for (sbyte s8CamNum = s8StartCamNumber; s8CamNum <= C.u8MaxNumCameras; s8CamNum++)
+			for (sbyte s8CamNum = s8StartCamNumber; s8CamNum <= C.s8MaxSyriRenCams; s8CamNum++)
 			{
 				CCamera aCamera = this.CameraNumber2Camera(s8CamNum);
 				if (aCamera != null)
@@ -1411,9 +1411,9 @@ namespace SyriRen.Werks
 			CCamera camera = this.MacAddress2Camera(macAddress);
 			if (camera == null)
 			{
-				if (u8NumCameraObjects >= C.u8MaxNumCameras)
+				if (u8NumCameraObjects >= C.s8MaxSyriRenCams)
 				{
-					G.WerksEventLog.Write(LogLevel.Error, string.Format(CultureInfo.InvariantCulture, ">>>>> Failed to add camera {0} to the active camera list (Camera number:{1} - already {2} cameras are added to the commnader).", macAddress, u8NumCameraObjects, C.u8MaxNumCameras));
+					G.WerksEventLog.Write(LogLevel.Error, string.Format(CultureInfo.InvariantCulture, ">>>>> Failed to add camera {0} to the active camera list (Camera number:{1} - already {2} cameras are added to the commnader).", macAddress, u8NumCameraObjects, C.s8MaxSyriRenCams));
 					return null;
 				}
 				lock (m_Lock_NewCameraAssignment)
@@ -1451,7 +1451,7 @@ namespace SyriRen.Werks
 		/// </summary>
 		private CCamera TryToUndeleteCamera(string macAddress)
 		{
-			for (sbyte delIdx = 0; delIdx < C.u8MaxNumCameras * 3; delIdx++)
+			for (sbyte delIdx = 0; delIdx < C.s8MaxSyriRenCams * 3; delIdx++)
 			{
 				lock (m_CamMgrLock)
 				{
@@ -1465,14 +1465,14 @@ namespace SyriRen.Werks
 							// camera number to use is available
 							// so make sure we have an available object index to use
 							sbyte freeCamIdx = 0;
-							for (freeCamIdx = 0; freeCamIdx < C.u8MaxNumCameras; freeCamIdx++)
+							for (freeCamIdx = 0; freeCamIdx < C.s8MaxSyriRenCams; freeCamIdx++)
 							{
 								if (m_Cameras[freeCamIdx] == null)
 								{
 									break;
 								}
 							}
-							if (freeCamIdx < C.u8MaxNumCameras)
+							if (freeCamIdx < C.s8MaxSyriRenCams)
 							{
 								aCamera.s8Index = freeCamIdx;
 								// A restored camera gets a new index and the lowest free number,
@@ -1511,7 +1511,7 @@ namespace SyriRen.Werks
 
 			sbyte s8CamIndex;
 			CCamera aCamera = null;
-			for (s8CamIndex = 0; s8CamIndex < C.u8MaxNumCameras; s8CamIndex++)
+			for (s8CamIndex = 0; s8CamIndex < C.s8MaxSyriRenCams; s8CamIndex++)
 			{
 				lock (m_CamMgrLock)
 				{
@@ -1537,7 +1537,7 @@ namespace SyriRen.Werks
 				}
 			}
 			if (aCamera != null &&
-				s8CamIndex < C.u8MaxNumCameras)
+				s8CamIndex < C.s8MaxSyriRenCams)
 			{
 				aCamera.strMacAddress_Camera = strMacAddress;
 				sbyte s8CamNum = this.GetNextAvailableCameraNumber();
@@ -1583,8 +1583,8 @@ namespace SyriRen.Werks
 		/// </summary>
 		public CCamera GetDeletedCameraObject(sbyte s8CamIndex)
 		{
-			// The valid range is 0 to 3 × C.u8MaxNumCameras − 1. Anything outside it returns null.
-			if ((s8CamIndex < 0) || (s8CamIndex >= 3 * C.u8MaxNumCameras))
+			// The valid range is 0 to 3 × C.s8MaxSyriRenCams − 1. Anything outside it returns null.
+			if ((s8CamIndex < 0) || (s8CamIndex >= 3 * C.s8MaxSyriRenCams))
 			{
 				return null;
 			}
@@ -1637,7 +1637,7 @@ namespace SyriRen.Werks
 
 		public CCamera CameraIndex2Camera(sbyte s8CameraIndex)
 		{
-			if (s8CameraIndex >= C.u8MaxNumCameras)
+			if (s8CameraIndex >= C.s8MaxSyriRenCams)
 			{
 				return null;
 			}
@@ -2235,7 +2235,7 @@ namespace SyriRen.Werks
 		public void UPnP_BootOutAllCameras()
 		{	
 			var cameras = new List<CCamera> ();
-			for (sbyte camIndex = 0; camIndex < C.u8MaxNumCameras; camIndex++)
+			for (sbyte camIndex = 0; camIndex < C.s8MaxSyriRenCams; camIndex++)
 			{
 				var camera = m_Cameras[camIndex];
 				if (camera != null)
@@ -2296,7 +2296,7 @@ namespace SyriRen.Werks
 			string logMsg;
 			if (aCamera != null)
 			{
-				if (aCamera.DiscoveryState == CCamera.DiscovState.Undetected)
+				if (aCamera.DiscoveryState == CCamera.DiscovState.NotDetected)
 				{
 					// This is the log message we are getting because the camera has not been seen and onboarded and has no camera state that is of value.
 					// Considering this as an awareness message.
@@ -2368,7 +2368,7 @@ namespace SyriRen.Werks
 					CCamera aCamera = G.CameraMgr.MacAddress2Camera(m_MacAddress);
 					if (aCamera != null)
 					{
-						if (aCamera.DiscoveryState != CCamera.DiscovState.Undetected)
+						if (aCamera.DiscoveryState != CCamera.DiscovState.NotDetected)
 						{
 							return false;
 						}
@@ -2415,7 +2415,7 @@ namespace SyriRen.Werks
 			sw.WriteLine("/");
 
 			// Active cameras, in camera number order
-			for (sbyte s8CamNum = 1; s8CamNum <= C.u8MaxNumCameras; s8CamNum++)
+			for (sbyte s8CamNum = 1; s8CamNum <= C.s8MaxSyriRenCams; s8CamNum++)
 			{
 				CCamera aCamera = CameraNumber2Camera(s8CamNum);
 				if (aCamera != null)
@@ -2427,7 +2427,7 @@ namespace SyriRen.Werks
 
 			// Deleted cameras that are not active again
 			SavePersLine(sw, PersSubObj.NumDeletedCameras, u8NumDeletedCameraObjects);
-			for (sbyte s8DeletedIdx = 0; s8DeletedIdx < 3 * C.u8MaxNumCameras; s8DeletedIdx++)
+			for (sbyte s8DeletedIdx = 0; s8DeletedIdx < 3 * C.s8MaxSyriRenCams; s8DeletedIdx++)
 			{
 				CCamera deletedCamera = m_DeletedCameras[s8DeletedIdx];
 				if (deletedCamera != null &&
@@ -2840,32 +2840,32 @@ namespace SyriRen.Werks
 		#endregion
 
 		/// <summary>
-		/// Returns true if the param is within range of 1-n, where n = C.u8MaxNumCameras
+		/// Returns true if the param is within range of 1-n, where n = C.s8MaxSyriRenCams
 		/// </summary>
 		/// <param name="cameraNumber">Camera number that needs validation.</param>
 		/// <returns></returns>
 		public static bool IsCameraNumberValid(sbyte cameraNumber)
 		{
-			// The valid range is 1 to C.u8MaxNumCameras, so 0 and negative numbers are never
+			// The valid range is 1 to C.s8MaxSyriRenCams, so 0 and negative numbers are never
 			// valid.
-			return (cameraNumber > 0) && (cameraNumber <= C.u8MaxNumCameras);
+			return (cameraNumber > 0) && (cameraNumber <= C.s8MaxSyriRenCams);
 		}
 
 		/// <summary>
-		/// Returns true if the param is within range of 0-(n-1), where n = C.u8MaxNumCameras
+		/// Returns true if the param is within range of 0-(n-1), where n = C.s8MaxSyriRenCams
 		/// </summary>
 		/// <param name="cameraIndex">Camera index that needs validation.</param>
 		public static bool IsCameraIndexValid(sbyte cameraIndex)
 		{
-			return (cameraIndex >= 0) && (cameraIndex < C.u8MaxNumCameras);
+			return (cameraIndex >= 0) && (cameraIndex < C.s8MaxSyriRenCams);
 		}
 
 		/// <summary>
-		/// Returns true if the param is within range of 0-(n-1), where n = 3 * C.u8MaxNumCameras
+		/// Returns true if the param is within range of 0-(n-1), where n = 3 * C.s8MaxSyriRenCams
 		/// </summary>
 		public static bool IsDeletedCameraIndexValid(sbyte cameraIndex)
 		{
-			return (cameraIndex >= 0) && (cameraIndex < 3 * C.u8MaxNumCameras);
+			return (cameraIndex >= 0) && (cameraIndex < 3 * C.s8MaxSyriRenCams);
 		}
 
 		public class CameraMgrEventArgs : EventArgs

@@ -12,7 +12,6 @@ using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
 using System.Xml;
-using Syriren.Core.Utilities.Compatibility;
 using SyriRen.Interop;
 using SyriRen.Logging;
 using SyriRen.Werks.Interop;

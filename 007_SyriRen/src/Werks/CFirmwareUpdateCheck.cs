@@ -428,7 +428,7 @@ namespace SyriRen.Werks
                         if (fileInfo.Exists)
                         {
                             FirmwareUpdateFile flashFile = ParseFirmwareFileName(fileInfo.FullName);
-                            if (flashFile != null && flashFile.DeviceType != FirmwareDeviceType.None)
+                            if (flashFile != null && flashFile.DeviceType != FirmwareDeviceType.UnknownDevice)
                             {
                                 // When several files exist for one device type, only the highest
                                 // version is kept.
@@ -492,7 +492,7 @@ namespace SyriRen.Werks
                 string deviceTypeStr = partsSplitOnUnderscore[0];
                 FirmwareDeviceType deviceType = FirmwareDeviceTypeUtil.LookupFirmwareDeviceType(deviceTypeStr);
 
-                if (deviceType != FirmwareDeviceType.None)
+                if (deviceType != FirmwareDeviceType.UnknownDevice)
                 {
                     // Anything after a second underscore is ignored. A leading 'v' or 'V' is
                     // required.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Net.Mail;
+using System.Net.Mime;
 using System.Net.Sockets;
 using System.IO;
 using System.Globalization;

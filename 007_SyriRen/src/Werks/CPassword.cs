@@ -107,7 +107,7 @@ namespace SyriRen.Werks {
 
         public bool PasswordEntryFormAlreadyUp() {
             foreach (Form form in Application.OpenForms) {
-                if (form is CPasswordEntryForm)
+                if (form is CTextEntryDialog)
                     return true;
             }
             return false;

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
-using Calbelia.Brarenia.MeldeTo.Server;
 using System.Threading;
 using System.Diagnostics;
-using Calbelia.Brarenia.MeldeTo.Core;
 
 namespace SyriRen.Werks
 {

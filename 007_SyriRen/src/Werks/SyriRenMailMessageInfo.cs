@@ -3,20 +3,14 @@ using System.Globalization;
 using System.Security;
 using System.Net.Mail;
 using Telerik.WinControls.UI;
-using SyriRen.Core;
 using SyriRen.Logging;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Security.Permissions;
-using Calbelia.Brarenia.WelreRex;
 using Calbelia.Brarenia.DormeRa;
-using SyriRenEdit;
 using Microsoft.Win32;
 using NetFwTypeLib;
 using ICSharpCode.SharpZipLib.Zip;
-using SyriRen.Data.XMLFile;
-using WerksEmailCallbackURL;
-using SyriRen.Data.WebServices;
 
 namespace SyriRen.Werks {
    // Global Mail message object with the extra item for 'DeleteAttachmentAfterSend'

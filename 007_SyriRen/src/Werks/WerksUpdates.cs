@@ -9,7 +9,6 @@ using System.Globalization;
 using System.Reflection;
 using System.Xml;
 using SyriRen.Logging;
-using SyriRen.Werks.Base;
 using Microsoft.Win32;
 
 namespace SyriRen.Werks

@@ -2,10 +2,10 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
-using SyriRen.Evrotec.Controls.Windowless;
-using SyriRen.Evrotec.Wasatch;
+using SyriRen.Werks.Controls.Windowless;
+using SyriRen.Werks.Wasatch;
 
-namespace SyriRen.Evrotec.Controls
+namespace SyriRen.Werks.Controls
 {
     class PlaybackShuttle : WindowlessButton
     {

@@ -3,7 +3,7 @@ using System.Xml;
 using System.Globalization;
 using System.Threading;
 
-namespace SyriRen.Evrotec.Diagnostics
+namespace SyriRen.Werks.Diagnostics
 {
     /// <summary>
     /// Carries the category element, its parent, and the culture in effect when the event was

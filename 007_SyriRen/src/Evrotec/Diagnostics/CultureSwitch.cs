@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Threading;
 
-namespace SyriRen.Evrotec.Diagnostics 
+namespace SyriRen.Werks.Diagnostics 
 {
     /// <summary>Manages the swapping in and out of cultures since this isn't actually exposed in the Framework otherwise</summary>
     internal class CultureSwitch : IDisposable

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Threading;
 
-namespace SyriRen.Evrotec.Diagnostics
+namespace SyriRen.Werks.Diagnostics
 {
     /// <summary>
     /// Shared state for the send-diagnostics wizard pages. Each setting is read and written under
@@ -90,10 +90,10 @@ namespace SyriRen.Evrotec.Diagnostics
                 // Selection back never runs while this setter holds m_lock. It is raised even when
                 // a MiniDumps request was refused, so handlers should read Selection again rather
                 // than assume the requested value took effect.
-                Evrotec.Utilities.EventHelper.FireEventAsync(SendSelectionChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(SendSelectionChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler SendSelectionChanged;
@@ -146,10 +146,10 @@ namespace SyriRen.Evrotec.Diagnostics
                 }
                 // As with Selection, the notice is raised outside the lock so handlers can read
                 // properties back without holding it.
-                Evrotec.Utilities.EventHelper.FireEventAsync(SendMethodChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(SendMethodChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler SendMethodChanged;
@@ -253,10 +253,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(ZipFileNameChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(ZipFileNameChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler ZipFileNameChanged;
@@ -296,10 +296,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(ZipFileSizeChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(ZipFileSizeChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler ZipFileSizeChanged;
@@ -340,10 +340,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(ZipFileCreatedSuccessfullyChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(ZipFileCreatedSuccessfullyChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler ZipFileCreatedSuccessfullyChanged;
@@ -384,10 +384,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(DxDiagReportFileNameChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(DxDiagReportFileNameChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler DxDiagReportFileNameChanged;
@@ -422,10 +422,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(SysInfoReportFileNameChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(SysInfoReportFileNameChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler SysInfoReportFileNameChanged;
@@ -460,10 +460,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(NetStatReportFileNameChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(NetStatReportFileNameChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler NetStatReportFileNameChanged;
@@ -498,10 +498,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(IpConfigReportFileNameChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(IpConfigReportFileNameChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler IpConfigReportFileNameChanged;
@@ -536,10 +536,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(ArpReportFileNameChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(ArpReportFileNameChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler ArpReportFileNameChanged;
@@ -574,10 +574,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(NetworkRegistrySettingsFileNameChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(NetworkRegistrySettingsFileNameChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler NetworkRegistrySettingsFileNameChanged;
@@ -612,10 +612,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(InstalledProgramsReportFileNameChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(InstalledProgramsReportFileNameChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler InstalledProgramsReportFileNameChanged;
@@ -650,10 +650,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(AdaptorInfoReportFileNameChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(AdaptorInfoReportFileNameChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler AdaptorInfoReportFileNameChanged;
@@ -688,10 +688,10 @@ namespace SyriRen.Evrotec.Diagnostics
                     if (lockWasTaken)
                         Monitor.Exit(m_lock);
                 }
-                Evrotec.Utilities.EventHelper.FireEventAsync(HomePlugAVReportFileNameChanged,
+                Werks.Utilities.EventHelper.FireEventAsync(HomePlugAVReportFileNameChanged,
                                                             this,
                                                             EventArgs.Empty,
-                                                            G.EvrotecEventLog);
+                                                            G.WerksEventLog);
             }
         }
         public event EventHandler HomePlugAVReportFileNameChanged;
@@ -759,7 +759,7 @@ namespace SyriRen.Evrotec.Diagnostics
 
             // The crash dump folder and the file name prefix both come from ReportCrash, so this
             // search matches whatever naming that class uses.
-            string miniDumpLocation = SyriRen.Evrotec.Interop.ReportCrash.GetMiniDumpDirectory();
+            string miniDumpLocation = SyriRen.Werks.Interop.ReportCrash.GetMiniDumpDirectory();
             try
             {
                 // A missing folder leaves m_miniDumpFiles null, and the Selection setter then
@@ -770,7 +770,7 @@ namespace SyriRen.Evrotec.Diagnostics
                     // and not other .dmp files in the same folder.
                     string filter = string.Format(CultureInfo.InvariantCulture,
                                                     "{0}_*.dmp",
-                                                    SyriRen.Evrotec.Interop.ReportCrash.GetMiniDumpFileNamePrefix());
+                                                    SyriRen.Werks.Interop.ReportCrash.GetMiniDumpFileNamePrefix());
                     // Holds every dump matching the prefix, in the order the file system returns
                     // them, which is not sorted by age.
                     m_miniDumpFiles = Directory.GetFiles(miniDumpLocation,

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-namespace SyriRen.Evrotec.FirstRunWizard
+namespace SyriRen.Werks.FirstRunWizard
 {
 	class TaskStatus : ITaskStatus
 	{

@@ -1,8 +1,8 @@
 using System.Drawing;
 
-using SyriRen.Evrotec.Utilities;
+using SyriRen.Werks.Utilities;
 
-namespace SyriRen.Evrotec.FirstRunWizard
+namespace SyriRen.Werks.FirstRunWizard
 {
 	/// <summary>
 	/// Tracks the current setup step and derives from it the colour and done flag of each step for

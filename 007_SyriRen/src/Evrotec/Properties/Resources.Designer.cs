@@ -1,4 +1,4 @@
-namespace SyriRen.Evrotec.Properties {
+namespace SyriRen.Werks.Properties {
     internal partial class Resources {
         
         internal static string TamperLog_CameraMgr_Added {

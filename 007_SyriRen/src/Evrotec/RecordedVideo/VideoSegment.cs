@@ -4,9 +4,9 @@ using System.Globalization;
 using System.ComponentModel;
 using System.Xml;
 using System.Collections.Generic;
-using Calbelia.Brarenia;
+using MeldeTo = Calbelia.Brarenia.MeldeTo;
 
-namespace SyriRen.Evrotec.RecordedVideo
+namespace SyriRen.Werks.RecordedVideo
 {
 	/// ----------------------------------------------------------------------------------
 /// <summary>Represents one video segment of one video source hosted by

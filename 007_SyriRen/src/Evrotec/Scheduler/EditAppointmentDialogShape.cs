@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using Telerik.WinControls;
 
-namespace SyriRen.Evrotec.Scheduler
+namespace SyriRen.Werks.Scheduler
 {
     public class EditAppointmentDialogShape : RoundRectShape
     {

@@ -1,4 +1,4 @@
-namespace SyriRen.Evrotec.Scheduler
+namespace SyriRen.Werks.Scheduler
 {
     partial class EditAppointmentDialogView
     {

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
 using Telerik.WinControls.UI;
-namespace SyriRen.Evrotec.Scheduler
+namespace SyriRen.Werks.Scheduler
 {
     public partial class EditAppointmentDialogView : ShapedForm, IShadowedForm<EditAppointmentDialogView>
     {

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-namespace SyriRen.Evrotec.Scheduler
+namespace SyriRen.Werks.Scheduler
 {
     /// <summary>
     /// Value type wrapper to help use a value in a non destructive manner

@@ -1,10 +1,10 @@
 using System;
 
-using SyriRen.Evrotec.Alerts;
-using SyriRen.Evrotec.Controls;
-using SyriRen.Evrotec.Utilities;
+using SyriRen.Werks.Alerts;
+using SyriRen.Werks.Controls;
+using SyriRen.Werks.Utilities;
 
-namespace SyriRen.Evrotec.Settings
+namespace SyriRen.Werks.Settings
 {
     /// <summary>
     /// Stores information about an email recipient.

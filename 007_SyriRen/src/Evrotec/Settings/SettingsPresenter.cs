@@ -7,15 +7,15 @@ using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using SyriRen.Logging;
-using SyriRen.Evrotec.CommonTypes;
-using SyriRen.Evrotec.Controls;
-using SyriRen.Evrotec.Properties;
-using SyriRen.Evrotec.RecordedVideo;
-using SyriRen.Evrotec.Settings.Controls;
-using SyriRen.Evrotec.Settings.Pages;
-using SyriRen.Evrotec.Utilities;
+using SyriRen.Werks.CommonTypes;
+using SyriRen.Werks.Controls;
+using SyriRen.Werks.Properties;
+using SyriRen.Werks.RecordedVideo;
+using SyriRen.Werks.Settings.Controls;
+using SyriRen.Werks.Settings.Pages;
+using SyriRen.Werks.Utilities;
 
-namespace SyriRen.Evrotec.Settings
+namespace SyriRen.Werks.Settings
 {
     /// <summary>
     /// Presents the settings dialog. It builds the accordion sections and swaps the page for the
@@ -820,7 +820,7 @@ namespace SyriRen.Evrotec.Settings
         private void InitializePage(SettingsPage page)
         {
             var message = "Initializing settings page: " + page.GetType().Name;
-            G.EvrotecEventLog.Write(LogLevel.Debug, message);
+            G.WerksEventLog.Write(LogLevel.Debug, message);
             Trace.WriteLine(message);
 
             var priorPage = GetExistingPage();
@@ -876,7 +876,7 @@ namespace SyriRen.Evrotec.Settings
             }
             else
             {
-                G.EvrotecEventLog.Write(LogLevel.Information, "Error loading settings. " + e);
+                G.WerksEventLog.Write(LogLevel.Information, "Error loading settings. " + e);
                 // The exception types are compared exactly, so a subclass of ModelException gets
                 // the generic load message rather than its UserMessage.
                 if (e.GetType() == typeof (NotImplementedException))
@@ -913,7 +913,7 @@ namespace SyriRen.Evrotec.Settings
             }
             else
             {
-                G.EvrotecEventLog.Write(LogLevel.Information, "Error saving settings. " + e);
+                G.WerksEventLog.Write(LogLevel.Information, "Error saving settings. " + e);
                 if (e.GetType() == typeof(NotImplementedException))
                 {
                     m_view.ReportError("This area of settings is not yet implemented.");

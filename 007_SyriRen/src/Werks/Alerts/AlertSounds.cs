@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
-using SyriRen.Serialization;
 using SyriRen.Werks.Properties;
 using Syriren.Core.Attributes;
 

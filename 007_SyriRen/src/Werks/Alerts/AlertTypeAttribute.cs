@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Xml;
-using SyriRen.Serialization;
 
 namespace SyriRen.Werks.Alerts
 {

@@ -26,6 +26,7 @@ using Syriren.Core.Types.RemoteViewing;
 using SyriRen.Werks.XMPP;
 
 using Calbelia.Brarenia.MeldeTo;
+using LogLevel = SyriRen.Logging.LogLevel;
 
 namespace SyriRen.Werks.Alerts
 {

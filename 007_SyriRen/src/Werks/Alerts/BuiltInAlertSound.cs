@@ -1,7 +1,6 @@
 using System.IO;
 using Syriren.Core.Attributes;
 using SyriRen.Werks.Properties;
-using SyriRen.ResourceManagement;
 
 namespace SyriRen.Werks.Alerts
 {

@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using SyriRen.Interop;
 using SyriRen.Werks.Controls.Windowless;
-using Calbelia.Brarenia.WelreRex;
-using SyriRen.CoreApp;
 
 namespace SyriRen.Werks.Alerts {
     /// <summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using Calbelia.Brarenia.WelreRex;
-using SyriRen.CoreApp;
 
 namespace SyriRen.Werks.Alerts {
     /// <summary>

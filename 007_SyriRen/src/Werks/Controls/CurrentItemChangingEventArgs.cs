@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Telerik.WinControls.UI;
 
 namespace SyriRen.Werks.Controls
 {

@@ -21,7 +21,7 @@ namespace SyriRen.Werks.Controls
                        ControlStyles.OptimizedDoubleBuffer, true);
          m_liveLogoImage = Properties.Resources.LiveLogo;
          m_liveLogoSize = m_liveLogoImage.Size;
-         m_backBrush = new SolidBrush(Config.Color_CalbeliaGray1);
+         m_backBrush = new SolidBrush(C.Color_CalbeliaGray1);
       }
 
       #endregion construction

@@ -12,7 +12,7 @@ namespace SyriRen.Werks.Controls
 
 		private void InitializeComponent()
 		{
-			ComponentResourceManager resources = new ComponentResourceManager( typeof( Repeater ) );
+			ComponentResourceManager resources = new ComponentResourceManager( typeof( RepeaterEx ) );
 			this.m_itemsPanel = new FlowLayoutPanel();
 			this.m_addBtn = new LinkLabel();
 			this.SuspendLayout();

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Telerik.WinControls;
-
 
 using SyriRen.Logging;
 using SyriRen.Werks.CommonTypes;

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using SyriRen.Werks.Controls.Windowless;
-using SyriRen.Werks.Core;
 using SyriRen.Werks.Properties;
 
 namespace SyriRen.Werks.Controls

@@ -15,14 +15,13 @@ using Calbelia.Brarenia.MeldeTo;
 using Calbelia.Brarenia.DormeRa;
 using SyriRen.Interop;
 using SyriRen.Logging;
-using SyriRen.Werks.Forms;
-using SyriRen.Werks.IpCameraCtrl;
 using SyriRen.Werks.Properties;
 using Syriren.Core.Attributes;
 using SyriRen.Werks.RecordedVideo;
 using SyriRen.Werks.Utilities;
 using SyriRen.Werks.Wasatch;
 using SyriRen.Werks.XMPP;
+using LogLevel = SyriRen.Logging.LogLevel;
 
 #endregion
 

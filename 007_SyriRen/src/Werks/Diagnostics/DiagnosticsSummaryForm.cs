@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using System.Xml;
 using SyriRen.Controls;
 using SyriRen.Interop;
-using SyriRen.Localization.Diagnostics;
-using SyriRen.Logging.CSharp;
 
 namespace SyriRen.Werks.Diagnostics
 {

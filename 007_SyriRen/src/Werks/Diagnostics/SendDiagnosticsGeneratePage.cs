@@ -13,7 +13,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Zip.Compression;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 
@@ -29,6 +29,7 @@ using SyriRen.Werks.Interop;
 using Calbelia.Brarenia.MeldeTo;
 using Calbelia.Brarenia.MeldeTo.Interop;
 using Calbelia.Brarenia.DormeRa;
+using LogLevel = SyriRen.Logging.LogLevel;
 
 namespace SyriRen.Werks.Diagnostics
 {
@@ -257,7 +258,7 @@ namespace SyriRen.Werks.Diagnostics
             ZipOutputStream s = null;
             // Entry names are encoded with the current UI culture's ANSI code page unless
             // CreateNewZipEntry marks the entry as Unicode.
-            ZipConstants.DefaultCodePage=System.Globalization.CultureInfo.CurrentUICulture.TextInfo.ANSICodePage;
+            ZipStrings.CodePage=System.Globalization.CultureInfo.CurrentUICulture.TextInfo.ANSICodePage;
 
             try
             {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using SyriRen.Logging;
 using SyriRen.Werks.Controls;
 using System.Drawing;
-using SyriRen.Werks.Tasks;
 using SyriRen.Werks.Utilities;
 using System.ComponentModel;
 
@@ -130,7 +129,7 @@ namespace SyriRen.Werks.FirstRunWizard
         private readonly ICameraNamesView m_view;
         private volatile bool m_cancelImageRefresh = false;
         private int m_workersCount;
-        private TaskStatus m_status;
+        private System.Threading.Tasks.TaskStatus m_status;
         private BindingList<CameraData> m_cameras;
         private bool m_noDiscoveredCameras;
 
@@ -138,7 +137,7 @@ namespace SyriRen.Werks.FirstRunWizard
         {
             m_view = view;
             Cameras = new BindingList<CameraData>();
-            m_status = TaskStatus.Created;
+            m_status = System.Threading.Tasks.TaskStatus.Created;
         }
 
         public void Initialize()
@@ -227,7 +226,7 @@ namespace SyriRen.Werks.FirstRunWizard
         {
             // Status and the worker count are updated around a synchronous pass; IsBusy reports
             // true while this or any image worker is still running.
-            m_status = TaskStatus.Running;
+            m_status = System.Threading.Tasks.TaskStatus.Running;
             Interlocked.Increment(ref m_workersCount);
             try 
             {
@@ -260,11 +259,11 @@ namespace SyriRen.Werks.FirstRunWizard
                 }
                 // Taken from the camera manager's detected count, not from the slots filled above.
                 NoDiscoveredCameras = (G.CameraMgr.u8NumCameras_Detected == 0);
-                m_status = TaskStatus.RanToCompletion;
+                m_status = System.Threading.Tasks.TaskStatus.RanToCompletion;
             }
             catch
             {
-                m_status = TaskStatus.Faulted;
+                m_status = System.Threading.Tasks.TaskStatus.Faulted;
             }
             finally
             {
@@ -357,7 +356,7 @@ namespace SyriRen.Werks.FirstRunWizard
             set { }
         }
 
-        public TaskStatus Status
+        public System.Threading.Tasks.TaskStatus Status
         {
             get { return m_status; }
         }

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Forms;
 using SyriRen.Werks.Site;
+using ISite = SyriRen.Werks.Site.ISite;
 using SyriRen.Werks.Wasatch;
 using SyriRen.Werks.Utilities;
 using SyriRen.Werks.Controls;

@@ -9,6 +9,7 @@ using SyriRen.Logging;
 using SyriRen.Werks.RemoteViewing;
 using SyriRen.Werks.Utilities;
 using SyriRen.Werks.Site;
+using ISite = SyriRen.Werks.Site.ISite;
 using SyriRen.Werks.CommonTypes;
 using SyriRen.Werks.Controls;
 using SyriRen.Werks.Properties;
@@ -33,7 +34,7 @@ namespace SyriRen.Werks.FirstRunWizard
 
         protected bool                              m_automaticallySelectLastActiveSite;
 
-        private       TaskStatus                   m_status;
+        private       System.Threading.Tasks.TaskStatus                   m_status;
         private       int                          m_selectedSiteIndex;
         private       string                       m_selectedSiteCameras;
         private       bool                         m_isBusy;
@@ -57,7 +58,7 @@ namespace SyriRen.Werks.FirstRunWizard
             m_log = log ?? G.WerksEventLog;
             m_existingSites = new BindingList<SiteInfo>();
 
-            m_status = TaskStatus.WaitingToRun;
+            m_status = System.Threading.Tasks.TaskStatus.WaitingToRun;
 
             // -1 means no site is selected; SitesInfoAvailable and RefreshSelectedSiteCameras both
             // read that value.
@@ -96,7 +97,7 @@ namespace SyriRen.Werks.FirstRunWizard
             m_existingSites.ListChanged -= m_existingSites_ListChanged;
 
             IsBusy = false;
-            Status = TaskStatus.WaitingToRun;
+            Status = System.Threading.Tasks.TaskStatus.WaitingToRun;
         }
 
         /// <summary>
@@ -116,7 +117,7 @@ namespace SyriRen.Werks.FirstRunWizard
             {
                 // Synchronous Invoke re-enters Refresh on the UI thread so bound collections and
                 // properties change only there.
-                m_view.Invoke(new Action(Refresh));
+                m_view.Invoke(new Action(Refresh), null);
                 return;
             }
 
@@ -129,11 +130,11 @@ namespace SyriRen.Werks.FirstRunWizard
             if (m_existingSites.Count < 1)
             {
                 IsBusy = true;
-                Status = TaskStatus.Running;
+                Status = System.Threading.Tasks.TaskStatus.Running;
             }
             else
             {
-                Status = TaskStatus.RanToCompletion;
+                Status = System.Threading.Tasks.TaskStatus.RanToCompletion;
             }
 
             // The result arrives through SiteManager_RefreshedSites, which clears IsBusy and sets
@@ -187,7 +188,7 @@ namespace SyriRen.Werks.FirstRunWizard
 
         #region Properties and events
 
-        public TaskStatus Status
+        public System.Threading.Tasks.TaskStatus Status
         {
             get { return m_status; }
             private set 
@@ -240,7 +241,7 @@ namespace SyriRen.Werks.FirstRunWizard
                     // fall back on; with cached sites the error is ignored and the list kept.
                     if (error != null)
                     {
-                        Status = TaskStatus.Faulted;
+                        Status = System.Threading.Tasks.TaskStatus.Faulted;
                         ChooseCreateNewSiteOption = true;
                         Trace.WriteLine("Unable to get site list!");
                         // Returns before the status is set to RanToCompletion so the Faulted
@@ -290,7 +291,7 @@ namespace SyriRen.Werks.FirstRunWizard
 
             if (fromRequest)
             {
-                Status = TaskStatus.RanToCompletion;
+                Status = System.Threading.Tasks.TaskStatus.RanToCompletion;
             }
         }
 
@@ -350,7 +351,7 @@ namespace SyriRen.Werks.FirstRunWizard
             {
                 // BeginInvoke, unlike Refresh's Invoke, does not block the thread that raised the
                 // site manager event.
-                m_view.BeginInvoke(new Action<object, RefreshSitesEventArgs>(SiteManager_RefreshedSites), sender, e);
+                m_view.BeginInvoke(new Action<object, RefreshSitesEventArgs>(SiteManager_RefreshedSites), new object[] { sender, e });
                 return;
             }
 
@@ -494,7 +495,7 @@ namespace SyriRen.Werks.FirstRunWizard
             get
             {
                 return m_chooseCreateNewSiteOption ||
-                        (Status == TaskStatus.RanToCompletion &&
+                        (Status == System.Threading.Tasks.TaskStatus.RanToCompletion &&
                          m_selectedSite != null &&
                          string.IsNullOrWhiteSpace(m_errorMessage));
             }
@@ -507,9 +508,9 @@ namespace SyriRen.Werks.FirstRunWizard
                 // Errors are reported only once loading has finished; an invalid state during
                 // Running or WaitingToRun is not an error.
                 return !IsValid &&
-                       (Status == TaskStatus.RanToCompletion ||
-                        Status == TaskStatus.Canceled ||
-                        Status == TaskStatus.Faulted);
+                       (Status == System.Threading.Tasks.TaskStatus.RanToCompletion ||
+                        Status == System.Threading.Tasks.TaskStatus.Canceled ||
+                        Status == System.Threading.Tasks.TaskStatus.Faulted);
             }
         }
 
@@ -535,15 +536,15 @@ namespace SyriRen.Werks.FirstRunWizard
 
             switch (Status)
             {
-                case TaskStatus.Created:
-                case TaskStatus.WaitingForActivation:
-                case TaskStatus.WaitingToRun:
-                case TaskStatus.Running:
-                case TaskStatus.WaitingForChildrenToComplete:
-                case TaskStatus.RanToCompletion:
+                case System.Threading.Tasks.TaskStatus.Created:
+                case System.Threading.Tasks.TaskStatus.WaitingForActivation:
+                case System.Threading.Tasks.TaskStatus.WaitingToRun:
+                case System.Threading.Tasks.TaskStatus.Running:
+                case System.Threading.Tasks.TaskStatus.WaitingForChildrenToComplete:
+                case System.Threading.Tasks.TaskStatus.RanToCompletion:
                     break;
-                case TaskStatus.Canceled:
-                case TaskStatus.Faulted:
+                case System.Threading.Tasks.TaskStatus.Canceled:
+                case System.Threading.Tasks.TaskStatus.Faulted:
                     // Have no prior knowledge about connection to server, check once they have finished updating
                     if (CheckConnection())
                     {

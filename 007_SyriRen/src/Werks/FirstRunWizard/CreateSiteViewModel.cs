@@ -3,10 +3,10 @@ using System.ComponentModel;
 using System.Net;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Telerik.WinControls;
 using SyriRen.Logging;
 using SyriRen.Werks.RemoteViewing;
 using SyriRen.Werks.Site;
+using ISite = SyriRen.Werks.Site.ISite;
 using SyriRen.Werks.Utilities;
 using SyriRen.Werks.Wasatch;
 
@@ -97,7 +97,7 @@ namespace SyriRen.Werks.FirstRunWizard
 
             // At least 1 camera: with 0 detected and 0 expected the count starts at 1; with 3
             // detected and 5 expected it starts at 5.
-            NumberOfCameras = Math.Max(1, Math.Max(G.CameraMgr.u8NumCameras_Detected, G.CameraMgr.u8NumCamerasExpected));
+            NumberOfCameras = Math.Max(1, (int)Math.Max(G.CameraMgr.u8NumCameras_Detected, G.CameraMgr.u8NumCamerasExpected));
         }
 
         /// <summary>

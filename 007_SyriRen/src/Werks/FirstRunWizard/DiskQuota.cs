@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using Calbelia.Brarenia.Common;
 using SyriRen.Werks.RecordedVideo;
 using SyriRen.Werks.Properties;
 using System.Globalization;

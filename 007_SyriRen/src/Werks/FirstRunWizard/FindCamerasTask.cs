@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using SyriRen.Logging;
+using LogLevel = SyriRen.Logging.LogLevel;
 using SyriRen.Werks.Wasatch;
 
 

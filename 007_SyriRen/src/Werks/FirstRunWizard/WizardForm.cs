@@ -14,7 +14,6 @@ namespace SyriRen.Werks.FirstRunWizard
     using SyriRen.Werks.Controls;
     using SyriRen.Werks.Controls.Windowless;
     using SyriRen.Werks.Properties;
-    using SyriRen.Werks.Schedule;
     using SyriRen.Werks.Utilities;
 
     /// <summary>

@@ -551,7 +551,7 @@ namespace SyriRen.Werks.FirstRunWizard
 				// Two-pass leave: the first Next is cancelled and starts the create task. When
 				// that task succeeds, the completion handler navigates forward again and Status
 				// then lets the leave through.
-				if (OnlineAccountNew.Status != TaskStatus.RanToCompletion)
+				if (OnlineAccountNew.Status != System.Threading.Tasks.TaskStatus.RanToCompletion)
 				{
 					// don't leave page until background task is complete
 					navigation.Cancel = true;
@@ -626,7 +626,7 @@ namespace SyriRen.Werks.FirstRunWizard
 					? message
 					: FirstRunWizardResources.GenericNewAccountError;
 			}
-			else if (!OnlineAccountNew.HasErrorMessage && OnlineAccountNew.Status == TaskStatus.RanToCompletion)
+			else if (!OnlineAccountNew.HasErrorMessage && OnlineAccountNew.Status == System.Threading.Tasks.TaskStatus.RanToCompletion)
 			{
 				// succeeded
 				OnlineAccountNew.Terminate();
@@ -653,7 +653,7 @@ namespace SyriRen.Werks.FirstRunWizard
 			{
 				// Same two-pass pattern as the new-account page: cancel, run the login, and let
 				// LogInAttemptCompleted move on to ChooseSite.
-				if (OnlineAccountExisting.Status != TaskStatus.RanToCompletion)
+				if (OnlineAccountExisting.Status != System.Threading.Tasks.TaskStatus.RanToCompletion)
 				{
 					// don't leave page until background task is complete
 					navigation.Cancel = true;
@@ -1008,7 +1008,7 @@ namespace SyriRen.Werks.FirstRunWizard
 				{
 					m_selectedPage = Page.CreateSite;
 
-					if (CreateSite.Status != TaskStatus.RanToCompletion)
+					if (CreateSite.Status != System.Threading.Tasks.TaskStatus.RanToCompletion)
 					{
 						// don't leave page until background task is complete
 						navigation.Cancel = true;

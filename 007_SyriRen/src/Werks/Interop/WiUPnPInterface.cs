@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using SyriRen.Werks.Properties;
 using System.Threading;
 using System.Globalization;
-using SyriRen.WerksWinForm.Controls;
 using SyriRen.Logging;
 using System.Windows.Forms;
 
@@ -13,6 +12,14 @@ namespace SyriRen.Werks.Interop
     class WiUPnPInterface
     {
         public const int MAX_SYRIREN_DEVICE_NUM = 64;
+
+        /// <summary>
+        /// The client status the camera reports through ClientStatus.
+        /// </summary>
+        public enum UPNP_CP_ERROR
+        {
+            WICP_STATUS_SUCCESS = 0
+        }
 
         private static WiAddSink m_WiAddSink;
         private static WiRemoveSink m_WiRemoveSink;

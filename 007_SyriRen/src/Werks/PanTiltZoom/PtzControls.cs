@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using SyriRen.Werks.Controls.Windowless;
 using SyriRen.Werks.Settings;
 using SyriRen.Werks.Properties;
-using SyriRen.Syriren.Core;
 
 namespace SyriRen.Werks.PanTiltZoom
 {

@@ -8,6 +8,7 @@ namespace SyriRen.Werks.PanTiltZoom {
     using Calbelia.Brarenia.MeldeTo;
 
     using SyriRen.Logging;
+    using LogLevel = SyriRen.Logging.LogLevel;
     using SyriRen.Werks;
     using SyriRen.Werks.CommonTypes;
     using SyriRen.Werks.Settings;
@@ -322,7 +323,7 @@ namespace SyriRen.Werks.PanTiltZoom {
             {
                 // Worker completion may arrive off the UI thread; marshal so the view is only
                 // touched on its own thread.
-                m_view.Invoke(new Action<ICamera>((c) => CheckForPtzWarning(c)), camera);
+                m_view.Invoke(new Action<ICamera>((c) => CheckForPtzWarning(c)), new object[] { camera });
                 return;
             }
 

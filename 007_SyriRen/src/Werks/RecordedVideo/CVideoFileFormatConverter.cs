@@ -5,7 +5,6 @@ namespace SyriRen.Werks.RecordedVideo
     using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
-    using PerformAdminAction;
     using System.Reflection;
     using System.Threading;
     using System.Xml;

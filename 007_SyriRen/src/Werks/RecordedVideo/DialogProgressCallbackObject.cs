@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Calbelia.Brarenia.MeldeTo;
 using SyriRen.Logging;
 using SyriRen.Werks.Properties;
-using SyriRen.Werks.Core;
 
 namespace SyriRen.Werks.RecordedVideo
 {

@@ -3,11 +3,7 @@ using System.Linq;
 
 using Syriren.Core.Types;
 
-using SyriRen.Werks.Capture;
-using SyriRen.Werks.Compression;
-using SyriRen.Werks.DecodedVideo;
 using SyriRen.Werks.Settings;
-using SyriRen.Werks.Utility;
 
 namespace SyriRen.Werks.RecordedVideo
 {

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
-using Calbelia.Brarenia.WelreRex;
 using Syriren.Core;
 using Syriren.Core.Types;
 using Syriren.Core.Attributes;
@@ -323,7 +322,7 @@ namespace SyriRen.Werks.RecordedVideo
 
     private void BeginVideoUpload()
     {
-      if (G.RemoteViewing.LoginStatus != XMPP.LoginStatus.Successful)
+      if (G.RemoteViewing.LoginStatus != XMPP.LoginStatus.LoggedIn)
       {
         // BeginInvoke posts the failure to the message loop, so when this runs from Load the
         // completion handling happens after Load returns. It takes the same path as any other

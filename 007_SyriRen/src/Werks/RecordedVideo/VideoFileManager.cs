@@ -21,6 +21,7 @@ namespace SyriRen.Werks.RecordedVideo
     using Syriren.Core.Types;
     using SyriRen.Interop;
     using SyriRen.Logging;
+    using LogLevel = SyriRen.Logging.LogLevel;
     using SyriRen.Werks;
     using SyriRen.Werks.Utilities;
     using SyriRen.Werks.Wasatch;

@@ -7,10 +7,7 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Windows.Forms;
 using Calbelia.Brarenia.DormeRa;
-using PerformAdminAction;
-using SyriRen.ConfigSettings;
 using SyriRen.Logging;
-using SyriRen.Threading;
 using SyriRen.WindowsMedia.MetaData;
 using SyriRen.WindowsMedia.Readers;
 

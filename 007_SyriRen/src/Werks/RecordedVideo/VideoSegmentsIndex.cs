@@ -9,6 +9,7 @@ using Calbelia.Brarenia.MeldeTo;
 
 using Syriren.Core.Types;
 using SyriRen.Logging;
+using LogLevel = SyriRen.Logging.LogLevel;
 using SyriRen.Werks;
 using SyriRen.Werks.Utilities;
 

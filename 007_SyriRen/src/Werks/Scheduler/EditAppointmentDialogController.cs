@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Telerik.WinControls.UI.Scheduler.Dialogs;
 using Telerik.WinControls.UI;
 using SyriRen.Werks;
-using SyriRen.Common.UIHelpers;
 using System.Globalization;
 
 namespace SyriRen.Werks.Scheduler

@@ -1,3 +1,4 @@
+using SyriRen.Werks.Controls;
 using SyriRen.Werks.Utilities;
 
 namespace SyriRen.Werks.Settings
@@ -136,12 +137,12 @@ namespace SyriRen.Werks.Settings
             return string.Format("[Cam: #{0} Name:{1} Detected:{2} Device:{3}]", m_number, m_name, m_isDetected, m_deviceType);
         }
 
-        public override void Refresh(Controls.IItemViewModel other, bool fullRefresh = false)
+        public override void Refresh(IItemViewModel other, bool fullRefresh = false)
         {
             Refresh((CameraInfo)other, fullRefresh);
         }
 
-        public override Controls.IItemViewModel Clone()
+        public override IItemViewModel Clone()
         {
             var clone = new CameraInfo();
             // Cloning starts from an empty instance and copies every value through Refresh.

@@ -9,7 +9,6 @@ using System.Globalization;
 using SyriRen.Logging;
 using SyriRen.Werks.Controls.Windowless;
 using SyriRen.Werks.Properties;
-using SyriRen.Werks.Providers;
 using SyriRen.Werks.Utilities;
 
 namespace SyriRen.Werks.Settings

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using CommonTypes = SyriRen.Werks.CommonTypes;
+using Global = SyriRen.Werks.G;
 using SyriRen.Logging;
 using SyriRen.Werks.RemoteViewing;
 using SyriRen.Werks.Utilities;

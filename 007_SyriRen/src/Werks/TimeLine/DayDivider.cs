@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using SyriRen.Werks.PreRoll;
 using SyriRen.Werks.Controls.Windowless;
 using SyriRen.Werks.Utilities;
 

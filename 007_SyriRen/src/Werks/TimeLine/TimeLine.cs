@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Reflection;
 using System.Windows.Forms;
 using SyriRen.Logging;
-using SyriRen.Werks.Windows.Media;
 using SyriRen.Werks.Properties;
 using SyriRen.Werks.RecordedVideo;
 

@@ -1508,7 +1508,7 @@ namespace SyriRen.Werks.TimeLine
 
 			using (var path = GetRoundedRectanglePath(rInner, 8, 4, 4, 8))
 			{
-				using (var brush = new LinearGradientBrush(rInner, C.Color_CalbeliaGray4, C.Color_CalbeliaGray1, 0))
+				using (var brush = new LinearGradientBrush(rInner, C.Color_CalbeliaGray4, C.Color_CalbeliaGray1, 0f))
 				{
 					brush.Blend = m_gradientBlend;
 

@@ -12,7 +12,7 @@ namespace SyriRen.Werks.Utilities
 	/// <summary>
 	/// Useful Helper Methods for WinForms Controls
 	/// </summary>
-	public class ControlHelpers
+	public static class ControlHelpers
 	{
 		#region Instance Methods
 
@@ -23,7 +23,7 @@ namespace SyriRen.Werks.Utilities
 		/// <param name = "propertyName">The property name of the control that should be bound</param>
 		/// <param name="dataSource">The data source object to bind</param>
 		/// <param name="dataMember">The data source member to bind</param>
-		public static void CreateBinding(Control control, string propertyName, object dataSource, string dataMember)
+		public static void CreateBinding(this Control control, string propertyName, object dataSource, string dataMember)
 		{
 			// Passing OnValidation means the data source is written only when the control
 			// validates, not on every keystroke.
@@ -38,7 +38,7 @@ namespace SyriRen.Werks.Utilities
 		/// <param name="dataSource">The data source object to bind</param>
 		/// <param name="dataMember">The data source member to bind</param>
 		/// <param name="dataSourceUpdateMode">A <see cref="DataSourceUpdateMode"/> value</param>
-		public static void CreateBinding(Control control, string propertyName, object dataSource, string dataMember,
+		public static void CreateBinding(this Control control, string propertyName, object dataSource, string dataMember,
 			DataSourceUpdateMode dataSourceUpdateMode)
 		{
 			// The binding is built before the "Visible" check, so a bad propertyName or dataMember
@@ -61,7 +61,7 @@ namespace SyriRen.Werks.Utilities
 		///   Clears all data bindings for a Form's controls
 		/// </summary>
 		/// <param name="control">The control to clear bindings for</param>
-		public static void ClearDataBindings(Control control)
+		public static void ClearDataBindings(this Control control)
 		{
 			if (control != null)
 			{
@@ -289,7 +289,7 @@ namespace SyriRen.Werks.Utilities
 			return false;
 		}
 
-		public static bool IsDefaultListChangedEvent(ListChangedEventArgs args)
+		public static bool IsDefaultListChangedEvent(this ListChangedEventArgs args)
 		{
 			// This counts as "default" only for Reset, ItemAdded and ItemDeleted. ItemChanged and
 			// ItemMoved are not included.

@@ -13,7 +13,7 @@ namespace SyriRen.Werks.Utilities
 	/// These helpers invoke each handler separately, so one handler that throws does not stop the
 	/// others.
 	/// </summary>
-	internal class EventHelper
+	internal static class EventHelper
 	{
 		/// <summary>
 		/// Safely fire an event synchronously
@@ -23,7 +23,7 @@ namespace SyriRen.Werks.Utilities
 		/// <param name="args">The event arguments to send</param>
 		/// <param name="log">The caller's ILog instance ore null</param>
 		public static void FireEventSync<TDelegate, TArgs>
-			(TDelegate eventDelegate, object sender, TArgs eventArgs, ILog log)
+			(this TDelegate eventDelegate, object sender, TArgs eventArgs, ILog log)
 			where TDelegate : class
 			where TArgs : EventArgs
 		{
@@ -63,7 +63,7 @@ namespace SyriRen.Werks.Utilities
 		/// <param name="args">A CancelEventArgs object for the given event</param>
 		/// <param name="log">The caller's ILog instance ore null</param>
 		public static void FireCancelableEventSync<TDelegate, TArgs>
-			(TDelegate eventDelegate, object sender, TArgs eventArgs, ILog log)
+			(this TDelegate eventDelegate, object sender, TArgs eventArgs, ILog log)
 			where TDelegate : class
 			where TArgs : System.ComponentModel.CancelEventArgs
 		{
@@ -109,7 +109,7 @@ namespace SyriRen.Werks.Utilities
 		/// <param name="args">A CancelEventArgs object for the given event</param>
 		/// <param name="log">The caller's ILog instance ore null</param>
 		public static void FireEventAsync<TDelegate, TArgs>
-			(TDelegate eventDelegate, object sender, TArgs eventArgs, ILog log)
+			(this TDelegate eventDelegate, object sender, TArgs eventArgs, ILog log)
 			where TDelegate : class
 			where TArgs : EventArgs
 		{
@@ -144,7 +144,7 @@ namespace SyriRen.Werks.Utilities
 		/// <param name="state">An object[] containing the info to fire the event</param>
 		[OneWay]
 		[SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
-		protected static void FireEventAsyncCallback(object state)
+		private static void FireEventAsyncCallback(object state)
 		{
             // Pool threads do not inherit the caller's culture, so the culture is set before any
             // handler runs.

@@ -1029,7 +1029,7 @@ namespace SyriRen.Werks.Wasatch
                 if (siteIgnoreCamera == null)
                 {
                     // An nvrIndex of -1 is passed for ignore-list entries.
-                    siteIgnoreCamera = new SiteCamera(camera.DeviceName, camera.DeviceUniqueId, nvrIndex: -1, associated: true, enabled: true);
+                    siteIgnoreCamera = new SiteCamera(camera.DeviceName, camera.DeviceUniqueId, -1, true, true);
                     site.SiteIgnoreCameras.Add(siteIgnoreCamera);
                 }
 

@@ -2,7 +2,6 @@ using Calbelia.Brarenia.MeldeTo;
 using System;
 using System.Text;
 using System.Runtime.InteropServices;
-using SyriRen.Werks.Utility;
 
 
 #pragma warning disable 0108              // Disable "member hides inherited member; missing new keyword" warnings    
@@ -219,6 +218,7 @@ string deviceID);
 
     #endregion delegates
 
+    [ComImport, Guid("1b0fd6ab-a6ac-47cc-a799-58d6a70b145c"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface ICMeldeToDxCamDll
     {
         /// <summary>

@@ -8,12 +8,13 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Xml;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Zip;
 using Calbelia.Brarenia.MeldeTo;
 using Calbelia.Brarenia.DormeRa;
 using Microsoft.Win32;
 using SyriRen.Logging;
+using LogLevel = SyriRen.Logging.LogLevel;
 using SyriRen.Werks.FirmwareUpdate;
 using SyriRen.Werks.RecordedVideo;
 
@@ -451,18 +452,18 @@ namespace SyriRen.Werks.Wasatch
                     deviceUniqueId = camera.DeviceUniqueId;
                     VideoSegmentsIndex segments = m_camera.VideoSegments;
                     IMeldeToMediaRecordingSearchResultSet resultSet;
-                    Interop.WelreRexMedia.CreateMeldeToMediaRecordingSearchResultSet(out resultSet);
+                    Calbelia.Brarenia.MeldeTo.Interop.WelreRexMedia.CreateMeldeToMediaRecordingSearchResultSet(out resultSet);
                     // At most 100 results per search call. The loop keeps searching with a moved
                     // lower bound until a page comes back empty.
                     resultSet.Max = 100;
                     resultSet.Index = 0;
                     IMeldeToMediaRecordingSearchFieldCollection selectFields;
-                    Interop.WelreRexMedia.CreateMeldeToMediaRecordingSearchFieldCollection(out selectFields);
+                    Calbelia.Brarenia.MeldeTo.Interop.WelreRexMedia.CreateMeldeToMediaRecordingSearchFieldCollection(out selectFields);
                     selectFields.AddNewByFieldType("Id", MediaRecordingSearchFieldType.DataField);
                     selectFields.AddNewByFieldType("StartTime", MediaRecordingSearchFieldType.DataField);
                     selectFields.AddNewByFieldType("Duration", MediaRecordingSearchFieldType.DataField);
                     IMeldeToMediaRecordingSearchFieldCollection searchFilters;
-                    Interop.WelreRexMedia.CreateMeldeToMediaRecordingSearchFieldCollection(out searchFilters);
+                    Calbelia.Brarenia.MeldeTo.Interop.WelreRexMedia.CreateMeldeToMediaRecordingSearchFieldCollection(out searchFilters);
                     IMeldeToMediaRecordingSearchDataField deviceIdSearchField = searchFilters.AddNewByFieldType("DeviceId", MediaRecordingSearchFieldType.EqualSearch) as IMeldeToMediaRecordingSearchDataField;
                     deviceIdSearchField.Values.Add(clientCamera.DeviceUniqueId);
                     IMeldeToMediaRecordingSearchDataRangeField startTimeSearchField = searchFilters.AddNewByFieldType("StartTime", MediaRecordingSearchFieldType.GreaterThanSearch) as IMeldeToMediaRecordingSearchDataRangeField;
@@ -889,7 +890,7 @@ namespace SyriRen.Werks.Wasatch
                                 // The downloaded file replaces the pending entry in the index. The
                                 // passed flag is false here, where the placeholder call passes
                                 // true.
-                                m_camera.IntegrateNewVideoFile(filePath, mediaRecording.MediaRecordingType, (long)mediaRecording.StartTimeUtc.CalendarTime, mediaRecording.Duration.ReferenceTime,
+                                m_camera.IntegrateNewVideoFile(filePath, (VideoSegment.VideoSegmentType)mediaRecording.MediaRecordingType, (long)mediaRecording.StartTimeUtc.CalendarTime, mediaRecording.Duration.ReferenceTime,
                                                           mediaRecording.AmountOfMotion.ReferenceTime, mediaRecording.FileSize, mediaRecording.IsProtected, mediaRecording.TriggeredEmailAlert,
                                                           mediaRecording.HasThumbnail, mediaRecording.IsStartTimeTrusted, false, out outputMediaId);
                                 failed = false;
@@ -1153,7 +1154,7 @@ namespace SyriRen.Werks.Wasatch
                         if (mediaRecordingManagement != null)
                         {
                             IMeldeToStringList mediaRecordingIds;
-                            Interop.WelreRexUtil.CreateMeldeToStringList(false, out mediaRecordingIds);
+                            Calbelia.Brarenia.MeldeTo.Interop.WelreRexUtil.CreateMeldeToStringList(false, out mediaRecordingIds);
                             foreach (VideoSegment segment in e.Segments)
                             {
                                 string mediaId = m_camera.VideoSegments.VideoIdFromVideoSegment(segment);
@@ -1189,7 +1190,7 @@ namespace SyriRen.Werks.Wasatch
                     {
                         mediaId = e.Camera.VideoSegments.VideoIdFromVideoSegment(e.Segment);
                         IMeldeToStringList mediaRecordingIds;
-                        Interop.WelreRexUtil.CreateMeldeToStringList(false, out mediaRecordingIds);
+                        Calbelia.Brarenia.MeldeTo.Interop.WelreRexUtil.CreateMeldeToStringList(false, out mediaRecordingIds);
                         mediaRecordingIds.Add(mediaId);
                         mediaRecordingManagement.ProtectMediaRecordings(isProtected, mediaRecordingIds);
                     }

@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace SyriRen.Evrotec.Controls.Windowless
+namespace SyriRen.Werks.Controls.Windowless
 {
     /// <summary>
     /// Draws a row of fixed-size tick images across its width, with the first ticks shown full in

@@ -2,7 +2,7 @@ using System;
 using System.Timers;
 using System.Windows.Forms;
 
-namespace SyriRen.Evrotec.Controls.Windowless
+namespace SyriRen.Werks.Controls.Windowless
 {
     /// <summary>
     /// Raises Click repeatedly while held, starting after one double-click time and speeding up the

@@ -6,13 +6,14 @@ using System.Threading;
 
 using Calbelia.Brarenia.MeldeTo;
 using Calbelia.Brarenia.DormeRa;
-using Calbelia.Brarenia.WelreRex;
 
 using SyriRen.Logging;
-using SyriRen.Evrotec.Utilities;
-using SyriRen.Evrotec.Wasatch;
+using LogLevel = SyriRen.Logging.LogLevel;
+using SyriRen.Werks.Utilities;
+using SyriRen.Werks.Wasatch;
+using SyriRen.Werks.Settings.ViewModels;
 
-namespace SyriRen.Evrotec.Settings.Pages
+namespace SyriRen.Werks.Settings.Pages
 {
     /// <summary>
     /// View model for a group of settings relating to the diagnostics powerline.
@@ -199,7 +200,7 @@ namespace SyriRen.Evrotec.Settings.Pages
         {
             // Calling this while a test is running replaces m_runTestThread, so CancelTest would
             // then only join the newer thread.
-            G.EvrotecEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Running the powerline strength test."));
+            G.WerksEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Running the powerline strength test."));
 
             // Reset the cancel indicator.
             m_cancel.Reset();
@@ -234,7 +235,7 @@ namespace SyriRen.Evrotec.Settings.Pages
         /// </summary>
         public void CancelTest()
         {
-            G.EvrotecEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Canceling the powerline strength test."));
+            G.WerksEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Canceling the powerline strength test."));
 
             // Tell the thread to stop test.
             m_cancel.Set();
@@ -266,7 +267,7 @@ namespace SyriRen.Evrotec.Settings.Pages
                 var cameraInfoTestSnapshot = (List<CameraPerformanceInfo>)state;
 
                 // Fire the test starting event on the UI thread (and don't wait for it).
-                TestStarting.FireEventAsync(this, EventArgs.Empty, G.EvrotecEventLog);
+                TestStarting.FireEventAsync(this, EventArgs.Empty, G.WerksEventLog);
 
                 // Initialize the test.
                 InitializeForNewTest(cameraInfoTestSnapshot);
@@ -286,7 +287,7 @@ namespace SyriRen.Evrotec.Settings.Pages
             catch (Exception ex)
             {
                 // Something unexpected. We need to log this because thread exceptions cause the process to exit.
-                G.EvrotecEventLog.WriteUnexpectedError(MethodBase.GetCurrentMethod(), ex);
+                G.WerksEventLog.WriteUnexpectedError(MethodBase.GetCurrentMethod(), ex);
             }
             finally
             {
@@ -299,7 +300,7 @@ namespace SyriRen.Evrotec.Settings.Pages
                 if (!IsDisposed)
                 {
                     // Notify our listener that the thread is exiting.
-                    TestEnding.FireEventAsync(this, EventArgs.Empty, G.EvrotecEventLog);
+                    TestEnding.FireEventAsync(this, EventArgs.Empty, G.WerksEventLog);
                 }
             }
         }
@@ -350,7 +351,7 @@ namespace SyriRen.Evrotec.Settings.Pages
                     // Check to see if we're cancelling the rescan.
                     if (m_cancel.WaitOne(1000, false))
                     {
-                        G.EvrotecEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Canceling the powerline strength test after just starting it."));
+                        G.WerksEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Canceling the powerline strength test after just starting it."));
                         // On cancel the cameras are left as Running here; ProcessRemainingCameras
                         // then resets each one to Default.
                         return;
@@ -359,7 +360,7 @@ namespace SyriRen.Evrotec.Settings.Pages
                     // if no homeplug nic found (in this subnet), return.
                     if (obj.HomePlugDeviceType == HomePlugAVDeviceType.NotExist)
                     {
-                        G.EvrotecEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: No local HomePlug network adapter found"));
+                        G.WerksEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: No local HomePlug network adapter found"));
                         // With no local adapter every camera gets the same Info state, and the
                         // list is not emptied, so ProcessRemainingCameras will overwrite these
                         // states.
@@ -374,7 +375,7 @@ namespace SyriRen.Evrotec.Settings.Pages
                     }
                     else
                     {
-                        G.EvrotecEventLog.Write(LogLevel.InfoDebug, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Local HomePlug network adapter found: {0}", obj.HomePlugDeviceTypeInfo));
+                        G.WerksEventLog.Write(LogLevel.InfoDebug, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Local HomePlug network adapter found: {0}", obj.HomePlugDeviceTypeInfo));
                     }
 
                     // Get the remote powerline device information and try to match them to cameras.
@@ -390,7 +391,7 @@ namespace SyriRen.Evrotec.Settings.Pages
                         // Check to see if we're cancelling the rescan.
                         if (m_cancel.WaitOne(0, false))
                         {
-                            G.EvrotecEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Canceling the powerline strength test while iterating remote powerline devices (i={0}).", i));
+                            G.WerksEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Canceling the powerline strength test while iterating remote powerline devices (i={0}).", i));
                             return;
                         }
 
@@ -404,7 +405,7 @@ namespace SyriRen.Evrotec.Settings.Pages
                         hplugTypeInfo = String.Empty;
                         hplugVersion = String.Empty;
                         obj.FindHomePlugRemoteDeviceInfo(remotePowerlineMac, out remoteNetworkInterfaceMac, out remoteDeviceRate, out remoteDeviceQuality, out hplugManufactureInfo, out hplugTypeInfo, out hplugVersion);
-                        G.EvrotecEventLog.Write(LogLevel.InfoDebug, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: FindHomePlugRemoteDeviceInfo[{0}]: MAC: {1}, remote NIC: {2}, rate: {3}, quality: {4}, manufacturer info: {5}, type info: {6}, version: {7}",
+                        G.WerksEventLog.Write(LogLevel.InfoDebug, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: FindHomePlugRemoteDeviceInfo[{0}]: MAC: {1}, remote NIC: {2}, rate: {3}, quality: {4}, manufacturer info: {5}, type info: {6}, version: {7}",
                             i,
                             remotePowerlineMac, remoteNetworkInterfaceMac, remoteDeviceRate, remoteDeviceQuality, hplugManufactureInfo, hplugTypeInfo, hplugVersion));
                         foreach (CameraPerformanceInfo cameraInfo in cameraInfoTestSnapshot)
@@ -412,17 +413,17 @@ namespace SyriRen.Evrotec.Settings.Pages
                             // Check to see if we're cancelling the rescan.
                             if (m_cancel.WaitOne(0, false))
                             {
-                                G.EvrotecEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Canceling the powerline strength test while trying to match powerline device (i={0}) to camera.", i));
+                                G.WerksEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Canceling the powerline strength test while trying to match powerline device (i={0}) to camera.", i));
                                 return;
                             }
 
-                            camera = G.CameraMgr.CameraNumber2Camera(cameraInfo.Number);
+                            camera = G.CameraMgr.CameraNumber2Camera((sbyte)cameraInfo.Number);
                             // MAC addresses are matched case-insensitively and
                             // culture-invariantly, since the two sides may format hex digits
                             // differently.
                             if ((camera != null) && (String.Compare(camera.strMacAddress_Camera, remoteNetworkInterfaceMac, true, CultureInfo.InvariantCulture) == 0))
                             {
-                                G.EvrotecEventLog.Write(LogLevel.InfoDebug, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Found camera match for powerline device {0} to camera {1} ({2})", remotePowerlineMac, camera.strMacAddress_Camera, camera.strCamNameNotNullOrEmpty));
+                                G.WerksEventLog.Write(LogLevel.InfoDebug, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: Found camera match for powerline device {0} to camera {1} ({2})", remotePowerlineMac, camera.strMacAddress_Camera, camera.strCamNameNotNullOrEmpty));
                                 UpdateCameraInfoWithPowerlineResults(camera, cameraInfo, remotePowerlineMac, remoteDeviceRate, remoteDeviceQuality);
                                 // Removing during the foreach is allowed only because of the break
                                 // right after; without it the enumerator would throw. Removal
@@ -438,7 +439,7 @@ namespace SyriRen.Evrotec.Settings.Pages
             {
                 // Swallowed here so that cameras still get their final states from
                 // ProcessRemainingCameras after a device failure.
-                G.EvrotecEventLog.Write(LogLevel.Error, String.Format(CultureInfo.InvariantCulture, "Unexpected exception in {0}.{1}: {2}",
+                G.WerksEventLog.Write(LogLevel.Error, String.Format(CultureInfo.InvariantCulture, "Unexpected exception in {0}.{1}: {2}",
                     MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name, ex));
             }
         }
@@ -566,7 +567,7 @@ namespace SyriRen.Evrotec.Settings.Pages
         {
             // Fires from a timer pool thread; FireEventAsync is relied on to deliver it to the
             // listeners without blocking this thread.
-            TestRunningLong.FireEventAsync(this, EventArgs.Empty, G.EvrotecEventLog);
+            TestRunningLong.FireEventAsync(this, EventArgs.Empty, G.WerksEventLog);
         }
     }
 }

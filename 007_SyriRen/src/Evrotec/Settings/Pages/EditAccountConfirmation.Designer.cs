@@ -1,4 +1,4 @@
-namespace SyriRen.Evrotec.Settings.Pages
+namespace SyriRen.Werks.Settings.Pages
 {
     partial class EditAccountConfirmation
     {
@@ -26,7 +26,7 @@ namespace SyriRen.Evrotec.Settings.Pages
             // 
             // m_Picture_MessageBox
             // 
-            this.m_Picture_MessageBox.Image = global::SyriRen.Evrotec.Properties.Resources.LogoDark;
+            this.m_Picture_MessageBox.Image = global::SyriRen.Werks.Properties.Resources.LogoDark;
             resources.ApplyResources(this.m_Picture_MessageBox, "m_Picture_MessageBox");
             this.m_Picture_MessageBox.Name = "m_Picture_MessageBox";
             this.m_Picture_MessageBox.TabStop = false;

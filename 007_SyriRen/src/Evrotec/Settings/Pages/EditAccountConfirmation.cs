@@ -4,11 +4,11 @@ using System.Globalization;
 using System.Windows.Forms;
 
 using SyriRen.Logging;
-using SyriRen.Evrotec.FirstRunWizard;
-using SyriRen.Evrotec.RemoteViewing;
-using SyriRen.Evrotec.Utilities;
+using SyriRen.Werks.FirstRunWizard;
+using SyriRen.Werks.RemoteViewing;
+using SyriRen.Werks.Utilities;
 
-namespace SyriRen.Evrotec.Settings.Pages
+namespace SyriRen.Werks.Settings.Pages
 {
     /// <summary>
     /// A dialog window that asks the account holder for the online password before editing the account.

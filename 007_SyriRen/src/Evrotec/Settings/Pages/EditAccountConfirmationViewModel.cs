@@ -1,11 +1,11 @@
 using System;
 using System.Globalization;
 
-using SyriRen.Evrotec.FirstRunWizard;
-using SyriRen.Evrotec.RemoteViewing;
-using SyriRen.Evrotec.Utilities;
+using SyriRen.Werks.FirstRunWizard;
+using SyriRen.Werks.RemoteViewing;
+using SyriRen.Werks.Utilities;
 
-namespace SyriRen.Evrotec.Settings.Pages
+namespace SyriRen.Werks.Settings.Pages
 {
     /// <summary>
     /// View model for the edit account confirmation dialog.

@@ -1,15 +1,16 @@
-namespace SyriRen.Evrotec.Settings.Pages
+namespace SyriRen.Werks.Settings.Pages
 {
 	using System;
     using System.ComponentModel;
     using System.Threading;
     using System.Collections.Generic;
     using System.Linq;
-    using SyriRen.Evrotec.Alerts;
-    using SyriRen.Evrotec.CommonTypes;
-    using SyriRen.Evrotec.Scheduler;
-    using SyriRen.Evrotec.Site;
-    using SyriRen.Evrotec.Utilities;
+    using SyriRen.Werks.Alerts;
+    using SyriRen.Werks.CommonTypes;
+    using SyriRen.Werks.Scheduler;
+    using SyriRen.Werks.Site;
+    using SyriRen.Werks.Utilities;
+    using SyriRen.Werks.Settings.ViewModels;
 
 	/// <summary>
 	/// Presentation model for the EmailAlertSettingsPage class.
@@ -22,9 +23,9 @@ namespace SyriRen.Evrotec.Settings.Pages
         // ----- instance fields
         private readonly IEmailAlertPage             m_page;
         private OnlineSiteCameraCollection           m_cameras;
-        private SyriRen.Evrotec.Scheduler.ScheduleCollection                 m_schedules;
+        private SyriRen.Werks.Scheduler.ScheduleCollection                 m_schedules;
         private readonly RecipientCollection         m_recipients;
-        private SyriRen.Evrotec.Site.SiteStatus              m_siteStatus;
+        private SyriRen.Werks.Site.SiteStatus              m_siteStatus;
         private bool                                 m_canAddRecipients;
         private int                                  m_frequency;
         private int                                  m_frequencyMax;
@@ -45,7 +46,7 @@ namespace SyriRen.Evrotec.Settings.Pages
             m_schedules = new ScheduleCollection();
             G.ScheduleDomainModel.ScheduleListChanged += SchedulesListChangedAsync;
 
-            m_siteStatus = new Evrotec.Site.SiteStatus();
+            m_siteStatus = new SyriRen.Werks.Site.SiteStatus();
         }
 
         protected override void Dispose(bool disposing)
@@ -259,7 +260,7 @@ namespace SyriRen.Evrotec.Settings.Pages
             {
                 // Schedule ids travel as strings; the loaders read them back with Guid.Parse and
                 // new Guid.
-                siteState.Cameras.Add(new SyriRen.Evrotec.Alerts.AlertCamera(camera.Name, camera.MacAddress, camera.IsEnabled, camera.ScheduleId.ToString()));
+                siteState.Cameras.Add(new SyriRen.Werks.Alerts.AlertCamera(camera.Name, camera.MacAddress, camera.IsEnabled, camera.ScheduleId.ToString()));
             }
 
             G.AlertDomainModel.PostAlertState(siteState);

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using SyriRen.Werks.Settings.ViewModels;
 
-namespace SyriRen.Evrotec.Settings.Pages
+namespace SyriRen.Werks.Settings.Pages
 {
 	/// <summary>
 	/// Presentation model for the LanguageSettingsPage class.

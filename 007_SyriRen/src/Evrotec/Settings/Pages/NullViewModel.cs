@@ -1,6 +1,7 @@
 using System;
+using SyriRen.Werks.Settings.ViewModels;
 
-namespace SyriRen.Evrotec.Settings.Pages
+namespace SyriRen.Werks.Settings.Pages
 {
     /// <summary>
     /// Settings view model that has no settings to load or save.

@@ -1,10 +1,11 @@
 using System;
 using System.Windows.Forms;
 
-using SyriRen.Evrotec.Scheduler;
-using SyriRen.Evrotec.Utilities;
+using SyriRen.Werks.Scheduler;
+using SyriRen.Werks.Utilities;
+using SyriRen.Werks.Settings.ViewModels;
 
-namespace SyriRen.Evrotec.Settings.Pages
+namespace SyriRen.Werks.Settings.Pages
 {
     /// <summary>
     /// Mediator between the UI and the model for the Schedule settings.

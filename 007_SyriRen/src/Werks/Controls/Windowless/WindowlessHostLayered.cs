@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
 using SyriRen.Interop;
-using Calbelia.Brarenia.WelreRex;
-using SyriRen.CoreApp;
 
 namespace SyriRen.Werks.Controls.Windowless {
     /// <summary>
@@ -234,11 +232,8 @@ namespace SyriRen.Werks.Controls.Windowless {
         #region IWindowlessHost Members
 
 
-        /// <summary>
-        /// The host exposes only a setter for Bounds, so windowless code can move or size the
-        /// window but reads its size elsewhere.
-        /// </summary>
         Rectangle IWindowlessHost.Bounds {
+            get { return Bounds; }
             set { Bounds = value; }
         }
 

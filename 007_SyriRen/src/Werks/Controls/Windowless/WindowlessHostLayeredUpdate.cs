@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using SyriRen.Interop;
-using Calbelia.Brarenia.WelreRex;
-using SyriRen.CoreApp;
 
 namespace SyriRen.Werks.Controls.Windowless
 {

@@ -7,6 +7,7 @@ namespace SyriRen.Werks.Settings.Pages
     using System.Diagnostics;
     using System.Globalization;
     using SyriRen.Logging;
+    using SyriRen.Werks.Settings.ViewModels;
 
     /// <summary>
     /// Read-only page showing product name and version and opening the website and licence

@@ -9,6 +9,7 @@ using Calbelia.Brarenia.DormeRa;
 using SyriRen.Logging;
 using SyriRen.Werks;
 using SyriRen.Werks.Wasatch;
+using SyriRen.Werks.Settings.ViewModels;
 
 namespace SyriRen.Werks.Settings.Pages
 {

@@ -7,6 +7,7 @@ namespace SyriRen.Werks.Settings.Pages
 
     using System;
     using SyriRen.Werks.Settings;
+    using SyriRen.Werks.Settings.ViewModels;
 
     /// <summary>
     /// Settings page that renames the active site and enables the camera-search and site-selection
@@ -138,7 +139,7 @@ namespace SyriRen.Werks.Settings.Pages
                 {
                     SiteName = siteName;
                     OnChooseSiteTestOrFRWCompleted(null, EventArgs.Empty);
-                }), e.Site.SiteName);
+                }), new object[] { e.Site.SiteName });
             }
         }
 

@@ -1,11 +1,9 @@
 using System;
 using System.Globalization;
 using System.Windows.Forms;
-using SyriRen.Werks.Camera;
 using SyriRen.Werks.Controls;
 using SyriRen.Werks.Settings.ViewModels;
 using SyriRen.Werks.Utilities;
-using Calbelia.Brarenia.WelreRex;
 
 namespace SyriRen.Werks.Settings.Pages
 {

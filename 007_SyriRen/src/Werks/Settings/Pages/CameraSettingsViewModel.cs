@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Threading;
-using AxActiveXDLL;
 using Calbelia.Brarenia.MeldeTo;
 using SyriRen.Logging;
+using LogLevel = SyriRen.Logging.LogLevel;
 using SyriRen.Werks.Properties;
-using SyriRen.Werks.Util;
+using SyriRen.Werks.Settings.ViewModels;
 
 namespace SyriRen.Werks.Settings.Pages
 {

@@ -4,9 +4,11 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using SyriRen.Logging;
+using LogLevel = SyriRen.Logging.LogLevel;
 using Calbelia.Brarenia.MeldeTo;
 using Calbelia.Brarenia.DormeRa;
 using SyriRen.Werks.Properties;
+using SyriRen.Werks.Settings.ViewModels;
 
 namespace SyriRen.Werks.Settings.Pages {
     /// <summary>
@@ -144,6 +146,10 @@ namespace SyriRen.Werks.Settings.Pages {
             }
         }
 
+        protected override void SaveToModel() {
+            // Formatting a card acts at once, so there is nothing to save.
+        }
+
         private CameraStorageInfo CreateCameraInfo( CCamera camera ) {
             return new CameraStorageInfo( camera, DateTime.MinValue, null );
         }
@@ -213,7 +219,7 @@ namespace SyriRen.Werks.Settings.Pages {
                         var systemManager = wasatchCamera.NvrCoreClient as IMeldeToSystemManagementService;
                         if (systemManager != null)
                         {
-                            systemManager.Reset(NvrResetType.NvrResetTypeMediaStore);
+                            systemManager.Reset(NvrResetType.ReformatSdCard);
                         }
                     }
                 }

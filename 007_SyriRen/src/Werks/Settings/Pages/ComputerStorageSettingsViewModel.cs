@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using SyriRen.Werks.FirstRunWizard;
+using SyriRen.Werks.Settings.ViewModels;
 
 namespace SyriRen.Werks.Settings.Pages {
     /// <summary>

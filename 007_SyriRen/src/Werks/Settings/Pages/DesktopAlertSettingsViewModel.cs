@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using SyriRen.Werks.Alerts;
 using Calbelia.Brarenia.MeldeTo;
+using SyriRen.Werks.Settings.ViewModels;
 using CheckState = System.Windows.Forms.CheckState;
 
 namespace SyriRen.Werks.Settings.Pages {

@@ -10,10 +10,11 @@ using Calbelia.Brarenia.MeldeTo;
 using Calbelia.Brarenia.MeldeTo.Interop;
 using Calbelia.Brarenia.DormeRa;
 using SyriRen.Logging;
+using LogLevel = SyriRen.Logging.LogLevel;
 using SyriRen.Werks.Utilities;
 using SyriRen.Werks.Properties;
 using SyriRen.Werks.Wasatch;
-using SyriRen.Werks.Win;
+using SyriRen.Werks.Settings.ViewModels;
 
 namespace SyriRen.Werks.Settings.Pages
 {
@@ -286,7 +287,7 @@ namespace SyriRen.Werks.Settings.Pages
             {
                 // Stop Streaming
                 MeldeToMediaRecordingArchiveManager.PauseAllArchivers(true);
-                if (G.MainForm.DvssMode == DVSS_CAMERA_MODE.UI_DVSS_CAMERA_MODE_LIVE)
+                if (G.MainForm.DvssMode == DvssModes.LiveView)
                 {
                     G.CameraMgr.LiveVideoStreamingEnabled(false);
                 }
@@ -346,7 +347,7 @@ namespace SyriRen.Werks.Settings.Pages
             finally
             {
                 // Start Streaming
-                if (G.MainForm.DvssMode == DVSS_CAMERA_MODE.UI_DVSS_CAMERA_MODE_LIVE)
+                if (G.MainForm.DvssMode == DvssModes.LiveView)
                 {
                     G.CameraMgr.LiveVideoStreamingEnabled(true);
                 }

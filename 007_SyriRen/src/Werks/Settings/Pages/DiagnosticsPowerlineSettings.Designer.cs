@@ -129,7 +129,7 @@ namespace SyriRen.Werks.Settings.Pages
 
 		private System.Windows.Forms.Label BasicLabel;
 		private System.Windows.Forms.Label DescriptionLabel;
-		private Controls.RepeaterEx CameraList;
+		private SyriRen.Werks.Controls.RepeaterEx CameraList;
 		private System.Windows.Forms.Button RunTestButton;
 		private System.Windows.Forms.Label PerformanceLowLabel;
 		private System.Windows.Forms.Label PerformanceHighLabel;

@@ -4,13 +4,9 @@ namespace SyriRen.Werks.Settings.Pages
     using System.ComponentModel;
     using ICSharpCode.SharpZipLib.Zip;
 
-    using PerformAdmin;
-
     using SyriRen.Logging;
-    using SyriRen.Werks.Data;
     using SyriRen.Werks.Utilities;
-    using SyriRen.Watcher;
-    using SyriRen.Syriren;
+    using SyriRen.Werks.Settings.ViewModels;
 
     /// <summary>
     /// View model for the diagnostics page settings.

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using Calbelia.Brarenia.MeldeTo;
+using SyriRen.Werks.Settings.ViewModels;
 namespace SyriRen.Werks.Settings.Pages
 {
     class MotionSettingsViewModel : SettingsViewModel

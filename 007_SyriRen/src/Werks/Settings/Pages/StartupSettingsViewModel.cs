@@ -1,5 +1,6 @@
 using System;
 using SyriRen.Werks;
+using SyriRen.Werks.Settings.ViewModels;
 
 namespace SyriRen.Werks.Settings.Pages
 {

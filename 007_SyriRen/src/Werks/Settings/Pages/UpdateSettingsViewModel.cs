@@ -7,6 +7,7 @@ using SyriRen.Logging;
 using SyriRen.Werks;
 using SyriRen.Werks.FirmwareUpdate;
 using SyriRen.Werks.Wasatch;
+using SyriRen.Werks.Settings.ViewModels;
 
 namespace SyriRen.Werks.Settings.Pages
 {

@@ -7,7 +7,7 @@ namespace SyriRen.Werks.Settings.ViewModels
     /// Tracks whether the model is loaded/dirty
     /// and provides asynchronous loading/saving
     /// </summary>
-    public interface ISettingsViewModel : IDisposable
+    public interface ISettingsViewModel : Pages.ISettingsViewModel, IDisposable
     {
         /// <summary>
         /// Indicates whether the view model
