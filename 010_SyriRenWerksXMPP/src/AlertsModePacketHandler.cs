@@ -5,7 +5,6 @@ using Coversant.SoapBox;
 using Coversant.SoapBox.Base;
 using Coversant.SoapBox.Core;
 using SyriRen.Logging;
-using Syriren.XMPP.Extensions;
 using SyriRen.Werks.XMPP.Properties;
 using Syriren.XMPP.Coversant2007.Packets.RemoteViewing;
 using System.Collections.Generic;
@@ -257,12 +256,11 @@ namespace SyriRen.Werks.XMPP
                   AlertsModeGetResultPacket getInputsResponsePacket =
                      new AlertsModeGetResultPacket(getAlertsModePacket);
 
-                   // These initial values only satisfy definite assignment, because the callback
-                   // must set both out parameters before it returns.
+                   // The callback fills these in place or replaces them.
                    List<KeyValuePair<string, string>> alertsModes = new List<KeyValuePair<string, string>>();
                    String activeAlertsMode = String.Empty;
 
-                   AlertsModeGetResult result = m_alertsModeGetHandler(out alertsModes, out activeAlertsMode);
+                   AlertsModeGetResult result = m_alertsModeGetHandler(ref alertsModes, ref activeAlertsMode);
                    // The response is filled in even when the result is not Success, but it is only
                    // sent on Success.
                    getInputsResponsePacket.ActiveAlertsMode = activeAlertsMode;

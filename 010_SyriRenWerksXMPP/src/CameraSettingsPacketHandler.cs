@@ -5,7 +5,6 @@ using Coversant.SoapBox;
 using Coversant.SoapBox.Base;
 using Coversant.SoapBox.Core;
 using SyriRen.Logging;
-using Syriren.XMPP.Extensions;
 using SyriRen.Werks.XMPP.Properties;
 using Syriren.Core.Interfaces;
 using Syriren.XMPP.Coversant2007.Packets.RemoteViewing;
@@ -250,12 +249,10 @@ namespace SyriRen.Werks.XMPP
                       getCameraSettingsResponsePacket.Mac = getCameraSettingsPacket.Mac;
 
                       // The response packet itself serves as the ICamera and ICameraConstraints
-                      // values. These initial values are overwritten by the out parameters, so the
-                      // callback's results only appear in the sent packet if it fills this same
-                      // response object through some other route.
+                      // values, which the callback fills in place.
                       ICamera camera = getCameraSettingsResponsePacket;
                       ICameraConstraints constraints = getCameraSettingsResponsePacket;
-                      CameraGetSettingsResult result = m_cameraGetSettingsHandler(getCameraSettingsPacket.Mac, out camera, out constraints);
+                      CameraGetSettingsResult result = m_cameraGetSettingsHandler(getCameraSettingsPacket.Mac, ref camera, ref constraints);
                       switch (result)
                       {
                           case CameraGetSettingsResult.Success:

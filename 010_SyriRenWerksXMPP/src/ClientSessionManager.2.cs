@@ -84,5 +84,15 @@ namespace SyriRen.Werks.XMPP
 		[Description("LoginStatus_Disconnecting_Description", "Commander is disconnecting from remote viewing.")]
 		[ShortDescription("LoginStatus_Disconnecting_ShortDescription", "Disconnecting")]
 		Disconnecting,
+		/// <summary>
+		/// The steps of the online login that the remote viewing manager goes through.
+		/// </summary>
+		LoggingIn,
+		Online,
+		OnlineReady,
+		LoggedIn,
+		NotLoggedIn,
+		ShuttingDown,
+		Offline,
 	}
 }

@@ -9,7 +9,6 @@ using System.Runtime.Remoting.Messaging;
 
 using Syriren.XMPP.Coversant2007.Packets.RemoteViewing;
 
-using Syriren.Core.Network;
 using Syriren.Core.Types;
 using Syriren.Core.Types.RemoteViewing;
 

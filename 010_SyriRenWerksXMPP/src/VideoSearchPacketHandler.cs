@@ -318,7 +318,7 @@ namespace SyriRen.Werks.XMPP
 								// The not-found message is built from the MacAddress criterion of
 								// the request. If that criterion is absent, the fallback text is
 								// used.
-								VideoSearchDataField macAddressField = reqCriteriaFields[FieldName.MacAddress];
+								VideoSearchDataField macAddressField = reqCriteriaFields[FieldName.Camera];
 
 								if (macAddressField != null)
 								{

@@ -396,6 +396,7 @@ namespace SyriRen.Werks.Diagnostics
         protected ZipEntry CreateNewZipEntry(string name)
         {
             ZipEntry ret = new ZipEntry(name);
+            ret.IsUnicodeText = false;
             foreach (char ch in name)
             {
                 if (ch > 255)
