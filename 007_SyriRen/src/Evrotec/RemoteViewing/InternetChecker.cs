@@ -1,6 +1,6 @@
-using SyriRen.Evrotec.Interop;
+using SyriRen.Werks.Interop;
 
-namespace SyriRen.Evrotec.RemoteViewing
+namespace SyriRen.Werks.RemoteViewing
 {
     /// <summary>
     /// The method is virtual so the internet check can be replaced.

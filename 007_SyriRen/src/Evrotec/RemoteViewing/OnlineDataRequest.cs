@@ -1,8 +1,8 @@
 using System;
 using System.Net;
-using SyriRen.Evrotec.Utilities;
+using SyriRen.Werks.Utilities;
 
-namespace SyriRen.Evrotec.RemoteViewing {
+namespace SyriRen.Werks.RemoteViewing {
     /// <summary>
     /// Wraps HttpWebRequest behind IOnlineDataRequest. The request must not be null.
     /// </summary>

@@ -1,9 +1,9 @@
 using System;
 using System.Net;
 using System.IO;
-using SyriRen.Evrotec.Utilities;
+using SyriRen.Werks.Utilities;
 
-namespace SyriRen.Evrotec.RemoteViewing {
+namespace SyriRen.Werks.RemoteViewing {
     /// <summary>
     /// Wraps a WebResponse. Non-HTTP responses are accepted, but the status-code members assume
     /// HTTP.

@@ -1,8 +1,8 @@
 using System;
 using System.Xml;
-using SyriRen.Evrotec.Alerts;
+using SyriRen.Werks.Alerts;
 
-namespace SyriRen.Evrotec.RemoteViewing
+namespace SyriRen.Werks.RemoteViewing
 {
     /// <summary>
     /// Reads a reply to an alerts-enabled request. It parses only the Cameras list; every other

@@ -1,8 +1,8 @@
 using System;
 using System.Xml;
-using SyriRen.Evrotec.Alerts;
+using SyriRen.Werks.Alerts;
 
-namespace SyriRen.Evrotec.RemoteViewing
+namespace SyriRen.Werks.RemoteViewing
 {
     /// <summary>
     /// Reads an alert-settings reply whose top-level elements must all be AlertInfo. Each Read*
@@ -217,7 +217,7 @@ namespace SyriRen.Evrotec.RemoteViewing
             {
                 // The match is case-insensitive. An unrecognised MessageType makes Enum.Parse
                 // throw, which aborts the rest of the read.
-                Evrotec.Alerts.AlertAttachmentType attachmentType = (AlertAttachmentType) Enum.Parse(typeof(AlertAttachmentType), messageType, true);
+                AlertAttachmentType attachmentType = (AlertAttachmentType) Enum.Parse(typeof(AlertAttachmentType), messageType, true);
                 siteState.AddRecipient(recipientName, email, attachmentType);
             }
         }

@@ -1,9 +1,9 @@
 using System;
 using System.Xml;
-using SyriRen.Evrotec.Alerts;
-using SyriRen.Evrotec.Scheduler;
+using SyriRen.Werks.Alerts;
+using SyriRen.Werks.Scheduler;
 
-namespace SyriRen.Evrotec.RemoteViewing
+namespace SyriRen.Werks.RemoteViewing
 {
     /// <summary>
     /// Reads one schedule or a list of schedules. The caller chooses the entry point to match the

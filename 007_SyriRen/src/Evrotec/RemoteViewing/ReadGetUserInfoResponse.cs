@@ -1,9 +1,9 @@
 using System;
 using System.Xml;
-using SyriRen.Evrotec.Site;
-using SyriRen.Evrotec.User;
+using SyriRen.Werks.Site;
+using SyriRen.Werks.User;
 
-namespace SyriRen.Evrotec.RemoteViewing
+namespace SyriRen.Werks.RemoteViewing
 {
     /// <summary>
     /// Reads a user-account reply. The top-level elements must all be UserInfo.

@@ -1,8 +1,8 @@
 using System;
 using System.Xml;
-using SyriRen.Evrotec.Site;
+using SyriRen.Werks.Site;
 
-namespace SyriRen.Evrotec.RemoteViewing {
+namespace SyriRen.Werks.RemoteViewing {
     /// <summary>
     /// A shared reader for site-status style replies. The element names come from xmlTags, so one
     /// parser serves both reply layouts.

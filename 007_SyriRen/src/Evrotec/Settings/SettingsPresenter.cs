@@ -51,8 +51,8 @@ namespace SyriRen.Werks.Settings
 
         private AccordionSection m_alertsSection;
         private const int _emailAlertsIndex = 0;
-        private const int _onlineIndex = 2;
         private AccordionSection m_securitySection;
+        private const int _onlineIndex = 0;
 
         private AccordionSection m_storageSection;
         private const int _computerStorageIndex = 0;
@@ -335,7 +335,7 @@ namespace SyriRen.Werks.Settings
 
                 case SettingsPageId.Online:
                     m_view.CurrentSection = m_securitySection;
-                    m_view.CurrentSectionItem = m_alertsSection.Items[_onlineIndex];
+                    m_view.CurrentSectionItem = m_securitySection.Items[_onlineIndex];
                     break;
 
                 case SettingsPageId.PowerlineDiagnostics:

@@ -6,7 +6,6 @@ namespace SyriRen.Werks.FirstRunWizard
     public interface ICreateSite : ITaskRunner, IValidator
     {
         int NumberOfCameras { get; set; }
-        string SiteName { get; set; }
         bool HasValidationErrors { get; }
     }
 }

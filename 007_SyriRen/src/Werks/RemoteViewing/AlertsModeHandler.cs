@@ -4,7 +4,6 @@ using System.Globalization;
 using SyriRen.Logging;
 using System.Diagnostics;
 using SyriRen.Werks;
-using SyriRen.Core;
 
 namespace SyriRen.Werks.RemoteViewing
 {
@@ -12,7 +11,7 @@ namespace SyriRen.Werks.RemoteViewing
     {
         /// <summary>
         /// Both arguments must be non-null; either one null gives UnexpectedError and a critical
-        /// log entry. Otherwise returns Ok and leaves both references as they were passed in.
+        /// log entry. Otherwise returns Success and leaves both references as they were passed in.
         /// </summary>
         public static AlertsModeGetResult Get(ref List<KeyValuePair<string, string>>  ValidAlertsModes, ref string ActiveAlertsMode)    
         {
@@ -24,12 +23,12 @@ namespace SyriRen.Werks.RemoteViewing
             }
 
             G.WerksEventLog.Write(LogLevel.Debug, string.Format(CultureInfo.InvariantCulture, "AlertsModeHandler.Get: Got alert settings."));
-            return AlertsModeGetResult.Ok;
+            return AlertsModeGetResult.Success;
         }
 
         /// <summary>
         /// A null or empty mode is rejected before the GUI is touched; any other value refreshes
-        /// the alerts status display and returns Ok.
+        /// the alerts status display and returns Success.
         /// </summary>
         public static AlertsModeSetResult Set(string NewActiveAlertsMode)    
         {
@@ -42,7 +41,7 @@ namespace SyriRen.Werks.RemoteViewing
 
             G.MainForm.UpdateAlertsGuiStatus();
 
-            return AlertsModeSetResult.Ok;
+            return AlertsModeSetResult.Success;
         }
     }
 }

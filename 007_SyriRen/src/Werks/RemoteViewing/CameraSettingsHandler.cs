@@ -35,7 +35,7 @@ namespace SyriRen.Werks.RemoteViewing
 		/// <param name="cameraProperties">Camera properties that will be set.</param>
 		/// <param name="cameraConstraints">Camera constraints that will be set.</param>
 		/// <returns>CameraGetSettingsResult code that has results of the retrieval attempt.</returns>
-		public static CameraGetSettingsResult Get(MacAddress macAddress, ref ICamera cameraProperties, ref ICameraConstraints cameraConstraints)
+		public static CameraGetSettingsResult Get(MacAddress macAddress, ref Syriren.Core.Interfaces.ICamera cameraProperties, ref ICameraConstraints cameraConstraints)
 		{
 			// Make sure thread culture is correct before displaying any strings or we get English strings
 			SyriRenCultureManager.SetThreadCulture();
@@ -50,7 +50,7 @@ namespace SyriRen.Werks.RemoteViewing
 				return CameraGetSettingsResult.CameraUnexpectedError;
 			}
 
-			CameraGetSettingsResult result = CameraGetSettingsResult.OK;
+			CameraGetSettingsResult result = CameraGetSettingsResult.Success;
 
 			// The camera is looked up by the Werks-formatted MAC string. Null means no camera has
 			// that address.
@@ -62,7 +62,7 @@ namespace SyriRen.Werks.RemoteViewing
 					"CameraSettingsHandler.Get: Camera not found for MAC address {0}.",
 					macAddress.ToWerksString()));
 
-				result = CameraGetSettingsResult.CameraNotFound;
+				result = CameraGetSettingsResult.CameraWithMacAddressNotFound;
 			}
 			else if (!camera.IsDetected)
 			{
@@ -70,7 +70,7 @@ namespace SyriRen.Werks.RemoteViewing
 					"Cam {0}, CameraSettingsHandler.Get: Camera '{1}' ({2}) not UPnP detected. /H{3}", camera.s8CameraNumber,
 					camera.strAssignedName, camera.strMacAddress_Camera, camera.s8Index));
 
-				result = CameraGetSettingsResult.CameraGoneOffline;
+				result = CameraGetSettingsResult.CameraNotDetected;
 			}
 			else
 			{
@@ -236,7 +236,7 @@ namespace SyriRen.Werks.RemoteViewing
 				// AlertsEnabled stays null when alert email settings do not validate. SetAlerts
 				// treats null as "leave alerts unchanged", so the two methods must agree on this
 				// rule.
-				if (G.Mail.ValidateEmailValues(CMail.RecipientsType.AlertsRecipients, true) == CMail.ValidationResult.OK)
+				if (G.Mail.ValidateEmailValues(CMail.RecipientsType.AlertsRecipients, true) == CMail.EmailSetupResult.NoErrors)
 				{
 					// Only the manual arming state and the manual alert values are reported.
 					cameraProperties.AlertsEnabled = camera.AlertsArmedStatus == CCamera.AlertsArmed.ArmedManually;
@@ -267,7 +267,7 @@ namespace SyriRen.Werks.RemoteViewing
 		/// </summary>
 		/// <param name="cameraProperties">Camera properties that will be set.</param>
 		/// <returns>CameraSetSettingsResult code that has results of the set attempt.</returns>
-		public static CameraSetSettingsResult Set(ICamera cameraProperties)
+		public static CameraSetSettingsResult Set(Syriren.Core.Interfaces.ICamera cameraProperties)
 		{
 			// With no properties to apply there is nothing to look up, so this returns without
 			// touching any camera.
@@ -277,7 +277,7 @@ namespace SyriRen.Werks.RemoteViewing
 				return CameraSetSettingsResult.CameraUnexpectedError;
 			}
 
-			CameraSetSettingsResult result = CameraSetSettingsResult.OK;
+			CameraSetSettingsResult result = CameraSetSettingsResult.Success;
 
 			CCamera camera = G.CameraMgr.MacAddress2Camera(cameraProperties.Mac.ToWerksString());
 
@@ -286,7 +286,7 @@ namespace SyriRen.Werks.RemoteViewing
 				G.WerksEventLog.Write(LogLevel.Warning, string.Format(System.Globalization.CultureInfo.InvariantCulture,
 					"CameraSettingsHandler.Set: Camera not found for MAC address {0}.", cameraProperties.Mac.ToWerksString()));
 
-				result = CameraSetSettingsResult.CameraNotFound;
+				result = CameraSetSettingsResult.CameraWithMacAddressNotFound;
 			}
 			else if (!camera.IsDetected)
 			{
@@ -294,7 +294,7 @@ namespace SyriRen.Werks.RemoteViewing
 					"Cam {0}, CameraSettingsHandler.Set: Camera '{1}' ({2}) not UPnP detected. /H{3}", camera.s8CameraNumber,
 					camera.strAssignedName, camera.strMacAddress_Camera, camera.s8Index));
 
-				result = CameraSetSettingsResult.CameraGoneOffline;
+				result = CameraSetSettingsResult.CameraNotDetected;
 			}
 			else
 			{
@@ -381,7 +381,7 @@ namespace SyriRen.Werks.RemoteViewing
 		/// <param name="camera">NVR's copy of the CCamera.</param>
 		/// <param name="cameraProperties">ICamera from the XMPP client.</param>
 		/// <param name="settingsChanged">List of settings that have changed, to add our settings to.</param>
-		private static void SetName(CCamera camera, ICamera cameraProperties, List<string> settingsChanged)
+		private static void SetName(CCamera camera, Syriren.Core.Interfaces.ICamera cameraProperties, List<string> settingsChanged)
 		{
 			// Names are compared with ordinal, case-sensitive string equality, so a change in case
 			// alone counts as a rename.
@@ -402,7 +402,7 @@ namespace SyriRen.Werks.RemoteViewing
 		/// <param name="cameraProperties">ICamera from the XMPP client.</param>
 		/// <param name="settingsChanged">List of settings that have changed, to add our settings to.</param>
 		private static void SetFlipAndMirror(CCamera camera, strCamCtrl cameraPropertyStructure, ref bool needToUpdateStructure,
-			ICamera cameraProperties, List<string> settingsChanged)
+			Syriren.Core.Interfaces.ICamera cameraProperties, List<string> settingsChanged)
 		{
 			// Flipping the camera requires firmware 1.98+
 			Version fwVersion = camera.GetFwVersion();
@@ -455,7 +455,7 @@ namespace SyriRen.Werks.RemoteViewing
 		/// <param name="cameraProperties">ICamera from the XMPP client.</param>
 		/// <param name="settingsChanged">List of settings that have changed, to add our settings to.</param>
 		private static void SetResolution(CCamera camera, strCamCtrl cameraPropertyStructure, ref bool needToUpdateStructure,
-			ref bool needToRestartGraph, ICamera cameraProperties, List<string> settingsChanged)
+			ref bool needToRestartGraph, Syriren.Core.Interfaces.ICamera cameraProperties, List<string> settingsChanged)
 		{
 			if (cameraProperties.Resolution == CamRes.VGA_640x480.GetShortDescription())
 			{
@@ -510,7 +510,7 @@ namespace SyriRen.Werks.RemoteViewing
 		/// <param name="cameraProperties">ICamera from the XMPP client.</param>
 		/// <param name="settingsChanged">List of settings that have changed, to add our settings to.</param>
 		private static void SetFrameRate(CCamera camera, strCamCtrl cameraPropertyStructure, ref bool needToUpdateStructure,
-			ICamera cameraProperties, List<string> settingsChanged)
+			Syriren.Core.Interfaces.ICamera cameraProperties, List<string> settingsChanged)
 		{
 			// Only the three preset rates, stored as FPS x 10, are accepted. Any other value is
 			// logged and the camera keeps its current rate.
@@ -544,7 +544,7 @@ namespace SyriRen.Werks.RemoteViewing
 		/// <param name="cameraProperties">ICamera from the XMPP client.</param>
 		/// <param name="settingsChanged">List of settings that have changed, to add our settings to.</param>
 		private static void SetBitRate(CCamera camera, strCamCtrl cameraPropertyStructure, ref bool needToUpdateStructure,
-			ICamera cameraProperties, List<string> settingsChanged)
+			Syriren.Core.Interfaces.ICamera cameraProperties, List<string> settingsChanged)
 		{
 			// 640x480 can be 400, 600, 800 kbps
 			if (cameraPropertyStructure.u16ImageResH == C.Res_VGA_640_480.Width)
@@ -613,7 +613,7 @@ namespace SyriRen.Werks.RemoteViewing
 		/// <param name="cameraProperties">ICamera from the XMPP client.</param>
 		/// <param name="settingsChanged">List of settings that have changed, to add our settings to.</param>
 		private static void SetLEDs(CCamera camera, strCamCtrl cameraPropertyStructure, ref bool needToUpdateStructure,
-			ICamera cameraProperties, List<string> settingsChanged)
+			Syriren.Core.Interfaces.ICamera cameraProperties, List<string> settingsChanged)
 		{
 			// Changing the LED requires firmware 1.98+
 			Version fwVersion = camera.GetFwVersion();
@@ -721,7 +721,7 @@ namespace SyriRen.Werks.RemoteViewing
 		/// <param name="cameraProperties">ICamera from the XMPP client.</param>
 		/// <param name="settingsChanged">List of settings that have changed, to add our settings to.</param>
 		private static void SetMotionDetection(CCamera camera, strCamCtrl cameraPropertyStructure, ref bool needToUpdateStructure,
-			ICamera cameraProperties, List<string> settingsChanged)
+			Syriren.Core.Interfaces.ICamera cameraProperties, List<string> settingsChanged)
 		{
 			// The sensitivity is taken as sent and cast to UInt16. The constraints tell clients to
 			// use 0 to 100.
@@ -741,7 +741,7 @@ namespace SyriRen.Werks.RemoteViewing
 		/// <param name="camera">NVR's copy of the CCamera.</param>
 		/// <param name="cameraProperties">ICamera from the XMPP client.</param>
 		/// <param name="settingsChanged">List of settings that have changed, to add our settings to.</param>
-		private static void SetAlerts(CCamera camera, ICamera cameraProperties, List<string> settingsChanged)
+		private static void SetAlerts(CCamera camera, Syriren.Core.Interfaces.ICamera cameraProperties, List<string> settingsChanged)
 		{
 			// The alert settings are not settable if the sender email validation fails
 			if (cameraProperties.AlertsEnabled != null)

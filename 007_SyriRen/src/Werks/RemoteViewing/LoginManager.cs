@@ -124,7 +124,7 @@ namespace SyriRen.Werks.RemoteViewing
                 m_onlineManager.Password = null;
                 m_onlineManager.StopOnlineConnection();
 
-                m_mainForm.BeginInvoke(new Action(ReLogin));
+                m_mainForm.BeginInvoke(new Action(ReLogin), null);
                 return true;
             }
         }
@@ -172,7 +172,7 @@ namespace SyriRen.Werks.RemoteViewing
                 {
                     // Site choice only follows a normal login, not a new account, and only once
                     // the background site test has finished.
-                    m_mainForm.Invoke(new Action(ChooseActiveSite_ShowDialog));
+                    m_mainForm.Invoke(new Action(ChooseActiveSite_ShowDialog), null);
                 }
             }
 

@@ -18,27 +18,19 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
 
-using CalbeliaWebServiceRef_Version2;
 
 using Telerik.WinControls;
 
-using Calbelia.Brarenia.WelreRex;
 
-using Syriren.Core.Common;
-using Syriren.Core.Common.Messages;
 using Syriren.Core;
 using Syriren.Core.Types;
-using Syriren.Core.Types.Alerts;
-using Syriren.Core.Types.Events;
 using Syriren.Core.Types.Products;
 using Syriren.Core.Types.RemoteViewing;
 
 using SyriRen.Logging;
 using SyriRen.Werks.Controls;
-using SyriRen.Werks.Events;
 using SyriRen.Werks.Utilities;
 using SyriRen.Werks.XMPP;
-using SyriRen.Werks.XMPP.Exceptions;
 using SyriRen.Werks.XMPP.HandlerDelegates;
 
 #endregion

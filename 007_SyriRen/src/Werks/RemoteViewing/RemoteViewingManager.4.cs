@@ -29,7 +29,6 @@ using SyriRen.Werks.Interop;
 using Syriren.Core.Types;
 using Syriren.Core.Types.RemoteViewing;
 using Syriren.Core.Types.Products;
-using Syriren.Core.Utils;
 
 namespace SyriRen.Werks.RemoteViewing
 {

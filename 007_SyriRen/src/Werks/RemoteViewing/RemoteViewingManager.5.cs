@@ -10,23 +10,14 @@ using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using SyriRen.Logging;
 using System.Reflection;
-using SyriRen.Werks.PerformAdminAction;
 using System.Threading;
 using System.Globalization;
 using System.Configuration;
 using Syriren.Core.Types.RemoteViewing;
 using SyriRen.Werks.Settings;
 using System.Security.Cryptography;
-using SyriRen.Werks.RemoteViewing.Online.OnlineClientSecurityService;
-using SyriRen.Werks.RemoteViewing.OnlineLogin;
-using SyriRen.Werks.RemoteViewing.OnlineStatus;
-using SyriRen.Werks.RemoteViewing.OnlineUserInfo;
 using SyriRen.Werks.ClientMessage;
-using SyriRen.Werks.Utility;
 
-using SyriRen.Werks.RemoteViewing.OnlineEvents;
-using SyriRen.Werks.ThirdPartyCamManagement;
-using SyriRen.Werks.ThirdPartyCamManagement.CameraDiscoveryHandler;
 
 namespace SyriRen.Werks.RemoteViewing
 {

@@ -13,7 +13,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Linq;
 using SyriRen.Logging;
 using SyriRen.Werks.XMPP;
-using SyriRen.Werks.Configuration;
 using Syriren.Core;
 using Syriren.Core.Types;
 using Syriren.Core.Types.Products;
@@ -22,14 +21,9 @@ using System.Reflection;
 using System.Resources;
 using SyriRen.Werks.Site;
 using SyriRen.Werks.User;
-using PerformAdminAction;
-using SyriRen.Werks.ConfigurationStore;
 using SyriRen.Werks.Wasatch;
 using System.Web;
 using System.Collections.Specialized;
-using Syriren.Core.Types.ContentSharing;
-using Syriren.Core.Types.RemoteViewing.DVR;
-using SyriRen.Werks.Web.Marvin;
 
 namespace SyriRen.Werks.RemoteViewing
 {

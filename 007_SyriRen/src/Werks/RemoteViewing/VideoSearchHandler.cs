@@ -26,7 +26,7 @@ namespace SyriRen.Werks.RemoteViewing
         /// <summary>
         /// Fills cameraResults with the cameras asked for, or with every configured camera when
         /// none are named, then adds status, storage use and the latest clips for each. Returns
-        /// NoCamerasFound when nothing is configured and NoMatchesFound when none of the named MACs
+        /// NoSearchableCamerasFound when nothing is configured and CameraWithMacAddressNotFound when none of the named MACs
         /// resolve.
         /// </summary>
         public static VideoSearchCamerasResult CamerasGet(int latestVideoRequestCount, List<MacAddress> requestedCameras, ref VideoSearchCameraCollection cameraResults)
@@ -66,7 +66,7 @@ namespace SyriRen.Werks.RemoteViewing
 
                 if (numMatchingCameras == 0)
                 {
-                    result = VideoSearchCamerasResult.NoCamerasFound;
+                    result = VideoSearchCamerasResult.NoSearchableCamerasFound;
                 }
             }
             else
@@ -89,7 +89,7 @@ namespace SyriRen.Werks.RemoteViewing
 
                 if (numMatchingCameras == 0)
                 {
-                    result = VideoSearchCamerasResult.NoMatchesFound;
+                    result = VideoSearchCamerasResult.CameraWithMacAddressNotFound;
                 }
             }
 
@@ -225,7 +225,7 @@ namespace SyriRen.Werks.RemoteViewing
             List<VideoSegmentWithCamera> allMatchingSegments = new List<VideoSegmentWithCamera>();
             int numMatchingCameras = 0;
             // Camera is the only Required field; without it no segments are gathered and the query
-            // returns FilledWithNullValues.
+            // returns CameraWithMacAddressNotFound.
             VideoSearchDataField cameraCriteria = criteriaFieldsRequest[FieldName.Camera];
             if (cameraCriteria == null)
             {
@@ -254,7 +254,7 @@ namespace SyriRen.Werks.RemoteViewing
             // matching clips, which still count as Success.
             if (numMatchingCameras == 0)
             {
-                result = VideoSearchQueryResult.FilledWithNullValues;
+                result = VideoSearchQueryResult.CameraWithMacAddressNotFound;
             }
             else
             {

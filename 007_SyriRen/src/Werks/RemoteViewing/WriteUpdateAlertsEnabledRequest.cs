@@ -1,9 +1,6 @@
 using System.IO;
 using System.Xml;
 using System.Text;
-using SyriRen.Core;
-using SyriRen.Werks.Core;
-using SyriRen.Werks.Admin;
 using SyriRen.Werks.XMPP;
 using SyriRen.Logging;
 using SyriRen.Werks.Alerts;
