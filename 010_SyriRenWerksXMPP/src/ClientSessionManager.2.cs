@@ -85,14 +85,14 @@ namespace SyriRen.Werks.XMPP
 		[ShortDescription("LoginStatus_Disconnecting_ShortDescription", "Disconnecting")]
 		Disconnecting,
 		/// <summary>
-		/// The steps of the online login that the remote viewing manager goes through.
+		/// The names the remote viewing manager uses for the same states during the online login.
 		/// </summary>
-		LoggingIn,
-		Online,
-		OnlineReady,
-		LoggedIn,
-		NotLoggedIn,
-		ShuttingDown,
-		Offline,
+		LoggingIn = AttemptingConnection,
+		Online = Connected,
+		OnlineReady = Connected,
+		LoggedIn = Connected,
+		NotLoggedIn = Disconnected,
+		ShuttingDown = Disconnecting,
+		Offline = Disconnected,
 	}
 }

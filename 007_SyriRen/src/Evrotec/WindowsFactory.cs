@@ -1,4 +1,4 @@
-namespace SyriRen.Evrotec
+namespace SyriRen.Werks
 {
     /// <summary>
     /// Virtual creation point so subclasses can supply other image window types.

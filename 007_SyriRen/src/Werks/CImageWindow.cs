@@ -14,7 +14,6 @@ using SyriRen.Controls;
 using SyriRen.Interop;
 using SyriRen.Logging;
 using SyriRen.Werks.Controls;
-using SyriRen.Werks.Interfaces;
 using SyriRen.Werks.Properties;
 using SyriRen.Werks.RecordedVideo;
 using SyriRen.Werks.Settings;
@@ -556,7 +555,7 @@ namespace SyriRen.Werks
                             }
                         }
                     }
-                    else if (DvssMode == DvssModes.Live)
+                    else if (DvssMode == DvssModes.LiveView)
                     {
                         // IsFindingCamera is true until the camera is DetectedAndReady, but only
                         // while the finding timer still exists. After the timeout, a camera that

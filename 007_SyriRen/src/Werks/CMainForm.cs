@@ -15,44 +15,15 @@ using System.Security;
 using System.Security.Permissions;
 using System.Security.Principal;
 using System.Net.NetworkInformation;
-using System.ServiceProcess;
 using Syriren.Core;
 using SyriRen.Controls;
 using SyriRen.Interop;
-using SyriRen.Interop.SendInput;
-using SyriRen.Interop.Wininet;
-using SyriRen.Werks.AlertDelays;
 using SyriRen.Werks.Alerts;
-using SyriRen.Werks.Cameras;
-using SyriRen.Werks.Events;
-using SyriRen.Werks.Dialogs;
-using SyriRen.Werks.Passwords;
 using SyriRen.Werks.Settings;
-using SyriRen.Werks.Settings.SettingsDialog;
-using SyriRen.Werks.Utils.Cryptology;
-using SyriRen.Werks.Login;
-using SyriRen.Werks.Logs;
-using SyriRen.Werks.Notifications;
-using SyriRen.Werks.Notifications.EventPage;
-using SyriRen.Werks.Notifications.MessagesLog;
-using SyriRen.Werks.Schedule.Mailing;
-using SyriRen.Werks.Sip;
-using SyriRen.Werks.Wowza;
 using SyriRen.Werks.XMPP;
-using SyriRen.Netwerks;
 using SyriRen.Logging;
-using SyriRen.Werks.Video.Conversion;
-using SyriRen.Werks.FirewallDetectionTest;
-using SyriRen.Werks.ForceOpenPorts;
-using SyriRen.Werks.ProcessMgmt;
-using SyriRen.Werks.VideoCamera;
 using Calbelia.Brarenia.DormeRa;
-using SyriRen.Werks.QualityOfService;
-using SyriRen.Werks.UserAdministration;
-using SyriRen.Werks.ModemInit;
 
-using SyriRen.Werks.SubscriptionUI;
-using SyriRen.Services;
 using System.Web;
 using System.Linq;
 
@@ -62,13 +33,8 @@ using SyriRen.Werks.CommonTypes;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Collections.Concurrent;
 using System.Runtime.Serialization.Formatters.Binary;
-using Telerik.WinControls.Scheduler;
 using SyriRen.Werks.Scheduler;
-using SyriRen.Werks.Scheduler.Forms;
-using SyriRen.Werks.Scheduler.Business;
-using SyriRen.Werks.Scheduler.Core.Enum;
 using System.IO.Compression;
-using SyriRen.Werks.SubscriptionRenewal;
 
 namespace SyriRen.Werks
 {

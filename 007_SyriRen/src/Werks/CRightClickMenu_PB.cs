@@ -259,7 +259,7 @@ namespace SyriRen.Werks {
                     #region Email
                     if (theCamera != null)
                     {
-                        if (G.Mail.ValidateEmailValues(CMail.RecipientsType.SendToRecipients, false) == CMail.PreSendError.Success)
+                        if (G.Mail.ValidateEmailValues(CMail.RecipientsType.SendToRecipients, false) == CMail.EmailSetupResult.NoErrors)
                         {
                             CSendVideoToRecipientForm form = new CSendVideoToRecipientForm(theCamera, null);
                             form.ShowDialog(G.MainForm);

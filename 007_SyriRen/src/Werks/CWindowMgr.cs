@@ -155,8 +155,8 @@ namespace SyriRen.Werks
                 return Rectangle.Empty;
             }
 
-            // Shrinks the area by 2 px on each side. With a 1x1 cell in a 2x2 grid, index 0 gets
-            // the top-left quarter at a 4:3 aspect (1.3333334).
+            // Shrinks the area by 2 px on each side. The one cell of a 1x1 grid gets the largest
+            // 4:3 (1.3333334) rectangle centred in it.
             Rectangle videoWindowArea = Rectangle.Inflate(this.VideoWindowArea, -2, -2);
             Rectangle rc = ImagesLayoutStrategy.CalculateWindowBounds(0, videoWindowArea, 1, 1, 2, 2, 1.3333334f);
 
@@ -263,7 +263,7 @@ namespace SyriRen.Werks
             m_mainForm.BeginInvoke(new MethodInvoker(() =>
             {
                 ContainerWindow.Invalidate(true);
-            }));
+            }), null);
         }
 
         public bool IsLayoutFrozen()
@@ -386,7 +386,7 @@ namespace SyriRen.Werks
 
             if (m_mainForm != null && m_mainForm.InvokeRequired)
             {
-                m_mainForm.BeginInvoke(new MethodInvoker(UpdateWindowsVisibility));
+                m_mainForm.BeginInvoke(new MethodInvoker(UpdateWindowsVisibility), null);
                 return;
             }
 
@@ -1068,8 +1068,8 @@ namespace SyriRen.Werks
                 return;
             }
 
-            // Resolution is adjusted only when that option is on and the Dvss mode is eNone.
-            if (m_mainForm.DvssController.AdjustStreamResolution && m_mainForm.DvssController.DvssMode == DvssModes.eNone)
+            // Resolution is adjusted only when that option is on and live video is shown.
+            if (m_mainForm.DvssController.AdjustStreamResolution && m_mainForm.DvssController.DvssMode == DvssModes.LiveView)
             {
                 Size windowSize = aCamera.MyWindow.Control.Size;
                 bool useLowResolutionStream = IsLowResolution(windowSize);

@@ -4,13 +4,11 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Calbelia.Brarenia.DormeRa;
-using Calbelia.Brarenia.WelreRex;
 using System.Text;
 
 using SyriRen;
 using SyriRen.Interop;
 using SyriRen.Logging;
-using SyriRen.Logging.Extensions;
 using SyriRen.PerformAdminAction;
 using SyriRen.UPnP.Authentication;
 using SyriRen.Werks;
@@ -24,7 +22,6 @@ using SyriRen.Werks.Site;
 using SyriRen.Werks.Scheduler;
 using SyriRen.Werks.Settings;
 using SyriRen.Werks.TimeLine;
-using SyriRen.Werks.UserGuidedSetup;
 using SyriRen.Werks.Utilities;
 using SyriRen.Werks.Wasatch;
 using System.Diagnostics.CodeAnalysis;
@@ -789,7 +786,7 @@ namespace SyriRen.Werks
         {
             byte[] rawData = ConvertFromBinHex(hexString);
             // This overload relies on WerksEventLog already being open.
-            return WerksEventLog.RawDataToObject(ref rawData, typeToConvertTo);
+            return InteropHelpers.RawDataToObject(WerksEventLog, ref rawData, typeToConvertTo);
         }
 
         public static byte[] ConvertFromBinHex(string hexString)

@@ -60,7 +60,7 @@ namespace SyriRen.Werks
         private bool m_bShowCloseWarning;
         private bool m_bShowDiagnosticsTestWarning;
         private System.Windows.Forms.ToolTip m_Tooltip_Balloon;
-        private DvssModes m_DvssMode = DvssModes.kMode_SetWarnSystemArmed;
+        private DvssModes m_DvssMode = DvssModes.Undefined;
         private bool m_bInitComplete;
         private bool m_bKeepHidden; 
         private bool m_userHidden;
@@ -76,22 +76,8 @@ namespace SyriRen.Werks
         private int m_s32EmailVideoFrameDelay_Msec;
         private string m_preferredRenderer = "";
 
-        private enum NetworkConnectionTypes
-        {
-            kConnection_Unknown = 0,
-            kConnection_Ethernet, 
-            kConnection_Wifi
-        }
         private NetworkConnectionTypes m_NetworkConnectionType;
 
-        private enum Network_Password_Configs
-        {
-            kConfig_Unknown = 0,
-            kConfig_OpenWiFi,
-            kConfig_KnownSecureWiFi,
-            kConfig_SecuredWiFi,
-            kConfig_SecuredEthernet
-        }
         private Network_Password_Configs m_Network_Password_Config;
 
         private TitlebarControls TitlebarControls;
@@ -148,24 +134,12 @@ namespace SyriRen.Werks
         private Point m_lastStoredScreenImageLocation;
         private Scheduler.Position m_cursorMoveDirection = Scheduler.Position.None;
         private Size m_cursorCaptureShiftSize;
-        
-        private ModeChangeEvent_Phase1 fz;
-        private ModeChangeEvent_Phase2 ga;
 
         public ushort m_RecordingQueueDepth;
         private bool m_displayNewFeatureInfo;
-        private System.EventHandler gb;
-        private System.EventHandler gc;
 
         private bool m_bNonWindowsFirewallTestActive;
 
-        private enum PbRenderOverloadAction
-        {
-            OverloadAction_OnOmxRender,
-            OverloadAction_OnOmxClock,
-            OverloadAction_OnOmxStateUnload,
-            OverloadAction_OnUnexpectedWindowCreated
-        };
         private PbRenderOverloadAction m_PbRenderOverloadAction;
         /// <summary>
         /// True is we are attempting to show werks in a visible state on purpose (IE, not a background event);

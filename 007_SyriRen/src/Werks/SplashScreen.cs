@@ -44,8 +44,8 @@ namespace SyriRen.Werks
 			m_progressText.Font = new Font("Arial", 8, FontStyle.Regular);
 			m_progressText.Foreground = Color.White;
 
-			m_progress.ImageTick_Empty = (Image)ResourceLoader.Current.TryLoadLocalizedBitmapResource("SyriRen.Werks.Images.ProgressTick_Empty.png");
-			m_progress.ImageTick_Full = (Image)ResourceLoader.Current.TryLoadLocalizedBitmapResource("SyriRen.Werks.Images.ProgressTick_Full.png");
+			m_progress.ImageTick_Empty = (Bitmap)ResourceLoader.Current.TryLoadLocalizedBitmapResource("SyriRen.Werks.Images.ProgressTick_Empty.png");
+			m_progress.ImageTick_Full = (Bitmap)ResourceLoader.Current.TryLoadLocalizedBitmapResource("SyriRen.Werks.Images.ProgressTick_Full.png");
 			m_progress.TickSpacing = 3;
 		}
 

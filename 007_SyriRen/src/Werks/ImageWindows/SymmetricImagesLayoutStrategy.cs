@@ -1,5 +1,5 @@
 using System;
-using SyriRen.Win.Controls;
+using System.Drawing;
 
 namespace SyriRen.Werks.ImageWindows
 {
@@ -38,6 +38,16 @@ namespace SyriRen.Werks.ImageWindows
         }
 
         #endregion
+
+        /// <summary>
+        /// The images fill a grid row by row, with as many columns as rows or one more.
+        /// </summary>
+        protected override Rectangle GetWindowBounds(int index, Rectangle area)
+        {
+            int columns = (int)Math.Ceiling(Math.Sqrt(ImagesCount));
+            int rows = (ImagesCount + columns - 1) / columns;
+            return CalculateWindowBounds(index, area, columns, rows, Spacing, Spacing, ImageAspectRatio);
+        }
 
         /// <summary>
         /// Entry order matters because the array index is the camera count.

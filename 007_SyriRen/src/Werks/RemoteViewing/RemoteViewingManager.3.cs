@@ -54,7 +54,7 @@ namespace SyriRen.Werks.RemoteViewing
                 if (m_enabled != value)
                 {
                     m_enabled = value;
-                    EventHelper.FireEventAsync(EnabledChanged, this, EventArgs.Empty, G.WerksEventLog);
+                    EventHelper.FireEventAsync(OnRVEnabledChanged, this, EventArgs.Empty, G.WerksEventLog);
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace SyriRen.Werks.RemoteViewing
                     // service addresses out of the loaded document.
                     m_serviceConfig.Load();
                     UpdateServiceConfigInfo();
-                    EventHelper.FireEventAsync(ServiceConfigUrlChanged, this, EventArgs.Empty, G.WerksEventLog);
+                    EventHelper.FireEventAsync(OnRVServiceConfigUrlChanged, this, EventArgs.Empty, G.WerksEventLog);
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace SyriRen.Werks.RemoteViewing
                     DeviceCredentialsPassword = null;
                     m_userCredentialsAuthToken = string.Empty;
 
-                    EventHelper.FireEventAsync(UserNameChanged,
+                    EventHelper.FireEventAsync(OnRVUsernameChanged,
                                                this,
                                                EventArgs.Empty,
                                                G.WerksEventLog);
@@ -227,7 +227,7 @@ namespace SyriRen.Werks.RemoteViewing
                     if (passwordEncrypted != m_passwordEncrypted)
                     {
                         m_passwordEncrypted = passwordEncrypted;
-                        EventHelper.FireEventAsync(PasswordChanged,
+                        EventHelper.FireEventAsync(OnRVPasswordChanged,
                                                    this,
                                                    EventArgs.Empty,
                                                    G.WerksEventLog);
@@ -298,7 +298,7 @@ namespace SyriRen.Werks.RemoteViewing
                     if (m_deviceCredentialsUsernameEncrypted != null)
                     {
                         m_deviceCredentialsUsernameEncrypted= null;
-                        EventHelper.FireEventAsync(DeviceCredentialsUsernameChanged,
+                        EventHelper.FireEventAsync(OnRVDeviceCredentialsUsernameChanged,
                                                    this,
                                                    EventArgs.Empty,
                                                    G.WerksEventLog);
@@ -317,7 +317,7 @@ namespace SyriRen.Werks.RemoteViewing
                         if (resultant != m_deviceCredentialsUsernameEncrypted)
                         {
                             m_deviceCredentialsUsernameEncrypted = resultant;
-                            EventHelper.FireEventAsync(DeviceCredentialsUsernameChanged,
+                            EventHelper.FireEventAsync(OnRVDeviceCredentialsUsernameChanged,
                                                        this,
                                                        EventArgs.Empty,
                                                        G.WerksEventLog);
@@ -389,7 +389,7 @@ namespace SyriRen.Werks.RemoteViewing
                     if (m_deviceCredentialsPasswordEncrypted != null)
                     {
                         m_deviceCredentialsPasswordEncrypted = null;
-                        EventHelper.FireEventAsync(DeviceCredentialsPasswordChanged,
+                        EventHelper.FireEventAsync(OnRVDeviceCredentialsPasswordChanged,
                                                    this,
                                                    EventArgs.Empty,
                                                    G.WerksEventLog);
@@ -406,7 +406,7 @@ namespace SyriRen.Werks.RemoteViewing
                         if (resultant != m_deviceCredentialsPasswordEncrypted)
                         {
                             m_deviceCredentialsPasswordEncrypted = resultant;
-                            EventHelper.FireEventAsync(DeviceCredentialsPasswordChanged,
+                            EventHelper.FireEventAsync(OnRVDeviceCredentialsPasswordChanged,
                                                        this,
                                                        EventArgs.Empty,
                                                        G.WerksEventLog);
@@ -605,6 +605,22 @@ namespace SyriRen.Werks.RemoteViewing
                                     ex)
                             );
                     }
+                    if (deviceCredentialsFound)
+                    {
+                        try
+                        {
+                            // connect to the XMPP server, where remote viewers reach this client.
+                            StartOnlineXmppConnection();
+                        }
+                        catch (Exception ex)
+                        {
+                            G.WerksEventLog.Write(LogLevel.SEVERE,
+                                    string.Format(CultureInfo.InvariantCulture,
+                                        "Unexpected exception calling StartOnlineXmppConnection: {0}",
+                                        ex)
+                                );
+                        }
+                    }
                 }
                 catch (System.Net.WebException webEx)
                 {
@@ -675,6 +691,7 @@ namespace SyriRen.Werks.RemoteViewing
                 catch (ObjectDisposedException)
                 {
                 }
+                StopOnlineXmppConnection();
                 StreamingStatus = StreamType.NotStreaming;
                 LoginStatus = LoginStatus.Offline;
                 m_previousCameraStatus.Clear();
@@ -749,6 +766,8 @@ namespace SyriRen.Werks.RemoteViewing
             var clientTypeString = String.Format(CultureInfo.InvariantCulture, 
                     "CalbeliaAlertCommander/{0}",
                     G.GetInstanceIdString());
+            ClientSessionManager.UICulture = SyriRenCultureManager.UICulture;
+            ClientSessionManager.FormatCulture = SyriRenCultureManager.FormatCulture;
             m_sessionManager.AvailablePresencePacketMillisecondInterval = AvailablePresenceInterval;
             m_sessionManager.LoginAsync(DeviceCredentialsUsername, DeviceCredentialsPassword, clientTypeString);
             // The retry range is built from half the configured reconnect interval, with the upper

@@ -403,6 +403,7 @@ namespace SyriRen.Werks.RemoteViewing
 				// The close reason is stored as the last response, so the error handling that
 				// follows sees why the stream closed.
 				this.LastResponseType = e.CloseReason;
+				XMPPErrorOccured();
 			}
 		}
 

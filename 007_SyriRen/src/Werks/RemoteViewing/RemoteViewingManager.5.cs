@@ -439,21 +439,19 @@ namespace SyriRen.Werks.RemoteViewing
         /// </summary>
         public void Dispose()
         {
-            hu = null;
-            hv = null;
-            hw = null;
-            hx = null;
-            hy = null;
-            hz = null;
-            ia = null;
-            ib = null;
-            ic = null;
-            ie = null;
-            ig = null;
-            ih = null;
-            ii = null;
-            ij = null;
-            ik = null;
+            OnRVEnabledChanged = null;
+            OnRVServiceConfigUrlChanged = null;
+            OnRVUsernameChanged = null;
+            OnRVPasswordChanged = null;
+            OnRVDeviceCredentialsUsernameChanged = null;
+            OnRVDeviceCredentialsPasswordChanged = null;
+            OnRVLoginStatusChanged = null;
+            OnRVStreamingStatusChanged = null;
+            OnRVLastResultTypeChanged = null;
+            OnRVRegisteredProductsChanged = null;
+            NoOnlineAccountModeChanged = null;
+            StoredVideosUpdated = null;
+            CurrentStorageSpaceChanged = null;
         }
 
         /// <summary>
