@@ -179,8 +179,8 @@ namespace SyriRen.Werks.Controls.Windowless
 
         public void Dispose()
         {
-            m_hoverTimer.Dispose();
             Reset();
+            m_hoverTimer.Dispose();
         }
 
         protected override void RemoveItem(int index)
