@@ -360,7 +360,7 @@ namespace SyriRen.Werks
                 // CheckForKnownBadVideoDrivers_NewThread can select namespaced elements.
                 namespaces.Add(_graphicsAdaptersConfigSelectionNamespacePrefix,_graphicsAdaptersConfigSelectionNamespaceUri);
                 string localPath = Path.Combine(G.GetSettingsPerApplicationFolder(),_graphicsAdaptersConfigLocalName);
-                m_graphicsAdaptersConfig = new XmlConfigurationFile(namespaces,_graphicsAdaptersConfigResourceName,localPath,_graphicsAdaptersConfigRemoteUrl);
+                m_graphicsAdaptersConfig = new XmlConfigurationFile(namespaces,_graphicsAdaptersConfigResourceName,localPath,System.Configuration.ConfigurationManager.AppSettings["GraphicsAdaptersConfigUrl"] ?? _graphicsAdaptersConfigRemoteUrl);
                 m_graphicsAdaptersConfig.Load();
             }
         }

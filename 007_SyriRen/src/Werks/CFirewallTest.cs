@@ -25,7 +25,7 @@ namespace SyriRen.Werks
     public class CFirewallTest : IDisposable
     {
         // if for any reason this url is not valid, the test will still work but it won't have the latest firewall test data
-        public static string s_strFirewallDataUrl =
+        public static string s_strFirewallDataUrl = System.Configuration.ConfigurationManager.AppSettings["FirewallDataUrl"] ??
             string.Format(CultureInfo.InvariantCulture,
                           "http://firewall-data.example/alert/commander/config/FirewallData.xml");
 

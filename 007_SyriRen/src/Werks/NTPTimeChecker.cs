@@ -198,6 +198,11 @@ namespace SyriRen.Werks
             "nist1.aol-ca.truetime.com",
             "nist1.aol-va.truetime.com"
         };
+            string ntpServers = System.Configuration.ConfigurationManager.AppSettings["NtpServers"];
+            if (!string.IsNullOrEmpty(ntpServers))
+            {
+                serverList = ntpServers.Split(',');
+            }
 
 
             bool bError = true;

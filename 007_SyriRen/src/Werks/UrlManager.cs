@@ -83,7 +83,7 @@ namespace SyriRen.Werks
 
             string culture = SyriRenCultureManager.UICulture.Name;
 
-            string remoteUrl = string.Format(CultureInfo.InvariantCulture, _xmlFileRemoteUrl, culture);
+            string remoteUrl = string.Format(CultureInfo.InvariantCulture, System.Configuration.ConfigurationManager.AppSettings["UrlsConfigUrl"] ?? _xmlFileRemoteUrl, culture);
             string localFilename = string.Format(CultureInfo.InvariantCulture, _xmlFileLocalName, culture);
             string localFilePath = Path.Combine(G.GetSettingsPerApplicationFolder(), localFilename);
 

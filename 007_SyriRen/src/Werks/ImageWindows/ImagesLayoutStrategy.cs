@@ -54,8 +54,8 @@ namespace SyriRen.Werks.ImageWindows
         /// </summary>
         public static Rectangle CalculateWindowBounds(int index, Rectangle area, int columns, int rows, int horizontalSpacing, int verticalSpacing, float aspectRatio)
         {
-            float cellWidth = Math.Min((area.Width - (columns - 1) * horizontalSpacing) / (float)columns,
-                                       (area.Height - (rows - 1) * verticalSpacing) / (float)rows * aspectRatio);
+            float cellWidth = Math.Max(0f, Math.Min((area.Width - (columns - 1) * horizontalSpacing) / (float)columns,
+                                                    (area.Height - (rows - 1) * verticalSpacing) / (float)rows * aspectRatio));
             float cellHeight = cellWidth / aspectRatio;
             float left = area.Left + (area.Width - columns * cellWidth - (columns - 1) * horizontalSpacing) / 2;
             float top = area.Top + (area.Height - rows * cellHeight - (rows - 1) * verticalSpacing) / 2;
