@@ -210,9 +210,9 @@ namespace SyriRen.Werks
             string loadedPath = System.IO.Path.Combine(
                 G.GetSettingsPerApplicationFolder(),
                 _xmlFileLocalName);
-            // The auto-config document stays null here. Every lookup that uses it then falls back
-            // to defaults or finds nothing.
-            m_emailServersAutoConfig = null;
+            m_emailServersAutoConfig = new XmlConfigurationFile(NamespacePrefixes, _xmlFileResourceName, loadedPath,
+                System.Configuration.ConfigurationManager.AppSettings["EmailServersConfigUrl"] ?? _xmlFileRemoteUrl);
+            m_emailServersAutoConfig.Load();
 
             m_MessageQueueLock = new object();
 
