@@ -433,7 +433,7 @@ namespace SyriRen.Werks.FirstRunWizard
 
 			// The skip route needs no connection. Only the account routes check the internet and
 			// ask about going on offline.
-			if (navigation.GoToPage == Page.OnlineSkipAccount || m_onlineManager.CheckInternet())
+			if (m_selectedPage == Page.OnlineSkipAccount || m_onlineManager.CheckInternet())
 				return;
 
 			var result = m_view.ShowModalMessageBox(

@@ -62,7 +62,7 @@ namespace SyriRen.Werks.ImageWindows
 
             float x = left + (index % columns) * (cellWidth + horizontalSpacing);
             float y = top + (index / columns) * (cellHeight + verticalSpacing);
-            return Rectangle.FromLTRB((int)x, (int)y, (int)(x + cellWidth), (int)(y + cellHeight));
+            return Rectangle.FromLTRB((int)Math.Round(x), (int)Math.Round(y), (int)Math.Round(x + cellWidth), (int)Math.Round(y + cellHeight));
         }
 
         public override string ToString()

@@ -1,0 +1,263 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Mail;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.Threading;
+using Coversant.SoapBox.Base;
+using Coversant.SoapBox.Core;
+using netDumbster.smtp;
+using OnlineService;
+using Syriren.Core.Types;
+using Syriren.Core.Types.RemoteViewing;
+using Syriren.XMPP.Coversant2007.Packets.RemoteViewing;
+using SyriRen.Logging;
+using SyriRen.Werks;
+using SyriRen.Werks.FirstRunWizard;
+using SyriRen.Werks.RemoteViewing;
+using SyriRen.Werks.Scheduler;
+using SyriRen.Werks.User;
+using SyriRen.Werks.XMPP;
+using Xunit;
+using XmppGateway;
+
+namespace SyriRen.Tests
+{
+    /// <summary>
+    /// The program's online account manager against the online service and XMPP gateway stand-ins
+    /// on loopback (free ports): the login as the login dialog runs it, user info, sites,
+    /// schedules and the XMPP session remote viewers reach the program through.
+    /// </summary>
+    [Collection("Program")]
+    public class RemoteViewingTests : IDisposable
+    {
+        private const string User = "owner@home.example";
+        private const string Password = "owner-secret";
+        private const int Timeout = 20000;
+        private readonly Gateway m_gateway = new Gateway(0);
+        private readonly OnlineServer m_server;
+        private readonly RemoteViewingManager m_previous = G.RemoteViewing;
+        private readonly CMainForm m_previousMainForm = G.MainForm;
+        private readonly CSystemEventsHandler m_previousSystemEvents = G.SystemEventsHandler;
+        private readonly CCameraMgr m_previousCameras = G.CameraMgr;
+        private readonly CMail m_previousMail = G.Mail;
+        private readonly RemoteViewingManager m_manager;
+        private readonly string m_configCopy;
+
+        public RemoteViewingTests()
+        {
+            G.WerksEventLog = G.WerksEventLog ?? new DebuggerLog();
+            G.bWantSplashScreen = false;
+            m_gateway.AddAccount("site-device", "device-secret");
+            m_gateway.AddAccount("viewer", "viewer-secret");
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            m_server = new OnlineServer(port) { XmppPort = m_gateway.Port };
+            m_server.AddAccount(User, Password, "site-device", "device-secret", "Pat", "Owner");
+            m_server.AddSite(User, Guid.NewGuid().ToString("D"), "Home");
+            // The copy of the configuration document the program keeps, so it need not wait for the download.
+            m_configCopy = Path.Combine(G.GetSettingsPerApplicationFolder(), "OnlineServiceConfig.xml");
+            using (WebClient client = new WebClient())
+            {
+                client.DownloadFile(m_server.Prefix + "services/config.svc", m_configCopy);
+            }
+            G.RemoteViewing = m_manager = new RemoteViewingManager();
+            m_manager.ServiceConfigUrl = m_server.Prefix + "services/config.svc";
+        }
+
+        public void Dispose()
+        {
+            m_manager.Uninitialize();
+            G.RemoteViewing = m_previous;
+            G.MainForm = m_previousMainForm;
+            G.SystemEventsHandler = m_previousSystemEvents;
+            G.CameraMgr = m_previousCameras;
+            G.Mail = m_previousMail;
+            m_gateway.Dispose();
+            m_server.Dispose();
+            File.Delete(m_configCopy);
+        }
+
+        private static T Blank<T>()
+        {
+            object blank = FormatterServices.GetUninitializedObject(typeof(T));
+            GC.SuppressFinalize(blank);
+            return (T)blank;
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < Timeout / 25 && !condition(); i++)
+            {
+                Thread.Sleep(25);
+            }
+            Assert.True(condition());
+        }
+
+        /// <summary>
+        /// Logs in as the login dialog does; the error it reports, or null.
+        /// </summary>
+        private string LogIn(string password)
+        {
+            using (OnlineAccount account = new OnlineAccount(true, m_manager))
+            {
+                Progress progress = new Progress();
+                account.Initialize();
+                account.UserName = User;
+                account.Password = password;
+                account.Run(progress);
+                return progress.Message;
+            }
+        }
+
+        /// <summary>
+        /// Logs in and makes the account's site (from the site list the login fetches) active.
+        /// </summary>
+        private void LogInToSite()
+        {
+            Assert.Null(LogIn(Password));
+            WaitFor(() => m_manager.SiteManager.Sites.Count == 1);
+            m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites[0];
+        }
+
+        /// <summary>
+        /// Logs in to the site and connects again, as the program does at start with a saved site.
+        /// </summary>
+        private void GoOnline()
+        {
+            LogInToSite();
+            m_manager.StartOnlineConnectionAsync(0);
+            WaitFor(() => m_manager.ClientSession != null && m_manager.ClientSession.IsConnected);
+        }
+
+        [Fact]
+        public void LoginReadsTheUsersInfo()
+        {
+            Assert.Null(LogIn(Password));
+            UserInfo info = new UserInfo();
+            m_manager.GetUserInfo(info);
+
+            Assert.Equal(ResponseType.OK, m_manager.LastResponseType);
+            Assert.Equal(new[] { User, "Pat", "Owner" }, new[] { info.UserName, info.FirstName, info.LastName });
+        }
+
+        [Fact]
+        public void WrongPasswordAnswersBadLogin()
+        {
+            Assert.NotNull(LogIn("wrong"));
+            Assert.Equal(ResponseType.BadLogin, m_manager.LastResponseType);
+            Assert.Equal(LoginStatus.Offline, m_manager.LoginStatus);
+        }
+
+        [Fact]
+        public void SitesAndSchedulesComeFromTheService()
+        {
+            LogInToSite();
+            ScheduleInfo nights = new ScheduleInfo("Nights", Guid.Empty, true, new SpanCollection { new ScheduleSpanInfo(0, 480) });
+            ScheduleCollection schedules = new ScheduleCollection();
+
+            Assert.Equal(ScheduleStatusCode.Success, m_manager.PostSchedule(nights));
+            m_manager.GetSchedules(schedules);
+            ScheduleStatusCode again = m_manager.PostSchedule(new ScheduleInfo("Nights", Guid.Empty, true, new SpanCollection { new ScheduleSpanInfo(600, 700) }));
+
+            Assert.Equal("Home", m_manager.SiteManager.ActiveSite.SiteName);
+            Assert.Equal(nights.ID, schedules.Single().ID);
+            Assert.Equal(480, schedules.Single().Spans.Single().Stop);
+            Assert.Equal(ScheduleStatusCode.DuplicateScheduleName, again);
+        }
+
+        [Fact]
+        public void RemoteViewersRequestsReachTheHandlers()
+        {
+            // The camera manager needs a main form and the system events handler, which cannot be
+            // built in a test run yet: instances without their constructors stand in.
+            G.MainForm = G.MainForm ?? Blank<CMainForm>();
+            G.SystemEventsHandler = G.SystemEventsHandler ?? Blank<CSystemEventsHandler>();
+            G.CameraMgr = new CCameraMgr();
+            GoOnline();
+            using (Session viewer = Session.EndLogin(Session.BeginLogin("viewer", "viewer-secret", "viewer", false, new ConnectionOptions("127.0.0.1", m_gateway.Port), null, null)))
+            {
+                JabberID site = new JabberID("site-device@127.0.0.1");
+                MacAddress unknown = new MacAddress("00:0E:8F:7F:7F:7F");
+                VideoSearchCamerasGetPacket search = new VideoSearchCamerasGetPacket(site);
+                search.RequestedCameras.Add(unknown);
+
+                Assert.IsType<AlertsModeGetResultPacket>(viewer.Send(new AlertsModeGetPacket { To = site }));
+                Assert.Throws<ItemNotFoundPacketException>(() => viewer.Send(new CameraGetSettingsPacket { To = site, Mac = unknown }));
+                Assert.Throws<ItemNotFoundPacketException>(() => viewer.Send(search));
+            }
+            // The stand-in registers no product: no paid features.
+            Assert.False(m_manager.IsPlatinum);
+        }
+
+        [Fact]
+        public void ClosedXmppStreamStopsTheConnection()
+        {
+            GoOnline();
+            m_gateway.Dispose();
+
+            WaitFor(() => m_manager.ClientSession == null);
+            Assert.Equal(ResponseType.NotConnectedToServer, m_manager.LastResponseType);
+        }
+
+        [Fact]
+        public void MotionAlertMailArrivesAtTheMailServer()
+        {
+            G.Mail = new CMail();
+            G.Mail.strMyEmailAddress = "commander@home.example";
+            G.Mail.strEmailAccountName = "commander";
+            G.Mail.strEmailPassword = "mail-secret";
+            G.Mail.strEmailServer = "127.0.0.1";
+            G.Mail.EmailDestinations_AlertsList = new MailAddressCollection { User };
+            CCamera camera = new CCamera(-1) { strAssignedName = "Front Door" };
+            using (SimpleSmtpServer sink = Configuration.Configure().WithAddress(IPAddress.Loopback).WithPort(25).Build())
+            using (ManualResetEventSlim received = new ManualResetEventSlim())
+            {
+                sink.MessageReceived += (sender, e) => received.Set();
+                camera.EmailFrame(null, CCamera.EmailReason.MotionEvent, null, DateTime.Now, null, CMail.RecipientsType.AlertsRecipients);
+
+                Assert.True(received.Wait(Timeout));
+                Assert.Equal(User, sink.ReceivedEmail.Single().ToAddresses.Single().Address);
+                Assert.Contains("Front Door", sink.ReceivedEmail.Single().Subject);
+            }
+        }
+
+        /// <summary>
+        /// The login's progress reports, as the dialog's worker would show them.
+        /// </summary>
+        private class Progress : ITaskStatus
+        {
+            public string Message { get; private set; }
+
+            public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+            public event EventHandler<RunWorkerCompletedEventArgs> TaskCompleted;
+
+            public bool CancelPending
+            {
+                get { return false; }
+            }
+
+            public void ReportProgress(string message, int percentComplete)
+            {
+                Message = message;
+            }
+
+            public void ReportProblem(TaskProblem problem)
+            {
+            }
+
+            public void CancelAsync()
+            {
+            }
+
+            public void CancelAcknowledged()
+            {
+            }
+        }
+    }
+}
