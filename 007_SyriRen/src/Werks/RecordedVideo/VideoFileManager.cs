@@ -686,6 +686,10 @@ namespace SyriRen.Werks.RecordedVideo
                                 }
                             }
                         }
+                        catch (PlatformNotSupportedException)
+                        {
+                            // No access control lists on this platform (Mono): reading the directory is the check.
+                        }
                         catch (Exception ex)
                         {
                             valid = false;

@@ -3115,6 +3115,10 @@ namespace SyriRen.Werks.RecordedVideo
                 {
                     // Fix the 'middle' overlap, on the side of the existing
                     // Fix the duration from the head to the end of the new duration
+                    if (m_videoFileManagerCallback != null)
+                    {
+                        m_videoFileManagerCallback.OnVideoSegmentDurationChanging(m_camera, existingVideoSegment, overlapDuration, newDuration);
+                    }
                     existingVideoSegment.Duration100ns = newDuration;
 
                     // Generate size ramifications to consumer
