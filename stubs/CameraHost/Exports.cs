@@ -36,6 +36,8 @@ namespace CameraHost
         private delegate bool GenerateDump(uint options, uint miniDumpType, uint reservedDWORD, IntPtr reservedPointer);
         private delegate uint GetPath(IntPtr buffer, uint bufferSize);
         private delegate void Crash(int crashType);
+        private delegate void Install(uint options, uint miniDumpType, uint reservedDWORD, IntPtr reservedPointer);
+        private delegate void SetDirectory([MarshalAs(UnmanagedType.LPTStr)] string directory);
         private delegate int CreateEngine(out IntPtr dxCam);
 
         private static readonly Dictionary<string, Delegate> s_exports = new Dictionary<string, Delegate>
@@ -100,6 +102,8 @@ namespace CameraHost
             { "FwTcpTest", (Check)Maintenance.FwTcpTest },
             { "FwXmppTest", (Check)Maintenance.FwXmppTest },
 
+            { "ReportCrash_Install", (Install)ReportCrash.ReportCrash_Install },
+            { "ReportCrash_SetMiniDumpDirectory", (SetDirectory)ReportCrash.ReportCrash_SetMiniDumpDirectory },
             { "ReportCrash_ChangeGlobalOptions", (ChangeOptions)ReportCrash.ReportCrash_ChangeGlobalOptions },
             { "ReportCrash_GenerateMiniDump", (GenerateDump)ReportCrash.ReportCrash_GenerateMiniDump },
             { "ReportCrash_GetMiniDumpDirectory", (GetPath)ReportCrash.ReportCrash_GetMiniDumpDirectory },

@@ -1,7 +1,7 @@
 // Stand-in for ReportCrash.dll, the mini-dump writer: a "mini-dump" here is a text file with the process's
 // modules and threads and the stack of the thread asking for it, written as <prefix>_<time>.dmp into the
-// CrashDumps folder of the local application data. The test crash writes one (when the options ask for it)
-// and ends the process.
+// CrashDumps folder of the local application data, or the folder the program sets. Once installed, an
+// unhandled exception writes one (when the options ask for it); so does the test crash, which ends the process.
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -16,11 +16,13 @@ namespace CameraHost
     {
         private const uint WriteMiniDump = 0x10;
         private static uint s_options;
+        private static uint s_miniDumpType;
         private static string s_lastDump = string.Empty;
+        private static string s_directory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CrashDumps");
 
         private static string Directory
         {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CrashDumps"); }
+            get { return s_directory; }
         }
 
         private static string Prefix
@@ -42,6 +44,21 @@ namespace CameraHost
         }
 
         #region Exports
+        public static void ReportCrash_Install(uint options, uint miniDumpType, uint reservedDWORD, IntPtr reservedPointer)
+        {
+            s_options = options;
+            s_miniDumpType = miniDumpType;
+            AppDomain.CurrentDomain.UnhandledException += (sender, e) =>
+            {
+                if ((s_options & WriteMiniDump) != 0)
+                {
+                    ReportCrash_GenerateMiniDump(s_options, s_miniDumpType, 0, IntPtr.Zero);
+                }
+            };
+        }
+
+        public static void ReportCrash_SetMiniDumpDirectory(string directory) { s_directory = directory; }
+
         public static uint ReportCrash_ChangeGlobalOptions(uint remove, uint add)
         {
             return s_options = (s_options & ~remove) | add;

@@ -111,7 +111,7 @@ namespace SyriRen.Werks
             m_isSessionRemote = SystemInformation.TerminalServerSession;
             m_isSessionConsole = !m_isSessionRemote;
 
-            CreateHandle(new CreateParams());
+            CreateHandle(new CreateParams { Caption = string.Empty });
             SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
             // Windows sends no message when the screen saver starts or stops, so it is polled.
             m_screenSaverTimer = new System.Threading.Timer(CheckScreenSaver, null, 0, 5000);
@@ -144,7 +144,8 @@ namespace SyriRen.Werks
         {
             SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
             m_screenSaverTimer.Dispose();
-            DestroyHandle();
+            // Mono's DestroyHandle takes any window for a control's and throws; the window goes with the process.
+            ReleaseHandle();
         }
 
         /// <summary>

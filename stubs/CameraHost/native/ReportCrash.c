@@ -1,6 +1,8 @@
 /* Stand-in for ReportCrash.dll, the mini-dump writer: the exports the program calls, handed to CameraHost.dll (see shim.h). */
 #include "shim.h"
 
+EXPORT(ReportCrash_Install, 4)
+EXPORT(ReportCrash_SetMiniDumpDirectory, 1)
 EXPORT(ReportCrash_ChangeGlobalOptions, 2)
 EXPORT(ReportCrash_GenerateMiniDump, 4)
 EXPORT(ReportCrash_GetMiniDumpDirectory, 2)

@@ -20,14 +20,13 @@ namespace SyriRen.Werks.PanTiltZoom
 			//Make sure BackgroundImage does not tile our background image
 			BackgroundImageLayout = ImageLayout.None;
 
-			Font = new Font("Arial", 12, FontStyle.Regular, GraphicsUnit.Pixel);
-
 			//Initialize the widgets normally used to host windowed controls, even if we use them windowless
 			InitializeComponent();
 
 			//Initialize the image buttons and register for events
 			this.InitializeWindowlessControls();
 			this.RegisterForInternalEvents();
+			Font = new Font("Arial", 12, FontStyle.Regular, GraphicsUnit.Pixel);
 			// Set after InitializeComponent because the tooltip does not exist before then.
 			m_warningToolTip.ToolTipTitle = Resources.Warning;
 		}

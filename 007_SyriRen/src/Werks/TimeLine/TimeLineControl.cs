@@ -132,7 +132,6 @@ namespace SyriRen.Werks.TimeLine
 			m_scrollableArea = new TimeLineGridControl(this, this, new Padding(m_sizer.GridMarginLeft, 0, 0, 0), m_sizer.GridRowHeight);
 
 			m_model.CursorTimeChanged += (s, e) => this.m_cursorTimeChanged = true;
-			m_model.PropertyChanged += OnModelPropertyValueChanged;
 			
 			UpdateGridWidth(_gridRect.Width);
 			
@@ -143,6 +142,7 @@ namespace SyriRen.Werks.TimeLine
 			m_gridBackgroundColor = m_normalGridBackgroundColor;
 
 			InitializeWindowlessControls();
+			m_model.PropertyChanged += OnModelPropertyValueChanged;
 
 			// _cursorMid depends on m_cursor, so these limits can only be set after
 			// InitializeWindowlessControls; SetGridRect keeps them in step on every later resize.

@@ -43,7 +43,8 @@ namespace SyriRen.Werks.Utilities
 		{
 			// The binding is built before the "Visible" check, so a bad propertyName or dataMember
 			// can throw here even on the Visible path. The true argument turns on formatting.
-			Binding controlBinding = new Binding(propertyName, dataSource, dataMember, true, dataSourceUpdateMode);
+			// Mono's constructor drops the formattingEnabled argument, so it is set again.
+			Binding controlBinding = new Binding(propertyName, dataSource, dataMember, true, dataSourceUpdateMode) { FormattingEnabled = true };
 			// A "Visible" request never reaches DataBindings. It is served by a PropertyChanged
 			// handler instead, so the link is one-way, from source to control.
 			if (propertyName == "Visible")
