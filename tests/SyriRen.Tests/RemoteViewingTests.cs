@@ -126,12 +126,11 @@ namespace SyriRen.Tests
         }
 
         /// <summary>
-        /// Logs in to the site and connects again, as the program does at start with a saved site.
+        /// Logs in and chooses the site, which connects to the XMPP server for that site.
         /// </summary>
         private void GoOnline()
         {
             LogInToSite();
-            m_manager.StartOnlineConnectionAsync(0);
             WaitFor(() => m_manager.ClientSession != null && m_manager.ClientSession.IsConnected);
         }
 

@@ -71,9 +71,21 @@ namespace SyriRen.Werks.RemoteViewing
         {
             m_loginStatus = LoginStatus.Offline;
             m_siteManager = new SiteManager(this);
+            m_siteManager.ActiveSiteChanged += SiteManager_ActiveSiteChanged;
             m_startOnlineConnection = new System.Threading.Timer(StartOnlineConnection, null, Timeout.Infinite, Timeout.Infinite);
             _checkPlatinumStatus = new System.Threading.Timer(CheckPlatinumStatus, null, Timeout.Infinite, Timeout.Infinite);
             LoadCachedProductList();
+        }
+
+        /// <summary>
+        /// The XMPP session belongs to the active site, so a site chosen after the login connects again.
+        /// </summary>
+        private void SiteManager_ActiveSiteChanged(object sender, SiteEventArgs e)
+        {
+            if (LoginStatus == LoginStatus.Online && e.Site != null)
+            {
+                StartOnlineConnectionAsync(0);
+            }
         }
 
         #region Properties
