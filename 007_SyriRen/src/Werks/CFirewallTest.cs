@@ -263,6 +263,8 @@ namespace SyriRen.Werks
             if (reader != null)
             {
                 strReadRevision = GetFirewallFileRevision(reader);
+                // The web file's connection is freed for the download that may follow.
+                reader.Close();
                 if (strReadRevision != null)
                 {
                     try
