@@ -20,11 +20,6 @@ namespace CameraHost
         private static string s_lastDump = string.Empty;
         private static string s_directory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CrashDumps");
 
-        private static string Directory
-        {
-            get { return s_directory; }
-        }
-
         private static string Prefix
         {
             get { return Process.GetCurrentProcess().ProcessName; }
@@ -67,14 +62,14 @@ namespace CameraHost
         public static bool ReportCrash_GenerateMiniDump(uint options, uint miniDumpType, uint reservedDWORD, IntPtr reservedPointer)
         {
             Process process = Process.GetCurrentProcess();
-            System.IO.Directory.CreateDirectory(Directory);
-            string path = Path.Combine(Directory, string.Format(CultureInfo.InvariantCulture, "{0}_{1:yyyyMMdd-HHmmss-fff}.dmp", Prefix, DateTime.Now));
+            Directory.CreateDirectory(s_directory);
+            string path = Path.Combine(s_directory, string.Format(CultureInfo.InvariantCulture, "{0}_{1:yyyyMMdd-HHmmss-fff}.dmp", Prefix, DateTime.Now));
             File.WriteAllLines(path, new[] { string.Format(CultureInfo.InvariantCulture, "{0} ({1}) at {2:u}, dump type 0x{3:x}", process.ProcessName, process.Id, DateTime.UtcNow, miniDumpType), "Threads: " + process.Threads.Count, "Stack:", Environment.StackTrace, "Modules:" }.Concat(process.Modules.Cast<ProcessModule>().Select(m => m.FileName)));
             s_lastDump = path;
             return true;
         }
 
-        public static uint ReportCrash_GetMiniDumpDirectory(IntPtr buffer, uint bufferSize) { return Copy(Directory, buffer, bufferSize); }
+        public static uint ReportCrash_GetMiniDumpDirectory(IntPtr buffer, uint bufferSize) { return Copy(s_directory, buffer, bufferSize); }
         public static uint ReportCrash_GetMiniDumpFileNamePrefix(IntPtr buffer, uint bufferSize) { return Copy(Prefix, buffer, bufferSize); }
         public static uint ReportCrash_GetLastMiniDumpFileFullPath(IntPtr buffer, uint bufferSize) { return Copy(s_lastDump, buffer, bufferSize); }
 

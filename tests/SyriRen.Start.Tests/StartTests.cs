@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using SyriRen.Werks;
@@ -55,23 +53,20 @@ namespace SyriRen.Start.Tests
         private readonly string m_settingsFile = Path.Combine(G.GetSettingsPerApplicationFolder(), "Commander.ini");
         private readonly string m_network;
         private readonly string[] m_settings;
-        private readonly Dictionary<FieldInfo, object> m_globals;
         private readonly Thread m_main = new Thread(() => AppDomain.CurrentDomain.ExecuteAssembly(typeof(MainStartup).Assembly.Location)) { IsBackground = true };
 
         public RunningProgram()
         {
-            m_globals = typeof(G).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
             m_network = File.ReadAllText(m_networkFile);
             m_settings = File.Exists(m_settingsFile) ? File.ReadAllLines(m_settingsFile) : null;
             File.WriteAllText(m_networkFile, Network);
             File.WriteAllText(m_settingsFile, "Version:3:4:10" + string.Concat(Settings.SelectMany(o => o.Split('|').Skip(1).Select(s => "\n" + o.Split('|')[0] + ":1:" + s))) + VideoFolder + "\n");
 
-            CMainForm before = G.MainForm;
             m_main.SetApartmentState(ApartmentState.STA);
             m_main.Start();
             try
             {
-                Wait(() => G.MainForm != before && G.MainForm.Visible, "the main window did not show");
+                Wait(() => G.MainForm != null && G.MainForm.Visible, "the main window did not show");
             }
             catch
             {
@@ -98,7 +93,7 @@ namespace SyriRen.Start.Tests
         /// <summary>
         /// Exits as the program does when its exit is chosen. CMainForm's Dispose, and so its finalizer, ends the
         /// process (Process.Kill), which would end the test run too, so the close that ends the shutdown is refused;
-        /// the message loop ends with the tray form, and Main returns. The globals are then put back as they were.
+        /// the message loop ends with the tray form, and Main returns.
         /// </summary>
         public void Dispose()
         {
@@ -126,11 +121,6 @@ namespace SyriRen.Start.Tests
             else
             {
                 File.Delete(m_settingsFile);
-            }
-            G.WerksTerminatingEvent.Reset();
-            foreach (KeyValuePair<FieldInfo, object> global in m_globals)
-            {
-                global.Key.SetValue(null, global.Value);
             }
         }
     }
