@@ -155,11 +155,11 @@ namespace XmppGateway
                 XmlElement bind = connection.Read();
                 XmlElement resource = bind["bind", BindNamespace]["resource", BindNamespace];
                 connection.Jid = new JabberID(plain[1] + "@" + domain + "/" + (resource == null ? Guid.NewGuid().ToString("N") : resource.InnerText));
-                connection.Write("<iq type='result' id='" + bind.GetAttribute("id") + "'><bind xmlns='" + BindNamespace + "'><jid>" + System.Security.SecurityElement.Escape(connection.Jid.ToString()) + "</jid></bind></iq>");
                 lock (m_connections)
                 {
                     m_connections.Add(connection);
                 }
+                connection.Write("<iq type='result' id='" + bind.GetAttribute("id") + "'><bind xmlns='" + BindNamespace + "'><jid>" + System.Security.SecurityElement.Escape(connection.Jid.ToString()) + "</jid></bind></iq>");
                 for (XmlElement stanza = connection.Read(); stanza != null; stanza = connection.Read())
                 {
                     Route(connection, stanza);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Mail;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using Coversant.SoapBox.Base;
@@ -150,7 +151,7 @@ namespace SyriRen.Tests
         {
             Assert.NotNull(LogIn("wrong"));
             Assert.Equal(ResponseType.BadLogin, m_manager.LastResponseType);
-            Assert.Equal(LoginStatus.Offline, m_manager.LoginStatus);
+            WaitFor(() => m_manager.LoginStatus == LoginStatus.Offline);
         }
 
         [Fact]
@@ -198,6 +199,8 @@ namespace SyriRen.Tests
         public void ClosedXmppStreamStopsTheConnection()
         {
             GoOnline();
+            // The manager listens for the stream's end only once its login callback has finished.
+            WaitFor(() => typeof(Session).GetField("StreamCloseEvent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(typeof(ClientSessionManager).GetField("m_session", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_manager.ClientSession)) != null);
             m_gateway.Dispose();
 
             WaitFor(() => m_manager.ClientSession == null);
