@@ -47,6 +47,19 @@ namespace SyriRen.Tests
                                        new CreateSiteViewModel(m_view.Object, m_online.Object), null, new Fake<IAudioDisclaimer>().Object, null, m_online.Object);
         }
 
+        /// <summary>
+        /// The service's answer: the account drops one that comes while it is still starting the
+        /// login, so it is repeated until the run ends.
+        /// </summary>
+        private void Answer(Thread run)
+        {
+            for (int i = 0; i < 50 && !run.Join(100); i++)
+            {
+                m_online.Raise("OnRVLastResultTypeChanged", m_online.Object, EventArgs.Empty);
+            }
+            Assert.True(run.Join(0));
+        }
+
         private static PageNavigation Go(WizardPresenter presenter, Page from, Page to, PageDirection direction = PageDirection.Next)
         {
             var navigation = new PageNavigation(from, to, direction);
@@ -312,9 +325,7 @@ namespace SyriRen.Tests
             var run = new Thread(() => account.Run(new Fake<ITaskStatus>().Object));
             run.Start();
             ProgramSetUp.WaitFor(() => account.Status == TaskStatus.Running && created != null);
-            Thread.Sleep(100);
-            m_online.Raise("OnRVLastResultTypeChanged", m_online.Object, EventArgs.Empty);
-            Assert.True(run.Join(5000));
+            Answer(run);
 
             Assert.Equal(TaskStatus.RanToCompletion, account.Status);
             Assert.Equal(new[] { "ann@example.org", "Ann", "Lee", "Pet?", "Rex", SyriRenCultureManager.PendingUICulture.Name },
@@ -349,9 +360,7 @@ namespace SyriRen.Tests
             var run = new Thread(() => account.Run(status.Object));
             run.Start();
             ProgramSetUp.WaitFor(() => account.Status == TaskStatus.Running && (string)m_online.Values["get_UserName"] == "ann@example.org");
-            Thread.Sleep(100);
-            m_online.Raise("OnRVLastResultTypeChanged", m_online.Object, EventArgs.Empty);
-            Assert.True(run.Join(5000));
+            Answer(run);
             // The service's answer ends the task; its failure is told through the progress message.
             Assert.Equal(TaskStatus.RanToCompletion, account.Status);
             Assert.Equal(100, reports.Single()[1]);
