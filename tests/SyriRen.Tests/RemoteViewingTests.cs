@@ -91,15 +91,6 @@ namespace SyriRen.Tests
             return (T)blank;
         }
 
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < Timeout / 25 && !condition(); i++)
-            {
-                Thread.Sleep(25);
-            }
-            Assert.True(condition());
-        }
-
         /// <summary>
         /// Logs in as the login dialog does; the error it reports, or null.
         /// </summary>
@@ -122,7 +113,7 @@ namespace SyriRen.Tests
         private void LogInToSite()
         {
             Assert.Null(LogIn(Password));
-            WaitFor(() => m_manager.SiteManager.Sites.Count == 1);
+            ProgramSetUp.WaitFor(() => m_manager.SiteManager.Sites.Count == 1, Timeout);
             m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites[0];
         }
 
@@ -132,7 +123,7 @@ namespace SyriRen.Tests
         private void GoOnline()
         {
             LogInToSite();
-            WaitFor(() => m_manager.ClientSession != null && m_manager.ClientSession.IsConnected);
+            ProgramSetUp.WaitFor(() => m_manager.ClientSession != null && m_manager.ClientSession.IsConnected, Timeout);
         }
 
         [Fact]
@@ -151,7 +142,7 @@ namespace SyriRen.Tests
         {
             Assert.NotNull(LogIn("wrong"));
             Assert.Equal(ResponseType.BadLogin, m_manager.LastResponseType);
-            WaitFor(() => m_manager.LoginStatus == LoginStatus.Offline);
+            ProgramSetUp.WaitFor(() => m_manager.LoginStatus == LoginStatus.Offline, Timeout);
         }
 
         [Fact]
@@ -200,10 +191,10 @@ namespace SyriRen.Tests
         {
             GoOnline();
             // The manager listens for the stream's end only once its login callback has finished.
-            WaitFor(() => typeof(Session).GetField("StreamCloseEvent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(typeof(ClientSessionManager).GetField("m_session", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_manager.ClientSession)) != null);
+            ProgramSetUp.WaitFor(() => typeof(Session).GetField("StreamCloseEvent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(typeof(ClientSessionManager).GetField("m_session", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_manager.ClientSession)) != null, Timeout);
             m_gateway.Dispose();
 
-            WaitFor(() => m_manager.ClientSession == null);
+            ProgramSetUp.WaitFor(() => m_manager.ClientSession == null, Timeout);
             Assert.Equal(ResponseType.NotConnectedToServer, m_manager.LastResponseType);
         }
 

@@ -80,9 +80,9 @@ namespace SyriRen.Tests
             return sr;
         }
 
-        public static void WaitFor(Func<bool> condition)
+        public static void WaitFor(Func<bool> condition, int timeout = 15000)
         {
-            for (int i = 0; i < 600 && !condition(); i++)
+            for (int i = 0; i < timeout / 25 && !condition(); i++)
             {
                 Thread.Sleep(25);
             }
