@@ -56,6 +56,19 @@ namespace SyriRen.Werks.Utilities
 			// Adding a second binding for the same propertyName on one control throws an
 			// ArgumentException.
 			control.DataBindings.Add(controlBinding);
+			// Mono's Binding does not re-read its source on PropertyChanged, so the binding
+			// follows the source's PropertyChanged for its member (an empty name: all members).
+			INotifyPropertyChanged propertyChanged = dataSource as INotifyPropertyChanged;
+			if (propertyChanged != null)
+			{
+				propertyChanged.PropertyChanged += (s, e) =>
+				{
+					if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == dataMember)
+					{
+						controlBinding.ReadValue();
+					}
+				};
+			}
 		}
 
 		/// <summary>
@@ -93,9 +106,8 @@ namespace SyriRen.Werks.Utilities
 				// itself lives.
 				propertyChanged.PropertyChanged += (s, e) =>
 				{
-					// The handler compares against the exact name, so a PropertyChanged with a
-					// null or empty name (meaning all properties) does not refresh Visible.
-					if (e.PropertyName == dataMember)
+					// A PropertyChanged with a null or empty name means all properties.
+					if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == dataMember)
 					{
 						// Control.Visible is "Browsable(false)"- Work around this
 						bool visible = GetBoolPropertyValue(dataSource, dataMember);
@@ -156,9 +168,7 @@ namespace SyriRen.Werks.Utilities
 				}
 			}
 
-			// Reflection reaches a non-public Windows Forms method here. This throws
-			// MissingMethodException if the control type has no method of that name taking one
-			// bool.
+			// Reflection reaches a non-public Windows Forms method here where the runtime has it.
 			ValidateControl(control);
 
 			foreach(object obj in control.Controls)
@@ -178,6 +188,21 @@ namespace SyriRen.Werks.Utilities
 		private static void ValidateControl(Control control)
 		{
 			Type controlType = control.GetType();
+			if (controlType.GetMethod("PerformControlValidation", BindingFlags.NonPublic | BindingFlags.Instance,
+				null, new[] { typeof(bool) }, null) == null)
+			{
+				// Mono has no such method: raise Validating, then Validated unless cancelled,
+				// through the control's own (protected) OnValidating and OnValidated.
+				CancelEventArgs args = new CancelEventArgs();
+				typeof(Control).GetMethod("OnValidating", BindingFlags.NonPublic | BindingFlags.Instance)
+					.Invoke(control, new object[] { args });
+				if (!args.Cancel)
+				{
+					typeof(Control).GetMethod("OnValidated", BindingFlags.NonPublic | BindingFlags.Instance)
+						.Invoke(control, new object[] { EventArgs.Empty });
+				}
+				return;
+			}
 			controlType.InvokeMember("PerformControlValidation", BindingFlags.NonPublic | BindingFlags.InvokeMethod |
 				BindingFlags.Instance, null, control, new object [] { true } );
 		}

@@ -61,7 +61,7 @@ namespace SyriRen.Werks.Settings.Controls
             FlatRadioButton ctrl = base.CreateControl(item);
             var sectionItem = ((AccordionSectionCameraItem)item);
             // The button text is bound to the camera name, so renames show up without a rebuild.
-            ctrl.DataBindings.Add("Text", sectionItem.CameraInfo, "Name");
+            SyriRen.Werks.Utilities.ControlHelpers.CreateBinding(ctrl, "Text", sectionItem.CameraInfo, "Name");
             return ctrl;
         }
 
