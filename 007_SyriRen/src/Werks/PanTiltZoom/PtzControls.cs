@@ -339,8 +339,8 @@ namespace SyriRen.Werks.PanTiltZoom
 
 		private void UpdateLayoutResetButtons()
 		{
-			m_homeButton.Bounds = new Rectangle(Left + 6, Top, m_homeButton.ImageNormal.Width, m_homeButton.ImageNormal.Height);
-			m_undoButton.Bounds = new Rectangle(Right - m_undoButton.ImageNormal.Width - 6, Top, m_undoButton.ImageNormal.Width, m_undoButton.ImageNormal.Height);
+			m_homeButton.Bounds = new Rectangle(6, 0, m_homeButton.ImageNormal.Width, m_homeButton.ImageNormal.Height);
+			m_undoButton.Bounds = new Rectangle(Width - m_undoButton.ImageNormal.Width - 6, 0, m_undoButton.ImageNormal.Width, m_undoButton.ImageNormal.Height);
 		}
 
 		protected void UpdateLayoutEditAndPreviewControl()

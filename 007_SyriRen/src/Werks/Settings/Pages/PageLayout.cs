@@ -4,8 +4,9 @@ using System.Windows.Forms;
 namespace SyriRen.Werks.Settings.Pages
 {
     /// <summary>
-    /// Builds the settings pages' layout: a column of labels beside a column of fields. Texts come
-    /// from the page's resources under each control's name.
+    /// Builds the settings pages' layout: a column of labels beside a column of fields, on a page
+    /// the size of the settings dialog's page area. Texts come from the page's resources under
+    /// each control's name.
     /// </summary>
     internal static class PageLayout
     {
@@ -15,6 +16,7 @@ namespace SyriRen.Werks.Settings.Pages
             layout.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             layout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             page.Controls.Add(layout);
+            page.Size = new System.Drawing.Size(590, 410);
             return layout;
         }
 
