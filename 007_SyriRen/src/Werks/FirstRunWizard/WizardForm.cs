@@ -24,6 +24,7 @@ namespace SyriRen.Werks.FirstRunWizard
     public class WizardForm : WizardBaseForm, IWizardView,ICameraSearchView, ICameraNamesView, IDiskQuotaView
 	{
 		private WindowlessProgressBar m_systemCheckProgress;
+		private bool m_sideBarSpaceRemoved;
 
 		#region Constructor & Factory
 		/// <summary>
@@ -297,11 +298,12 @@ namespace SyriRen.Werks.FirstRunWizard
                 m_systemCheckProgress.Bounds = new Rectangle(0, 0, m_systemCheckProgressHost.Width, 25);
             }
 
-			//center the form if the side bar is hidden
+			//center the form if the side bar is hidden; once, as the narrower form is laid out again
 			if (m_presenter.Mode == WizardMode.CreateAccont || m_presenter.Mode == WizardMode.CreateSite)
 			{
-				if (!sideBarPnl.Visible)
+				if (!sideBarPnl.Visible && !m_sideBarSpaceRemoved)
 				{
+					m_sideBarSpaceRemoved = true;
 					this.Bounds = new Rectangle(this.Left, this.Top, this.Width - sideBarPnl.Width, this.Height);
 				}
 			}
@@ -616,7 +618,8 @@ namespace SyriRen.Werks.FirstRunWizard
                     // The active flag covers the whole time the dialog is open. The finally block
                     // clears it even when ShowDialog throws.
                     frwController.bFirstRunWizardActive = true;
-                    result = form.ShowDialog();
+                    // Owned by the main window, so the main window raised later stays below it.
+                    result = form.ShowDialog(G.MainForm.FormInstance);
                 }
                 catch (Exception e)
                 {
