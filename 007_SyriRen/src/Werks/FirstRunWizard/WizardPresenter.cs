@@ -1238,10 +1238,10 @@ namespace SyriRen.Werks.FirstRunWizard
 				}
 				else
 				{
-					//If we are using existing account and had username, then go to QoS page
-					//Otherwise, continue on and skip the account setup
+					//If we are using existing account and had username, then go on to the finish page
+					//Otherwise, continue on to the that's-it page
 					navigation.GoToPage = m_selectedPage == Page.OnlineExistingAccount
-						? Page.DiskQuota
+						? Page.Finish
 						: Page.ThatsIt;
 				}
 			}
