@@ -40,7 +40,7 @@ namespace SyriRen.Werks.FirstRunWizard
                 {
                     ControlHelpers.CreateBinding(m_userNameFld, "Text", m_dataSource, "UserName");
                     ControlHelpers.CreateBinding(m_passwordFld, "Text", m_dataSource, "Password");
-                    ControlHelpers.CreateBinding(m_errorLbl, "Text", m_dataSource, "ErrorMessage");
+                    ControlHelpers.CreateBinding(m_errorLbl, "Text", m_dataSource, "ErrorMessage", DataSourceUpdateMode.Never);
                     ControlHelpers.CreateBinding(m_errorLbl, "Visible", m_dataSource, "HasErrorMessage");
                 }
                 // The error provider asks the account for each bound field's validation error.
