@@ -584,7 +584,7 @@ namespace SyriRen.Werks
             // m_tableLayoutPanel_UpperSection
             // 
             resources.ApplyResources(m_tableLayoutPanel_UpperSection, "m_tableLayoutPanel_UpperSection");
-            m_tableLayoutPanel_UpperSection.Controls.Add(m_Label_DiskSize_Value, 0, 1);
+            m_tableLayoutPanel_UpperSection.Controls.Add(m_Label_DiskSize_Value, 1, 1);
             m_tableLayoutPanel_UpperSection.Controls.Add(m_Label_DiscardDate_Value, 1, 4);
             m_tableLayoutPanel_UpperSection.Controls.Add(m_Label_VideoPath, 0, 0);
             m_tableLayoutPanel_UpperSection.Controls.Add(m_Label_DiskSize, 0, 1);
