@@ -68,6 +68,9 @@ namespace SyriRen.Werks
             }
 
             G.TimeLine.Visible = false;
+            // The panel's window is made first: the time line's window, made with the control,
+            // is put into the panel's window only if that exists when the time line is added.
+            IntPtr timeLineAreaHandle = m_timeLineArea.Handle;
             m_timeLineArea.Controls.Add(G.TimeLine);
             G.TimeLine.Dock = DockStyle.Fill;
             G.TimeLine.MaximumSize = new Size(10000, 316);
