@@ -139,15 +139,16 @@ namespace SyriRen.Werks {
 
         private void CSystemTray_Load(object sender, EventArgs e) {
             if (m_mainForm != null) {
-                if (!m_mainForm.bKeepHidden) {
+                if (!m_mainForm.bKeepHidden && !G.MainForm.StartUpHidden) {
                     m_mainForm.UserRequestedShow();
                 }
 
                 // set and display the Notify Icon tooltip
                 this.SetNotifyIconTooltip();
 
-                // hide the hidden form that holds our NotifyIcon
-                this.Hide();
+                // hide the hidden form that holds our NotifyIcon (once it is shown: a form hidden
+                // while it loads is shown all the same where no minimized window is hidden)
+                this.BeginInvoke(new MethodInvoker(this.Hide));
             }
         }
 
@@ -460,8 +461,13 @@ namespace SyriRen.Werks {
             if (m_mainForm != null && !G.bAppTerminating) {
                 System.Type notifyIconType = m_NotifyIcon.GetType();
                 // NotifyIcon has no public way to open its menu, so its non-public ShowContextMenu
-                // is invoked by reflection. This is the same menu a right click shows.
-                notifyIconType.InvokeMember("ShowContextMenu", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.InvokeMethod, null, m_NotifyIcon, null, CultureInfo.CurrentCulture);
+                // is invoked by reflection. This is the same menu a right click shows. Where the
+                // runtime has no such method (Mono), the menu is shown at the cursor.
+                if (notifyIconType.GetMethod("ShowContextMenu", BindingFlags.NonPublic | BindingFlags.Instance) != null) {
+                    notifyIconType.InvokeMember("ShowContextMenu", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.InvokeMethod, null, m_NotifyIcon, null, CultureInfo.CurrentCulture);
+                } else {
+                    m_NotifyIconMenu.Show(this, this.PointToClient(Cursor.Position));
+                }
             }
         }
 
