@@ -187,12 +187,14 @@ namespace SyriRen.Werks
         }
 
         /// <summary>
-        /// Moves the time line to the chosen day, keeping the time of day.
+        /// Moves playback and the time line to the chosen day, keeping the time of day.
         /// </summary>
         private void OnPlaybackCalendarDateChanged(object sender, CalendarDateChangedEventArgs e)
         {
             DateTime cursorTime = DateTime.FromFileTime(G.TimeLine.CursorTime);
-            G.TimeLine.SetCursorTime(e.NewValue.Date + cursorTime.TimeOfDay);
+            DateTime newTime = e.NewValue.Date + cursorTime.TimeOfDay;
+            G.CameraMgr.Playback_SetToTime(newTime.ToFileTime());
+            G.TimeLine.SetCursorTime(newTime);
         }
 
         private void OnSettingsActivated(object sender, EventArgs e)
