@@ -89,6 +89,9 @@ namespace SyriRen.Werks {
 
                 item = m_popUpMenu.MenuItems.Add(Resources.Menu_RightClick_CameraImage_SaveCurrentSegment, PopUp_Clicked);
                 item.Tag = MenuItem_PB.SaveCurrentSegment;
+
+                item = m_popUpMenu.MenuItems.Add(Resources.Menu_RightClick_CameraImage_SendEmail, PopUp_Clicked);
+                item.Tag = MenuItem_PB.SendEmail;
             }
             else
             {
