@@ -189,7 +189,13 @@ namespace OnlineService
                 response.StatusCode = (ex is FileNotFoundException) ? 404 : (ex is SmtpException) ? 500 : 400;
                 Console.WriteLine("{0} {1}: {2}", context.Request.HttpMethod, context.Request.Url, ex.Message);
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(reply == null ? string.Empty : reply.ToString(SaveOptions.DisableFormatting));
+            string text = reply == null ? string.Empty : reply.ToString(SaveOptions.DisableFormatting);
+            if (reply != null && context.Request.Url.AbsolutePath.StartsWith("/content/", StringComparison.Ordinal))
+            {
+                // A configuration file goes out as a file, with its XML declaration.
+                text = new XDeclaration("1.0", "utf-8", null) + text;
+            }
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
             response.ContentType = "application/xml; charset=utf-8";
             response.ContentLength64 = bytes.Length;
             response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -265,8 +271,8 @@ namespace OnlineService
         }
 
         /// <summary>
-        /// A file of content/; CalbeliaAlertUrls.{culture}.xml falls back to CalbeliaAlertUrls.xml, which holds
-        /// every culture.
+        /// A file of content/ (its comments left out); CalbeliaAlertUrls.{culture}.xml falls back to
+        /// CalbeliaAlertUrls.xml, which holds every culture.
         /// </summary>
         private XElement GetContent(string fileName)
         {

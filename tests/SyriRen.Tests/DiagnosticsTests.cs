@@ -4,9 +4,12 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
+using OnlineService;
 using SyriRen.Logging;
 using SyriRen.Werks;
 using SyriRen.Werks.Diagnostics;
@@ -204,6 +207,61 @@ namespace SyriRen.Tests
                 File.Delete(local);
                 File.Delete(local + "_old");
             }
+        }
+
+        [Fact]
+        public void FirewallData_ARevisionRaisedAtTheOnlineServiceIsDownloadedAndItsListRead()
+        {
+            string local = Path.Combine(G.GetSettingsPerApplicationFolder(), "FirewallData.xml");
+            string content = NewFolder();
+            File.WriteAllText(Path.Combine(content, "FirewallData.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<!-- the service's file -->\n<FirewallData revision=\"9\">" +
+                "<Language xml:lang=\"en-US\"><Firewall ServiceName=\"no-such-program\" ProgramName=\"Wall\" /><LSP FileName=\"no-such-filter\" ProgramName=\"Filter\" /></Language></FirewallData>");
+            File.WriteAllText(local, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<FirewallData revision=\"1\"><Language xml:lang=\"en-US\" /></FirewallData>");
+            string url = CFirewallTest.s_strFirewallDataUrl;
+            ILog eventLog = G.WerksEventLog;
+            var log = new Fake<ILog>();
+            var lines = new List<string>();
+            log.Values["Write"] = (Func<object[], object>)(args => { lines.Add((string)args.Last()); return null; });
+            CultureInfo ui = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                var free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                int port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+                using (var service = new OnlineServer(port) { ContentFolder = content })
+                {
+                    CFirewallTest.s_strFirewallDataUrl = service.Prefix + "content/FirewallData.xml";
+                    G.WerksEventLog = log.Object;
+                    Thread.CurrentThread.CurrentUICulture = English;
+                    CFirewallTest.CheckWebForRevisedFirewallData();
+                    for (int attempt = 1; ; attempt++)
+                    {
+                        using (var test = new CFirewallTest())
+                        {
+                            try
+                            {
+                                test.LoadFirewallData();
+                                break;
+                            }
+                            catch (InvalidOperationException) when (attempt < 5)
+                            {
+                                // A process listed by the scan ended before its name was read.
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = ui;
+                G.WerksEventLog = eventLog;
+                CFirewallTest.s_strFirewallDataUrl = url;
+                File.Delete(local);
+                File.Delete(local + "_old");
+            }
+            Assert.Contains("Downloaded new firewall data file ver 9 replacing ver 1", lines);
+            Assert.EndsWith("revision 9, language en-US, items in list 2", lines.Last());
         }
 
         [Fact]
