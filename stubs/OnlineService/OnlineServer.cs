@@ -1,7 +1,8 @@
 // Stand-in for the online service on 127.0.0.1 (HTTP): the service configuration document naming the XMPP
 // server and the web services, the REST web services (Membership.svc, Site.svc, Camera.svc, Client.svc,
 // System.svc) answered from its own store of accounts, sites, cameras, alerts and schedules, the forms
-// login and video upload, and the configuration files the program downloads (content/).
+// login and video upload, the configuration files the program downloads (content/) and the latest software
+// versions the updater asks for (updates/, stubs/Updater).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -30,6 +31,7 @@ namespace OnlineService
         private readonly Dictionary<string, Account> _tokens = new Dictionary<string, Account>();
         private readonly Dictionary<string, SiteRecord> _sites = new Dictionary<string, SiteRecord>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, XElement> _messages = new Dictionary<string, XElement>();
+        private readonly Dictionary<string, string> _latestVersions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// The configuration document's revision: seconds since 2000 at start, so a restarted service's
@@ -72,7 +74,7 @@ namespace OnlineService
         public string ContentFolder { get; set; }
 
         /// <summary>
-        /// A server with the ports, accounts, sites, cameras and messages of a settings file (see
+        /// A server with the ports, accounts, sites, cameras, messages and software versions of a settings file (see
         /// service.settings).
         /// </summary>
         public static OnlineServer Load(string path)
@@ -110,6 +112,9 @@ namespace OnlineService
                         server._sites[line[1]].Cameras.Add(new XElement("CameraInfo", new XElement("Mac", line[2]), new XElement("Name", rest(4)),
                             new XElement("IsOnline", line[3] == "online" ? "true" : "false"), new XElement("IsSDCardOk", "true")));
                         break;
+                    case "update":
+                        server.SetLatestVersion(line[1], line[2]);
+                        break;
                     case "message":
                         server._messages[line[1]] = new XElement("ClientMessage", new XElement("MessageId", line[2]), new XElement("Culture", "en-US"),
                             new XElement("Title", rest(4).Split('|')[0]), new XElement("Text", rest(4).Split('|').Last()),
@@ -140,6 +145,17 @@ namespace OnlineService
             lock (_lock)
             {
                 _sites[siteId] = new SiteRecord { Id = siteId, Name = siteName, Owner = _accounts[userName] };
+            }
+        }
+
+        /// <summary>
+        /// The latest version of a product's software, which the updater (stubs/Updater) asks for.
+        /// </summary>
+        public void SetLatestVersion(string product, string version)
+        {
+            lock (_lock)
+            {
+                _latestVersions[product] = version;
             }
         }
 
@@ -214,6 +230,9 @@ namespace OnlineService
                     return ConfigurationDocument();
                 case "GET content/2":
                     return GetContent(s[1]);
+                case "GET updates/2":
+                    string version;
+                    return _latestVersions.TryGetValue(s[1], out version) ? new XElement("Update", new XAttribute("product", s[1]), new XAttribute("version", version)) : Fail(404);
                 case "POST upload/2":
                     return s[1] == "login" ? UploadLogin(request, response) : Upload(request);
                 case "POST Membership.svc/2":

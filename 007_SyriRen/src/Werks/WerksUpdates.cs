@@ -105,7 +105,7 @@ namespace SyriRen.Werks
         private static ProcessStartInfo UpdateProcessInfo(bool bManual)
         {
             string strGenuineAppFolder = Path.GetDirectoryName(Application.ExecutablePath);
-            string directory = strGenuineAppFolder + "\\LU";
+            string directory = Path.Combine(strGenuineAppFolder, "LU");
             string applicationVersion = G.GetWerksVersion().ToString(3);
             string lang = setActiveLanguage();
             string parameters = String.Empty;
@@ -129,7 +129,7 @@ namespace SyriRen.Werks
             processInfo.WorkingDirectory = directory;
             // The launcher is expected in the LU folder beside the running executable, which is
             // also its working directory.
-            processInfo.FileName = directory + "\\LULnchr.exe";
+            processInfo.FileName = Path.Combine(directory, "LULnchr.exe");
 
             if (fuf != null)
             {
