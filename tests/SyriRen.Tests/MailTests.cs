@@ -1,13 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Mail;
-using System.Net.Sockets;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
-using System.Threading.Tasks;
+using MimeKit;
+using OnlineService;
 using SyriRen.Werks;
 using Xunit;
 
@@ -15,7 +13,8 @@ namespace SyriRen.Tests
 {
     /// <summary>
     /// E-mail alerts through CMail: the setup's checks, the message sent to each recipient (short for
-    /// phones), and the setup kept in the settings file.
+    /// phones) as the online service stand-in's mail server receives it, and the setup kept in the
+    /// settings file.
     /// </summary>
     [Collection("Program")]
     public class MailTests : IClassFixture<MailTests.OneMailSender>
@@ -61,59 +60,6 @@ namespace SyriRen.Tests
             {
                 mail.EmailDestinations_AlertsList.Add(recipient);
             }
-        }
-
-        /// <summary>A mail server on this machine: takes count messages, one session each, and gives their text.</summary>
-        private static Task<string[]> Receive(int port, int count)
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            return Task.Run(() =>
-            {
-                try
-                {
-                    return Enumerable.Range(0, count).Select(i =>
-                    {
-                        using (TcpClient client = listener.AcceptTcpClient())
-                        using (StreamReader reader = new StreamReader(client.GetStream()))
-                        using (StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
-                        {
-                            StringBuilder data = new StringBuilder();
-                            writer.WriteLine("220 sink");
-                            for (string line; (line = reader.ReadLine()) != null && !line.StartsWith("QUIT"); )
-                            {
-                                if (line.StartsWith("DATA"))
-                                {
-                                    writer.WriteLine("354 go");
-                                    for (string text; (text = reader.ReadLine()) != "."; )
-                                    {
-                                        data.AppendLine(text);
-                                    }
-                                }
-                                writer.WriteLine("250 ok");
-                            }
-                            writer.WriteLine("221 bye");
-                            return data.ToString();
-                        }
-                    }).ToArray();
-                }
-                finally
-                {
-                    listener.Stop();
-                }
-            });
-        }
-
-        private static string[] Received(Task<string[]> messages)
-        {
-            Assert.True(messages.Wait(20000));
-            return messages.Result;
-        }
-
-        private static string Body(string message)
-        {
-            string base64 = Regex.Match(message, @"base64\s+([A-Za-z0-9+/=]+)", RegexOptions.IgnoreCase).Groups[1].Value;
-            return Encoding.UTF8.GetString(Convert.FromBase64String(base64)).TrimStart('\uFEFF');
         }
 
         [Theory]
@@ -164,24 +110,35 @@ namespace SyriRen.Tests
         }
 
         [Fact]
-        public void AlertMail_GoesToEachRecipientShortForPhonesAndItsAttachmentIsDeletedAfterwards()
+        public void AlertMail_GoesToEachRecipientShortForPhonesWithThePictureAttachedWhichIsDeletedAfterwards()
         {
             SetUp("127.0.0.1", "ann@example.org", "5551234567@txt.example");
             string snapshot = Path.Combine(CameraSetUp.NewDirectory(), "frame.jpg");
-            File.WriteAllBytes(snapshot, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            byte[] jpeg = { 0xFF, 0xD8, 0xFF, 0xE0, 0x2E, 0x0D, 0x0A, 0x2E, 0xFF, 0xD9 };
+            File.WriteAllBytes(snapshot, jpeg);
             SyriRenMailMessageInfo info = new SyriRenMailMessageInfo("Motion at Café door", "Motion!", "Long body", "Short body", snapshot, "image/jpeg", CMail.RecipientsType.AlertsRecipients, true);
 
-            Task<string[]> messages = Receive(25, 2);
-            G.Mail.QueueUpMessageToSend(info);
+            MimeMessage[] received;
+            using (MailSink sink = new MailSink(25))
+            {
+                G.Mail.QueueUpMessageToSend(info);
+                ProgramSetUp.WaitFor(() => sink.Received.Length == 2, 20000);
+                received = sink.Received;
+            }
 
-            string regular = Received(messages).Single(m => m.Contains("To: ann@example.org"));
-            string phone = messages.Result.Single(m => m.Contains("To: 5551234567@txt.example"));
-            Assert.Contains("Subject: =?utf-8?", regular, StringComparison.OrdinalIgnoreCase);
-            Assert.Equal("Long body", Body(regular));
-            Assert.Contains("filename=frame.jpg", regular);
-            Assert.Contains("Subject: Motion!", phone);
-            Assert.Equal("Short body", Body(phone));
-            Assert.Contains("From: commander@home.example", phone);
+            MimeMessage regular = received.Single(m => m.To.Mailboxes.Single().Address == "ann@example.org");
+            MimeMessage phone = received.Single(m => m.To.Mailboxes.Single().Address == "5551234567@txt.example");
+            Assert.Equal("Motion at Café door", regular.Subject);
+            Assert.Equal("Long body", regular.TextBody.TrimStart('\uFEFF'));
+            MimePart picture = (MimePart)regular.Attachments.Single();
+            Assert.Equal("frame.jpg", picture.FileName);
+            Assert.Equal("image/jpeg", picture.ContentType.MimeType);
+            MemoryStream bytes = new MemoryStream();
+            picture.Content.DecodeTo(bytes);
+            Assert.Equal(jpeg, bytes.ToArray());
+            Assert.Equal("Motion!", phone.Subject);
+            Assert.Equal("Short body", phone.TextBody.TrimStart('\uFEFF'));
+            Assert.Equal("commander@home.example", phone.From.Mailboxes.Single().Address);
             Assert.True(SpinWait.SpinUntil(() => !File.Exists(snapshot), 5000));
         }
 
