@@ -139,7 +139,7 @@ namespace SyriRen.Werks {
 
             if (!string.IsNullOrEmpty(strDirName)) {
                 // Generate a filename template for creating video segments.
-                string strOutFileName = string.Format(CultureInfo.InvariantCulture, "{0}\\{1}.wmv", strDirName, strFilename_Old);
+                string strOutFileName = Path.Combine(strDirName, strFilename_Old + ".wmv");
                 long s64ClipStartTime_100NSec = C.s64_Email_ClipStartTime_100NSec;
                 G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "Cam {0}, Need Wasatch version of TruncateVideo!, Input File {1}, Truncated File {2}, /H{3}", m_s8CameraNumber, strFileName, strOutFileName, m_s8CamIndex), false);
             }

@@ -343,7 +343,7 @@ namespace SyriRen.Werks
         string directory = G.VideoFileManager.EnsureCameraVideoDirectory( this );
         if ( !string.IsNullOrEmpty( directory ) )
         {
-          fullDstPath = string.Format( CultureInfo.CurrentCulture , "{0}\\{1}.jpg" , directory , initialFilename );
+          fullDstPath = Path.Combine( directory , initialFilename + ".jpg" );
 
           // Get the current VMR image
           image = CMeldeToDxCam.GetCurrentVMRImage( strMacAddress_Camera );

@@ -617,9 +617,7 @@ namespace SyriRen.Werks
         private static string GetSettingsFolder(Environment.SpecialFolder specialFolder)
         {
             // Every settings folder has the form <special folder>\<CompanyName>\<ProductName>.
-            string strCompanySubFolder = string.Format(System.Globalization.CultureInfo.InvariantCulture,
-                                                       @"{0}\{1}",
-                                                       Application.CompanyName, Application.ProductName);
+            string strCompanySubFolder = Path.Combine(Application.CompanyName, Application.ProductName);
             string strSettingsFolder = Path.Combine(Environment.GetFolderPath(specialFolder), strCompanySubFolder);
 
             // All creation errors are swallowed and the path is returned anyway, so callers must

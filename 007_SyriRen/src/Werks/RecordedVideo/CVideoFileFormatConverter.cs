@@ -843,7 +843,7 @@ namespace SyriRen.Werks.RecordedVideo
                     else
                     {
                         m_fileProgressCount++;
-                        string strOldIndexedVideoFilePath = String.Format(CultureInfo.InvariantCulture, "{0}\\F_{1:D6}.wmv", dirFullName, s64number);
+                        string strOldIndexedVideoFilePath = Path.Combine(dirFullName, String.Format(CultureInfo.InvariantCulture, "F_{0:D6}.wmv", s64number));
                         // Entries whose video file is gone are skipped without counting as
                         // converted.
                         if (!File.Exists(strOldIndexedVideoFilePath))
@@ -959,7 +959,7 @@ namespace SyriRen.Werks.RecordedVideo
                     {
                         OldTxtSegmentParams segment = (OldTxtSegmentParams)oldTxtSegmentSortedList.GetByIndex(nSegment);
 
-                        string strOldIndexedVideoFilePath = String.Format(CultureInfo.InvariantCulture, "{0}\\F_{1:D6}.wmv", dirFullName, segment.fileNumber);
+                        string strOldIndexedVideoFilePath = Path.Combine(dirFullName, String.Format(CultureInfo.InvariantCulture, "F_{0:D6}.wmv", segment.fileNumber));
                         if (!File.Exists(strOldIndexedVideoFilePath))
                             continue;
 

@@ -899,7 +899,7 @@ namespace SyriRen.Werks.RecordedVideo
                 if (!String.IsNullOrEmpty(nominalCameraVideoDirectory))
                 {
                     DateTime startDateTime = segment.StartTime;
-                    return String.Format(CultureInfo.InvariantCulture, @"{0}\{1:D4}\{2:D2}\{3:D2}\{4}", nominalCameraVideoDirectory, startDateTime.Year, startDateTime.Month, startDateTime.Day, segment.FileName);
+                    return Path.Combine(nominalCameraVideoDirectory, startDateTime.Year.ToString("D4", CultureInfo.InvariantCulture), startDateTime.Month.ToString("D2", CultureInfo.InvariantCulture), startDateTime.Day.ToString("D2", CultureInfo.InvariantCulture), segment.FileName);
                 }
             }
             return null;
