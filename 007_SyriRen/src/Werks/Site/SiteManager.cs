@@ -392,6 +392,10 @@ namespace SyriRen.Werks.Site
                 // Resume the layout
                 Global.WindowMgr.ResumeLayout();
             }
+
+            // The UPnP control point keeps only the cameras still listed, so a UPnP camera removed
+            // above is handed to the camera manager again when it is next found.
+            Interop.WiUPnPInterface.ReconcileDiscoveredCamerasWithUPnPList();
         }
 
         /// <summary>
