@@ -577,7 +577,13 @@ namespace SyriRen.Werks.FirstRunWizard
 				// validate
 				m_view.Validate(Page.OnlineNewAccount);
 
-				// validation errors?
+				// validation errors? An entry in error (a confirmation that differs) gives the
+				// validation message, as the error provider's reading of the account does where
+				// the runtime has it (Mono's does not ask).
+				if (OnlineAccountNew.AsObject.HasValidationErrors)
+				{
+					OnlineAccountNew.ErrorMessage = FirstRunWizardResources.ValidationError;
+				}
 				if (!OnlineAccountNew.HasErrorMessage)
 				{
 					// background task
