@@ -25,6 +25,7 @@ namespace Gui.Wizard
         private bool m_nextEnabled = true;
         private bool m_backEnabled = true;
         private bool m_usingPoeVisible;
+        private bool m_defaultLayout = true;
 
         public Wizard()
         {
@@ -79,6 +80,7 @@ namespace Gui.Wizard
 
         public void ApplyDefaultLayout()
         {
+            m_defaultLayout = true;
             btnBack.Text = Resources.WizardBack;
             SetNextText();
         }
@@ -88,6 +90,7 @@ namespace Gui.Wizard
         /// </summary>
         public void ApplySkipAccountCreateLayout()
         {
+            m_defaultLayout = false;
             btnBack.Text = FirstRunWizardResources.FRW_FinishPage_SetUpLater;
             btnNext.Text = Resources.SyriRenOnlineCreateAccountText;
         }
@@ -181,7 +184,11 @@ namespace Gui.Wizard
             m_page.Dock = DockStyle.Fill;
             m_page.Visible = true;
             m_page.BringToFront();
-            SetNextText();
+            // The skip-account layout, applied as its page is entered, keeps its texts.
+            if (m_defaultLayout)
+            {
+                SetNextText();
+            }
         }
 
         private void SetNextText()
@@ -247,12 +254,16 @@ namespace Gui.Wizard
             // btnNext
             // 
             this.btnNext.AutoSize = true;
+            this.btnNext.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            this.btnNext.MinimumSize = new System.Drawing.Size(75, 23);
             this.btnNext.Name = "btnNext";
             this.btnNext.Click += new EventHandler(this.btnNext_Click);
             // 
             // btnBack
             // 
             this.btnBack.AutoSize = true;
+            this.btnBack.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            this.btnBack.MinimumSize = new System.Drawing.Size(75, 23);
             this.btnBack.CausesValidation = false;
             this.btnBack.Name = "btnBack";
             this.btnBack.Click += new EventHandler(this.btnBack_Click);
