@@ -149,6 +149,57 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void Presenter_AfterTheDiskQuotaAnExistingAccountGoesToTheFinishOthersToThatsIt()
+        {
+            var previous = G.VideoFileManager;
+            G.VideoFileManager = new SyriRen.Werks.RecordedVideo.VideoFileManager();
+            try
+            {
+                // Signed in to an existing account: the page after the disk quota is the finish,
+                // from which Back returns to the disk quota.
+                WizardPresenter signedIn = NewPresenter();
+                Go(signedIn, Page.None, Page.OnlineExistingAccount);
+                Assert.Equal(Page.Finish, Go(signedIn, Page.DiskQuota, Page.ThatsIt).GoToPage);
+                Assert.Equal(Page.DiskQuota, Go(signedIn, Page.Finish, Page.ThatsIt, PageDirection.Back).GoToPage);
+
+                WizardPresenter created = NewPresenter();
+                Go(created, Page.None, Page.OnlineNewAccount);
+                PageNavigation next = Go(created, Page.DiskQuota, Page.ThatsIt);
+                Assert.False(next.Cancel || next.IsChanged());
+            }
+            finally
+            {
+                G.VideoFileManager = previous;
+            }
+        }
+
+        [Fact]
+        public void NewAccount_AConfirmationThatDiffersKeepsThePageWithTheValidationMessage()
+        {
+            m_online.Values["ValidateEmailUsername"] = true;
+            m_online.Values["ValidatePassword"] = true;
+            WizardPresenter presenter = NewPresenter(WizardMode.CreateAccont);
+            Go(presenter, Page.None, Page.OnlineNewAccount);
+            OnlineAccountNew account = presenter.OnlineAccountNew.AsObject;
+            account.UserName = account.UserNameConfirm = "ann@example.org";
+            account.Password = "s3cret";
+            account.PasswordConfirm = "s3cre7";
+            account.FirstName = "Ann";
+            account.LastName = "Lee";
+            account.SecretAnswer = "Rex";
+            account.TermsOptIn = true;
+
+            Assert.True(Go(presenter, Page.OnlineNewAccount, Page.None).Cancel);
+            Assert.Equal(0, m_backgroundTasks);
+            Assert.Equal(ProgramSetUp.Text(Wizard, "ValidationError"), account.ErrorMessage);
+
+            account.PasswordConfirm = "s3cret";
+            Assert.True(Go(presenter, Page.OnlineNewAccount, Page.None).Cancel);
+            Assert.Equal(1, m_backgroundTasks);
+            Assert.False(account.HasErrorMessage);
+        }
+
+        [Fact]
         public void ChooseSite_OffersTheLastActiveSiteAndMakesItActive()
         {
             SiteManager sites = Sites(SettingsTests.Cabin);
