@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Syriren.Core.Types.RemoteViewing;
@@ -12,6 +16,8 @@ using SyriRen.Werks.Settings;
 using SyriRen.Werks.Site;
 using SyriRen.Werks.User;
 using Xunit;
+using OnlineService;
+using XmppGateway;
 using TaskStatus = System.Threading.Tasks.TaskStatus;
 
 namespace SyriRen.Tests
@@ -423,6 +429,152 @@ namespace SyriRen.Tests
             Assert.Equal(TaskStatus.Canceled, account.Status);
             Assert.Equal("old@example.org", m_online.Values["get_UserName"]);
             account.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The sign-in dialog and the change-site dialog, as a user works them, against the online
+    /// service and XMPP gateway stand-ins on loopback (an account with two sites).
+    /// </summary>
+    [Collection("Program")]
+    public class SignInDialogTests : IDisposable
+    {
+        private const string Wizard = "SyriRen.Werks.FirstRunWizard.FirstRunWizardResources";
+        private const string User = "owner@home.example";
+        private const string Password = "owner-secret";
+        private const int Timeout = 20000;
+        private readonly Gateway m_gateway = new Gateway(0);
+        private readonly OnlineServer m_server;
+        private readonly RemoteViewingManager m_previous = G.RemoteViewing;
+        private readonly CMainForm m_previousMainForm = G.MainForm;
+        private readonly CSystemEventsHandler m_previousSystemEvents = G.SystemEventsHandler;
+        private readonly CCameraMgr m_previousCameras = G.CameraMgr;
+        private readonly CMail m_previousMail = G.Mail;
+        private readonly RemoteViewingManager m_manager;
+        private readonly string m_configCopy;
+
+        public SignInDialogTests()
+        {
+            ProgramSetUp.Init();
+            m_gateway.AddAccount("site-device", "device-secret");
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            m_server = new OnlineServer(port) { XmppPort = m_gateway.Port };
+            m_server.AddAccount(User, Password, "site-device", "device-secret", "Pat", "Owner");
+            m_server.AddSite(User, Guid.NewGuid().ToString("D"), "Home");
+            m_server.AddSite(User, Guid.NewGuid().ToString("D"), "Cabin");
+            m_configCopy = Path.Combine(G.GetSettingsPerApplicationFolder(), "OnlineServiceConfig.xml");
+            using (WebClient client = new WebClient())
+            {
+                client.DownloadFile(m_server.Prefix + "services/config.svc", m_configCopy);
+            }
+            G.RemoteViewing = m_manager = new RemoteViewingManager();
+            m_manager.ServiceConfigUrl = m_server.Prefix + "services/config.svc";
+        }
+
+        public void Dispose()
+        {
+            m_manager.Uninitialize();
+            G.RemoteViewing = m_previous;
+            G.MainForm = m_previousMainForm;
+            G.SystemEventsHandler = m_previousSystemEvents;
+            G.CameraMgr = m_previousCameras;
+            G.Mail = m_previousMail;
+            m_gateway.Dispose();
+            m_server.Dispose();
+            File.Delete(m_configCopy);
+        }
+
+        /// <summary>
+        /// Shows the dialog modally on a thread of its own, as the program does on its UI thread;
+        /// the returned thread ends with the dialog, whose result it stores.
+        /// </summary>
+        private static Thread Show(Func<Form> create, Action<Form> shown, Action<DialogResult> closed)
+        {
+            var ui = new Thread(() =>
+            {
+                using (Form dialog = create())
+                {
+                    dialog.Shown += (sender, e) => shown(dialog);
+                    closed(dialog.ShowDialog());
+                }
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            return ui;
+        }
+
+        private static T OnUi<T>(Form dialog, Func<T> call)
+        {
+            return (T)dialog.Invoke(call);
+        }
+
+        private static T Find<T>(Form dialog, string name) where T : Control
+        {
+            return OnUi(dialog, () => (T)dialog.Controls.Find(name, true).First());
+        }
+
+        [Fact]
+        public void LoginDialog_RefusesAWrongPasswordWithTheServicesMessageThenSignsIn()
+        {
+            Form dialog = null;
+            DialogResult result = DialogResult.None;
+            Thread ui = Show(() => new LoginDialog(LoginDialog.ViewMode.Login, null), shown => dialog = shown, closed => result = closed);
+            ProgramSetUp.WaitFor(() => dialog != null, Timeout);
+            Action<string> signIn = password => OnUi(dialog, () =>
+            {
+                Find<TextBox>(dialog, "m_userNameFld").Text = User;
+                Find<TextBox>(dialog, "m_passwordFld").Text = password;
+                Find<Button>(dialog, "m_okBtn").PerformClick();
+                return true;
+            });
+
+            signIn("wrong");
+            Label error = Find<Label>(dialog, "m_errorLbl");
+            ProgramSetUp.WaitFor(() => OnUi(dialog, () => error.Text.Length > 0 && Find<Button>(dialog, "m_okBtn").Enabled), Timeout);
+            Assert.NotEqual(ProgramSetUp.Text(Wizard, "GenericLogInError"), OnUi(dialog, () => error.Text));
+            Assert.True(ui.IsAlive);
+
+            // The retry is not refused by the last error.
+            signIn(Password);
+            Assert.True(ui.Join(Timeout));
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal(User, m_manager.UserName);
+        }
+
+        [Fact]
+        public void ChooseSiteDialog_ListsTheAccountsSitesAndSwitchesToTheOneChosen()
+        {
+            using (OnlineAccount account = new OnlineAccount(true, m_manager))
+            {
+                account.Initialize();
+                account.UserName = User;
+                account.Password = Password;
+                account.Run(new Fake<ITaskStatus>().Object);
+            }
+            ProgramSetUp.WaitFor(() => m_manager.SiteManager.Sites.Count == 2, Timeout);
+            m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites.First(site => site.SiteName == "Home");
+
+            Form dialog = null;
+            DialogResult result = DialogResult.None;
+            ConstructorInfo create = typeof(ChooseSiteDialog).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null);
+            Thread ui = Show(() => (Form)create.Invoke(new object[] { false }), shown => dialog = shown, closed => result = closed);
+            ProgramSetUp.WaitFor(() => dialog != null, Timeout);
+            ComboBox sites = Find<ComboBox>(dialog, "m_sitesFld");
+            ProgramSetUp.WaitFor(() => OnUi(dialog, () => sites.Enabled && sites.Items.Count == 2 && Find<RadioButton>(dialog, "m_useExistingFld").Enabled), Timeout);
+
+            OnUi(dialog, () =>
+            {
+                Find<RadioButton>(dialog, "m_useExistingFld").PerformClick();
+                sites.SelectedIndex = Enumerable.Range(0, 2).First(i => sites.GetItemText(sites.Items[i]).Contains("Cabin"));
+                Find<Button>(dialog, "m_okBtn").PerformClick();
+                return true;
+            });
+            Assert.True(ui.Join(Timeout));
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal("Cabin", m_manager.SiteManager.ActiveSite.SiteName);
         }
     }
 }
