@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 
 namespace Syriren.Core.Types
@@ -7,8 +8,9 @@ namespace Syriren.Core.Types
     /// <summary>
     /// A device's hardware address. Text is read with or without separators (":", "-", ".",
     /// spaces) in either case, so "00:1a:2B-33 44.55" and "001A2B334455" are the same address; it
-    /// is written as twelve upper-case hex digits, the form the Werks keys its cameras by. An
-    /// empty or null text gives the empty address, which is written as "".
+    /// is written as six pairs of upper-case hex digits joined by "-" ("00-1A-2B-33-44-55"), the
+    /// form the Werks keys its cameras by. An empty or null text gives the empty address, which
+    /// is written as "".
     /// </summary>
     public class MacAddress
     {
@@ -48,12 +50,12 @@ namespace Syriren.Core.Types
 
         public string ToWerksString()
         {
-            return m_address;
+            return IsEmpty ? m_address : String.Join("-", Enumerable.Range(0, 6).Select(i => m_address.Substring(2 * i, 2)));
         }
 
         public override string ToString()
         {
-            return m_address;
+            return ToWerksString();
         }
 
         public override bool Equals(object obj)

@@ -9,9 +9,9 @@ namespace Syriren.Core.Types.Tests
         public void AnyWrittenFormIsTheSameAddress()
         {
             MacAddress mac = new MacAddress("00:1a:2B-33 44.55");
-            Assert.Equal("001A2B334455", mac.ToWerksString());
+            Assert.Equal("00-1A-2B-33-44-55", mac.ToWerksString());
             Assert.Equal(new MacAddress("001A2B334455"), mac);
-            Assert.Equal("001A2B334455", (string)(MacAddress)"00-1A-2B-33-44-55");
+            Assert.Equal("00-1A-2B-33-44-55", (string)(MacAddress)"001a2b334455");
             Assert.Equal("", new MacAddress("").ToWerksString());
         }
 
