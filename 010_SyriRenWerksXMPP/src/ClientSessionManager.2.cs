@@ -85,10 +85,16 @@ namespace SyriRen.Werks.XMPP
 		[ShortDescription("LoginStatus_Disconnecting_ShortDescription", "Disconnecting")]
 		Disconnecting,
 		/// <summary>
+		/// Signed in to the online service, the XMPP session for the active site not yet logged in:
+		/// the login is still under way.
+		/// </summary>
+		[Description("LoginStatus_AttemptingConnection_Description", "Commander is attempting to enable remote viewing.")]
+		[ShortDescription("LoginStatus_AttemptingConnection_ShortDescription", "Attempting Connection")]
+		Online,
+		/// <summary>
 		/// The names the remote viewing manager uses for the same states during the online login.
 		/// </summary>
 		LoggingIn = AttemptingConnection,
-		Online = Connected,
 		OnlineReady = Connected,
 		LoggedIn = Connected,
 		NotLoggedIn = Disconnected,

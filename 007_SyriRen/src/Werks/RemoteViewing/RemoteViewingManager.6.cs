@@ -78,11 +78,12 @@ namespace SyriRen.Werks.RemoteViewing
         }
 
         /// <summary>
-        /// The XMPP session belongs to the active site, so a site chosen after the login connects again.
+        /// The XMPP session belongs to the active site, so a site chosen after the login, or another
+        /// site chosen while its session is up, connects again.
         /// </summary>
         private void SiteManager_ActiveSiteChanged(object sender, SiteEventArgs e)
         {
-            if (LoginStatus == LoginStatus.Online && e.Site != null)
+            if ((LoginStatus == LoginStatus.Online || LoginStatus == LoginStatus.LoggedIn) && e.Site != null)
             {
                 StartOnlineConnectionAsync(0);
             }
