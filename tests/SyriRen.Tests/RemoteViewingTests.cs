@@ -181,6 +181,16 @@ namespace SyriRen.Tests
                 Assert.IsType<AlertsModeGetResultPacket>(viewer.Send(new AlertsModeGetPacket { To = site }));
                 Assert.Throws<ItemNotFoundPacketException>(() => viewer.Send(new CameraGetSettingsPacket { To = site, Mac = unknown }));
                 Assert.Throws<ItemNotFoundPacketException>(() => viewer.Send(search));
+
+                // The cameras the program holds, as a viewer names them (by MacAddress).
+                G.CameraMgr.GetOrAddCamera("00-1D-7E-10-00-01").strAssignedName = "Front Door";
+                G.CameraMgr.GetOrAddCamera("00-1D-7E-10-00-02").strAssignedName = "Back Yard";
+                VideoSearchCamerasResultPacket cameras = (VideoSearchCamerasResultPacket)viewer.Send(new VideoSearchCamerasGetPacket(site));
+                // The camera is found; no camera host sees it on the network here.
+                ItemNotFoundPacketException settings = Assert.Throws<ItemNotFoundPacketException>(() => viewer.Send(new CameraGetSettingsPacket { To = site, Mac = new MacAddress("001D7E100001") }));
+
+                Assert.Equal(new[] { "Back Yard", "Front Door" }, cameras.Cameras.Select(c => c.Name).OrderBy(n => n));
+                Assert.Equal("The camera is not detected.", settings.Message);
             }
             // The stand-in registers no product: no paid features.
             Assert.False(m_manager.IsPlatinum);
