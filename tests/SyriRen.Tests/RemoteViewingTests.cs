@@ -138,6 +138,20 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void LoginIsUnderWayUntilTheSitesSessionIsConnected()
+        {
+            // Signed in to the service, no site chosen yet: no XMPP session, so not connected.
+            Assert.Null(LogIn(Password));
+            LoginStatus signedIn = m_manager.LoginStatus;
+            ProgramSetUp.WaitFor(() => m_manager.SiteManager.Sites.Count == 1, Timeout);
+            m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites[0];
+
+            Assert.Equal(LoginStatus.Online, signedIn);
+            Assert.NotEqual(LoginStatus.Connected, signedIn);
+            ProgramSetUp.WaitFor(() => m_manager.LoginStatus == LoginStatus.Connected, Timeout);
+        }
+
+        [Fact]
         public void WrongPasswordAnswersBadLogin()
         {
             Assert.NotNull(LogIn("wrong"));
