@@ -216,7 +216,7 @@ namespace SyriRen.Werks.FirstRunWizard
                 ErrorMessage = Resources.AccountCredentialsChanged;
                 ret = false;
             }
-            else if (m_onlineManager.LoginStatus != SyriRen.Werks.XMPP.LoginStatus.Connected)
+            else if (m_onlineManager.LoginStatus != SyriRen.Werks.XMPP.LoginStatus.Connected && m_onlineManager.LoginStatus != SyriRen.Werks.XMPP.LoginStatus.Online)
             {
                 ErrorMessage = FirstRunWizardResources.FRW_UnableToContactServer_Title;
                 ret = false;
