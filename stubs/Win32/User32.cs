@@ -103,7 +103,10 @@ namespace Win32StandIn
                 Thread.Sleep(time / steps);
             }
             control.Visible = !hide;
+            // The slide is over: the window is whole again, and is painted whole (a step's paint only
+            // covered the part shown then).
             control.Region = null;
+            control.Invalidate(true);
             if (form != null)
             {
                 form.Opacity = opacity;

@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using SyriRen.Interop;
+using SyriRen.Werks.Alerts;
 using SyriRen.Werks.Controls.Windowless;
 using SyriRen.Werks.Utilities;
 using Xunit;
@@ -129,6 +130,41 @@ namespace SyriRen.Tests
             host.Hide();
             Assert.Equal(Color.Red.ToArgb(), screen.GetPixel(10, 10).ToArgb());
             Assert.Equal(Color.Blue.ToArgb(), screen.GetPixel(40, 30).ToArgb());
+        }
+
+        [Fact]
+        public void NotificationWindow_SlidesInBesideTheActiveWindowAndIsDrawnWhole()
+        {
+            using (Form main = new Form { StartPosition = FormStartPosition.Manual, Bounds = new Rectangle(0, 0, 500, 400) })
+            {
+                main.Show();
+                main.Activate();
+                Pump();
+                // As the alerts manager shows it: on a thread of its own, which runs its message loop.
+                NotificationWindow window = null;
+                Thread shown = new Thread(() =>
+                {
+                    window = new NotificationWindow(new NotificationWindowParameters(NotificationWindowBackgrounds.Backgrounds[NotificationWindowBackgroundType.IndoorMotionDetected], null, "Motion", "Front Door", null));
+                    Application.Run(window);
+                });
+                shown.SetApartmentState(ApartmentState.STA);
+                shown.Start();
+                for (int i = 0; i < 5; i++)
+                {
+                    Pump();
+                }
+                Rectangle bounds = window.Bounds;
+                Bitmap screen = new Bitmap(bounds.Width, bounds.Height);
+                using (Graphics graphics = Graphics.FromImage(screen))
+                {
+                    graphics.CopyFromScreen(bounds.Location, Point.Empty, screen.Size);
+                }
+                Bitmap background = new Bitmap(window.BackgroundImage);
+                window.Invoke(new MethodInvoker(window.Close));
+                Assert.True(shown.Join(10000));
+                Assert.Equal(background.GetPixel(5, 5).ToArgb(), screen.GetPixel(5, 5).ToArgb());
+                Assert.Equal(background.GetPixel(bounds.Width - 5, bounds.Height - 5).ToArgb(), screen.GetPixel(bounds.Width - 5, bounds.Height - 5).ToArgb());
+            }
         }
 
         [Fact]
