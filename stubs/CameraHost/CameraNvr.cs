@@ -1,13 +1,18 @@
 // Stand-in for the vendor device host: a DormeRa camera's NVR client: its online configuration (kept as set,
-// first from the camera's account and site in CameraHost.xml), and its system management: the bandwidth test
+// first from the camera's account and site in CameraHost.xml; once set with credentials and a site, the camera
+// reports itself to the online service), and its system management: the bandwidth test
 // (the camera's link rate, kbps in CameraHost.xml), the software update, the diagnostics report and resets.
 using System;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Net;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
+using System.Xml.Linq;
 using Calbelia.Brarenia.MeldeTo;
 
 namespace CameraHost
@@ -67,6 +72,31 @@ namespace CameraHost
             m_devicePassword = devicePassword ?? string.Empty;
             m_siteId = siteId;
             m_siteName = siteName ?? string.Empty;
+            ReportOnline();
+        }
+
+        /// <summary>
+        /// A camera enabled online with device credentials and a site reports itself to the online service its
+        /// configuration document names (brarenia-service): PUT Camera.svc/{id} with its site and name, logged in
+        /// with the device credentials. What goes wrong is logged; the camera keeps its configuration.
+        /// </summary>
+        private void ReportOnline()
+        {
+            if (!m_onlineEnabled || m_deviceUsername.Length == 0 || m_siteId == Guid.Empty || m_serviceConfigUrl.Length == 0 || !HostSettings.Current.Internet)
+            {
+                return;
+            }
+            Host.Guard(() =>
+            {
+                string service = XElement.Load(m_serviceConfigUrl).Elements("Service").First(s => (string)s.Attribute("type") == "brarenia-service").Attribute("uri").Value;
+                using (WebClient client = new WebClient())
+                {
+                    client.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(m_deviceUsername + ":" + m_devicePassword));
+                    client.Headers[HttpRequestHeader.ContentType] = "application/xml; charset=utf-8";
+                    client.UploadString(service + "Camera.svc/" + Uri.EscapeDataString(Entry.Id), "PUT",
+                        new XElement("CameraInfo", new XElement("SiteId", m_siteId), new XElement("Name", Name)).ToString(SaveOptions.DisableFormatting));
+                }
+            });
         }
         #endregion
 

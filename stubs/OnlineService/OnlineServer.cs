@@ -1,8 +1,9 @@
 // Stand-in for the online service on 127.0.0.1 (HTTP): the service configuration document naming the XMPP
 // server and the web services, the REST web services (Membership.svc, Site.svc, Camera.svc, Client.svc,
-// System.svc) answered from its own store of accounts, sites, cameras, alerts and schedules, the forms
-// login and video upload, the configuration files the program downloads (content/) and the latest software
-// versions the updater asks for (updates/, stubs/Updater).
+// System.svc) answered from its own store of accounts, sites (each with the schedule it starts with),
+// cameras (a camera reporting itself with an account's device credentials joins its site), alerts and
+// schedules, the forms login and video upload, the configuration files the program downloads (content/) and
+// the latest software versions the updater asks for (updates/, stubs/Updater).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -109,8 +110,7 @@ namespace OnlineService
                         server.AddSite(line[1], line[2], rest(3));
                         break;
                     case "camera":
-                        server._sites[line[1]].Cameras.Add(new XElement("CameraInfo", new XElement("Mac", line[2]), new XElement("Name", rest(4)),
-                            new XElement("IsOnline", line[3] == "online" ? "true" : "false"), new XElement("IsSDCardOk", "true")));
+                        server._sites[line[1]].Cameras.Add(CameraInfo(line[2], rest(4), line[3] == "online"));
                         break;
                     case "update":
                         server.SetLatestVersion(line[1], line[2]);
@@ -263,6 +263,8 @@ namespace OnlineService
                     return ScheduleCall(request.HttpMethod, OwnSite(request, s[1]), s[3], body);
                 case "GET Camera.svc/1":
                     return new XElement("ArrayOfCameraInfo", OwnSite(request, request.QueryString["siteid"]).Cameras);
+                case "PUT Camera.svc/2":
+                    return PutCamera(Device(request), s[1], body);
                 case "DELETE Camera.svc/2":
                     SitesOf(Caller(request)).ForEach(site => site.Cameras.RemoveAll(c => string.Equals((string)c.Element("Mac"), s[1], StringComparison.OrdinalIgnoreCase)));
                     return null;
@@ -463,14 +465,43 @@ namespace OnlineService
         }
 
         /// <summary>
-        /// The alert settings last posted, else the site's cameras with alerts off and no recipients.
+        /// The alert settings last posted, else the site's cameras with alerts off on the site's starting
+        /// schedule and no recipients.
         /// </summary>
         private static XElement Alerts(SiteRecord site)
         {
             return site.Alerts ?? new XElement("AlertInfo", new XElement("Frequency", 0), new XElement("MotionFilter", 0),
                 new XElement("Cameras", site.Cameras.Select(c => new XElement("Camera", new XElement("CameraName", (string)c.Element("Name")),
-                    new XElement("MacAddress", (string)c.Element("Mac")), new XElement("AlertsEnabled", "false"), new XElement("ScheduleId", string.Empty)))),
+                    new XElement("MacAddress", (string)c.Element("Mac")), new XElement("AlertsEnabled", "false"), new XElement("ScheduleId", site.StartScheduleId)))),
                 new XElement("Recipients"));
+        }
+
+        private static XElement CameraInfo(string mac, string name, bool online)
+        {
+            return new XElement("CameraInfo", new XElement("Mac", mac), new XElement("Name", name), new XElement("IsOnline", online ? "true" : "false"), new XElement("IsSDCardOk", "true"));
+        }
+
+        /// <summary>
+        /// A camera given an account's device credentials and one of its sites reports itself (a CameraInfo
+        /// with SiteId and Name): it is then that site's camera, online, and on no other site.
+        /// </summary>
+        private XElement PutCamera(Account account, string mac, XElement cameraInfo)
+        {
+            SiteRecord site;
+            if (!_sites.TryGetValue((string)cameraInfo.Element("SiteId") ?? string.Empty, out site))
+            {
+                return Fail(404);
+            }
+            if (site.Owner != account)
+            {
+                return Fail(403);
+            }
+            foreach (SiteRecord other in _sites.Values)
+            {
+                other.Cameras.RemoveAll(c => string.Equals((string)c.Element("Mac"), mac, StringComparison.OrdinalIgnoreCase));
+            }
+            site.Cameras.Add(CameraInfo(mac, (string)cameraInfo.Element("Name"), true));
+            return null;
         }
 
         private XElement ScheduleCall(string method, SiteRecord site, string id, XElement body)
@@ -623,6 +654,23 @@ namespace OnlineService
             return account;
         }
 
+        /// <summary>
+        /// The account whose device credentials (a camera's online login) the request's Basic
+        /// Authorization header holds; 401 without them.
+        /// </summary>
+        private Account Device(HttpListenerRequest request)
+        {
+            string header = request.Headers["Authorization"] ?? string.Empty;
+            string[] credentials = header.StartsWith("Basic ", StringComparison.Ordinal)
+                ? Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6))).Split(new[] { ':' }, 2) : new string[2];
+            Account account = _accounts.Values.FirstOrDefault(a => a.DeviceName != null && a.DeviceName == credentials[0] && a.DevicePassword == credentials.Last());
+            if (account == null)
+            {
+                Fail(401);
+            }
+            return account;
+        }
+
         private Account Own(HttpListenerRequest request, string userName)
         {
             Account account = Caller(request);
@@ -691,10 +739,16 @@ namespace OnlineService
 
         private class SiteRecord
         {
+            /// <summary>
+            /// A site starts with the service's own schedule, the whole week, which can't be edited; its
+            /// cameras' alerts follow it until other alert settings are saved.
+            /// </summary>
             public SiteRecord()
             {
                 Cameras = new List<XElement>();
-                Schedules = new List<XElement>();
+                StartScheduleId = Guid.NewGuid().ToString("D");
+                Schedules = new List<XElement> { new XElement("Schedule", new XElement("Name", "Always"), new XElement("Id", StartScheduleId), new XElement("IsEditable", "false"),
+                    new XElement("Spans", new XElement("Span", new XElement("Start", 0), new XElement("Stop", MinutesPerWeek)))) };
             }
 
             public string Id { get; set; }
@@ -703,6 +757,7 @@ namespace OnlineService
             public List<XElement> Cameras { get; private set; }
             public XElement Alerts { get; set; }
             public List<XElement> Schedules { get; private set; }
+            public string StartScheduleId { get; private set; }
         }
 
         private class ServiceException : Exception
