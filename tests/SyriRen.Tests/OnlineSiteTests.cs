@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Calbelia.Brarenia.MeldeTo;
+using OnlineService;
+using SyriRen.Logging;
+using SyriRen.Werks;
+using SyriRen.Werks.Alerts;
+using SyriRen.Werks.FirstRunWizard;
+using SyriRen.Werks.RemoteViewing;
+using SyriRen.Werks.Scheduler;
+using SyriRen.Werks.Settings;
+using SyriRen.Werks.Settings.Pages;
+using SyriRen.Werks.Site;
+using SyriRen.Werks.Wasatch;
+using Xunit;
+using XmppGateway;
+
+namespace SyriRen.Tests
+{
+    /// <summary>
+    /// A new site of the online service stand-in as the program, logged in, works with it: its e-mail alert
+    /// settings and a camera of the camera host stand-in claimed for it.
+    /// </summary>
+    [Collection("Program")]
+    public class OnlineSiteTests : IDisposable
+    {
+        private const string User = "owner@home.example";
+        private const string Porch = "00-1D-7E-10-00-09";
+        private const int Timeout = 20000;
+        private readonly Gateway m_gateway = new Gateway(0);
+        private readonly OnlineServer m_server;
+        private readonly RemoteViewingManager m_previous = G.RemoteViewing;
+        private readonly RemoteViewingManager m_manager;
+        private readonly string m_configCopy;
+
+        public OnlineSiteTests()
+        {
+            ProgramSetUp.Init();
+            CameraSetUp.Init();
+            m_gateway.AddAccount("site-device", "device-secret");
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string settings = Path.Combine(CameraSetUp.NewDirectory(), "service.settings");
+            string site = Guid.NewGuid().ToString("D");
+            File.WriteAllText(settings, "http " + port + "\nxmpp 127.0.0.1 " + m_gateway.Port + "\nuser " + User + " owner-secret site-device device-secret Pat Owner\n" +
+                "site " + User + " " + site + " Cabin\ncamera " + site + " " + Porch + " online Porch\n");
+            m_server = OnlineServer.Load(settings);
+            m_configCopy = Path.Combine(G.GetSettingsPerApplicationFolder(), "OnlineServiceConfig.xml");
+            using (WebClient client = new WebClient())
+            {
+                client.DownloadFile(m_server.Prefix + "services/config.svc", m_configCopy);
+            }
+            G.RemoteViewing = m_manager = new RemoteViewingManager();
+            m_manager.ServiceConfigUrl = m_server.Prefix + "services/config.svc";
+            using (OnlineAccount account = new OnlineAccount(true, m_manager))
+            {
+                account.Initialize();
+                account.UserName = User;
+                account.Password = "owner-secret";
+                account.Run(new Fake<ITaskStatus>().Object);
+            }
+            ProgramSetUp.WaitFor(() => m_manager.SiteManager.Sites.Count == 1, Timeout);
+            m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites[0];
+        }
+
+        public void Dispose()
+        {
+            m_manager.Uninitialize();
+            G.RemoteViewing = m_previous;
+            m_gateway.Dispose();
+            m_server.Dispose();
+            File.Delete(m_configCopy);
+        }
+
+        [Fact]
+        public void EmailAlertSettings_LoadForANewSiteOnTheScheduleItStartsWith()
+        {
+            // The program's models of the online data (internal), as G makes them.
+            Func<string, object> model = name => Activator.CreateInstance(typeof(G).Assembly.GetType(name), true);
+            G.AlertDomainModel = (IAlertModel)model("SyriRen.Werks.Alerts.AlertModel");
+            G.ScheduleDomainModel = (IScheduleModel)model("SyriRen.Werks.Scheduler.ScheduleModel");
+            G.SiteDomainModel = (ISiteModel)model("SyriRen.Werks.Site.SiteModel");
+            using (EmailAlertSettingsViewModel page = new EmailAlertSettingsViewModel(new Fake<IEmailAlertPage>().Object))
+            {
+                Exception error = null;
+                int loaded = 0;
+                page.LoadFromModelAsync(() => Interlocked.Increment(ref loaded), e => error = e);
+                ProgramSetUp.WaitFor(() => loaded == 1 || error != null, Timeout);
+
+                Assert.Null(error);
+                OnlineSiteCamera porch = page.Cameras.Single();
+                Assert.Equal(Porch, porch.MacAddress);
+                Assert.NotEqual(Guid.Empty, porch.ScheduleId);
+                Assert.False(porch.IsEditable);
+            }
+        }
+
+        [Fact]
+        public void CameraAddedToTheSiteInTheClaimDialog_IsStillOnTheSiteAfterTheNextRefresh()
+        {
+            const string FrontDoor = "00-1D-7E-10-00-01";
+            // The site checks of the discovery (and their claim dialog) are held back: the test takes the
+            // dialog's "Add to site" path itself.
+            DormeRaManager.SetDeferSiteConfigurationCheck(true);
+            DormeRaManager.Initialize();
+            try
+            {
+                ProgramSetUp.WaitFor(() => DormeRaManager.Client.DeviceManager.FindDevice(FrontDoor) != null, Timeout);
+                IMeldeToCamera camera = (IMeldeToCamera)DormeRaManager.Client.DeviceManager.FindDevice(FrontDoor);
+                ISite site = m_manager.SiteManager.ActiveSite;
+                m_manager.Enabled = true;
+                m_manager.SiteManager.AddNewlyDiscoveredCameraToSite(site, camera.DeviceName, FrontDoor);
+                Assert.True((bool)typeof(DormeRaManager).GetMethod("SetOnlineConfiguration", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { camera, site }));
+
+                using (ManualResetEventSlim refreshed = new ManualResetEventSlim())
+                {
+                    m_manager.SiteManager.RefreshedSites += (sender, e) => refreshed.Set();
+                    m_manager.SiteManager.RefreshSiteListAsync();
+                    Assert.True(refreshed.Wait(Timeout));
+                }
+                Assert.NotNull(m_manager.SiteManager.ActiveSite.SiteCameras.FindByMacAddress(FrontDoor));
+                Assert.NotNull(m_manager.SiteManager.ActiveSite.SiteCameras.FindByMacAddress(Porch));
+            }
+            finally
+            {
+                DormeRaManager.Uninitialize();
+                DormeRaManager.SetDeferSiteConfigurationCheck(false);
+            }
+        }
+    }
+}
