@@ -181,14 +181,18 @@ namespace CameraHost
         }
 
         /// <summary>
-        /// Keeps the listed cameras; the others are forgotten and handed to the program again when found.
+        /// Keeps the listed cameras; the others are reported removed, forgotten and handed to the program again when found.
         /// </summary>
         public static void WiUPnPCPKeepLiveCameras(string udn0, string udn1, string udn2, string udn3, string udn4, string udn5)
         {
             string[] keep = { udn0, udn1, udn2, udn3, udn4, udn5 };
             lock (s_pool)
             {
-                s_pool.RemoveWhere(c => !keep.Contains(Udn(c)));
+                foreach (Camera camera in s_pool.Where(c => !keep.Contains(Udn(c))).ToList())
+                {
+                    s_pool.Remove(camera);
+                    s_removeSink?.DynamicInvoke(Udn(camera));
+                }
             }
         }
 

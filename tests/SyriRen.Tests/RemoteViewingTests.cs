@@ -10,7 +10,6 @@ using System.Runtime.Serialization;
 using System.Threading;
 using Coversant.SoapBox.Base;
 using Coversant.SoapBox.Core;
-using netDumbster.smtp;
 using OnlineService;
 using Syriren.Core.Types;
 using Syriren.Core.Types.RemoteViewing;
@@ -171,8 +170,8 @@ namespace SyriRen.Tests
             ScheduleStatusCode again = m_manager.PostSchedule(new ScheduleInfo("Nights", Guid.Empty, true, new SpanCollection { new ScheduleSpanInfo(600, 700) }));
 
             Assert.Equal("Home", m_manager.SiteManager.ActiveSite.SiteName);
-            Assert.Equal(nights.ID, schedules.Single().ID);
-            Assert.Equal(480, schedules.Single().Spans.Single().Stop);
+            Assert.Equal(nights.ID, schedules.Single(s => s.IsEditable).ID);
+            Assert.Equal(480, schedules.Single(s => s.IsEditable).Spans.Single().Stop);
             Assert.Equal(ScheduleStatusCode.DuplicateScheduleName, again);
         }
 
@@ -232,15 +231,13 @@ namespace SyriRen.Tests
             G.Mail.strEmailServer = "127.0.0.1";
             G.Mail.EmailDestinations_AlertsList = new MailAddressCollection { User };
             CCamera camera = new CCamera(-1) { strAssignedName = "Front Door" };
-            using (SimpleSmtpServer sink = Configuration.Configure().WithAddress(IPAddress.Loopback).WithPort(25).Build())
-            using (ManualResetEventSlim received = new ManualResetEventSlim())
+            using (MailSink sink = new MailSink(25))
             {
-                sink.MessageReceived += (sender, e) => received.Set();
                 camera.EmailFrame(null, CCamera.EmailReason.MotionEvent, null, DateTime.Now, null, CMail.RecipientsType.AlertsRecipients);
 
-                Assert.True(received.Wait(Timeout));
-                Assert.Equal(User, sink.ReceivedEmail.Single().ToAddresses.Single().Address);
-                Assert.Contains("Front Door", sink.ReceivedEmail.Single().Subject);
+                ProgramSetUp.WaitFor(() => sink.Received.Length == 1, Timeout);
+                Assert.Equal(User, sink.Received.Single().To.Mailboxes.Single().Address);
+                Assert.Contains("Front Door", sink.Received.Single().Subject);
             }
         }
 
