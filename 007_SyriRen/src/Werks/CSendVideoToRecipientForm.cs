@@ -313,13 +313,12 @@ namespace SyriRen.Werks
 
         private void SendButton_Click(object sender, EventArgs e)
         {
-            // SendButton.DialogResult is OK, so the modal dialog closes when this handler returns
-            // unless DialogResult is reset to None.
+            // DialogResult is set to OK only once the addresses are valid and the item sent: Mono
+            // closes a modal form as soon as its DialogResult is set.
             bool emailAddressesAreValid = ValidateAndStoreEmailAddresses();
             if (!emailAddressesAreValid)
             {
                 // don't close the dialog, force user to correct address(es)
-                this.DialogResult = DialogResult.None;
                 return;
             }
 
@@ -347,6 +346,7 @@ namespace SyriRen.Werks
                     }
                 }
             }
+            this.DialogResult = DialogResult.OK;
         }
 
         private void ButtonCancel_Click(object sender, EventArgs e)
@@ -718,7 +718,6 @@ namespace SyriRen.Werks
             // SendButton
             // 
             resources.ApplyResources(this.SendButton, "SendButton");
-            this.SendButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.SendButton.Name = "SendButton";
             this.m_ToolTip.SetToolTip(this.SendButton, resources.GetString("SendButton.ToolTip"));
             this.SendButton.UseVisualStyleBackColor = true;

@@ -398,13 +398,13 @@ namespace SyriRen.Werks.Scheduler
             if (!deleteScheduleSuccess)
             {
                MessageBox.Show(this, string.Format(CultureInfo.CurrentCulture, SchedulerResources.ScheduleCommitDeleteProblemMessage, ScheduleNameTextBox.Text), SchedulerResources.ScheduleConfirmationCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
-               // None keeps the dialog open. Otherwise the button's Abort result would close it.
-               DialogResult = DialogResult.None;
             }
-         }
-         else
-         {
-            DialogResult = DialogResult.None;
+            else
+            {
+               // The result is set only here: Mono closes a modal form as soon as its DialogResult
+               // is set, so a refused delete leaves it unset and the dialog stays open.
+               DialogResult = DialogResult.Abort;
+            }
          }
       }
       
@@ -453,16 +453,18 @@ namespace SyriRen.Werks.Scheduler
                {
                   MessageBox.Show(this, string.Format(CultureInfo.CurrentCulture, SchedulerResources.ScheduleCommitSaveProblemMessage, newScheduleName), SchedulerResources.ScheduleConfirmationCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
                }
-               // None keeps the dialog open after a failed save, instead of closing with the
-               // button's OK result.
-               DialogResult = DialogResult.None;
+            }
+            else
+            {
+               // Set only once the save succeeded, as with Delete, so a refused name keeps the
+               // dialog open with its edits.
+               DialogResult = DialogResult.OK;
             }
          }
          else
          {
             MessageBox.Show(this, SchedulerResources.ScheduleNameRequiredConfirmation, SchedulerResources.ScheduleConfirmationCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             ScheduleNameTextBox.Focus();
-            DialogResult = DialogResult.None;
          }
       }
 
@@ -892,14 +894,12 @@ namespace SyriRen.Werks.Scheduler
 
          // ButtonSave
          resources.ApplyResources(ButtonSave, "ButtonSave");
-         ButtonSave.DialogResult = DialogResult.OK;
          ButtonSave.Name = "ButtonSave";
          ButtonSave.UseVisualStyleBackColor = true;
          ButtonSave.Click += new EventHandler(ButtonSave_Click);
 
          // ButtonDelete
          resources.ApplyResources(ButtonDelete, "ButtonDelete");
-         ButtonDelete.DialogResult = DialogResult.Abort;
          ButtonDelete.Name = "ButtonDelete";
          ButtonDelete.UseVisualStyleBackColor = true;
          ButtonDelete.Click += new EventHandler(ButtonDelete_Click);
