@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using SyriRen.Start.Tests;
@@ -18,7 +19,8 @@ namespace SyriRen.HiddenStart.Tests
     }
 
     /// <summary>
-    /// A hidden start (issue 25) leaves only the tray icon, from which the main window is shown.
+    /// A hidden start (issue 25) leaves only the tray icon, from which the main window is shown with the cameras'
+    /// image windows in it (not on their own, where they were made while the main window was hidden).
     /// </summary>
     public class HiddenStartTests : IClassFixture<HiddenProgram>
     {
@@ -31,8 +33,11 @@ namespace SyriRen.HiddenStart.Tests
             Assert.False(RunningProgram.OnUi(() => G.MainForm.Visible));
             Assert.True(RunningProgram.OnUi(() => icon.Visible));
 
+            RunningProgram.Wait(() => RunningProgram.OnUi(() => G.WindowMgr.WindowIndex2Window(1) != null), "no image window was made for the cameras");
             RunningProgram.OnUi(() => { G.MainForm.UserRequestedShow(); return true; });
             Assert.True(RunningProgram.OnUi(() => G.MainForm.Visible));
+            Control window = RunningProgram.OnUi(() => G.WindowMgr.WindowIndex2Window(0).Control);
+            Assert.Equal(RunningProgram.OnUi(() => window.Parent.PointToScreen(window.Location)), RunningProgram.OnUi(() => window.PointToScreen(Point.Empty)));
         }
     }
 }

@@ -57,6 +57,10 @@ namespace SyriRen.Werks
 
             ThreadHelpers.StartNewForegroundThread(CFirewallTest.CheckWebForRevisedFirewallData);
 
+            // The container's window is made first, as the time line's panel's below: a window added
+            // to a control that has none yet is not put into it once it has one (Mono), and would
+            // show on its own while the main window is hidden.
+            IntPtr videoWindowContainerHandle = VideoWindowContainer.Handle;
             G.WindowMgr.SetNormalWindowLayoutModeContainerWindow(VideoWindowContainer);
 
             RestoreState();
