@@ -258,6 +258,8 @@ namespace SyriRen.Werks
             this.m_mainAreaLayout.BackColor = System.Drawing.Color.FromArgb( ((int)(((byte)(35)))), ((int)(((byte)(31)))), ((int)(((byte)(32)))) );
             this.m_mainAreaLayout.Controls.Add( this.m_controlsPanel, 1, 0 );
             this.m_mainAreaLayout.Controls.Add( this.m_splitContainer, 0, 0 );
+            this.m_mainAreaLayout.ColumnStyles.Add( new System.Windows.Forms.ColumnStyle( System.Windows.Forms.SizeType.Percent, 100F ) );
+            this.m_mainAreaLayout.ColumnStyles.Add( new System.Windows.Forms.ColumnStyle( System.Windows.Forms.SizeType.Absolute, 286F ) );
             this.m_mainAreaLayout.GrowStyle = System.Windows.Forms.TableLayoutPanelGrowStyle.FixedSize;
             this.m_mainAreaLayout.Name = "m_mainAreaLayout";
             this.m_helpProvider.SetShowHelp( this.m_mainAreaLayout, ((bool)(resources.GetObject( "m_mainAreaLayout.ShowHelp" ))) );
