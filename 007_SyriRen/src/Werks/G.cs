@@ -596,7 +596,7 @@ namespace SyriRen.Werks
         [SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope", Justification = "Property.")]
         public static string GetExecutableDirectory()
         {
-            var currentAssembly = System.Reflection.Assembly.GetEntryAssembly();
+            var currentAssembly = System.Reflection.Assembly.GetEntryAssembly() ?? typeof(G).Assembly;
             return Path.GetDirectoryName(currentAssembly.Location);
         }
 
