@@ -1336,6 +1336,7 @@ namespace SyriRen.Werks
                 // resizing or activating either one, so the hover stays above the video.
                 User32.SetWindowPos(m_mainForm.FormInstance.Handle, m_videoHover.Handle, 0, 0, 0, 0,
                     User32.SetWindowPosFlags.SWP_NOSIZE | User32.SetWindowPosFlags.SWP_NOMOVE | User32.SetWindowPosFlags.SWP_NOACTIVATE);
+                RaiseOwnedForms();
             }
         }
 
@@ -1345,8 +1346,24 @@ namespace SyriRen.Werks
         private void HideHover()
         {
             m_mainForm.FormInstance.BringToFront();
+            RaiseOwnedForms();
 
             m_videoHover.Visible = false;
+        }
+
+        /// <summary>
+        /// Windows keeps owned windows (a modal dialog of the main window) above their owner; Mono raises the owner alone.
+        /// Application.OpenForms is walked, as Mono's ShowDialog gives a dialog its owner without adding it to OwnedForms.
+        /// </summary>
+        private void RaiseOwnedForms()
+        {
+            foreach (Form form in Application.OpenForms)
+            {
+                if (form.Owner == m_mainForm.FormInstance && form.Visible)
+                {
+                    form.BringToFront();
+                }
+            }
         }
 
         /// <summary>
