@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Syriren.Core.Types.RemoteViewing;
 using SyriRen.Werks;
@@ -488,22 +489,22 @@ namespace SyriRen.Tests
         }
 
         /// <summary>
-        /// Shows the dialog modally on a thread of its own, as the program does on its UI thread;
-        /// the returned thread ends with the dialog, whose result it stores.
+        /// Shows the dialog modally on the UI thread, as the program does; the returned task ends with the dialog,
+        /// whose result it stores.
         /// </summary>
-        private static Thread Show(Func<Form> create, Action<Form> shown, Action<DialogResult> closed)
+        private static Task Show(Func<Form> create, Action<Form> shown, Action<DialogResult> closed)
         {
-            var ui = new Thread(() =>
+            var done = new TaskCompletionSource<bool>();
+            UiThread.Post(() =>
             {
                 using (Form dialog = create())
                 {
                     dialog.Shown += (sender, e) => shown(dialog);
                     closed(dialog.ShowDialog());
                 }
+                done.SetResult(true);
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            return ui;
+            return done.Task;
         }
 
         private static T OnUi<T>(Form dialog, Func<T> call)
@@ -521,7 +522,7 @@ namespace SyriRen.Tests
         {
             Form dialog = null;
             DialogResult result = DialogResult.None;
-            Thread ui = Show(() => new LoginDialog(LoginDialog.ViewMode.Login, null), shown => dialog = shown, closed => result = closed);
+            Task ui = Show(() => new LoginDialog(LoginDialog.ViewMode.Login, null), shown => dialog = shown, closed => result = closed);
             ProgramSetUp.WaitFor(() => dialog != null, Timeout);
             Action<string> signIn = password => OnUi(dialog, () =>
             {
@@ -535,11 +536,11 @@ namespace SyriRen.Tests
             Label error = Find<Label>(dialog, "m_errorLbl");
             ProgramSetUp.WaitFor(() => OnUi(dialog, () => error.Text.Length > 0 && Find<Button>(dialog, "m_okBtn").Enabled), Timeout);
             Assert.NotEqual(ProgramSetUp.Text(Wizard, "GenericLogInError"), OnUi(dialog, () => error.Text));
-            Assert.True(ui.IsAlive);
+            Assert.False(ui.IsCompleted);
 
             // The retry is not refused by the last error.
             signIn(Password);
-            Assert.True(ui.Join(Timeout));
+            Assert.True(ui.Wait(Timeout));
             Assert.Equal(DialogResult.OK, result);
             Assert.Equal(User, m_manager.UserName);
         }
@@ -560,7 +561,7 @@ namespace SyriRen.Tests
             Form dialog = null;
             DialogResult result = DialogResult.None;
             ConstructorInfo create = typeof(ChooseSiteDialog).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null);
-            Thread ui = Show(() => (Form)create.Invoke(new object[] { false }), shown => dialog = shown, closed => result = closed);
+            Task ui = Show(() => (Form)create.Invoke(new object[] { false }), shown => dialog = shown, closed => result = closed);
             ProgramSetUp.WaitFor(() => dialog != null, Timeout);
             ComboBox sites = Find<ComboBox>(dialog, "m_sitesFld");
             ProgramSetUp.WaitFor(() => OnUi(dialog, () => sites.Enabled && sites.Items.Count == 2 && Find<RadioButton>(dialog, "m_useExistingFld").Enabled), Timeout);
@@ -572,7 +573,7 @@ namespace SyriRen.Tests
                 Find<Button>(dialog, "m_okBtn").PerformClick();
                 return true;
             });
-            Assert.True(ui.Join(Timeout));
+            Assert.True(ui.Wait(Timeout));
             Assert.Equal(DialogResult.OK, result);
             Assert.Equal("Cabin", m_manager.SiteManager.ActiveSite.SiteName);
         }
