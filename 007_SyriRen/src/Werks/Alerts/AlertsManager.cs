@@ -2038,7 +2038,7 @@ namespace SyriRen.Werks.Alerts
                     parameters.NotificationBackground = FindGeneralBackgroundForCamera(camera);
                     parameters.Headline = AlertsResources.AlertsManager_Notification_ExistingCameraDiscoveredAfterMissing_Headline;
                     parameters.SubHeadline = camera.strCamNameNotNullOrEmpty;
-                    parameters.Details = AlertsResources.AlertsManager_Notification_ExistingCameraDiscoveredAfterMissing_Details;
+                    parameters.Details = string.Format(CultureInfo.CurrentCulture, AlertsResources.AlertsManager_Notification_ExistingCameraDiscoveredAfterMissing_Details, camera.strCamNameNotNullOrEmpty, DateTime.Now);
                     parameters.ClickImageCallback = new EventHandler(OnClickNotificationWindow_ShowLiveView);
                     parameters.ClickWindowCallback = new EventHandler(OnClickNotificationWindow_ShowLiveView);
 
@@ -2094,7 +2094,7 @@ namespace SyriRen.Werks.Alerts
                     parameters.NotificationBackground = FindGeneralBackgroundForCamera(camera);
                     parameters.Headline = AlertsResources.AlertsManager_Notification_ExistingCameraDiscoveredAfterMissing_Headline;
                     parameters.SubHeadline = camera.strCamNameNotNullOrEmpty;
-                    parameters.Details = AlertsResources.AlertsManager_Notification_ExistingCameraDiscoveredAfterMissing_Details;
+                    parameters.Details = string.Format(CultureInfo.CurrentCulture, AlertsResources.AlertsManager_Notification_ExistingCameraDiscoveredAfterMissing_Details, camera.strCamNameNotNullOrEmpty, DateTime.Now);
                     parameters.ClickImageCallback = new EventHandler(OnClickNotificationWindow_ShowLiveView);
                     parameters.ClickWindowCallback = new EventHandler(OnClickNotificationWindow_ShowLiveView);
 
@@ -2151,7 +2151,7 @@ namespace SyriRen.Werks.Alerts
                     parameters.NotificationBackground = FindGeneralBackgroundForCamera(camera);
                     parameters.Headline = AlertsResources.AlertsManager_Notification_ExistingCameraNotDetected_Headline;
                     parameters.SubHeadline = camera.strCamNameNotNullOrEmpty;
-                    parameters.Details = AlertsResources.AlertsManager_Notification_ExistingCameraNotDetected_Details;
+                    parameters.Details = string.Format(CultureInfo.CurrentCulture, AlertsResources.AlertsManager_Notification_ExistingCameraNotDetected_Details, camera.strCamNameNotNullOrEmpty, camera.LastDiscoveryStateChangeTime);
                     parameters.ClickImageCallback = new EventHandler(OnClickNotificationWindow_ShowLiveView);
                     parameters.ClickWindowCallback = new EventHandler(OnClickNotificationWindow_ShowLiveView);
 
@@ -2383,8 +2383,7 @@ namespace SyriRen.Werks.Alerts
                             AlertsResources.AlertsManager_Notification_Online_Headline;
                         parameters.SubHeadline =
                             AlertsResources.AlertsManager_Notification_RemoteViewingUnexpectedDisconnection_SubHeadline;
-                        parameters.Details = EnumAttributeHelper.GetShortDescription(
-                            connectionResponse, SyriRen.Werks.Properties.Resources.ResourceManager);
+                        parameters.Details = SyriRen.Werks.Properties.Resources.LoginStatus_Disconnected_Description;
                         parameters.ClickImageCallback = new EventHandler(OnClickNotificationWindow_ShowLiveView);
                         parameters.ClickWindowCallback = new EventHandler(OnClickNotificationWindow_ShowLiveView);
 

@@ -48,7 +48,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} was remotely changed {1}. The {2} was not aware of this change..
+        ///   Looks up a localized string similar to The camera&apos;s settings were changed from a remote location. The Alert Commander was not aware of this change..
         /// </summary>
         internal static string AlertsManager_Notification_CameraSettingsChangedRemotely_Details {
             get {
@@ -57,7 +57,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}&apos;s Settings were Changed Remotely.
+        ///   Looks up a localized string similar to Camera Settings were Changed Remotely.
         /// </summary>
         internal static string AlertsManager_Notification_CameraSettingsChangedRemotely_Headline {
             get {
@@ -66,7 +66,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A camera corresponding to {0} just came back online {1}. However, the camera had a different network address when it was lost, so the Alert Commander cannot determine whether or not it is the original camera. This could happen if someone plugged the camera into a different network..
+        ///   Looks up a localized string similar to A camera corresponding to {0} just came back online at {1}. However, the camera had a different network address when it was lost, so the Alert Commander cannot determine whether or not it is the original camera. This could happen if someone plugged the camera into a different network..
         /// </summary>
         internal static string AlertsManager_Notification_ExistingCameraDiscoveredAfterMissing_Details {
             get {
@@ -75,7 +75,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A {0} with Unknown Name is Online.
+        ///   Looks up a localized string similar to A Camera with an Unknown Name is Online.
         /// </summary>
         internal static string AlertsManager_Notification_ExistingCameraDiscoveredAfterMissing_Headline {
             get {
@@ -84,7 +84,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The Alert Commander can no longer detect {0} {1}. It may have been disconnected or turned off..
+        ///   Looks up a localized string similar to The Alert Commander can no longer detect {0}, last seen at {1}. It may have been disconnected or turned off..
         /// </summary>
         internal static string AlertsManager_Notification_ExistingCameraNotDetected_Details {
             get {
@@ -93,7 +93,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A {0} Has Become Unavailable.
+        ///   Looks up a localized string similar to A Camera Has Become Unavailable.
         /// </summary>
         internal static string AlertsManager_Notification_ExistingCameraNotDetected_Headline {
             get {
@@ -102,7 +102,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} started viewing {1} from a remote location {2}.\n\nThe {0} has authenticated with user name &quot;{3}&quot; and password &quot;{4}&quot;..
+        ///   Looks up a localized string similar to A remote user started viewing your live video..
         /// </summary>
         internal static string AlertsManager_Notification_LiveRemoteViewing_Details_Started {
             get {
@@ -111,7 +111,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} stopped viewing {1} from a remote location {2}.\n\nThe {0} had authenticated with user name &quot;{3}&quot; and password &quot;{4}&quot;..
+        ///   Looks up a localized string similar to A remote user stopped viewing your live video..
         /// </summary>
         internal static string AlertsManager_Notification_LiveRemoteViewing_Details_Stopped {
             get {
@@ -120,7 +120,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Live Viewing of {0} Remotely.
+        ///   Looks up a localized string similar to Live Video Viewed Remotely.
         /// </summary>
         internal static string AlertsManager_Notification_LiveRemoteViewing_Headline {
             get {
@@ -138,7 +138,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Motion was Detected on {0}.
+        ///   Looks up a localized string similar to Motion was Detected.
         /// </summary>
         internal static string AlertsManager_Notification_MotionDetected_Headline {
             get {
@@ -147,7 +147,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The {0} (MAC address: {1}) is not recognized by the Alert Commander, but was detected on the network {2}..
+        ///   Looks up a localized string similar to A camera with firmware {0} (MAC address: {1}) is not recognized by the Alert Commander, but was detected on the network at {2}..
         /// </summary>
         internal static string AlertsManager_Notification_NewCameraDiscovered_Details {
             get {
@@ -156,7 +156,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A New {0} Has Been Detected.
+        ///   Looks up a localized string similar to A New Camera Has Been Detected.
         /// </summary>
         internal static string AlertsManager_Notification_NewCameraDiscovered_Headline {
             get {
@@ -165,7 +165,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The Alert Commander is Back Online. Any alert notifications before this will be for the alert about the Alert Commander...
+        ///   Looks up a localized string similar to Remote Viewing Connection.
         /// </summary>
         internal static string AlertsManager_Notification_Online_Headline {
             get {
@@ -174,7 +174,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} started viewing {1} {2}.\n\nThe {0} has authenticated with user name &quot;{3}&quot; and password &quot;{4}&quot;..
+        ///   Looks up a localized string similar to A remote user started viewing your recorded video..
         /// </summary>
         internal static string AlertsManager_Notification_RecordedRemoteViewing_Details_Started {
             get {
@@ -183,7 +183,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} stopped viewing {1} {2}.\n\nThe {0} had authenticated with user name &quot;{3}&quot; and password &quot;{4}&quot;..
+        ///   Looks up a localized string similar to A remote user stopped viewing your recorded video..
         /// </summary>
         internal static string AlertsManager_Notification_RecordedRemoteViewing_Details_Stopped {
             get {
@@ -192,7 +192,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Playback of Recorded {0}.
+        ///   Looks up a localized string similar to Recorded Video Viewed Remotely.
         /// </summary>
         internal static string AlertsManager_Notification_RecordedRemoteViewing_Headline {
             get {
@@ -210,7 +210,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} Disconnected {1}. The Alert Commander can no longer detect {0}&apos;s {2} on the network &quot;{3}&quot;..
+        ///   Looks up a localized string similar to Your account no longer has registered products or online storage..
         /// </summary>
         internal static string AlertsManager_Notification_RegisteredProductsChanged_Details_NoStorage {
             get {
@@ -219,7 +219,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} {1} Disconnected.
+        ///   Looks up a localized string similar to Registered Products Changed.
         /// </summary>
         internal static string AlertsManager_Notification_RegisteredProductsChanged_Headline {
             get {
@@ -228,7 +228,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Via direct peer-to-peer connection to {0}.
+        ///   Looks up a localized string similar to Via direct peer-to-peer connection.
         /// </summary>
         internal static string AlertsManager_Notification_RemoteViewing_SubHeadline_StartDirect {
             get {
@@ -255,7 +255,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The Alert Commander detected that a remote connection with {0} was unexpectedly disconnected. However, the Alert Commander has just automatically reconnected to {0}..
+        ///   Looks up a localized string similar to The Alert Commander detected that its remote viewing connection was unexpectedly disconnected. However, it has just reconnected automatically..
         /// </summary>
         internal static string AlertsManager_Notification_RemoteViewingReconnectionAfterDisconnection_Details {
             get {
@@ -318,7 +318,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Video is &quot;protected&quot; and cannot be automatically deleted by the Alert Commander..
+        ///   Looks up a localized string similar to Video was &quot;protected&quot; at {0} and cannot be automatically deleted by the Alert Commander..
         /// </summary>
         internal static string AlertsManager_Notification_VideoProtected_Details_Protected {
             get {
@@ -327,7 +327,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Video is no longer &quot;protected&quot; and can now be automatically deleted by the Alert Commander..
+        ///   Looks up a localized string similar to Video was &quot;unprotected&quot; at {0} and can now be automatically deleted by the Alert Commander..
         /// </summary>
         internal static string AlertsManager_Notification_VideoProtected_Details_Unprotected {
             get {
@@ -336,7 +336,7 @@ namespace SyriRen.Werks.Alerts {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Video {0}: &quot;{1}&quot;.
+        ///   Looks up a localized string similar to Video Protection Changed.
         /// </summary>
         internal static string AlertsManager_Notification_VideoProtected_Headline {
             get {
