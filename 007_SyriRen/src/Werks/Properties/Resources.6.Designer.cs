@@ -5,7 +5,7 @@ namespace SyriRen.Werks.Properties {
     internal partial class Resources {
 
         /// <summary>
-        ///   Looks up a localized string similar to {0} - Full Zone Settings.
+        ///   Looks up a localized string similar to Zones Full.
         /// </summary>
         internal static string Settings_MotionSettings_ZonesFullTitle {
             get {
@@ -14,7 +14,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Save Changes.
+        ///   Looks up a localized string similar to Do you want to save your changes?.
         /// </summary>
         internal static string Settings_SaveChanges {
             get {
@@ -668,7 +668,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The firmware version {0} you&apos;ve selected doesn&apos;t appear to be a valid version number of this camera type. Would you like to apply the custom update anyway?.
+        ///   Looks up a localized string similar to Would you like to apply a custom update anyway?.
         /// </summary>
         internal static string SetupControls_WouldYouLikeToApplyACustomUpdateAnyway {
             get {
@@ -688,7 +688,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Add Email Recipient.
+        ///   Looks up a localized string similar to Add E-mail Recipient.
         /// </summary>
         internal static string SetupEmailAddressForm_AddEmailRecipient {
             get {
@@ -697,7 +697,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Edit Email Recipient.
+        ///   Looks up a localized string similar to Edit E-mail Recipient.
         /// </summary>
         internal static string SetupEmailAddressForm_EditEmailRecipient {
             get {
@@ -706,7 +706,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Email address.
+        ///   Looks up a localized string similar to E-mail address:.
         /// </summary>
         internal static string SetupEmailAddressForm_EmailAddress {
             get {
@@ -850,7 +850,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Hide option to create a new site .
+        ///   Looks up a localized string similar to {0} ({1}) is set up with another online service ({4}). Do you want to add it to your site &quot;{3}&quot;?.
         /// </summary>
         internal static string Site_Claim_DifferentServiceConfigUrl_HideCreateSite {
             get {
@@ -859,7 +859,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Show option to create a new site with warning.
+        ///   Looks up a localized string similar to {0} ({1}) is set up with another online service ({4}). Do you want to add it to your site &quot;{3}&quot;, or create a new site for it?.
         /// </summary>
         internal static string Site_Claim_DifferentServiceConfigUrl_ShowCreateSite {
             get {
@@ -868,7 +868,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Hide option with message &quot;WARNING: Your account has No Cameras associated with it.&quot;.
+        ///   Looks up a localized string similar to WARNING: Your account has no cameras associated with it. {0} ({1}) is not on any site. Do you want to add it to your site &quot;{3}&quot;?.
         /// </summary>
         internal static string Site_Claim_NoCameraSite_HideCreateSite {
             get {
@@ -877,8 +877,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Shows Create Site with message &quot;WARNING: You account has No Cameras associated with it&quot; 
-        ///.
+        ///   Looks up a localized string similar to WARNING: Your account has no cameras associated with it. {0} ({1}) is not on any site. Do you want to add it to your site &quot;{3}&quot;, or create a new site for it?.
         /// </summary>
         internal static string Site_Claim_NoCameraSite_ShowCreateSite {
             get {
@@ -887,7 +886,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Hides Create Site with message &quot;You have an account with another site. Click Save To Switch The Configuration To Your Account Site Association&quot;.
+        ///   Looks up a localized string similar to {0} ({1}) belongs to your other site &quot;{2}&quot;. Do you want to move it to your site &quot;{3}&quot;?.
         /// </summary>
         internal static string Site_Claim_SameAccountDifferentSite_HideCreateSite {
             get {
@@ -896,7 +895,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Hides Create Site with message &quot;You have an account with another site. Click Save To Switch The Configuration To Your Account Site Association&quot;.
+        ///   Looks up a localized string similar to {0} ({1}) belongs to your other site &quot;{2}&quot;. Do you want to move it to your site &quot;{3}&quot;, or create a new site for it?.
         /// </summary>
         internal static string Site_Claim_SameAccountDifferentSite_ShowCreateSite {
             get {
@@ -1122,7 +1121,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Version: {0}.
+        ///   Looks up a localized string similar to Starting....
         /// </summary>
         internal static string SplashScreenVersionString {
             get {
@@ -1422,9 +1421,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Connected to web servers.
-        ///Waiting for active connections from web browsers. ({0} connections of {1} max).
-        ///IP Address: {2}..
+        ///   Looks up a localized string similar to Connected to the online service..
         /// </summary>
         internal static string SystemTray_OnlineConnected {
             get {
@@ -1433,9 +1430,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Not connected to web servers.
-        ///Unable to accept anymore connections from web browsers.
-        ///IP Address: {0}..
+        ///   Looks up a localized string similar to Not connected to the online service..
         /// </summary>
         internal static string SystemTray_OnlineDisconnected {
             get {
@@ -1482,7 +1477,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Audit.
+        ///   Looks up a localized string similar to Video file missing: {0}.
         /// </summary>
         internal static string TamperLog_Audit {
             get {
@@ -1491,7 +1486,7 @@ namespace SyriRen.Werks.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Audit Results.
+        ///   Looks up a localized string similar to Video file check: {0} files checked, {1} missing.
         /// </summary>
         internal static string TamperLog_AuditResults {
             get {
