@@ -1273,7 +1273,7 @@ namespace SyriRen.Werks
                 // support check.
                 if (null == di)
                 {
-                    ShowDirectoryCreationErrorMessageBox(newPath, Properties.Resources.VideoFileManager_0_IsNotAValidDirectoryToStoreVideoFiles_Format);
+                    ShowDirectoryCreationErrorMessageBox(newPath, string.Format(CultureInfo.CurrentCulture, Properties.Resources.VideoFileManager_0_IsNotAValidDirectoryToStoreVideoFiles_Format, newPath));
                 }
                 bIsValid = VideoFileManager.IsDriveSupportedForVideoDirectory(di, out sInvalidDriveError);
             }

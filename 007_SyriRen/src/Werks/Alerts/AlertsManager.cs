@@ -1119,7 +1119,7 @@ namespace SyriRen.Werks.Alerts
             {
                 // This finishes a reconnection alert that
                 // TriggerAlertsForSyriRenOnlineConnectionStatusChanged deferred while the status
-                // was LoggedIn.
+                // was Online.
                 TriggerAlertsForSyriRenOnlineConnectionStatusChanged(G.RemoteViewing.LastResponseType);
             }
         }
@@ -2300,7 +2300,7 @@ namespace SyriRen.Werks.Alerts
         }
 
         /// <summary>
-        /// Handles the online connection state. An OK response during LoggedIn defers the alert
+        /// Handles the online connection state. An OK response while Online (the site's session not yet logged in) defers the alert
         /// until the login status becomes Connected. An OK response while Connected raises the
         /// reconnection alert, but only after an earlier disconnection alert. Any other response
         /// raises the disconnection alert and arms the reconnection alert.
@@ -2326,11 +2326,11 @@ namespace SyriRen.Werks.Alerts
                     return;
                 }
 
-                // While still LoggedIn and not yet Connected, the alert is held back.
+                // While still Online and not yet Connected, the alert is held back.
                 // RemoteViewing_LoginStatusChanged calls this method again once the status is
                 // Connected.
                 if (connectionResponse == ResponseType.OK &&
-                    G.RemoteViewing.LoginStatus == LoginStatus.LoggedIn)
+                    G.RemoteViewing.LoginStatus == LoginStatus.Online)
                 {
                     // Do not produce an alert yet because we're still technically in the middle
                     // of logging in. Instead wait until the connection is complete, which will be signalled

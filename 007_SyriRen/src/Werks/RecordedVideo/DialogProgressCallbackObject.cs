@@ -605,7 +605,7 @@ namespace SyriRen.Werks.RecordedVideo
                 VideoFileOperationDlog.Invoke(new VideoFileOperationDialog.OnProgressMessageEventHandler(
                     VideoFileOperationDlog.OnProgress_Message),
                     new object[]{ finishWorkPercent, finishWorkPercent,
-                    Resources.VideoFileOperationDialog_Deleted0Dated1D1T_Format,
+                    cameraDescriptionText,
                     Resources.VideoFileOperationDialog_FinishedRebuildingSegmentListsForCurrentCameras });
             }
         }
