@@ -14,6 +14,5 @@ for s in "${standins[@]}"; do
   mono "stubs/$s/bin/Debug/net48/$s.exe" & pids+=($!)
 done
 sleep 2
-export MONO_IOMAP=all
 program=003_SyriRen/bin/Debug/net48/SyriRen.exe
 if [ -n "${DISPLAY:-}" ]; then mono "$program" "$@"; else xvfb-run -a mono "$program" "$@"; fi
