@@ -8,14 +8,17 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
+using System.Windows.Forms;
 using Coversant.SoapBox.Base;
 using Coversant.SoapBox.Core;
 using OnlineService;
 using Syriren.Core.Types;
+using Syriren.Core.Types.Products;
 using Syriren.Core.Types.RemoteViewing;
 using Syriren.XMPP.Coversant2007.Packets.RemoteViewing;
 using SyriRen.Logging;
 using SyriRen.Werks;
+using SyriRen.Werks.Alerts;
 using SyriRen.Werks.FirstRunWizard;
 using SyriRen.Werks.RemoteViewing;
 using SyriRen.Werks.Scheduler;
@@ -72,6 +75,7 @@ namespace SyriRen.Tests
 
         public void Dispose()
         {
+            AlertsManager.Uninitialize();
             m_manager.Uninitialize();
             G.RemoteViewing = m_previous;
             G.MainForm = m_previousMainForm;
@@ -81,6 +85,8 @@ namespace SyriRen.Tests
             m_gateway.Dispose();
             m_server.Dispose();
             File.Delete(m_configCopy);
+            // The product list a test registered, which the manager keeps for the next start.
+            File.Delete(Path.Combine(G.GetSettingsPerApplicationFolder(), "SyriRen.wccopl"));
         }
 
         private static T Blank<T>()
@@ -219,6 +225,49 @@ namespace SyriRen.Tests
 
             ProgramSetUp.WaitFor(() => m_manager.ClientSession == null, Timeout);
             Assert.Equal(ResponseType.NotConnectedToServer, m_manager.LastResponseType);
+        }
+
+        [Fact]
+        public void ReconnectionAfterADisconnectionShowsTheOnlineAlert()
+        {
+            G.MainForm = G.MainForm ?? Blank<CMainForm>();
+            G.SystemEventsHandler = G.SystemEventsHandler ?? Blank<CSystemEventsHandler>();
+            G.CameraMgr = new CCameraMgr();
+            AlertsManager.Initialize();
+            // As if started ten seconds ago: the alerts manager ignores connection changes before that.
+            typeof(AlertsManager).GetField("m_initializedTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.Now.AddSeconds(-10));
+            // The reconnection window on, the disconnection window off (two windows opened at once
+            // on their own threads crash Mono's X11 driver).
+            AlertsManager.SiteAlertSettings[AlertType.RemoteViewingReconnectionAfterDisconnection].EnableNotificationAlert = true;
+            AlertsManager.SiteAlertSettings[AlertType.RemoteViewingUnexpectedDisconnection].EnableNotificationAlert = false;
+            GoOnline();
+            // The service tells the site of the account's paid product.
+            using (Session service = Session.EndLogin(Session.BeginLogin("viewer", "viewer-secret", "service", false, new ConnectionOptions("127.0.0.1", m_gateway.Port), null, null)))
+            {
+                RegisteredProductMessagePacket products = new RegisteredProductMessagePacket { To = new JabberID("site-device@127.0.0.1") };
+                products.RegisteredProducts.Add(new RegisteredProduct { ProductId = Guid.NewGuid(), Sku = "PLAT-1", Name = "Platinum", IsActive = true, DateExpires = DateTime.Now.AddDays(30) });
+                service.SendAndForget(products);
+                ProgramSetUp.WaitFor(() => AlertsManager.IsDesktopAlertsEnabled, Timeout);
+            }
+            // The manager listens for the stream's end only once its login callback has finished.
+            ProgramSetUp.WaitFor(() => typeof(Session).GetField("StreamCloseEvent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(typeof(ClientSessionManager).GetField("m_session", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_manager.ClientSession)) != null, Timeout);
+            int port = m_gateway.Port;
+            m_gateway.Dispose();
+            ProgramSetUp.WaitFor(() => m_manager.ClientSession == null, Timeout);
+
+            using (Gateway restarted = new Gateway(port))
+            {
+                restarted.AddAccount("site-device", "device-secret");
+                // The manager retries at a random time up to five minutes on, set while its stream
+                // handler holds its lock: once that is done, the retry is made due now.
+                lock (typeof(RemoteViewingManager).GetField("m_threadlock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_manager))
+                {
+                }
+                m_manager.StartOnlineConnectionAsync(0);
+
+                ProgramSetUp.WaitFor(() => m_manager.LoginStatus == LoginStatus.Connected, Timeout);
+                ProgramSetUp.WaitFor(() => Application.OpenForms.OfType<NotificationWindow>().ToArray().Any(w => w.Parameters.SubHeadline == "Was Unexpectedly Disconnected, But has been Reconnected"), Timeout);
+            }
         }
 
         [Fact]
