@@ -1,13 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using Calbelia.Brarenia.MeldeTo;
-using OnlineService;
-using SyriRen.Logging;
 using SyriRen.Werks;
 using SyriRen.Werks.Alerts;
 using SyriRen.Werks.FirstRunWizard;
@@ -18,7 +13,6 @@ using SyriRen.Werks.Settings.Pages;
 using SyriRen.Werks.Site;
 using SyriRen.Werks.Wasatch;
 using Xunit;
-using XmppGateway;
 
 namespace SyriRen.Tests
 {
@@ -29,54 +23,26 @@ namespace SyriRen.Tests
     [Collection("Program")]
     public class OnlineSiteTests : IDisposable
     {
-        private const string User = "owner@home.example";
         private const string Porch = "00-1D-7E-10-00-09";
         private const int Timeout = 20000;
-        private readonly Gateway m_gateway = new Gateway(0);
-        private readonly OnlineServer m_server;
-        private readonly RemoteViewingManager m_previous = G.RemoteViewing;
+        private readonly OnlineStandIns m_online;
         private readonly RemoteViewingManager m_manager;
-        private readonly string m_configCopy;
 
         public OnlineSiteTests()
         {
             ProgramSetUp.Init();
             CameraSetUp.Init();
-            m_gateway.AddAccount("site-device", "device-secret");
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string settings = Path.Combine(CameraSetUp.NewDirectory(), "service.settings");
             string site = Guid.NewGuid().ToString("D");
-            File.WriteAllText(settings, "http " + port + "\nxmpp 127.0.0.1 " + m_gateway.Port + "\nuser " + User + " owner-secret site-device device-secret Pat Owner\n" +
-                "site " + User + " " + site + " Cabin\ncamera " + site + " " + Porch + " online Porch\n");
-            m_server = OnlineServer.Load(settings);
-            m_configCopy = Path.Combine(G.GetSettingsPerApplicationFolder(), "OnlineServiceConfig.xml");
-            using (WebClient client = new WebClient())
-            {
-                client.DownloadFile(m_server.Prefix + "services/config.svc", m_configCopy);
-            }
-            G.RemoteViewing = m_manager = new RemoteViewingManager();
-            m_manager.ServiceConfigUrl = m_server.Prefix + "services/config.svc";
-            using (OnlineAccount account = new OnlineAccount(true, m_manager))
-            {
-                account.Initialize();
-                account.UserName = User;
-                account.Password = "owner-secret";
-                account.Run(new Fake<ITaskStatus>().Object);
-            }
+            m_online = new OnlineStandIns(false, "site " + OnlineStandIns.User + " " + site + " Cabin", "camera " + site + " " + Porch + " online Porch");
+            m_manager = m_online.Manager;
+            m_online.LogIn(OnlineStandIns.Password, new Fake<ITaskStatus>().Object);
             ProgramSetUp.WaitFor(() => m_manager.SiteManager.Sites.Count == 1, Timeout);
             m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites[0];
         }
 
         public void Dispose()
         {
-            m_manager.Uninitialize();
-            G.RemoteViewing = m_previous;
-            m_gateway.Dispose();
-            m_server.Dispose();
-            File.Delete(m_configCopy);
+            m_online.Dispose();
         }
 
         [Fact]

@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Mail;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
@@ -37,54 +35,23 @@ namespace SyriRen.Tests
     [Collection("Program")]
     public class RemoteViewingTests : IDisposable
     {
-        private const string User = "owner@home.example";
-        private const string Password = "owner-secret";
         private const int Timeout = 20000;
-        private readonly Gateway m_gateway = new Gateway(0);
-        private readonly OnlineServer m_server;
-        private readonly RemoteViewingManager m_previous = G.RemoteViewing;
-        private readonly CMainForm m_previousMainForm = G.MainForm;
-        private readonly CSystemEventsHandler m_previousSystemEvents = G.SystemEventsHandler;
-        private readonly CCameraMgr m_previousCameras = G.CameraMgr;
-        private readonly CMail m_previousMail = G.Mail;
+        private readonly OnlineStandIns m_online;
         private readonly RemoteViewingManager m_manager;
-        private readonly string m_configCopy;
 
         public RemoteViewingTests()
         {
             G.WerksEventLog = G.WerksEventLog ?? new DebuggerLog();
             G.bWantSplashScreen = false;
-            m_gateway.AddAccount("site-device", "device-secret");
-            m_gateway.AddAccount("viewer", "viewer-secret");
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            m_server = new OnlineServer(port) { XmppPort = m_gateway.Port };
-            m_server.AddAccount(User, Password, "site-device", "device-secret", "Pat", "Owner");
-            m_server.AddSite(User, Guid.NewGuid().ToString("D"), "Home");
-            // The copy of the configuration document the program keeps, so it need not wait for the download.
-            m_configCopy = Path.Combine(G.GetSettingsPerApplicationFolder(), "OnlineServiceConfig.xml");
-            using (WebClient client = new WebClient())
-            {
-                client.DownloadFile(m_server.Prefix + "services/config.svc", m_configCopy);
-            }
-            G.RemoteViewing = m_manager = new RemoteViewingManager();
-            m_manager.ServiceConfigUrl = m_server.Prefix + "services/config.svc";
+            m_online = new OnlineStandIns(true, "site " + OnlineStandIns.User + " " + Guid.NewGuid().ToString("D") + " Home");
+            m_online.Gateway.AddAccount("viewer", "viewer-secret");
+            m_manager = m_online.Manager;
         }
 
         public void Dispose()
         {
             AlertsManager.Uninitialize();
-            m_manager.Uninitialize();
-            G.RemoteViewing = m_previous;
-            G.MainForm = m_previousMainForm;
-            G.SystemEventsHandler = m_previousSystemEvents;
-            G.CameraMgr = m_previousCameras;
-            G.Mail = m_previousMail;
-            m_gateway.Dispose();
-            m_server.Dispose();
-            File.Delete(m_configCopy);
+            m_online.Dispose();
             // The product list a test registered, which the manager keeps for the next start.
             File.Delete(Path.Combine(G.GetSettingsPerApplicationFolder(), "SyriRen.wccopl"));
         }
@@ -101,15 +68,9 @@ namespace SyriRen.Tests
         /// </summary>
         private string LogIn(string password)
         {
-            using (OnlineAccount account = new OnlineAccount(true, m_manager))
-            {
-                Progress progress = new Progress();
-                account.Initialize();
-                account.UserName = User;
-                account.Password = password;
-                account.Run(progress);
-                return progress.Message;
-            }
+            Progress progress = new Progress();
+            m_online.LogIn(password, progress);
+            return progress.Message;
         }
 
         /// <summary>
@@ -117,7 +78,7 @@ namespace SyriRen.Tests
         /// </summary>
         private void LogInToSite()
         {
-            Assert.Null(LogIn(Password));
+            Assert.Null(LogIn(OnlineStandIns.Password));
             ProgramSetUp.WaitFor(() => m_manager.SiteManager.Sites.Count == 1, Timeout);
             m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites[0];
         }
@@ -134,19 +95,19 @@ namespace SyriRen.Tests
         [Fact]
         public void LoginReadsTheUsersInfo()
         {
-            Assert.Null(LogIn(Password));
+            Assert.Null(LogIn(OnlineStandIns.Password));
             UserInfo info = new UserInfo();
             m_manager.GetUserInfo(info);
 
             Assert.Equal(ResponseType.OK, m_manager.LastResponseType);
-            Assert.Equal(new[] { User, "Pat", "Owner" }, new[] { info.UserName, info.FirstName, info.LastName });
+            Assert.Equal(new[] { OnlineStandIns.User, "Pat", "Owner" }, new[] { info.UserName, info.FirstName, info.LastName });
         }
 
         [Fact]
         public void LoginIsUnderWayUntilTheSitesSessionIsConnected()
         {
             // Signed in to the service, no site chosen yet: no XMPP session, so not connected.
-            Assert.Null(LogIn(Password));
+            Assert.Null(LogIn(OnlineStandIns.Password));
             LoginStatus signedIn = m_manager.LoginStatus;
             ProgramSetUp.WaitFor(() => m_manager.SiteManager.Sites.Count == 1, Timeout);
             m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites[0];
@@ -190,7 +151,7 @@ namespace SyriRen.Tests
             G.SystemEventsHandler = G.SystemEventsHandler ?? Blank<CSystemEventsHandler>();
             G.CameraMgr = new CCameraMgr();
             GoOnline();
-            using (Session viewer = Session.EndLogin(Session.BeginLogin("viewer", "viewer-secret", "viewer", false, new ConnectionOptions("127.0.0.1", m_gateway.Port), null, null)))
+            using (Session viewer = Session.EndLogin(Session.BeginLogin("viewer", "viewer-secret", "viewer", false, new ConnectionOptions("127.0.0.1", m_online.Gateway.Port), null, null)))
             {
                 JabberID site = new JabberID("site-device@127.0.0.1");
                 MacAddress unknown = new MacAddress("00:0E:8F:7F:7F:7F");
@@ -221,7 +182,7 @@ namespace SyriRen.Tests
             GoOnline();
             // The manager listens for the stream's end only once its login callback has finished.
             ProgramSetUp.WaitFor(() => typeof(Session).GetField("StreamCloseEvent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(typeof(ClientSessionManager).GetField("m_session", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_manager.ClientSession)) != null, Timeout);
-            m_gateway.Dispose();
+            m_online.Gateway.Dispose();
 
             ProgramSetUp.WaitFor(() => m_manager.ClientSession == null, Timeout);
             Assert.Equal(ResponseType.NotConnectedToServer, m_manager.LastResponseType);
@@ -242,7 +203,7 @@ namespace SyriRen.Tests
             AlertsManager.SiteAlertSettings[AlertType.RemoteViewingUnexpectedDisconnection].EnableNotificationAlert = false;
             GoOnline();
             // The service tells the site of the account's paid product.
-            using (Session service = Session.EndLogin(Session.BeginLogin("viewer", "viewer-secret", "service", false, new ConnectionOptions("127.0.0.1", m_gateway.Port), null, null)))
+            using (Session service = Session.EndLogin(Session.BeginLogin("viewer", "viewer-secret", "service", false, new ConnectionOptions("127.0.0.1", m_online.Gateway.Port), null, null)))
             {
                 RegisteredProductMessagePacket products = new RegisteredProductMessagePacket { To = new JabberID("site-device@127.0.0.1") };
                 products.RegisteredProducts.Add(new RegisteredProduct { ProductId = Guid.NewGuid(), Sku = "PLAT-1", Name = "Platinum", IsActive = true, DateExpires = DateTime.Now.AddDays(30) });
@@ -251,8 +212,8 @@ namespace SyriRen.Tests
             }
             // The manager listens for the stream's end only once its login callback has finished.
             ProgramSetUp.WaitFor(() => typeof(Session).GetField("StreamCloseEvent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(typeof(ClientSessionManager).GetField("m_session", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_manager.ClientSession)) != null, Timeout);
-            int port = m_gateway.Port;
-            m_gateway.Dispose();
+            int port = m_online.Gateway.Port;
+            m_online.Gateway.Dispose();
             ProgramSetUp.WaitFor(() => m_manager.ClientSession == null, Timeout);
 
             using (Gateway restarted = new Gateway(port))
@@ -278,14 +239,14 @@ namespace SyriRen.Tests
             G.Mail.strEmailAccountName = "commander";
             G.Mail.strEmailPassword = "mail-secret";
             G.Mail.strEmailServer = "127.0.0.1";
-            G.Mail.EmailDestinations_AlertsList = new MailAddressCollection { User };
+            G.Mail.EmailDestinations_AlertsList = new MailAddressCollection { OnlineStandIns.User };
             CCamera camera = new CCamera(-1) { strAssignedName = "Front Door" };
             using (MailSink sink = new MailSink(25))
             {
                 camera.EmailFrame(null, CCamera.EmailReason.MotionEvent, null, DateTime.Now, null, CMail.RecipientsType.AlertsRecipients);
 
                 ProgramSetUp.WaitFor(() => sink.Received.Length == 1, Timeout);
-                Assert.Equal(User, sink.Received.Single().To.Mailboxes.Single().Address);
+                Assert.Equal(OnlineStandIns.User, sink.Received.Single().To.Mailboxes.Single().Address);
                 Assert.Contains("Front Door", sink.Received.Single().Subject);
             }
         }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -17,8 +15,6 @@ using SyriRen.Werks.Settings;
 using SyriRen.Werks.Site;
 using SyriRen.Werks.User;
 using Xunit;
-using OnlineService;
-using XmppGateway;
 using TaskStatus = System.Threading.Tasks.TaskStatus;
 
 namespace SyriRen.Tests
@@ -441,51 +437,21 @@ namespace SyriRen.Tests
     public class SignInDialogTests : IDisposable
     {
         private const string Wizard = "SyriRen.Werks.FirstRunWizard.FirstRunWizardResources";
-        private const string User = "owner@home.example";
-        private const string Password = "owner-secret";
         private const int Timeout = 20000;
-        private readonly Gateway m_gateway = new Gateway(0);
-        private readonly OnlineServer m_server;
-        private readonly RemoteViewingManager m_previous = G.RemoteViewing;
-        private readonly CMainForm m_previousMainForm = G.MainForm;
-        private readonly CSystemEventsHandler m_previousSystemEvents = G.SystemEventsHandler;
-        private readonly CCameraMgr m_previousCameras = G.CameraMgr;
-        private readonly CMail m_previousMail = G.Mail;
+        private readonly OnlineStandIns m_online;
         private readonly RemoteViewingManager m_manager;
-        private readonly string m_configCopy;
 
         public SignInDialogTests()
         {
             ProgramSetUp.Init();
-            m_gateway.AddAccount("site-device", "device-secret");
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            m_server = new OnlineServer(port) { XmppPort = m_gateway.Port };
-            m_server.AddAccount(User, Password, "site-device", "device-secret", "Pat", "Owner");
-            m_server.AddSite(User, Guid.NewGuid().ToString("D"), "Home");
-            m_server.AddSite(User, Guid.NewGuid().ToString("D"), "Cabin");
-            m_configCopy = Path.Combine(G.GetSettingsPerApplicationFolder(), "OnlineServiceConfig.xml");
-            using (WebClient client = new WebClient())
-            {
-                client.DownloadFile(m_server.Prefix + "services/config.svc", m_configCopy);
-            }
-            G.RemoteViewing = m_manager = new RemoteViewingManager();
-            m_manager.ServiceConfigUrl = m_server.Prefix + "services/config.svc";
+            m_online = new OnlineStandIns(true, "site " + OnlineStandIns.User + " " + Guid.NewGuid().ToString("D") + " Home",
+                "site " + OnlineStandIns.User + " " + Guid.NewGuid().ToString("D") + " Cabin");
+            m_manager = m_online.Manager;
         }
 
         public void Dispose()
         {
-            m_manager.Uninitialize();
-            G.RemoteViewing = m_previous;
-            G.MainForm = m_previousMainForm;
-            G.SystemEventsHandler = m_previousSystemEvents;
-            G.CameraMgr = m_previousCameras;
-            G.Mail = m_previousMail;
-            m_gateway.Dispose();
-            m_server.Dispose();
-            File.Delete(m_configCopy);
+            m_online.Dispose();
         }
 
         /// <summary>
@@ -526,7 +492,7 @@ namespace SyriRen.Tests
             ProgramSetUp.WaitFor(() => dialog != null, Timeout);
             Action<string> signIn = password => OnUi(dialog, () =>
             {
-                Find<TextBox>(dialog, "m_userNameFld").Text = User;
+                Find<TextBox>(dialog, "m_userNameFld").Text = OnlineStandIns.User;
                 Find<TextBox>(dialog, "m_passwordFld").Text = password;
                 Find<Button>(dialog, "m_okBtn").PerformClick();
                 return true;
@@ -539,22 +505,16 @@ namespace SyriRen.Tests
             Assert.False(ui.IsCompleted);
 
             // The retry is not refused by the last error.
-            signIn(Password);
+            signIn(OnlineStandIns.Password);
             Assert.True(ui.Wait(Timeout));
             Assert.Equal(DialogResult.OK, result);
-            Assert.Equal(User, m_manager.UserName);
+            Assert.Equal(OnlineStandIns.User, m_manager.UserName);
         }
 
         [Fact]
         public void ChooseSiteDialog_ListsTheAccountsSitesAndSwitchesToTheOneChosen()
         {
-            using (OnlineAccount account = new OnlineAccount(true, m_manager))
-            {
-                account.Initialize();
-                account.UserName = User;
-                account.Password = Password;
-                account.Run(new Fake<ITaskStatus>().Object);
-            }
+            m_online.LogIn(OnlineStandIns.Password, new Fake<ITaskStatus>().Object);
             ProgramSetUp.WaitFor(() => m_manager.SiteManager.Sites.Count == 2, Timeout);
             m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites.First(site => site.SiteName == "Home");
 
