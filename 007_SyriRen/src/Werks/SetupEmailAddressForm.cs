@@ -35,7 +35,6 @@ namespace SyriRen.Werks
             Button okButton = new Button();
             okButton.Location = new Point(132, 65);
             okButton.Text = Properties.Resources.OK;
-            okButton.DialogResult = DialogResult.OK;
             okButton.Click += new EventHandler(OkButton_Click);
 
             Button cancelButton = new Button();
@@ -70,7 +69,12 @@ namespace SyriRen.Werks
                     Text,
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Exclamation);
-                DialogResult = DialogResult.None;
+            }
+            else
+            {
+                // Set here rather than on the button, as a runtime may close the dialog as soon
+                // as the button sets it, before this check.
+                DialogResult = DialogResult.OK;
             }
         }
     }

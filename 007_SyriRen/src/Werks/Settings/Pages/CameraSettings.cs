@@ -70,9 +70,11 @@ namespace SyriRen.Werks.Settings.Pages
             ControlHelpers.CreateBinding(m_titleColorFld, "SelectedValue", m_viewModel, "TitleColor", update);
             ControlHelpers.CreateBinding(m_audioEnabledFld, "Checked", m_viewModel, "AudioEnabled", update);
             ControlHelpers.CreateBinding(m_gainFld, "Value", m_viewModel, "Gain", update);
-            ControlHelpers.CreateBinding(m_statusLedFld, "Visible", m_viewModel, "HasStatusLed");
+            // HasStatusLed and HasMotionLed raise no PropertyChanged: they are read once the page
+            // has loaded.
+            ShowLeds(this, new PropertyChangedEventArgs("IsLoaded"));
+            m_viewModel.PropertyChanged += ShowLeds;
             ControlHelpers.CreateBinding(m_statusLedFld, "Checked", m_viewModel, "StatusLed", update);
-            ControlHelpers.CreateBinding(m_motionLedFld, "Visible", m_viewModel, "HasMotionLed");
             ControlHelpers.CreateBinding(m_motionLedFld, "Checked", m_viewModel, "MotionLed", update);
             ControlHelpers.CreateBinding(m_autoLevelsFld, "Checked", m_viewModel, "AutoLevels", update);
             ControlHelpers.CreateBinding(m_brightnessFld, "Enabled", m_viewModel, "CanSetBrightness");
@@ -89,6 +91,15 @@ namespace SyriRen.Werks.Settings.Pages
             ControlHelpers.CreateBinding(m_lowLightPreferenceFld, "Enabled", m_viewModel, "LowLightPreferenceAvailableAndNightVisionAuto", DataSourceUpdateMode.Never);
             ControlHelpers.CreateBinding(m_lowLightPreferenceFld, "Value", m_viewModel, "LowLightPreference", update);
             ControlHelpers.CreateBinding(m_removeCameraBtn, "Visible", m_viewModel, "IsNotDetected");
+        }
+
+        private void ShowLeds(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "IsLoaded")
+            {
+                m_statusLedFld.Visible = m_viewModel.HasStatusLed;
+                m_motionLedFld.Visible = m_viewModel.HasMotionLed;
+            }
         }
 
         private void m_removeCameraBtn_Click(object sender, EventArgs e)
@@ -121,16 +132,16 @@ namespace SyriRen.Werks.Settings.Pages
             this.m_titlePositionFld = layout.AddRow(resources, "m_titlePositionFld", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
             this.m_titleColorFld = layout.AddRow(resources, "m_titleColorFld", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
             this.m_audioEnabledFld = layout.AddWide(resources, "m_audioEnabledFld", new CheckBox { AutoSize = true });
-            this.m_gainFld = layout.AddRow(resources, "m_gainFld", new TrackBar { Dock = DockStyle.Fill, Maximum = 100, TickStyle = TickStyle.None });
+            this.m_gainFld = layout.AddRow(resources, "m_gainFld", new TrackBar { AutoSize = false, Dock = DockStyle.Fill, Height = 30, Maximum = 100, TickStyle = TickStyle.None });
             this.m_statusLedFld = layout.AddWide(resources, "m_statusLedFld", new CheckBox { AutoSize = true });
             this.m_motionLedFld = layout.AddWide(resources, "m_motionLedFld", new CheckBox { AutoSize = true });
             this.m_autoLevelsFld = layout.AddWide(resources, "m_autoLevelsFld", new CheckBox { AutoSize = true });
-            this.m_brightnessFld = layout.AddRow(resources, "m_brightnessFld", new TrackBar { Dock = DockStyle.Fill, Maximum = 100, TickStyle = TickStyle.None });
-            this.m_contrastFld = layout.AddRow(resources, "m_contrastFld", new TrackBar { Dock = DockStyle.Fill, Maximum = 100, TickStyle = TickStyle.None });
+            this.m_brightnessFld = layout.AddRow(resources, "m_brightnessFld", new TrackBar { AutoSize = false, Dock = DockStyle.Fill, Height = 30, Maximum = 100, TickStyle = TickStyle.None });
+            this.m_contrastFld = layout.AddRow(resources, "m_contrastFld", new TrackBar { AutoSize = false, Dock = DockStyle.Fill, Height = 30, Maximum = 100, TickStyle = TickStyle.None });
             this.m_flipFld = layout.AddWide(resources, "m_flipFld", new CheckBox { AutoSize = true });
             this.m_mirrorFld = layout.AddWide(resources, "m_mirrorFld", new CheckBox { AutoSize = true });
             this.m_nightVisionFld = layout.AddRow(resources, "m_nightVisionFld", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
-            this.m_lowLightPreferenceFld = layout.AddRow(resources, "m_lowLightPreferenceFld", new TrackBar { Maximum = CameraSettingsViewModel.m_LLPrefMax });
+            this.m_lowLightPreferenceFld = layout.AddRow(resources, "m_lowLightPreferenceFld", new TrackBar { AutoSize = false, Height = 30, Maximum = CameraSettingsViewModel.m_LLPrefMax });
             this.m_removeCameraBtn = layout.AddWide(resources, "m_removeCameraBtn", new Button { AutoSize = true, Text = Resources.SetupControls_RemoveCamera });
             this.m_removeCameraBtn.Click += new EventHandler(this.m_removeCameraBtn_Click);
             this.AutoScaleMode = AutoScaleMode.None;

@@ -217,6 +217,8 @@ namespace SyriRen.Werks.Settings.Pages
 
             m_camera.OverlayTextAlign = TitlePosition;
             m_camera.OverlayTextColor = TitleColor;
+            // Kept in step with the camera, as the page loads audio from here.
+            m_camera.AudioEnabled = AudioEnabled;
             // The AudioSettings and VideoSettings writes come before the LED writes. An LED
             // failure below therefore leaves them applied.
             m_camera.WasatchCamera.AudioSettings.Set(AudioEnabled, false, Gain);

@@ -62,7 +62,7 @@ namespace SyriRen.Werks.Settings.Pages
             this.AutoScaleMode = AutoScaleMode.None;
             this.BackColor = System.Drawing.Color.White;
             this.Name = "ComputerStorageSettings";
-            this.Size = new System.Drawing.Size(590, 410);
+            this.Size = new System.Drawing.Size(590, 430);
         }
     }
 }

@@ -66,6 +66,12 @@ namespace SyriRen.Werks.Settings.Pages
                 if (result == DialogResult.OK)
                 {
                     recipient.Email = form.EmailAddress;
+                    // The online service keeps only named recipients: a new one is named by its
+                    // address.
+                    if (string.IsNullOrEmpty(recipient.Name))
+                    {
+                        recipient.Name = recipient.Email;
+                    }
                 }
                 return result;
             }

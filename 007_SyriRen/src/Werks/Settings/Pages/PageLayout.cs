@@ -16,7 +16,7 @@ namespace SyriRen.Werks.Settings.Pages
             layout.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             layout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
             page.Controls.Add(layout);
-            page.Size = new System.Drawing.Size(590, 410);
+            page.Size = new System.Drawing.Size(590, 430);
             return layout;
         }
 
