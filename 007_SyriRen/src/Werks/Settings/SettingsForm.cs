@@ -14,6 +14,10 @@ namespace SyriRen.Werks.Settings
         public SettingsForm()
         {
             InitializeComponent();
+            // Cancel rolls back and closes in its Click handler. A DialogResult on the button (the
+            // form's CancelButton gives it one) would close the form before that handler where the
+            // runtime closes a modal form as soon as DialogResult is set, asking to save first.
+            CancelBtn.DialogResult = DialogResult.None;
             this.Icon = MyBitmaps.CommandCenterIcon;
         }
 
