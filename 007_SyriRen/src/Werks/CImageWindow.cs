@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
@@ -1352,16 +1353,19 @@ namespace SyriRen.Werks
         }
 
         /// <summary>
-        /// Windows keeps owned windows (a modal dialog of the main window) above their owner; Mono raises the owner alone.
-        /// Application.OpenForms is walked, as Mono's ShowDialog gives a dialog its owner without adding it to OwnedForms.
+        /// Windows keeps owned windows (a modal dialog of the main window, and its own dialogs) above their owner;
+        /// Mono raises the owner alone. Application.OpenForms is walked (owners open before the forms they own), as
+        /// Mono's ShowDialog gives a dialog its owner without adding it to OwnedForms.
         /// </summary>
         private void RaiseOwnedForms()
         {
+            List<Form> raised = new List<Form> { m_mainForm.FormInstance };
             foreach (Form form in Application.OpenForms)
             {
-                if (form.Owner == m_mainForm.FormInstance && form.Visible)
+                if (form.Visible && raised.Contains(form.Owner))
                 {
                     form.BringToFront();
+                    raised.Add(form);
                 }
             }
         }

@@ -127,7 +127,7 @@ namespace SyriRen.Werks.Settings
 
         System.Windows.Forms.DialogResult ISettingsView.ShowDialog()
         {
-            return ShowDialog();
+            return ShowDialog(G.MainForm.FormInstance);
         }
 
         void ISettingsView.Close()
