@@ -66,7 +66,7 @@ namespace SyriRen.Werks.Controls
                 m_dateTimeLabel,
                 CreateLabel(Resources.Label_Display), CreateRow(m_liveButton, m_playbackButton),
                 CreateLabel(Resources.Label_Layout), CreateRow(m_oneImageButton, m_fourImagesButton, m_sixImagesButton),
-                CreateLabel(Resources.Label_Alerts), CreateRow(m_settingsButton, m_alertsLabel),
+                CreateLabel(Resources.Label_Alerts), m_settingsButton, m_alertsLabel,
                 m_ptzControls, m_playbackViewControls, m_volumeControl
             });
             Controls.Add(column);
