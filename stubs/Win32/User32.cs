@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -63,6 +65,12 @@ namespace Win32StandIn
         /// The image a layered window last got through UpdateLayeredWindow, drawn again after each paint.
         /// </summary>
         private static readonly Dictionary<IntPtr, Bitmap> Layered = new Dictionary<IntPtr, Bitmap>();
+        /// <summary>
+        /// The shape (rectangles of pixels not of the colour key) each colour-keyed layered window was last given.
+        /// </summary>
+        private static readonly ConditionalWeakTable<Form, StrongBox<Rectangle[]>> KeyShapes = new ConditionalWeakTable<Form, StrongBox<Rectangle[]>>();
+        [ThreadStatic]
+        private static bool s_shaping;
         private static readonly ConditionalWeakTable<ListView, StrongBox<int>> ExtendedStyles = new ConditionalWeakTable<ListView, StrongBox<int>>();
         private static readonly ConditionalWeakTable<ColumnHeader, StrongBox<int>> HeaderFormats = new ConditionalWeakTable<ColumnHeader, StrongBox<int>>();
         private static readonly ConditionalWeakTable<ListViewItem.ListViewSubItem, StrongBox<int>> SubItemImages = new ConditionalWeakTable<ListViewItem.ListViewSubItem, StrongBox<int>>();
@@ -345,8 +353,118 @@ namespace Win32StandIn
             if ((flags & LWA_COLORKEY) != 0)
             {
                 form.TransparencyKey = Color.FromArgb((int)(key & 0xFF), (int)(key >> 8) & 0xFF, (int)(key >> 16) & 0xFF);
+                // Mono's X11 windows ignore TransparencyKey: after each paint the window is shaped to the pixels it
+                // painted in other colours, so the key colour shows what is below and lets the mouse through.
+                StrongBox<Rectangle[]> shape;
+                if (!KeyShapes.TryGetValue(form, out shape))
+                {
+                    KeyShapes.Add(form, new StrongBox<Rectangle[]>());
+                    EventHandler reshape = (sender, e) =>
+                    {
+                        if (!s_shaping && form.IsHandleCreated)
+                        {
+                            form.BeginInvoke(new MethodInvoker(() => ShapeToColorKey(form)));
+                        }
+                    };
+                    form.Paint += new PaintEventHandler(reshape);
+                    form.SizeChanged += reshape;
+                }
             }
             return 1;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct XRectangle
+        {
+            public short x, y;
+            public ushort width, height;
+        }
+
+        [DllImport("libXext.so.6")]
+        private static extern void XShapeCombineRectangles(IntPtr display, IntPtr window, int kind, int x, int y, XRectangle[] rectangles, int count, int op, int ordering);
+
+        /// <summary>
+        /// Gives a colour-keyed window the region of the pixels it paints in other colours than its key, and its X
+        /// window that shape (bounding and input).
+        /// </summary>
+        private static void ShapeToColorKey(Form form)
+        {
+            Size size = form.ClientSize;
+            if (!form.IsHandleCreated || size.Width <= 0 || size.Height <= 0)
+            {
+                return;
+            }
+            int[] pixels = new int[size.Width * size.Height];
+            using (Bitmap image = new Bitmap(size.Width, size.Height, PixelFormat.Format32bppArgb))
+            {
+                s_shaping = true;
+                try
+                {
+                    form.DrawToBitmap(image, new Rectangle(Point.Empty, size));
+                }
+                finally
+                {
+                    s_shaping = false;
+                }
+                BitmapData data = image.LockBits(new Rectangle(Point.Empty, size), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
+                image.UnlockBits(data);
+            }
+            // Runs of shown pixels, row by row; a run under one just like it in the row above lengthens it.
+            int key = form.TransparencyKey.ToArgb();
+            List<Rectangle> shown = new List<Rectangle>();
+            Dictionary<long, int> above = new Dictionary<long, int>(), row = new Dictionary<long, int>();
+            for (int y = 0; y < size.Height; y++)
+            {
+                for (int x = 0; x < size.Width; x++)
+                {
+                    int start = x;
+                    while (x < size.Width && pixels[y * size.Width + x] != key)
+                    {
+                        x++;
+                    }
+                    if (x > start)
+                    {
+                        long run = ((long)start << 32) | (uint)x;
+                        int index;
+                        if (above.TryGetValue(run, out index))
+                        {
+                            shown[index] = new Rectangle(start, shown[index].Y, x - start, y + 1 - shown[index].Y);
+                        }
+                        else
+                        {
+                            index = shown.Count;
+                            shown.Add(new Rectangle(start, y, x - start, 1));
+                        }
+                        row[run] = index;
+                    }
+                }
+                Dictionary<long, int> done = above;
+                above = row;
+                row = done;
+                row.Clear();
+            }
+            StrongBox<Rectangle[]> last = KeyShapes.GetOrCreateValue(form);
+            if (last.Value != null && last.Value.SequenceEqual(shown))
+            {
+                return;
+            }
+            last.Value = shown.ToArray();
+            Region region = new Region();
+            region.MakeEmpty();
+            XRectangle[] rectangles = new XRectangle[shown.Count];
+            for (int i = 0; i < shown.Count; i++)
+            {
+                region.Union(shown[i]);
+                rectangles[i] = new XRectangle { x = (short)shown[i].X, y = (short)shown[i].Y, width = (ushort)shown[i].Width, height = (ushort)shown[i].Height };
+            }
+            form.Region = region;
+            Assembly forms = typeof(Control).Assembly;
+            object hwnd = forms.GetType("System.Windows.Forms.Hwnd").GetMethod("ObjectFromHandle", BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { form.Handle });
+            IntPtr display = (IntPtr)forms.GetType("System.Windows.Forms.XplatUIX11").GetField("DisplayHandle", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            IntPtr window = (IntPtr)hwnd.GetType().GetField("whole_window", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hwnd);
+            // ShapeBounding, ShapeSet, Unsorted
+            XShapeCombineRectangles(display, window, 0, 0, 0, rectangles, rectangles.Length, 0, 0);
         }
 
         public static int SetWindowPos(IntPtr hWnd, IntPtr insertAfter, int x, int y, int width, int height, uint flags)

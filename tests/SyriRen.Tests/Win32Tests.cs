@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using SyriRen.Interop;
+using SyriRen.Werks;
 using SyriRen.Werks.Alerts;
 using SyriRen.Werks.Controls.Windowless;
 using SyriRen.Werks.Utilities;
@@ -130,6 +131,31 @@ namespace SyriRen.Tests
             host.Hide();
             Assert.Equal(Color.Red.ToArgb(), screen.GetPixel(10, 10).ToArgb());
             Assert.Equal(Color.Blue.ToArgb(), screen.GetPixel(40, 30).ToArgb());
+        }
+
+        [Fact]
+        public void ColorKey_TheHoverShowsTheVideoBelowAndOnlyItsButtonOverIt()
+        {
+            Rectangle bounds = new Rectangle(300, 300, 200, 150);
+            using (Form video = new Form { StartPosition = FormStartPosition.Manual, FormBorderStyle = FormBorderStyle.None, BackColor = Color.Blue, Bounds = bounds })
+            using (VideoHoverWindow hover = new VideoHoverWindow(null, null) { StartPosition = FormStartPosition.Manual, Bounds = bounds })
+            {
+                video.Show();
+                hover.Show();
+                hover.BringToFront();
+                Pump();
+                Bitmap screen = new Bitmap(bounds.Width, bounds.Height);
+                using (Graphics graphics = Graphics.FromImage(screen))
+                {
+                    graphics.CopyFromScreen(bounds.Location, Point.Empty, screen.Size);
+                }
+                // The full view button sits in the top right corner; the rest is the key colour.
+                Point button = new Point(bounds.Width - 12, 12), middle = new Point(100, 100);
+                Assert.Equal(Color.Blue.ToArgb(), screen.GetPixel(middle.X, middle.Y).ToArgb());
+                Assert.NotEqual(Color.Blue.ToArgb(), screen.GetPixel(button.X, button.Y).ToArgb());
+                Assert.False(hover.Region.IsVisible(middle));
+                Assert.True(hover.Region.IsVisible(button));
+            }
         }
 
         [Fact]
