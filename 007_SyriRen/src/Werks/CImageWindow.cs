@@ -1320,6 +1320,14 @@ namespace SyriRen.Werks
             {
                 m_windowMgr.SelectWindow(camera.s8CameraNumber);
             }
+
+            // A right click on the video, passed on by the see-through part of the hover above it,
+            // opens the camera's menu as the hover does.
+            if (e.Button == MouseButtons.Right && ModifierKeys != Keys.Shift && camera != null &&
+                m_currentState.MyWhatToShow == WhatToShow.WTS_Video)
+            {
+                m_videoHover.ShowCameraMenu(this, e.Location);
+            }
         }
 
         #endregion

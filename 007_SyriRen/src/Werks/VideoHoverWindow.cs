@@ -7,9 +7,9 @@ using SyriRen.Werks.Properties;
 namespace SyriRen.Werks
 {
     /// <summary>
-    /// A see-through window laid over an image window while it shows video, since the video takes
-    /// no mouse input: it carries the full view button, selects the camera on a click and opens
-    /// the camera's right-click menu.
+    /// A see-through window laid over an image window while it shows video: it carries the full
+    /// view button, selects the camera on a click and opens the camera's right-click menu, which
+    /// the image window below also opens where the see-through pixels pass the click on.
     /// </summary>
     public class VideoHoverWindow : WindowlessHostLayered
     {
@@ -70,10 +70,22 @@ namespace SyriRen.Werks
             }
             else if (e.Button == MouseButtons.Right)
             {
+                ShowCameraMenu(this, e.Location);
+            }
+        }
+
+        /// <summary>
+        /// The camera's right-click menu for live view or playback, at the given place.
+        /// </summary>
+        public void ShowCameraMenu(Control control, Point location)
+        {
+            ICamera camera = Camera;
+            if (camera != null)
+            {
                 ContextMenu menu = Mode == DvssModes.Search
                                    ? new CRightClickMenu_PB(camera.s8CameraNumber, true).RCMenu
                                    : new CRightClickMenu(camera.s8CameraNumber).RCMenu;
-                menu.Show(this, e.Location);
+                menu.Show(control, location);
             }
         }
 
