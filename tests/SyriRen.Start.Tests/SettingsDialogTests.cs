@@ -54,6 +54,22 @@ namespace SyriRen.Start.Tests
         }
 
         /// <summary>Cancels the dialog, which closes it without asking to save.</summary>
+        /// <summary>
+        /// Runs the test on the settings dialog opened for it, and closes the dialog after.
+        /// </summary>
+        private static void InSettings(Action<SettingsForm> test)
+        {
+            SettingsForm form = OpenSettings();
+            try
+            {
+                test(form);
+            }
+            finally
+            {
+                CloseSettings(form);
+            }
+        }
+
         private static void CloseSettings(SettingsForm form)
         {
             int asked = 0;
@@ -144,8 +160,7 @@ namespace SyriRen.Start.Tests
         [Fact]
         public void SettingsDialog_WithCameras_ShowsEveryPageInFull()
         {
-            SettingsForm form = OpenSettings();
-            try
+            InSettings(form =>
             {
                 var notLoaded = new List<string>();
                 int sections = RunningProgram.OnUi(() => Sections(form).Length);
@@ -173,11 +188,7 @@ namespace SyriRen.Start.Tests
                     }
                 }
                 Assert.Equal(new[] { typeof(EmailAlertSettings).Name }, notLoaded);
-            }
-            finally
-            {
-                CloseSettings(form);
-            }
+            });
         }
         /// <summary>Applies the page's changes with the dialog's Apply button and waits for the save.</summary>
         private static void Apply(SettingsForm form, SettingsPage page)
@@ -189,68 +200,47 @@ namespace SyriRen.Start.Tests
         [Fact]
         public void SitePage_ShowsTheLoadedSiteNameAndSavesAChange()
         {
-            SettingsForm form = OpenSettings();
-            try
+            InSettings(form =>
             {
                 SettingsPage page = Visit(form, 0, i => i.PageIndex == 0 && i.Page is AddFindSettings);
                 RunningProgram.OnUi(() => Field<TextBox>(page, "m_siteNameFld").Text = "Cabin");
                 Apply(form, page);
-            }
-            finally
-            {
-                CloseSettings(form);
-            }
+            });
             Assert.Equal("Cabin", G.RemoteViewing.SiteManager.LastActiveSiteName);
 
-            form = OpenSettings();
-            try
+            InSettings(form =>
             {
                 SettingsPage page = Visit(form, 0, i => i.PageIndex == 0 && i.Page is AddFindSettings);
                 Assert.Equal("Cabin", RunningProgram.OnUi(() => page.Enabled ? Field<TextBox>(page, "m_siteNameFld").Text : null));
-            }
-            finally
-            {
-                CloseSettings(form);
-            }
+            });
         }
 
         [Fact]
         public void CameraPage_RenamesTheCamera()
         {
-            SettingsForm form = OpenSettings();
-            try
+            InSettings(form =>
             {
                 SettingsPage page = VisitCamera(form, 0, RunningProgram.FrontDoor);
                 RunningProgram.OnUi(() => Field<TextBox>(page, "m_nameFld").Text = "Porch light");
                 Apply(form, page);
                 Assert.Equal("Porch light", G.CameraMgr.MacAddress2Camera(RunningProgram.FrontDoor).strAssignedName);
-            }
-            finally
-            {
-                CloseSettings(form);
-            }
+            });
         }
 
         [Fact]
         public void CameraPage_ShowsTheLightsOfACameraThatHasThem()
         {
-            SettingsForm form = OpenSettings();
-            try
+            InSettings(form =>
             {
                 SettingsPage page = VisitCamera(form, 0, RunningProgram.BackYard);
                 Assert.True(RunningProgram.OnUi(() => Field<CheckBox>(page, "m_statusLedFld").Visible && Field<CheckBox>(page, "m_motionLedFld").Visible));
-            }
-            finally
-            {
-                CloseSettings(form);
-            }
+            });
         }
 
         [Fact]
         public void CameraPage_AudioSwitchedOnIsShownOnAfterReopening()
         {
-            SettingsForm form = OpenSettings();
-            try
+            InSettings(form =>
             {
                 SettingsPage page = VisitCamera(form, 0, RunningProgram.BackYard);
                 CheckBox audio = RunningProgram.OnUi(() => Field<CheckBox>(page, "m_audioEnabledFld"));
@@ -258,30 +248,20 @@ namespace SyriRen.Start.Tests
                 G.MainForm.BeginInvoke(new MethodInvoker(() => audio.Checked = true));
                 RunningProgram.Wait(() => RunningProgram.OnUi(CloseMessageBoxes) == 2, "the audio disclaimer was not asked", 30);
                 Apply(form, page);
-            }
-            finally
-            {
-                CloseSettings(form);
-            }
+            });
             Assert.True(G.CameraMgr.MacAddress2Camera(RunningProgram.BackYard).AudioEnabled);
 
-            form = OpenSettings();
-            try
+            InSettings(form =>
             {
                 SettingsPage page = VisitCamera(form, 0, RunningProgram.BackYard);
                 Assert.True(RunningProgram.OnUi(() => Field<CheckBox>(page, "m_audioEnabledFld").Checked));
-            }
-            finally
-            {
-                CloseSettings(form);
-            }
+            });
         }
 
         [Fact]
         public void MotionPage_DrawsTwoZonesOnThePicture()
         {
-            SettingsForm form = OpenSettings();
-            try
+            InSettings(form =>
             {
                 SettingsPage page = VisitCamera(form, 1, RunningProgram.FrontDoor);
                 MotionZoneEditor editor = RunningProgram.OnUi(() => Field<MotionZoneEditor>(page, "motionZoneEditor"));
@@ -309,11 +289,7 @@ namespace SyriRen.Start.Tests
                     Assert.All(editor.MotionZones, zone => Assert.True(editor.ClientRectangle.Contains(editor.ZoneToControl(zone)), editor.ZoneToControl(zone).ToString()));
                     return 0;
                 });
-            }
-            finally
-            {
-                CloseSettings(form);
-            }
+            });
         }
     }
 }

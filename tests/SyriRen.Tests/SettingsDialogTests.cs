@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
-using OnlineService;
 using SyriRen.Logging;
 using SyriRen.Werks;
 using SyriRen.Werks.Alerts;
@@ -17,7 +14,6 @@ using SyriRen.Werks.Settings;
 using SyriRen.Werks.Settings.Pages;
 using SyriRen.Werks.Site;
 using Xunit;
-using XmppGateway;
 
 namespace SyriRen.Tests
 {
@@ -28,35 +24,17 @@ namespace SyriRen.Tests
     [Collection("Program")]
     public class SettingsDialogTests : IDisposable
     {
-        private const string User = "owner@home.example";
-        private const string Password = "owner-secret";
-        private readonly Gateway m_gateway = new Gateway(0);
-        private readonly OnlineServer m_server;
-        private readonly RemoteViewingManager m_previous = G.RemoteViewing;
+        private readonly OnlineStandIns m_online;
         private readonly IAlertModel m_previousAlerts = G.AlertDomainModel;
         private readonly IScheduleModel m_previousSchedules = G.ScheduleDomainModel;
         private readonly ISiteModel m_previousSites = G.SiteDomainModel;
         private readonly RemoteViewingManager m_manager;
-        private readonly string m_configCopy;
 
         public SettingsDialogTests()
         {
             ProgramSetUp.Init();
-            m_gateway.AddAccount("site-device", "device-secret");
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            m_server = new OnlineServer(port) { XmppPort = m_gateway.Port };
-            m_server.AddAccount(User, Password, "site-device", "device-secret", "Pat", "Owner");
-            m_server.AddSite(User, Guid.NewGuid().ToString("D"), "Home");
-            m_configCopy = Path.Combine(G.GetSettingsPerApplicationFolder(), "OnlineServiceConfig.xml");
-            using (WebClient client = new WebClient())
-            {
-                client.DownloadFile(m_server.Prefix + "services/config.svc", m_configCopy);
-            }
-            G.RemoteViewing = m_manager = new RemoteViewingManager();
-            m_manager.ServiceConfigUrl = m_server.Prefix + "services/config.svc";
+            m_online = new OnlineStandIns(false, "site " + OnlineStandIns.User + " " + Guid.NewGuid().ToString("D") + " Home");
+            m_manager = m_online.Manager;
             // The program's models of the online alert settings, schedules and site status (internal classes).
             G.AlertDomainModel = (IAlertModel)Model("SyriRen.Werks.Alerts.AlertModel");
             G.ScheduleDomainModel = (IScheduleModel)Model("SyriRen.Werks.Scheduler.ScheduleModel");
@@ -70,14 +48,10 @@ namespace SyriRen.Tests
 
         public void Dispose()
         {
-            m_manager.Uninitialize();
-            G.RemoteViewing = m_previous;
+            m_online.Dispose();
             G.AlertDomainModel = m_previousAlerts;
             G.ScheduleDomainModel = m_previousSchedules;
             G.SiteDomainModel = m_previousSites;
-            m_gateway.Dispose();
-            m_server.Dispose();
-            File.Delete(m_configCopy);
         }
 
         /// <summary>
@@ -129,13 +103,7 @@ namespace SyriRen.Tests
 
         private void LogInToSite()
         {
-            using (OnlineAccount account = new OnlineAccount(true, m_manager))
-            {
-                account.Initialize();
-                account.UserName = User;
-                account.Password = Password;
-                account.Run(new Fake<ITaskStatus>().Object);
-            }
+            m_online.LogIn(OnlineStandIns.Password, new Fake<ITaskStatus>().Object);
             ProgramSetUp.WaitFor(() => m_manager.SiteManager.Sites.Count == 1, 20000);
             m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites[0];
         }
