@@ -247,6 +247,8 @@ namespace SyriRen.Start.Tests
                 // Switching audio on asks for the disclaimer, a message box answered Yes.
                 G.MainForm.BeginInvoke(new MethodInvoker(() => audio.Checked = true));
                 RunningProgram.Wait(() => RunningProgram.OnUi(CloseMessageBoxes) == 2, "the audio disclaimer was not asked", 30);
+                // The answered box's modal loop ends before the switch reaches the page.
+                RunningProgram.Wait(() => RunningProgram.OnUi(() => page.ViewModel.IsDirty), "audio was not switched on", 30);
                 Apply(form, page);
             });
             Assert.True(G.CameraMgr.MacAddress2Camera(RunningProgram.BackYard).AudioEnabled);
