@@ -14,7 +14,8 @@ namespace SyriRen.Start.Tests
     /// (CameraHost.xml: two DormeRa cameras, one seeing motion every few seconds) and the settings the program reads
     /// at start (Commander.ini as the program writes it: the first-run wizard done, no online account, a video
     /// folder) are written; both are put back afterwards. A hidden start (Settings, Startup: hidden) is the same
-    /// run with StartUpHidden set; the program is started once per test process, so it has a project of its own.
+    /// run with StartUpHidden set, and a first start the same run without Commander.ini (the first-run wizard
+    /// shows); the program is started once per test process, so each has a project of its own.
     /// </summary>
     public class RunningProgram : IDisposable
     {
@@ -61,18 +62,26 @@ namespace SyriRen.Start.Tests
         {
         }
 
-        protected RunningProgram(bool startUpHidden)
+        protected RunningProgram(bool startUpHidden, bool firstStart = false)
         {
             m_network = File.ReadAllText(m_networkFile);
             m_settings = File.Exists(m_settingsFile) ? File.ReadAllLines(m_settingsFile) : null;
             File.WriteAllText(m_networkFile, Network);
-            File.WriteAllText(m_settingsFile, "Version:3:4:10" + string.Concat(Settings.SelectMany(o => o.Split('|').Skip(1).Select(s => "\n" + o.Split('|')[0] + ":1:" + s))).Replace("StartUpHidden:False", "StartUpHidden:" + startUpHidden) + VideoFolder + "\n");
+            if (firstStart)
+            {
+                File.Delete(m_settingsFile);
+            }
+            else
+            {
+                File.WriteAllText(m_settingsFile, "Version:3:4:10" + string.Concat(Settings.SelectMany(o => o.Split('|').Skip(1).Select(s => "\n" + o.Split('|')[0] + ":1:" + s))).Replace("StartUpHidden:False", "StartUpHidden:" + startUpHidden) + VideoFolder + "\n");
+            }
 
             m_main.SetApartmentState(ApartmentState.STA);
             m_main.Start();
             try
             {
-                Wait(() => G.MainForm != null && (startUpHidden ? G.SystemTray.IsHandleCreated : G.MainForm.Visible), "the program did not start");
+                Wait(() => G.MainForm != null && (firstStart ? G.MainForm.IsHandleCreated && SyriRen.Werks.FirstRunWizard.WizardForm.IsFirstRunWizardActive
+                    : startUpHidden ? G.SystemTray.IsHandleCreated : G.MainForm.Visible), "the program did not start");
             }
             catch
             {
