@@ -2,10 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using SyriRen.Werks;
+using SyriRen.Werks.Controls;
 using SyriRen.Werks.Diagnostics;
 using SyriRen.Werks.RecordedVideo;
+using Telerik.WinControls.UI;
 using Xunit;
 
 namespace SyriRen.Tests
@@ -42,6 +46,66 @@ namespace SyriRen.Tests
                     CheckChildren(form, form.GetType().Name);
                 }
             }
+        }
+
+        /// <summary>
+        /// Every label, button, group box, expander, grid column and menu item of a form's designer code (its
+        /// fields, each laid out from the form's .resx) that the form shows gets a caption from the .resx, as the
+        /// designer code applies it before the form's own code fills some in: those on no parent, hidden by the
+        /// .resx or lower than a line of text (spacers, rules) show none.
+        /// </summary>
+        [Fact]
+        public void Forms_ShowACaptionOnEveryCaptionedPart()
+        {
+            ProgramSetUp.Init();
+            CameraSetUp.Init();
+            var forms = new Func<Control>[]
+            {
+                () => new SyriRen.Werks.FirstRunWizard.WizardForm(),
+                () => new SyriRen.Werks.Scheduler.ScheduleDialog(),
+                () => new SyriRen.Werks.Settings.Pages.MotionSettings(),
+                () => new SyriRen.Werks.Settings.Pages.CameraResetItemTemplate(),
+                () => new BandwidthTestForm(),
+                () => new FirmwareUpdateForm_All(),
+            };
+            var blank = new List<string>();
+            Exception failure = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                UiThread.Post(() =>
+                {
+                    try
+                    {
+                        foreach (Func<Control> create in forms)
+                        {
+                            using (Control form = create())
+                            {
+                                var resources = new System.ComponentModel.ComponentResourceManager(form.GetType());
+                                foreach (FieldInfo field in form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                                {
+                                    object part = field.GetValue(form);
+                                    Control control = part as Control;
+                                    bool captioned = part is DataGridViewColumn || part is RadMenuItem || control is Label || control is ButtonBase || control is GroupBox || control is PanelExpander;
+                                    bool shown = control == null || (control.Parent != null && control.Height >= control.Font.Height
+                                        && !false.Equals(resources.GetObject(field.Name + ".Visible")));
+                                    if (captioned && shown && string.IsNullOrWhiteSpace(resources.GetString(field.Name + (part is DataGridViewColumn ? ".HeaderText" : ".Text"))))
+                                    {
+                                        blank.Add(form.GetType().Name + "." + field.Name);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                    done.Set();
+                });
+                Assert.True(done.Wait(60000));
+            }
+            Assert.Null(failure);
+            Assert.Empty(blank);
         }
 
         private static void LayOut(Control control)
