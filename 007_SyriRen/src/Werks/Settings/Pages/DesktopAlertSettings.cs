@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 
 using SyriRen.Werks.Alerts;
@@ -83,6 +84,21 @@ namespace SyriRen.Werks.Settings.Pages
                 column.HeaderText = resources.GetString(column.Name + ".HeaderText");
                 this.m_camerasGrid.Columns.Add(column);
             }
+            // Mono's combo cells neither show the DisplayMember nor store the ValueMember: the cells show the sound's
+            // name, and the name an edit stores is put back as the sound's id.
+            this.m_camerasGrid.CellFormatting += (s, e) =>
+            {
+                AlertSound sound;
+                if (e.ColumnIndex == soundColumn.Index && e.Value is string && AlertSounds.AvailableAlertSounds.TryGetValue((string)e.Value, out sound))
+                    e.Value = sound.DisplayName;
+            };
+            this.m_camerasGrid.CellEndEdit += (s, e) =>
+            {
+                var cell = this.m_camerasGrid[e.ColumnIndex, e.RowIndex];
+                var sound = AlertSounds.AvailableAlertSounds.Values.FirstOrDefault(a => e.ColumnIndex == soundColumn.Index && a.DisplayName == (string)cell.Value);
+                if (sound != null)
+                    cell.Value = sound.Id;
+            };
             this.m_motionFilterFld = layout.AddRow(resources, "m_motionFilterFld", new NumericUpDown { Maximum = C.MinAlertMotionMaxInSeconds });
             this.m_frequencyFld = layout.AddRow(resources, "m_frequencyFld", new NumericUpDown { Maximum = C.MaxAlertFrequencyMaxInMinutes });
             this.AutoScaleMode = AutoScaleMode.None;
