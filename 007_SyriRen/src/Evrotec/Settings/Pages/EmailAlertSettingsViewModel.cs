@@ -148,6 +148,7 @@ namespace SyriRen.Werks.Settings.Pages
                 m_siteStatus       = alertSettings.SiteStatus;
                 Thread.MemoryBarrier();
                 m_recipients.MergeWith(alertSettings.Recipients, true);
+                CanAddRecipients = (m_recipients.Count < _maxRecipients);
                 m_cameras.MergeWith(alertSettings.OnlineSiteCameras, true);
                 // The lists were copied into the bound collections by the merges above, so the
                 // cached copies are dropped.
