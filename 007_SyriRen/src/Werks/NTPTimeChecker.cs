@@ -241,6 +241,8 @@ namespace SyriRen.Werks
 
                         // If we had a glitch, we want to loop around to the next server, but keep track as to
                         // which server we successfully got an answer from.
+                        // The PC's time is read for each server, so a server that timed out adds nothing to the error.
+                        info.dtLocalTime_PC = dtPcTime = DateTime.Now;
                         nTPClient.Connect(false);
 
                         bError = false;
