@@ -195,12 +195,14 @@ namespace SyriRen.Werks.TimeLine
 				m_scrollableArea,
 				m_cursor = new TimeLineCursor(this)
 			});
+			// Off before the first layout, whose outline would otherwise keep the scrollers' first
+			// click areas.
+			m_leftScroller.AutoOutline = false;
+			m_rightScroller.AutoOutline = false;
+			
 			// Camera buttons must exist before LayoutCameraLabel runs, because label width is
 			// derived from m_camButtons[0].ImageNormal.Width.
 			RefreshCameraContols();
-			
-			m_leftScroller.AutoOutline = false;
-			m_rightScroller.AutoOutline = false;
 			
 			m_scaleSlider.ScaleChanged += (s, e) => Rescale();
 			m_leftScroller.Click += (s, e) => ScrollLeft();
