@@ -176,5 +176,24 @@ namespace SyriRen.Tests
                 Assert.Throws<NotSupportedException>(() => client.Connect(true));
             }
         }
+
+        [Fact]
+        public void ClockCheck_ADeadFirstTimeServerAddsNothingToTheNextOnesError()
+        {
+            // The time servers: 127.0.0.2, where nothing answers, then 127.0.0.1.
+            System.Configuration.ConfigurationManager.AppSettings.Set("NtpServers", "127.0.0.2,127.0.0.1");
+            using (new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 123)))
+            using (new OnlineService.TimeServer(123))
+            {
+                NTPTimeChecker.PcTimeInfoEventArgs result = null;
+                NTPTimeChecker checker = new NTPTimeChecker();
+                checker.OnPcTimeInfoReady += (s, e) => result = e;
+                checker.GetPcTimeInfo();
+                ProgramSetUp.WaitFor(() => result != null, 20000);
+
+                Assert.Equal(2, result.info.ServerNumber);
+                Assert.InRange((result.info.dtLocalTime_PC - result.info.dtLocalTime_Nist).TotalSeconds, -1, 1);
+            }
+        }
     }
 }

@@ -4,9 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading;
+using System.Drawing;
 using Calbelia.Brarenia.MeldeTo;
 using SyriRen.Logging;
 using SyriRen.Werks;
+using SyriRen.Werks.Controls.Windowless;
 using SyriRen.Werks.RecordedVideo;
 using SyriRen.Werks.TimeLine;
 using Xunit;
@@ -385,6 +387,21 @@ namespace SyriRen.Tests
             timeLine.ZoomLevelIndex = 1;
             Assert.Equal(Day.AddHours(21).AddMinutes(-20), timeLine.ViewportBegin);
             Assert.Equal(200, timeLine.TimeToPos(Day.AddHours(21)));
+        }
+
+        [Fact]
+        public void TimeLine_RightScrollerTakesClicksAtItsFinalPlace()
+        {
+            using (TimeLineControl control = new TimeLineControl())
+            {
+                // Widened after its first layout, as the main window gives it its width.
+                control.Width = 1000;
+                control.PerformLayout();
+                WindowlessControl right = control.WindowlessControls.Cast<WindowlessControl>().Where(c => c.GetType().Name == "Scroller").OrderBy(c => c.Left).Last();
+
+                Assert.True(right.Right > 900);
+                Assert.Same(right, control.WindowlessControls.FindControl(new Point(right.Left + right.Width / 2, right.Top + right.Height / 2)));
+            }
         }
     }
 }

@@ -19,7 +19,7 @@ namespace SyriRen.Tests
 {
     /// <summary>
     /// The e-mail alert page of the settings dialog (issues 22 and 27): its address dialog, and the recipients it
-    /// saves to the online service stand-in (on loopback, free ports) and reads back.
+    /// saves to the online service stand-in (on loopback, free ports) and reads back; the desktop alert page's sounds.
     /// </summary>
     [Collection("Program")]
     public class SettingsDialogTests : IDisposable
@@ -141,6 +141,51 @@ namespace SyriRen.Tests
                 var model = (EmailAlertSettingsViewModel)page.ViewModel;
                 Await(model.LoadFromModelAsync);
                 Assert.Equal(new[] { "pat@home.example" }, model.Recipients.Select(r => r.Email));
+            }
+        }
+
+        [Fact]
+        public void EmailAlertPage_FirstRecipientOfASiteCanBeAdded()
+        {
+            LogInToSite();
+            using (var page = new EmailAlertSettings())
+            {
+                Await(((EmailAlertSettingsViewModel)page.ViewModel).LoadFromModelAsync);
+
+                Assert.True(page.Controls.Find("m_addRecipientBtn", true)[0].Enabled);
+            }
+        }
+
+        [Fact]
+        public void DesktopAlertPage_ShowsTheSoundsNameAndKeepsTheChosenSound()
+        {
+            CameraSetUp.Init();
+            CCameraMgr cameras = G.CameraMgr;
+            G.CameraMgr = new CCameraMgr();
+            try
+            {
+                CCamera camera = G.CameraMgr.GetOrAddCamera("00-12-AB-0A-0B-02");
+                using (var form = new Form())
+                using (var page = new DesktopAlertSettings { Dock = DockStyle.Fill })
+                {
+                    form.Controls.Add(page);
+                    Await(page.ViewModel.LoadFromModelAsync);
+                    form.Show();
+                    var grid = (DataGridView)page.Controls.Find("m_camerasGrid", true)[0];
+                    grid.CurrentCell = grid.Rows[0].Cells["m_soundColumn"];
+                    Assert.Equal("Motion Detected", grid.CurrentCell.FormattedValue);
+
+                    // The user picks Camera Found and leaves the cell.
+                    grid.BeginEdit(false);
+                    ((ComboBox)grid.EditingControl).SelectedValue = BuiltInAlertSoundId.CameraFound.ToString();
+                    grid.EndEdit();
+                    Await(page.ViewModel.SaveToModelAsync);
+                }
+                Assert.Equal("CameraFound", AlertsManager.CameraAlertSettings[camera.strMacAddress_Camera][AlertType.MotionDetected].Sound.Id);
+            }
+            finally
+            {
+                G.CameraMgr = cameras;
             }
         }
     }
