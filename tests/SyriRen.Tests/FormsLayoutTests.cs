@@ -65,6 +65,7 @@ namespace SyriRen.Tests
                 () => new SyriRen.Werks.Scheduler.ScheduleDialog(),
                 () => new SyriRen.Werks.Settings.Pages.MotionSettings(),
                 () => new SyriRen.Werks.Settings.Pages.CameraResetItemTemplate(),
+                () => new SyriRen.Werks.Settings.Pages.StartupSettings(),
                 () => new BandwidthTestForm(),
                 () => new FirmwareUpdateForm_All(),
             };
