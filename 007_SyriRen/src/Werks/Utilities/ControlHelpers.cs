@@ -57,13 +57,17 @@ namespace SyriRen.Werks.Utilities
 			// ArgumentException.
 			control.DataBindings.Add(controlBinding);
 			// Mono's Binding does not re-read its source on PropertyChanged, so the binding
-			// follows the source's PropertyChanged for its member (an empty name: all members).
+			// follows the source's PropertyChanged for its member (an empty name: all members),
+			// except the one its own write raises (between Parse and BindingComplete), as .NET's.
 			INotifyPropertyChanged propertyChanged = dataSource as INotifyPropertyChanged;
 			if (propertyChanged != null)
 			{
+				bool writing = false;
+				controlBinding.Parse += (s, e) => writing = true;
+				controlBinding.BindingComplete += (s, e) => writing = false;
 				propertyChanged.PropertyChanged += (s, e) =>
 				{
-					if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == dataMember)
+					if (!writing && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == dataMember))
 					{
 						controlBinding.ReadValue();
 					}
