@@ -143,5 +143,34 @@ namespace SyriRen.Tests
                 Assert.Equal(new[] { "pat@home.example" }, model.Recipients.Select(r => r.Email));
             }
         }
-    }
+
+        [Fact]
+        public void StoragePage_AFolderTypedKeyByKeyIsTakenAsTyped()
+        {
+            var previous = G.VideoFileManager;
+            G.VideoFileManager = new SyriRen.Werks.RecordedVideo.VideoFileManager();
+            try
+            {
+                using (var form = new Form())
+                using (var page = new ComputerStorageSettings())
+                {
+                    object model = page.ViewModel;
+                    form.Controls.Add(page);
+                    form.Show();
+                    TextBox folder = (TextBox)page.Controls.Find("m_diskQuotaPathFld", true).Single();
+                    folder.Text = "";
+                    foreach (char key in "/tmp/videos")
+                    {
+                        folder.SelectedText = key.ToString();
+                    }
+                    Assert.Equal("/tmp/videos", folder.Text);
+                    Assert.Equal("/tmp/videos", ((DiskQuota)model.GetType().GetProperty("DiskQuota").GetValue(model)).VideoPath);
+                }
+            }
+            finally
+            {
+                G.VideoFileManager = previous;
+            }
+        }
+}
 }
