@@ -436,7 +436,7 @@ namespace SyriRen.Tests
     [Collection("Program")]
     public class SignInDialogTests : IDisposable
     {
-        private const string Wizard = "SyriRen.Werks.FirstRunWizard.FirstRunWizardResources";
+        private const string Resources = "SyriRen.Werks.Properties.Resources";
         private const int Timeout = 20000;
         private readonly OnlineStandIns m_online;
         private readonly RemoteViewingManager m_manager;
@@ -501,7 +501,7 @@ namespace SyriRen.Tests
             signIn("wrong");
             Label error = Find<Label>(dialog, "m_errorLbl");
             ProgramSetUp.WaitFor(() => OnUi(dialog, () => error.Text.Length > 0 && Find<Button>(dialog, "m_okBtn").Enabled), Timeout);
-            Assert.NotEqual(ProgramSetUp.Text(Wizard, "GenericLogInError"), OnUi(dialog, () => error.Text));
+            Assert.Equal(ProgramSetUp.Text(Resources, "ResponseType_ServiceResponseNotAuthorized_Description"), OnUi(dialog, () => error.Text));
             Assert.False(ui.IsCompleted);
 
             // The retry is not refused by the last error.
