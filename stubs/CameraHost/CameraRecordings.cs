@@ -89,7 +89,7 @@ namespace CameraHost
             CALENDAR_TIME startTime = CALENDAR_TIME.FromDateTimeUtc(start);
             const MediaRecordingReason reason = MediaRecordingReason.VideoMotion;
             ISample full = (ISample)new Sample(Frames.Jpeg(Name, start.ToLocalTime(), Sensor, 85)).Com;
-            ISample thumbnail = (ISample)new Sample(Frames.Jpeg(Name, start.ToLocalTime(), new System.Drawing.Size(160, 120), 75)).Com;
+            ISample thumbnail = (ISample)new Sample(Frames.Jpeg(Name, start.ToLocalTime(), new System.Drawing.Size(80, 60), 75)).Com;
             IMeldeToCamera camera = (IMeldeToCamera)Com;
             Host.Log(string.Format(CultureInfo.InvariantCulture, "Camera {0} ({1}) sees motion and records {2} s", Name, Entry.Id, length.TotalSeconds));
             Raise<IMeldeToMediaRecorderEventHandler>(h => h.MediaRecordingStarting(camera, startTime, reason));
