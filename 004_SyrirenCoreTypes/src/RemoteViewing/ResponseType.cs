@@ -10,13 +10,13 @@ namespace Syriren.Core.Types.RemoteViewing
     /// </summary>
     public enum ResponseType
     {
-        [Description("ResponseType_ServiceResponseOK_Description", "The request succeeded.")]
+        [Description("ResponseType_ServiceResponseOK_ShortDescription", "OK")]
         OK = 0,
-        [Description("ResponseType_ServiceResponseOK_Description", "The request succeeded.")]
+        [Description("ResponseType_ServiceResponseOK_ShortDescription", "OK")]
         Ok = OK,
-        [Description("ResponseType_ServiceResponseOK_Description", "The request succeeded.")]
+        [Description("ResponseType_ServiceResponseOK_ShortDescription", "OK")]
         Success = OK,
-        [Description("ResponseType_ServiceResponseOK_Description", "The request succeeded.")]
+        [Description("ResponseType_ServiceResponseOK_ShortDescription", "OK")]
         SUCCESS = OK,
         [Description("ResponseType_UnknownError_Description", "An unknown error occurred. Please try again.")]
         Exception = 1,
