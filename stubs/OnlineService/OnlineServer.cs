@@ -2,8 +2,9 @@
 // server and the web services, the REST web services (Membership.svc, Site.svc, Camera.svc, Client.svc,
 // System.svc) answered from its own store of accounts, sites (each with the schedule it starts with),
 // cameras (a camera reporting itself with an account's device credentials joins its site), alerts and
-// schedules, the forms login and video upload, the configuration files the program downloads (content/) and
-// the latest software versions the updater asks for (updates/, stubs/Updater).
+// schedules, the check of device credentials the XMPP gateway asks for at a login (devices), the forms
+// login and video upload, the configuration files the program downloads (content/) and the latest
+// software versions the updater asks for (updates/, stubs/Updater).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -230,6 +231,9 @@ namespace OnlineService
                     return ConfigurationDocument();
                 case "GET content/2":
                     return GetContent(s[1]);
+                case "GET devices/1":
+                    Device(request);
+                    return null;
                 case "GET updates/2":
                     string version;
                     return _latestVersions.TryGetValue(s[1], out version) ? new XElement("Update", new XAttribute("product", s[1]), new XAttribute("version", version)) : Fail(404);

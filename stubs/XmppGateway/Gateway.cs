@@ -1,5 +1,6 @@
 // Stand-in for the online service's XMPP server and gateway, on 127.0.0.1: XML streams, SASL PLAIN
-// login against its own accounts, resource binding, presence (echoed to the sender), routing of
+// login against its own accounts and the device credentials the online service (stubs/OnlineService)
+// holds, resource binding, presence (echoed to the sender), routing of
 // stanzas between logged-in clients (the program and remote viewers), and the gateway's own
 // requests (updatecameras, storageSpace, storedvideos, VideoStreamEnded) answered from the state
 // it keeps per account.
@@ -50,6 +51,11 @@ namespace XmppGateway
         }
 
         /// <summary>
+        /// The online service whose accounts' device credentials are logins here too; null for none.
+        /// </summary>
+        public string ServiceUrl { get; set; }
+
+        /// <summary>
         /// A gateway with the port, accounts, storage and videos of a settings file (see
         /// gateway.settings).
         /// </summary>
@@ -64,6 +70,9 @@ namespace XmppGateway
                 {
                     case "account":
                         gateway.AddAccount(line[1], line[2]);
+                        break;
+                    case "service":
+                        gateway.ServiceUrl = line[1];
                         break;
                     case "storage":
                         gateway.Site(line[1]).StorageBytes = Int64.Parse(line[2], CultureInfo.InvariantCulture);
@@ -144,7 +153,7 @@ namespace XmppGateway
                 {
                     m_passwords.TryGetValue(plain.Length == 3 ? plain[1] : String.Empty, out password);
                 }
-                if (password == null || password != plain[2])
+                if ((password == null || password != plain[2]) && !(plain.Length == 3 && ServiceHolds(plain[1], plain[2])))
                 {
                     connection.Write("<failure xmlns='" + SaslNamespace + "'><not-authorized/></failure></stream:stream>");
                     return;
@@ -180,6 +189,30 @@ namespace XmppGateway
                     m_connections.Remove(connection);
                 }
                 connection.Close();
+            }
+        }
+
+        /// <summary>
+        /// Whether the online service holds these device credentials: its device check answers without 401.
+        /// </summary>
+        private bool ServiceHolds(string userName, string password)
+        {
+            if (ServiceUrl == null)
+            {
+                return false;
+            }
+            using (WebClient client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(userName + ":" + password));
+                try
+                {
+                    client.DownloadString(ServiceUrl + "devices");
+                    return true;
+                }
+                catch (WebException)
+                {
+                    return false;
+                }
             }
         }
 

@@ -13,7 +13,7 @@ namespace SyriRen.Tests
 {
     /// <summary>
     /// The XMPP gateway and online service stand-ins on free loopback ports (the service with the account User, whose
-    /// XMPP login is "site-device", and the sites and cameras of the given service.settings lines), the copy of the
+    /// XMPP login is "site-device", which the gateway asks the service about, and the sites and cameras of the given service.settings lines), the copy of the
     /// service's configuration in the program's settings folder, and a RemoteViewingManager as G.RemoteViewing with
     /// the service's URL. Dispose stops them and restores G.RemoteViewing (with restoreProgram also the main form,
     /// system events handler, camera manager and mail).
@@ -36,7 +36,6 @@ namespace SyriRen.Tests
         public OnlineStandIns(bool restoreProgram, params string[] settings)
         {
             m_restoreProgram = restoreProgram;
-            Gateway.AddAccount("site-device", "device-secret");
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
@@ -46,6 +45,7 @@ namespace SyriRen.Tests
                 "user " + User + " " + Password + " site-device device-secret Pat Owner" }.Concat(settings));
             m_server = OnlineServer.Load(file);
             File.Delete(file);
+            Gateway.ServiceUrl = m_server.Prefix;
             // The copy of the configuration document the program keeps, so it need not wait for the download.
             using (WebClient client = new WebClient())
             {

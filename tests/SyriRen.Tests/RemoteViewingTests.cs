@@ -43,7 +43,7 @@ namespace SyriRen.Tests
         {
             G.WerksEventLog = G.WerksEventLog ?? new DebuggerLog();
             G.bWantSplashScreen = false;
-            m_online = new OnlineStandIns(true, "site " + OnlineStandIns.User + " " + Guid.NewGuid().ToString("D") + " Home");
+            m_online = new OnlineStandIns(true, "site " + OnlineStandIns.User + " " + Guid.NewGuid().ToString("D") + " Home", "api <api-username> <api-password>");
             m_online.Gateway.AddAccount("viewer", "viewer-secret");
             m_manager = m_online.Manager;
         }
@@ -115,6 +115,25 @@ namespace SyriRen.Tests
             Assert.Equal(LoginStatus.Online, signedIn);
             Assert.NotEqual(LoginStatus.Connected, signedIn);
             ProgramSetUp.WaitFor(() => m_manager.LoginStatus == LoginStatus.Connected, Timeout);
+        }
+
+        [Fact]
+        public void NewAccountsNewSiteConnectsWithTheDeviceCredentialsTheServiceMadeForIt()
+        {
+            // As the wizard creates the account and then the site.
+            Progress progress = new Progress();
+            using (OnlineAccountNew account = new OnlineAccountNew(m_manager))
+            {
+                account.Initialize();
+                account.UserName = "new@home.example";
+                account.Password = "new-secret";
+                account.Run(progress);
+            }
+            Assert.Null(progress.Message);
+            m_manager.SiteManager.ActiveSite = m_manager.SiteManager.CreateNewSite("Cabin");
+
+            ProgramSetUp.WaitFor(() => m_manager.LoginStatus == LoginStatus.Connected, Timeout);
+            Assert.NotEqual(ResponseType.InvalidCredentials, m_manager.LastResponseType);
         }
 
         [Fact]
