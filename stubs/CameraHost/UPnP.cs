@@ -137,10 +137,6 @@ namespace CameraHost
         public static void WiUPnPCPUnInit()
         {
             WiUPnPCPStop();
-            lock (s_pool)
-            {
-                s_pool.Clear();
-            }
         }
 
         public static void WiUPnPCPStart()
@@ -151,6 +147,9 @@ namespace CameraHost
             }
         }
 
+        /// <summary>
+        /// Stops looking and forgets the cameras found, so a restarted control point hands them to the program again.
+        /// </summary>
         public static void WiUPnPCPStop()
         {
             lock (s_pool)
@@ -160,6 +159,7 @@ namespace CameraHost
                     s_search.Dispose();
                     s_search = null;
                 }
+                s_pool.Clear();
             }
         }
 
