@@ -164,7 +164,7 @@ namespace SyriRen.Tests
             G.CameraMgr = new CCameraMgr();
             try
             {
-                CCamera camera = G.CameraMgr.GetOrAddCamera("00-12-AB-0A-0B-02");
+                CCamera camera = G.CameraMgr.GetOrAddCamera("00-12-AB-0A-0B-04");
                 using (var form = new Form())
                 using (var page = new DesktopAlertSettings { Dock = DockStyle.Fill })
                 {
