@@ -766,7 +766,7 @@ namespace SyriRen.Werks
 					// pick a number that already belongs to some camera, or their own.
 					cameraNumberForm.SetSpinMax(this.u8NumCameraObjects);
     				cameraNumberForm.SetCameraToChange(CameraToChange);
-    				if (System.Windows.Forms.DialogResult.OK == cameraNumberForm.ShowDialog())
+    				if (System.Windows.Forms.DialogResult.OK == cameraNumberForm.ShowDialog(G.MainForm.FormInstance))
     				{
     					s8NewCamNum = cameraNumberForm.GetNewCameraNumber();
     				}

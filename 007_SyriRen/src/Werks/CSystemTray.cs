@@ -466,7 +466,14 @@ namespace SyriRen.Werks {
                 if (notifyIconType.GetMethod("ShowContextMenu", BindingFlags.NonPublic | BindingFlags.Instance) != null) {
                     notifyIconType.InvokeMember("ShowContextMenu", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.InvokeMethod, null, m_NotifyIcon, null, CultureInfo.CurrentCulture);
                 } else {
-                    m_NotifyIconMenu.Show(this, this.PointToClient(Cursor.Position));
+                    // Mono's menu takes the mouse through the form it is shown on, so that a click elsewhere closes it
+                    // and no window raised meanwhile covers it: the last open form that is shown and enabled (a modal
+                    // dialog while one is up), not this hidden one.
+                    Form menuForm = m_mainForm.FormInstance;
+                    foreach (Form form in Application.OpenForms) {
+                        if (form.Visible && form.Enabled) menuForm = form;
+                    }
+                    m_NotifyIconMenu.Show(menuForm, menuForm.PointToClient(Cursor.Position));
                 }
             }
         }

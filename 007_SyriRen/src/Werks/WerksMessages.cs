@@ -299,7 +299,7 @@ namespace SyriRen.Werks
                             try
                             {
                                 G.MainForm.bMessageNotifyFormActive = true;
-                                wmnf.ShowDialog();
+                                wmnf.ShowDialog(G.MainForm.FormInstance);
 
                                 // Updated only when ShowDialog returns; if it throws, the earlier
                                 // choice and ID remain.

@@ -84,7 +84,7 @@ namespace SyriRen.Werks.Scheduler
                 var windowInfo = CalculatePosition(dialog);
                 dialog.Location = windowInfo.DialogLocation;
                 dialog.InnerForm.TrianglePosition = windowInfo.TrianglePosition;
-                result = dialog.ShowDialog();
+                result = dialog.ShowDialog(m_activeAppointmentElement != null ? m_activeAppointmentElement.Scheduler : null);
                 // Only OK writes back; any other result leaves the appointment untouched.
                 if (result == DialogResult.OK)
                 {
