@@ -456,11 +456,12 @@ namespace SyriRen.Werks
                             m_fullScreenContainer = new FullScreenWindowsContainerForm(apphandle);
                             // The main form is hidden before the container switch so the windows
                             // move into the full-screen form. That form is shown owned by the
-                            // hidden main form.
+                            // hidden main form, before the windows move in: a window whose handle
+                            // is made while the form has none stays unmapped under a window manager.
                             apphandle.Hide();
+                            m_fullScreenContainer.Show(apphandle);
                             // Change the active container to the FullScreen Container
                             ContainerWindow = m_fullScreenContainer;
-                            m_fullScreenContainer.Show(apphandle);
                             // Closing the full-screen form, by any means, brings the mode back to
                             // Normal through FullScreenContainer_FormClosed.
                             m_fullScreenContainer.FormClosed += this.FullScreenContainer_FormClosed;
