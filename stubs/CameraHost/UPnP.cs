@@ -148,7 +148,8 @@ namespace CameraHost
         }
 
         /// <summary>
-        /// Stops looking and forgets the cameras found, so a restarted control point hands them to the program again.
+        /// Stops looking and forgets the cameras found, each reported removed, so a restarted control point hands
+        /// them to the program again.
         /// </summary>
         public static void WiUPnPCPStop()
         {
@@ -158,6 +159,10 @@ namespace CameraHost
                 {
                     s_search.Dispose();
                     s_search = null;
+                }
+                foreach (Camera camera in s_pool)
+                {
+                    s_removeSink?.DynamicInvoke(Udn(camera));
                 }
                 s_pool.Clear();
             }
