@@ -217,6 +217,15 @@ public partial class CMainForm : Form, IMainForm, IModalMessagesManager,
         SetupRoundRegion(Width, Height, 5);
     }
 
+    protected override void WndProc(ref Message m)
+    {
+        base.WndProc(ref m);
+        // Mono raises no SizeChanged when a minimised window is restored, only this message, so a
+        // restore it finds after a handled minimise is handled here.
+        if (m.Msg == WM_WINDOWPOSCHANGED && m_bHiddenOrMinimized && WindowState != FormWindowState.Minimized && Visible)
+            HandleMinimizeMaximize();
+    }
+
     private void HandleMinimizeMaximize()
     {
         string reason;
@@ -241,10 +250,12 @@ public partial class CMainForm : Form, IMainForm, IModalMessagesManager,
             if (this.WindowState == FormWindowState.Minimized || !Visible)
             {
                 G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "Hiding or minimizing Commander", new object[] { }), false);
+                m_bHiddenOrMinimized = true;
                 TryPauseVideoStreaming();
             }
             else
             {
+                m_bHiddenOrMinimized = false;
                 G.WindowMgr.UpdateWindowsSizeAndLocation();
                
                 G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "Restoring Commander from being hidden or minimized", new object[] { }), false);

@@ -16,6 +16,7 @@ namespace SyriRen.Werks
 
         private const int WM_NCHITTEST = 0x0084;
         private const int WM_NCLBUTTONDBLCLK = 0x00A3;
+        private const int WM_WINDOWPOSCHANGED = 0x0047;
         private const int WM_SYSCOMMAND = 0x0112;
         private const int WM_INITMENUPOPUP = 0x0117;
         private const int WM_APPCOMMAND = 0x0319;
@@ -130,6 +131,7 @@ namespace SyriRen.Werks
 
         private bool m_bExistingUser;
         private bool m_videoStreamingDisabled = false;
+        private bool m_bHiddenOrMinimized = false;
         private Bitmap m_lastStoredScreenImage;
         private Point m_lastStoredScreenImageLocation;
         private Scheduler.Position m_cursorMoveDirection = Scheduler.Position.None;
