@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using SyriRen.Werks;
 using Xunit;
@@ -86,6 +87,56 @@ namespace SyriRen.Start.Tests
                 icon.ContextMenu.Popup -= popup;
             }
             Assert.False(G.bAppTerminating);
+        }
+
+        [DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11")]
+        private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [DllImport("libX11")]
+        private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+        [DllImport("libX11")]
+        private static extern int XChangeProperty(IntPtr display, IntPtr window, IntPtr property, IntPtr type, int format, int mode, IntPtr[] data, int count);
+        [DllImport("libX11")]
+        private static extern int XCloseDisplay(IntPtr display);
+
+        /// <summary>
+        /// Does a window manager's part (none runs under Xvfb): sets the _NET_WM_STATE of the window that frames
+        /// the form's client window, hidden (minimised) or empty (restored).
+        /// </summary>
+        private static void SetWindowManagerState(IntPtr client, bool minimised)
+        {
+            IntPtr display = XOpenDisplay(IntPtr.Zero), root, window, children;
+            int count;
+            XQueryTree(display, client, out root, out window, out children, out count);
+            XChangeProperty(display, window, XInternAtom(display, "_NET_WM_STATE", false), (IntPtr)4, 32, 0,
+                            new[] { XInternAtom(display, "_NET_WM_STATE_HIDDEN", false) }, minimised ? 1 : 0);
+            XCloseDisplay(display);
+        }
+
+        /// <summary>
+        /// The title bar's minimise button, the window manager minimising the window, the tray menu's Show and the
+        /// window manager restoring it: the live video paused for the minimise runs again.
+        /// </summary>
+        [Fact]
+        public void MinimisedThenShownFromTheTray_RunsTheLiveVideoAgain()
+        {
+            const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+            CCamera camera = DetectedCamera(RunningProgram.FrontDoor);
+            RunningProgram.Wait(() => camera.bStreamingActive, "no live video");
+            IntPtr client = RunningProgram.OnUi(() => G.MainForm.Handle);
+            try
+            {
+                RunningProgram.OnUi(() => typeof(CMainForm).GetMethod("m_Button_Collapse_Click", Private).Invoke(G.MainForm, new object[] { null, EventArgs.Empty }));
+                SetWindowManagerState(client, true);
+                RunningProgram.Wait(() => !camera.bStreamingActive, "minimising did not pause the live video", 20);
+                RunningProgram.OnUi(() => typeof(CSystemTray).GetMethod("ShowMainForm", Private).Invoke(G.SystemTray, new object[] { null, EventArgs.Empty }));
+            }
+            finally
+            {
+                SetWindowManagerState(client, false);
+            }
+            RunningProgram.Wait(() => camera.bStreamingActive, "the live video did not run again", 20);
         }
 
         [Fact]
