@@ -180,8 +180,8 @@ namespace SyriRen.Tests
         [Fact]
         public void ClockCheck_ADeadFirstTimeServerAddsNothingToTheNextOnesError()
         {
-            // The time servers: 127.0.0.2, where nothing answers, then 127.0.0.1.
-            System.Configuration.ConfigurationManager.AppSettings.Set("NtpServers", "127.0.0.2,127.0.0.1");
+            // The time servers of App.config (NtpServers), read again where System.Web took the configuration over.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RemoteAdapterWSTests).TypeHandle);
             using (new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 123)))
             using (new OnlineService.TimeServer(123))
             {
