@@ -177,6 +177,7 @@ namespace SyriRen.Tests
 
                     // The user picks Camera Found and leaves the cell.
                     grid.BeginEdit(false);
+                    Assert.Equal("MotionDetected", ((ComboBox)grid.EditingControl).SelectedValue);
                     ((ComboBox)grid.EditingControl).SelectedValue = BuiltInAlertSoundId.CameraFound.ToString();
                     grid.EndEdit();
                     Await(page.ViewModel.SaveToModelAsync);

@@ -85,12 +85,18 @@ namespace SyriRen.Werks.Settings.Pages
                 this.m_camerasGrid.Columns.Add(column);
             }
             // Mono's combo cells neither show the DisplayMember nor store the ValueMember: the cells show the sound's
-            // name, and the name an edit stores is put back as the sound's id.
+            // name, an edit starts on the cell's sound, and the name an edit stores is put back as the sound's id.
             this.m_camerasGrid.CellFormatting += (s, e) =>
             {
                 AlertSound sound;
                 if (e.ColumnIndex == soundColumn.Index && e.Value is string && AlertSounds.AvailableAlertSounds.TryGetValue((string)e.Value, out sound))
                     e.Value = sound.DisplayName;
+            };
+            this.m_camerasGrid.EditingControlShowing += (s, e) =>
+            {
+                var combo = e.Control as ComboBox;
+                if (combo != null)
+                    combo.SelectedValue = this.m_camerasGrid.CurrentCell.Value;
             };
             this.m_camerasGrid.CellEndEdit += (s, e) =>
             {
