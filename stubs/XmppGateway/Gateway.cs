@@ -137,6 +137,10 @@ namespace XmppGateway
             catch (ObjectDisposedException)
             {
             }
+            catch (InvalidOperationException)
+            {
+                // Stopped between two accepts.
+            }
         }
 
         private void Serve(object state)
