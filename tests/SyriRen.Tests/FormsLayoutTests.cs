@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using SyriRen.Werks;
 using SyriRen.Werks.Controls;
@@ -70,42 +69,25 @@ namespace SyriRen.Tests
                 () => new FirmwareUpdateForm_All(),
             };
             var blank = new List<string>();
-            Exception failure = null;
-            using (var done = new ManualResetEventSlim())
+            foreach (Func<Control> create in forms)
             {
-                UiThread.Post(() =>
+                using (Control form = create())
                 {
-                    try
+                    var resources = new System.ComponentModel.ComponentResourceManager(form.GetType());
+                    foreach (FieldInfo field in form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
                     {
-                        foreach (Func<Control> create in forms)
+                        object part = field.GetValue(form);
+                        Control control = part as Control;
+                        bool captioned = part is DataGridViewColumn || part is RadMenuItem || control is Label || control is ButtonBase || control is GroupBox || control is PanelExpander;
+                        bool shown = control == null || (control.Parent != null && control.Height >= control.Font.Height
+                            && !false.Equals(resources.GetObject(field.Name + ".Visible")));
+                        if (captioned && shown && string.IsNullOrWhiteSpace(resources.GetString(field.Name + (part is DataGridViewColumn ? ".HeaderText" : ".Text"))))
                         {
-                            using (Control form = create())
-                            {
-                                var resources = new System.ComponentModel.ComponentResourceManager(form.GetType());
-                                foreach (FieldInfo field in form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                                {
-                                    object part = field.GetValue(form);
-                                    Control control = part as Control;
-                                    bool captioned = part is DataGridViewColumn || part is RadMenuItem || control is Label || control is ButtonBase || control is GroupBox || control is PanelExpander;
-                                    bool shown = control == null || (control.Parent != null && control.Height >= control.Font.Height
-                                        && !false.Equals(resources.GetObject(field.Name + ".Visible")));
-                                    if (captioned && shown && string.IsNullOrWhiteSpace(resources.GetString(field.Name + (part is DataGridViewColumn ? ".HeaderText" : ".Text"))))
-                                    {
-                                        blank.Add(form.GetType().Name + "." + field.Name);
-                                    }
-                                }
-                            }
+                            blank.Add(form.GetType().Name + "." + field.Name);
                         }
                     }
-                    catch (Exception e)
-                    {
-                        failure = e;
-                    }
-                    done.Set();
-                });
-                Assert.True(done.Wait(60000));
+                }
             }
-            Assert.Null(failure);
             Assert.Empty(blank);
         }
 
