@@ -101,7 +101,7 @@ namespace SyriRen.Werks.Settings.Pages
             this.m_camerasGrid.CellEndEdit += (s, e) =>
             {
                 var cell = this.m_camerasGrid[e.ColumnIndex, e.RowIndex];
-                var sound = AlertSounds.AvailableAlertSounds.Values.FirstOrDefault(a => e.ColumnIndex == soundColumn.Index && a.DisplayName == (string)cell.Value);
+                var sound = e.ColumnIndex == soundColumn.Index ? AlertSounds.AvailableAlertSounds.Values.FirstOrDefault(a => a.DisplayName == (string)cell.Value) : null;
                 if (sound != null)
                     cell.Value = sound.Id;
             };
