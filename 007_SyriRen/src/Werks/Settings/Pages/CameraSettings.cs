@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
 
@@ -102,6 +103,21 @@ namespace SyriRen.Werks.Settings.Pages
             }
         }
 
+        private void m_titleColorFld_DrawItem(object sender, DrawItemEventArgs e)
+        {
+            e.DrawBackground();
+            if (e.Index >= 0)
+            {
+                var swatch = new Rectangle(e.Bounds.X + 2, e.Bounds.Y + 2, e.Bounds.Width - 5, e.Bounds.Height - 5);
+                using (var brush = new SolidBrush(((TitleColor)m_titleColorFld.Items[e.Index]).Color))
+                {
+                    e.Graphics.FillRectangle(brush, swatch);
+                }
+                e.Graphics.DrawRectangle(Pens.Black, swatch);
+            }
+            e.DrawFocusRectangle();
+        }
+
         private void m_removeCameraBtn_Click(object sender, EventArgs e)
         {
             var message = string.Format(CultureInfo.CurrentCulture, Resources.Menu_RightClick_ConfirmRemoveCamera, m_viewModel.Name);
@@ -130,7 +146,8 @@ namespace SyriRen.Werks.Settings.Pages
             var layout = PageLayout.Create(this);
             this.m_nameFld = layout.AddRow(resources, "m_nameFld", new TextBox { Dock = DockStyle.Fill, MaxLength = C.s8MaxLenCameraName });
             this.m_titlePositionFld = layout.AddRow(resources, "m_titlePositionFld", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
-            this.m_titleColorFld = layout.AddRow(resources, "m_titleColorFld", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
+            this.m_titleColorFld = layout.AddRow(resources, "m_titleColorFld", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, DrawMode = DrawMode.OwnerDrawFixed });
+            this.m_titleColorFld.DrawItem += new DrawItemEventHandler(this.m_titleColorFld_DrawItem);
             this.m_audioEnabledFld = layout.AddWide(resources, "m_audioEnabledFld", new CheckBox { AutoSize = true });
             this.m_gainFld = layout.AddRow(resources, "m_gainFld", new TrackBar { AutoSize = false, Dock = DockStyle.Fill, Height = 30, Maximum = 100, TickStyle = TickStyle.None });
             this.m_statusLedFld = layout.AddWide(resources, "m_statusLedFld", new CheckBox { AutoSize = true });
