@@ -53,6 +53,8 @@ namespace SyriRen.Werks
             m_CellStyle_Updating.ForeColor = Color.Red;
             m_DataGridView.RowsAdded += m_DataGridView_RowsAdded;
             m_DataGridView.CurrentCellDirtyStateChanged += m_DataGridView_CurrentCellDirtyStateChanged;
+            m_DataGridView.CellContentClick += m_DataGridView_CellContentClick;
+            m_DataGridView.EditingControlShowing += m_DataGridView_EditingControlShowing;
             G.CameraMgr.OnAnyCameraDiscoveryStatusChanged += CameraMgr_OnAnyCameraDiscoveryStatusChanged;
             m_Label_PleaseWaitMessage.Text = String.Empty;
         }
@@ -202,6 +204,34 @@ namespace SyriRen.Werks
                 if (rowIndex >= 0)
                     UpdateDynamicValuesOnRow(rowIndex);
             }
+        }
+
+        private void m_DataGridView_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        {
+            // Mono never raises CurrentCellDirtyStateChanged. A click or space on the checkbox
+            // arrives here once the checkbox has toggled.
+            if (m_DataGridView.CurrentCell is DataGridViewCheckBoxCell)
+                m_DataGridView_CurrentCellDirtyStateChanged(sender, e);
+        }
+
+        private void m_DataGridView_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            // All version cells share one reused combo box, so it is hooked once.
+            var comboBox = e.Control as ComboBox;
+            if (comboBox != null)
+            {
+                comboBox.SelectedIndexChanged -= m_ComboBox_SelectedIndexChanged;
+                comboBox.SelectedIndexChanged += m_ComboBox_SelectedIndexChanged;
+            }
+        }
+
+        private void m_ComboBox_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            // Starting an edit empties the list and then selects the cell's own value, so only
+            // another item is a version picked by the user.
+            var comboBox = (ComboBox)sender;
+            if (comboBox.SelectedItem != null && !comboBox.SelectedItem.Equals(m_DataGridView.CurrentCell.Value))
+                m_DataGridView_CurrentCellDirtyStateChanged(m_DataGridView, e);
         }
 
         private void m_DataGridView_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
