@@ -134,6 +134,7 @@ namespace SyriRen.Tests
             Go(createAccount, Page.None, Page.OnlineNewAccount);
             createAccount.CanMoveBack = true;
             Assert.False(createAccount.CanMoveBack);
+            createAccount.OnlineAccountNew.AsObject.TermsOptIn = true;
             Assert.True(Go(createAccount, Page.OnlineNewAccount, Page.None).Cancel);
             Assert.Equal(1, m_backgroundTasks);
             createAccount.CanMoveNext = true;
@@ -200,6 +201,29 @@ namespace SyriRen.Tests
             Assert.True(Go(presenter, Page.OnlineNewAccount, Page.None).Cancel);
             Assert.Equal(1, m_backgroundTasks);
             Assert.False(account.HasErrorMessage);
+        }
+
+        [Fact]
+        public void NewAccount_TermsBoxLeftUntouchedKeepsThePageWithTheValidationMessage()
+        {
+            m_online.Values["ValidateEmailUsername"] = true;
+            m_online.Values["ValidatePassword"] = true;
+            WizardPresenter presenter = NewPresenter(WizardMode.CreateAccont);
+            Go(presenter, Page.None, Page.OnlineNewAccount);
+            OnlineAccountNew account = presenter.OnlineAccountNew.AsObject;
+            account.UserName = account.UserNameConfirm = "ann@example.org";
+            account.Password = account.PasswordConfirm = "s3cret";
+            account.FirstName = "Ann";
+            account.LastName = "Lee";
+            account.SecretAnswer = "Rex";
+
+            Assert.True(Go(presenter, Page.OnlineNewAccount, Page.None).Cancel);
+            Assert.Equal(0, m_backgroundTasks);
+            Assert.Equal(ProgramSetUp.Text(Wizard, "ValidationError"), account.ErrorMessage);
+
+            account.TermsOptIn = true;
+            Assert.True(Go(presenter, Page.OnlineNewAccount, Page.None).Cancel);
+            Assert.Equal(1, m_backgroundTasks);
         }
 
         [Fact]

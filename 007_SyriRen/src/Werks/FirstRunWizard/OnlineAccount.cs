@@ -157,7 +157,7 @@ namespace SyriRen.Werks.FirstRunWizard
             }
         }
 
-        protected void ValidateTermsOptIn(bool value)
+        protected internal void ValidateTermsOptIn(bool value)
         {
             if (!value)
             {

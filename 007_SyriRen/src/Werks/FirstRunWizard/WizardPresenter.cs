@@ -576,6 +576,7 @@ namespace SyriRen.Werks.FirstRunWizard
 
 				// validate
 				m_view.Validate(Page.OnlineNewAccount);
+				OnlineAccountNew.AsObject.ValidateTermsOptIn(OnlineAccountNew.AsObject.TermsOptIn);
 
 				// validation errors? An entry in error (a confirmation that differs) gives the
 				// validation message, as the error provider's reading of the account does where
