@@ -103,7 +103,6 @@ namespace SyriRen.Werks {
             // NotifyIcon
             // 
             resources.ApplyResources(this.m_NotifyIcon, "m_NotifyIcon");
-            this.m_NotifyIcon.Click += new System.EventHandler(this.m_NotifyIcon_Click);
             this.m_NotifyIcon.DoubleClick += new System.EventHandler(this.m_NotifyIcon_DoubleClick);
             this.m_NotifyIcon.MouseUp += new System.Windows.Forms.MouseEventHandler(this.m_NotifyIcon_MouseUp);
             // 
@@ -420,6 +419,8 @@ namespace SyriRen.Werks {
 
         private void m_NotifyIcon_MouseUp(object sender, MouseEventArgs e) {
             m_bLastMouseButtonUp = e.Button;
+            // Mono raises no Click after a double-click on the icon, but MouseUp for every click.
+            m_NotifyIcon_Click(sender, e);
         }
 
         /// <summary>
