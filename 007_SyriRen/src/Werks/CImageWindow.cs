@@ -1350,12 +1350,16 @@ namespace SyriRen.Werks
         }
 
         /// <summary>
-        /// The main form is brought to the front before the hover is hidden.
+        /// The main form is brought to the front before the hover is hidden, unless it is minimised or hidden
+        /// (under Mono a window manager restores a minimised form that is raised).
         /// </summary>
         private void HideHover()
         {
-            m_mainForm.FormInstance.BringToFront();
-            RaiseOwnedForms();
+            if (m_mainForm.FormInstance.Visible && m_mainForm.FormInstance.WindowState != FormWindowState.Minimized)
+            {
+                m_mainForm.FormInstance.BringToFront();
+                RaiseOwnedForms();
+            }
 
             m_videoHover.Visible = false;
         }
