@@ -141,20 +141,10 @@ namespace SyriRen.Tests
             Func<string, List<CFirewallTest.BlockerInfo>> found = culture =>
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
-                for (int attempt = 1; ; attempt++)
+                using (var test = new CFirewallTest())
                 {
-                    using (var test = new CFirewallTest())
-                    {
-                        try
-                        {
-                            test.LoadFirewallData();
-                            return test.FwTestResults.m_BlockerInfo;
-                        }
-                        catch (InvalidOperationException) when (attempt < 5)
-                        {
-                            // A process listed by the scan ended before its name was read.
-                        }
-                    }
+                    test.LoadFirewallData();
+                    return test.FwTestResults.m_BlockerInfo;
                 }
             };
             try
@@ -175,6 +165,26 @@ namespace SyriRen.Tests
             // Without a local file the embedded data (no firewalls) is used.
             Assert.Empty(found("en-US"));
             Thread.CurrentThread.CurrentUICulture = ui;
+        }
+
+        [Fact]
+        public void FirewallScan_GoesPastProgramsThatEndWhileTheRunningProgramsAreRead()
+        {
+            using (Process churn = Process.Start(new ProcessStartInfo("/bin/sh", "-c \"while :; do /bin/true; done\"") { UseShellExecute = false }))
+            using (var test = new CFirewallTest())
+            {
+                try
+                {
+                    for (int i = 0; i < 200; i++)
+                    {
+                        test.ScanForDetectedBlockers();
+                    }
+                }
+                finally
+                {
+                    churn.Kill();
+                }
+            }
         }
 
         [Fact]
@@ -235,20 +245,9 @@ namespace SyriRen.Tests
                     G.WerksEventLog = log.Object;
                     Thread.CurrentThread.CurrentUICulture = English;
                     CFirewallTest.CheckWebForRevisedFirewallData();
-                    for (int attempt = 1; ; attempt++)
+                    using (var test = new CFirewallTest())
                     {
-                        using (var test = new CFirewallTest())
-                        {
-                            try
-                            {
-                                test.LoadFirewallData();
-                                break;
-                            }
-                            catch (InvalidOperationException) when (attempt < 5)
-                            {
-                                // A process listed by the scan ended before its name was read.
-                            }
-                        }
+                        test.LoadFirewallData();
                     }
                 }
             }

@@ -1509,7 +1509,14 @@ namespace SyriRen.Werks
             Process[] MyProcessList = Process.GetProcesses();
             foreach (Process MyTestProc in MyProcessList)
             {
-                CheckProcessAgainstFirewallList(MyTestProc.ProcessName);
+                // a process that ended after the list was taken has no name left to read (Mono reads it here)
+                try
+                {
+                    CheckProcessAgainstFirewallList(MyTestProc.ProcessName);
+                }
+                catch (InvalidOperationException)
+                {
+                }
             }
 
             //fake detection of firewalls
