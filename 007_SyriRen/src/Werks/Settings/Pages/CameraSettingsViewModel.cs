@@ -39,7 +39,8 @@ namespace SyriRen.Werks.Settings.Pages
                 IsDetected = camera.IsDetected;
                 Name = camera.strAssignedName;
                 TitlePosition = camera.OverlayTextAlign;
-                TitleColor = camera.OverlayTextColor;
+                // by value, as the list's colours are, so that a named colour (the default white) is found in the list
+                TitleColor = Color.FromArgb(camera.OverlayTextColor.ToArgb());
                 AudioEnabled = camera.AudioEnabled;
 
                 if (camera.IsDetected)
