@@ -178,33 +178,7 @@ namespace SyriRen.Tests
         }
 
         [Fact]
-        public void NewAccount_AConfirmationThatDiffersKeepsThePageWithTheValidationMessage()
-        {
-            m_online.Values["ValidateEmailUsername"] = true;
-            m_online.Values["ValidatePassword"] = true;
-            WizardPresenter presenter = NewPresenter(WizardMode.CreateAccont);
-            Go(presenter, Page.None, Page.OnlineNewAccount);
-            OnlineAccountNew account = presenter.OnlineAccountNew.AsObject;
-            account.UserName = account.UserNameConfirm = "ann@example.org";
-            account.Password = "s3cret";
-            account.PasswordConfirm = "s3cre7";
-            account.FirstName = "Ann";
-            account.LastName = "Lee";
-            account.SecretAnswer = "Rex";
-            account.TermsOptIn = true;
-
-            Assert.True(Go(presenter, Page.OnlineNewAccount, Page.None).Cancel);
-            Assert.Equal(0, m_backgroundTasks);
-            Assert.Equal(ProgramSetUp.Text(Wizard, "ValidationError"), account.ErrorMessage);
-
-            account.PasswordConfirm = "s3cret";
-            Assert.True(Go(presenter, Page.OnlineNewAccount, Page.None).Cancel);
-            Assert.Equal(1, m_backgroundTasks);
-            Assert.False(account.HasErrorMessage);
-        }
-
-        [Fact]
-        public void NewAccount_TermsBoxLeftUntouchedKeepsThePageWithTheValidationMessage()
+        public void NewAccount_AnUntouchedTermsBoxOrAConfirmationThatDiffersKeepsThePageWithTheValidationMessage()
         {
             m_online.Values["ValidateEmailUsername"] = true;
             m_online.Values["ValidatePassword"] = true;
@@ -222,8 +196,15 @@ namespace SyriRen.Tests
             Assert.Equal(ProgramSetUp.Text(Wizard, "ValidationError"), account.ErrorMessage);
 
             account.TermsOptIn = true;
+            account.PasswordConfirm = "s3cre7";
+            Assert.True(Go(presenter, Page.OnlineNewAccount, Page.None).Cancel);
+            Assert.Equal(0, m_backgroundTasks);
+            Assert.Equal(ProgramSetUp.Text(Wizard, "ValidationError"), account.ErrorMessage);
+
+            account.PasswordConfirm = "s3cret";
             Assert.True(Go(presenter, Page.OnlineNewAccount, Page.None).Cancel);
             Assert.Equal(1, m_backgroundTasks);
+            Assert.False(account.HasErrorMessage);
         }
 
         [Fact]
