@@ -108,7 +108,7 @@ namespace Syriren.XMPP.Coversant2007.Packets.RemoteViewing
             // A missing Url becomes new Uri(""), which throws. In practice Url is required on the
             // wire.
             Url = new Uri(XMLNodeUtilities.GetNodeText(videoRequestElement["Url"],""));
-            TimeLimit = XmlConvert.ToTimeSpan(XMLNodeUtilities.GetNodeText(videoRequestElement["TimeLimit"],"0"));
+            TimeLimit = XmlConvert.ToTimeSpan(XMLNodeUtilities.GetNodeText(videoRequestElement["TimeLimit"],"PT0S"));
             // Defaults when an element is absent: 144000 data rate, 15 fps, 320x240, and stream
             // type 0.
             DataRate = Convert.ToInt32(XMLNodeUtilities.GetNodeText(videoRequestElement["DataRate"],"144000"));
