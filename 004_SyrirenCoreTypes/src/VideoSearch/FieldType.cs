@@ -53,7 +53,7 @@ namespace Syriren.Core.Types.VideoSearch
 		[XmlTypeForFieldType("float")]
 		FloatType		= 8,
 		[TypeConverter(typeof(DoubleConverter))]
-		[VideoSearchFieldClass(typeof(VideoSearchDataRangeField<Single?>))]
+		[VideoSearchFieldClass(typeof(VideoSearchDataRangeField<Double?>))]
 		[XmlTypeForFieldType("double")]
 		DoubleType		= 9,
 		/// <summary>
