@@ -443,7 +443,7 @@ namespace Calbelia.Brarenia.MeldeTo.Interop
 		);
 
 		/// <summary>
-		/// This returns a value but has no out result parameter.
+		/// This hands the new request back through an out result parameter.
 		/// </summary>
 		[DllImport("WelreRexMedia.dll", EntryPoint = "CreateMeldeToFileMediaStreamSourcesRequest")]
 		public static extern LNRESULT CreateMeldeToFileMediaStreamSourcesRequest(
@@ -458,7 +458,7 @@ namespace Calbelia.Brarenia.MeldeTo.Interop
 				IMeldeToInterfaceList_IMeldeToFileMediaStreamSourceRequest files,
 
 			[MarshalAs(UnmanagedType.Interface), Out()] 
-				IMeldeToFileMediaStreamSourcesRequest interfacePointer
+				out IMeldeToFileMediaStreamSourcesRequest interfacePointer
 		);
 
 		[DllImport("WelreRexMedia.dll", EntryPoint = "CreateMeldeToFileMediaStreamSourceRequest")]
