@@ -162,8 +162,10 @@ namespace SyriRen.Werks
 			}
 			if (owner != null && owner.InvokeRequired)
 			{
-				return (System.Windows.Forms.DialogResult)owner.Invoke(new CreateAndShowDialog_Delegate(CreateAndShowDialog),
-					new object[] { owner, icon, text, message, enableDoNotShowAgainCheckbox, doNotShowAgainChoice, enableAutoClose, autoCloseCountDown, bShowCountDown, CancelButtonText });
+				object[] args = new object[] { owner, icon, text, message, enableDoNotShowAgainCheckbox, doNotShowAgainChoice, enableAutoClose, autoCloseCountDown, bShowCountDown, CancelButtonText };
+				System.Windows.Forms.DialogResult result = (System.Windows.Forms.DialogResult)owner.Invoke(new CreateAndShowDialog_Delegate(CreateAndShowDialog), args);
+				doNotShowAgainChoice = (bool)args[5];
+				return result;
 			}
 
             using (CDoNotShowAgainDialog dlg = new CDoNotShowAgainDialog())
@@ -217,8 +219,10 @@ namespace SyriRen.Werks
 			}
 			if (owner != null && owner.InvokeRequired)
 			{
-				return (System.Windows.Forms.DialogResult)owner.Invoke(new CreateAndShowDialog_DefaultCancelButton_Delegate(CreateAndShowDialog),
-					new object[] { owner, icon, text, message, enableDoNotShowAgainCheckbox, doNotShowAgainChoice, enableAutoClose, autoCloseCountDown, bShowCountDown, bShowDefaultCancelButton });
+				object[] args = new object[] { owner, icon, text, message, enableDoNotShowAgainCheckbox, doNotShowAgainChoice, enableAutoClose, autoCloseCountDown, bShowCountDown, bShowDefaultCancelButton };
+				System.Windows.Forms.DialogResult result = (System.Windows.Forms.DialogResult)owner.Invoke(new CreateAndShowDialog_DefaultCancelButton_Delegate(CreateAndShowDialog), args);
+				doNotShowAgainChoice = (bool)args[5];
+				return result;
 			}
 
 			using (CDoNotShowAgainDialog dlg = new CDoNotShowAgainDialog())
@@ -272,8 +276,10 @@ namespace SyriRen.Werks
 			}
 			if (owner != null && owner.InvokeRequired)
 			{
-				return (System.Windows.Forms.DialogResult)owner.Invoke(new CreateAndShowDialog_CustomOkButtonText_Delegate(CreateAndShowDialog),
-					new object[] { owner, icon, text, message, enableDoNotShowAgainCheckbox, doNotShowAgainChoice, enableAutoClose, autoCloseCountDown, bShowCountDown, CancelButtonText, OkButtonText});
+				object[] args = new object[] { owner, icon, text, message, enableDoNotShowAgainCheckbox, doNotShowAgainChoice, enableAutoClose, autoCloseCountDown, bShowCountDown, CancelButtonText, OkButtonText};
+				System.Windows.Forms.DialogResult result = (System.Windows.Forms.DialogResult)owner.Invoke(new CreateAndShowDialog_CustomOkButtonText_Delegate(CreateAndShowDialog), args);
+				doNotShowAgainChoice = (bool)args[5];
+				return result;
 			}
 
             using (CDoNotShowAgainDialog dlg = new CDoNotShowAgainDialog())
