@@ -64,8 +64,12 @@ namespace SyriRen.Werks.RemoteViewing
 						}
 						else
 						{
+							bool isEmpty = IsEmptyElement;
 							Read();
-							ReadUnknownElement();
+							if (!isEmpty)
+							{
+								ReadUnknownElement();
+							}
 						}
 				}
 				else
@@ -158,7 +162,12 @@ namespace SyriRen.Werks.RemoteViewing
 					}
                     else
                     {
-                        ReadUnknownElement();
+                        bool isEmpty = IsEmptyElement;
+                        Read();
+                        if (!isEmpty)
+                        {
+                            ReadUnknownElement();
+                        }
                     }
                 }
                 else
