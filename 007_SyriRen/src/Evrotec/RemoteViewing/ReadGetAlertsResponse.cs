@@ -103,8 +103,12 @@ namespace SyriRen.Werks.RemoteViewing
                                 {
                                     // Unknown children are skipped by stepping inside and
                                     // consuming up to their matching end tag.
+                                    bool emptyUnknown = IsEmptyElement;
                                     Read();
-                                    ReadUnknownElement();
+                                    if (!emptyUnknown)
+                                    {
+                                        ReadUnknownElement();
+                                    }
                                 }
                             }
                         }
@@ -197,10 +201,14 @@ namespace SyriRen.Werks.RemoteViewing
                     }
                     else
                     {
-                        // The reader stays on the unknown element itself. The skipper then returns
-                        // after that element only if it is empty. Otherwise it consumes the
-                        // element's content and its end tag.
-                        ReadUnknownElement();
+                        // An unknown element is stepped over; a non-empty one is stepped into
+                        // first and the skipper consumes its content and its end tag.
+                        bool emptyUnknown = IsEmptyElement;
+                        Read();
+                        if (!emptyUnknown)
+                        {
+                            ReadUnknownElement();
+                        }
                     }
 
                     //no Read
@@ -302,7 +310,12 @@ namespace SyriRen.Werks.RemoteViewing
 					}
                     else
                     {
-                        ReadUnknownElement();
+                        bool emptyUnknown = IsEmptyElement;
+                        Read();
+                        if (!emptyUnknown)
+                        {
+                            ReadUnknownElement();
+                        }
                     }
                 }
                 else
