@@ -267,8 +267,8 @@ namespace SyriRen.Werks.RemoteViewing
 
 
         /// <summary>
-        /// Consumes through the end tag of the element the reader is inside, or past a self-closing
-        /// element it is on.
+        /// Consumes the element the reader is on, together with all of its children, or past a
+        /// self-closing element it is on.
         /// </summary>
         private void ReadUnknownElement()
         {
@@ -283,8 +283,8 @@ namespace SyriRen.Werks.RemoteViewing
                 }
                 if (NodeType == XmlNodeType.Element)
                 {
-                    Read();  //read the child element
-                    ReadUnknownElement();
+                    Skip();  //skip the element and its children
+                    return;
 
                 }
                 else
