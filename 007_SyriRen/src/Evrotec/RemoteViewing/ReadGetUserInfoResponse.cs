@@ -111,6 +111,10 @@ namespace SyriRen.Werks.RemoteViewing
                             ReadOptInsElement(userInfo);
                         }
                     }
+                    else if (IsEmptyElement)
+                    {
+                        Read();
+                    }
                     else
                     {
                         Read();
@@ -184,8 +188,13 @@ namespace SyriRen.Werks.RemoteViewing
                     {
                         userInfo.LocationDisplayName = ReadElementContentAsString();
                     }
+                    else if (IsEmptyElement)
+                    {
+                        Read();
+                    }
                     else
                     {
+                        Read();
                         ReadUnknownElement();
                     }
 
@@ -214,8 +223,15 @@ namespace SyriRen.Werks.RemoteViewing
                 {
                     if (Name == "UserOptInInfo")
                     {
-                        Read();
-                        ReadUserOptInInfoElement(userInfo);
+                        if (IsEmptyElement)
+                        {
+                            Read();
+                        }
+                        else
+                        {
+                            Read();
+                            ReadUserOptInInfoElement(userInfo);
+                        }
                     }
                     else
                     {
@@ -254,8 +270,13 @@ namespace SyriRen.Werks.RemoteViewing
                     {
                         optInValue = ReadElementContentAsBoolean();
                     }
+                    else if (IsEmptyElement)
+                    {
+                        Read();
+                    }
                     else
                     {
+                        Read();
                         ReadUnknownElement();
                     }
 
