@@ -95,8 +95,7 @@ namespace SyriRen.Werks.RemoteViewing {
                         }
                     } else
                     {
-                        // Step inside the unknown element, then skip the rest of it.
-                        reader.Read();
+                        // Skip the unknown element with all of its content.
                         reader.ReadUnknownElement();
                     }
                 } else
@@ -192,23 +191,10 @@ namespace SyriRen.Werks.RemoteViewing {
         }
 
         /// <summary>
-        /// This version breaks after one nested child instead of looping, so a skipped element is
-        /// consumed up to its first child's end and no further.
+        /// Skips the element at the current position, with all of its children and its end tag.
         /// </summary>
         private static void ReadUnknownElement(this System.Xml.XmlReader reader) {
-            while (!reader.EOF) {
-                if (reader.NodeType == XmlNodeType.EndElement || (reader.NodeType == XmlNodeType.Element && reader.IsEmptyElement)) {
-                    reader.Read();
-                    break;
-                }
-                if (reader.NodeType == XmlNodeType.Element) {
-                    reader.Read();  //read the child element
-                    reader.ReadUnknownElement();
-                    break;
-                } else {
-                    reader.Read();
-                }
-            }
+            reader.Skip();
         }
 
         public static Exception CreateException(object arg) { 
