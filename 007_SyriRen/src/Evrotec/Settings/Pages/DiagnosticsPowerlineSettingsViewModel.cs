@@ -362,7 +362,7 @@ namespace SyriRen.Werks.Settings.Pages
                     {
                         G.WerksEventLog.Write(LogLevel.Build, String.Format(CultureInfo.CurrentCulture, "Powerline Strength: No local HomePlug network adapter found"));
                         // With no local adapter every camera gets the same Info state, and the
-                        // list is not emptied, so ProcessRemainingCameras will overwrite these
+                        // list is then emptied, so ProcessRemainingCameras keeps these
                         // states.
                         foreach (CameraPerformanceInfo cameraInfo in cameraInfoTestSnapshot)
                         {
@@ -371,6 +371,7 @@ namespace SyriRen.Werks.Settings.Pages
                             cameraInfo.StateDescription = Properties.Resources.Settings_Diagnostics_Powerline_NoLocalPowerlineWarning;
                             cameraInfo.StateUrl = UrlManager.UrlName.KnowledgeBase_PowerlineStrength;
                         }
+                        cameraInfoTestSnapshot.Clear();
                         return;
                     }
                     else
