@@ -314,12 +314,15 @@ namespace SyriRen.Werks.Settings.Pages
 			set 
 			{
                 var oldCameras = m_cameras;
-                // The old list is unhooked only when the reference actually changed. The new list
-                // is not hooked here, so replacing the list stops changes from marking the page
-                // dirty.
+                // The old list is unhooked and the new list hooked only when the reference actually
+                // changed, so changes to the new list keep marking the page dirty.
                 if (CheckAndNotifyIfObjectChanged(ref m_cameras, value, "Cameras"))
                 {
                     oldCameras.ListChanged -= CamerasListChanged;
+                    if (m_cameras != null)
+                    {
+                        m_cameras.ListChanged += CamerasListChanged;
+                    }
                 }
 			}
 		}
