@@ -330,7 +330,7 @@ namespace SyriRen.Werks.Settings
                 case SettingsPageId.Motion:
                     m_view.CurrentSection = m_motionSection;
                     // The motion section has no fixed items, so camera N is item N - 1.
-                    m_view.CurrentSectionItem = m_motionSection.Items[cameraNumber - 1];
+                    m_view.CurrentSectionItem = m_motionSection.Items[Math.Max(cameraNumber - 1, 0)];
                     break;
 
                 case SettingsPageId.Online:
