@@ -368,9 +368,21 @@ namespace SyriRen.Interop
 			if ( ! m_disposed && m_eventSystem != null )
 			{
 
-				// Unlike SensLogon.Dispose, an exception from unsubscribing here propagates,
-				// including when this runs from the finalizer.
-				UnsubscribeFromEvents();
+				// Exceptions from unsubscribing are swallowed so Dispose still completes and the
+				// event system is still released; it can run from the finalizer.
+				try
+				{
+					UnsubscribeFromEvents();
+				}
+				catch ( Exception )
+				{
+					try
+					{
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(m_eventSystem);
+					}
+					catch ( Exception ){}
+				}
+				m_eventSystem = null;
 			}
 
 			m_disposed = true;
