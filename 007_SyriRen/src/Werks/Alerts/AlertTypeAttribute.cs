@@ -218,7 +218,7 @@ namespace SyriRen.Werks.Alerts
          alertType.NotificationBackground = this.NotificationBackground;
          // The sound object is shared, not copied; all sound instances come from the shared
          // AvailableAlertSounds dictionary.
-         alertType.Sound = this.Sound;
+         alertType.m_sound = this.m_sound;
          alertType.ApplicationPath = this.ApplicationPath;
          alertType.ApplicationArguments = this.ApplicationArguments;
          if (HasExtendedParameters)
