@@ -1661,6 +1661,17 @@ namespace SyriRen.Werks.Alerts
                         AlertsResources.AlertsManager_Notification_VideoProtected_Details_Unprotected,
                         timeOfEvent);
                 }
+
+                if (G.bAppTerminating == false && DisableAllNotificationWindows == false)
+                {
+                    Thread notificationWindowThread = new Thread(DisplayNotificationWindowCallback);
+                    notificationWindowThread.IsBackground = false;
+                    notificationWindowThread.Name = "Notification Window Thread - " + parameters.Headline;
+                    lock (G.Lock_ThreadCreation)
+                    {
+                        notificationWindowThread.Start(parameters);
+                    }
+                }
             }
         }
 
