@@ -65,8 +65,9 @@ namespace SyriRen.Werks
                             // bitmap is smaller than that, the draw reads past its edge.
                             g.DrawImage(image, drawingAreaRect, clippingRect, GraphicsUnit.Pixel);
                         }
-                        // The original bitmap is replaced by the resized copy and is not disposed
+                        // The original bitmap is replaced by the resized copy and is disposed
                         // here.
+                        image.Dispose();
                         image = tmpImage;
                     }
                 }
@@ -99,23 +100,21 @@ namespace SyriRen.Werks
                     else
                     {
                         // This overload is called without a size, so the image comes back at
-                        // whatever size is cached, and the scale below depends on its height.
+                        // whatever size is cached, and the draw below scales it into place.
                         Bitmap vmrImage = CMeldeToDxCam.GetCurrentVMRImage(strMacAddress_Camera);
 
                         if (vmrImage != null)
                         {
                             image = new Bitmap(resolutionRequest.Width, resolutionRequest.Height);
-                            // Scale that maps PTZ coordinates onto the requested output. It
-                            // combines the zoom fraction (current height over full height) with
-                            // the ratio of the requested height to the cached image height.
-                            // Example: current height 540, full height 1080, requested height 480
-                            // and cached height 240 give 0.5 * 2.0 = 1.0, so current X 200 lands
-                            // at pixel 200.
-                            double s = (((double)rectPtzCurr.Height) / ((double)rectPtzFull.Height)) * (((double)resolutionRequest.Height) / ((double)vmrImage.Height));
+                            // Scale that maps PTZ coordinates onto the requested output. It is
+                            // the ratio of the requested height to the full-extent height.
+                            // Example: full height 1080 and requested height 480 give 0.444, so
+                            // current X 200, with the full extent starting at 0, lands at pixel 88.
+                            double s = ((double)resolutionRequest.Height) / ((double)rectPtzFull.Height);
                             // The cached image is drawn into this PTZ-derived rectangle, not
                             // across the whole output. Any area of the output outside it stays
                             // unpainted.
-                            Rectangle imageBoundsResponse = new Rectangle((int)(rectPtzCurr.X * s), (int)(rectPtzCurr.Y * s), (int)(rectPtzCurr.Width * s), (int)(rectPtzCurr.Height * s));
+                            Rectangle imageBoundsResponse = new Rectangle((int)((rectPtzCurr.X - rectPtzFull.X) * s), (int)((rectPtzCurr.Y - rectPtzFull.Y) * s), (int)(rectPtzCurr.Width * s), (int)(rectPtzCurr.Height * s));
                             Rectangle vmrImageSize = new Rectangle(0, 0, vmrImage.Width, vmrImage.Height);
 
                             using (Graphics g = Graphics.FromImage(image))
@@ -189,7 +188,7 @@ namespace SyriRen.Werks
                             // Crops out the part of the returned image that covers the requested
                             // PTZ rectangle. The crop is then stretched to fill the requested
                             // resolution.
-                            Rectangle imageBoundsResponseScaled = new Rectangle((int)(rectPtzCurr.X * s), (int)(rectPtzCurr.Y * s), (int)(rectPtzCurr.Width * s), (int)(rectPtzCurr.Height * s));
+                            Rectangle imageBoundsResponseScaled = new Rectangle((int)((rectPtzCurr.X - imageBoundsResponse.X) * s), (int)((rectPtzCurr.Y - imageBoundsResponse.Y) * s), (int)(rectPtzCurr.Width * s), (int)(rectPtzCurr.Height * s));
                             using (Graphics g = Graphics.FromImage(tmpImage))
                             {
                                 g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
@@ -197,6 +196,7 @@ namespace SyriRen.Werks
                                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                                 g.DrawImage(image, destinationRect, imageBoundsResponseScaled, GraphicsUnit.Pixel);
                             }
+                            image.Dispose();
                             image = tmpImage;
                         }
                         else if (resolutionResponse.Width != resolutionRequest.Width || resolutionResponse.Height != resolutionRequest.Height)
@@ -211,6 +211,7 @@ namespace SyriRen.Werks
                                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                                 g.DrawImage(image, drawingAreaRect, clippingRect, GraphicsUnit.Pixel);
                             }
+                            image.Dispose();
                             image = tmpImage;
                         }
                     }
