@@ -910,6 +910,7 @@ namespace SyriRen.Werks
                         // Allocate a block of memory of the same size as our managed struct
                         int structSize = Marshal.SizeOf(m_strCamCtrl);
                         pUnmanaged = Marshal.AllocHGlobal(structSize);
+                        Marshal.Copy(new byte[structSize], 0, pUnmanaged, structSize);
 
                         // Convert string to a byte array
                         byte[] binHexCamCtrl = G.ConvertFromBinHex(strBinHexCamCtrl);
@@ -1068,6 +1069,11 @@ namespace SyriRen.Werks
                         {
                             MD_AddRect(rect, s8ID, false, false);
                         }
+                    }
+                    else
+                    {
+                        // Step over the four coordinate fields of the deleted entry
+                        start += (short)(Chars * 4);
                     }
                 }
             }
