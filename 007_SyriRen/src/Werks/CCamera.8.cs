@@ -455,16 +455,13 @@ namespace SyriRen.Werks
     /// <returns></returns>
     public bool CurrentPtzPositionIncludesMotionZone()
     {
-      // When called off the UI thread, this runs the same method through a delegate BeginInvoke
-      // and blocks until it finishes. BeginInvoke queues the work to the thread pool, not to the
-      // UI thread, so the second call still sees InvokeRequired as true and dispatches again.
+      // When called off the UI thread, this runs the same method on the UI thread through the
+      // main form and blocks until it finishes.
       if (G.MainForm.InvokeRequired)
       {
         CurrentPtzPositionIncludesMotionZoneDelegate d =
           new CurrentPtzPositionIncludesMotionZoneDelegate(this.CurrentPtzPositionIncludesMotionZone);
-        IAsyncResult asyncResult = d.BeginInvoke(null, null);
-        asyncResult.AsyncWaitHandle.WaitOne();
-        return d.EndInvoke(asyncResult);
+        return (bool)G.MainForm.Invoke(d);
       }
 
       bool includedMotionZone = false;
