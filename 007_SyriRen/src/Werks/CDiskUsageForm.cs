@@ -352,7 +352,7 @@ namespace SyriRen.Werks
                     m_TextBox_VideoPath.Text = G.VideoFileManager.RootVideoDirectory;
 
                     // The drive is resolved once, from the first valid path. After that it is
-                    // replaced only when Apply creates a new directory.
+                    // replaced when Apply sets a new path.
                     if (null == m_DriveInfo)
                     {
                         m_DriveInfo = new DriveInfo(path);
@@ -1007,7 +1007,7 @@ namespace SyriRen.Werks
                 // nothing. A total of 2,384.2 MB gives 2,384 + 1 = 2,385 MB.
                 long nextSmallerQuota = 1 + totalBytesForQuota / C.s64OneMB;
                 //--If deleting 25% or more, or at least 1GB, ask the user to confirm. Otherwise, offer to set the quota so that none is deleted.
-                if (((100L * bytesToDelete) / G.VideoFileManager.TotalDiskSpaceUsed.UsedBytes) >= 25 || bytesToDelete >= C.s64OneGB)
+                if (((100L * bytesToDelete) / totalBytesForQuota) >= 25 || bytesToDelete >= C.s64OneGB)
                 {
                     // Yes marks a delete pass after the change is applied. No applies the smaller
                     // quota without that pass. Any other answer, including the Cancel returned for
@@ -1095,6 +1095,7 @@ namespace SyriRen.Werks
             {
                 G.VideoFileManager.DiskQuotaBytes = proposedQuotaBytes;
                 G.VideoFileManager.RootVideoDirectory = newPath;
+                m_DriveInfo = newDriveInfo;
                 // The move runs only after the new root is already set. A cancelled or failed move
                 // therefore leaves the root pointing at the new path, with some files still in the
                 // old one.
