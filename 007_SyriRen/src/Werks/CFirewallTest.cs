@@ -560,7 +560,7 @@ namespace SyriRen.Werks
 
                 //if we detect streaming, we skip all other network tests except
                 //a) bad filter test
-                if (G.CameraMgr.GetAnyStreamingActive() == true && bMandatoryTestsDone && m_bStreamingDetected == false)
+                if (G.CameraMgr.GetAnyStreamingActive() == true && bMandatoryTestsDone && m_bTestComplete_Xmpp && m_bStreamingDetected == false)
                 {
                     //stop all the test procedures as we only want to do the filter tests
                     m_FwtCheckForStreamingTimer.Elapsed -= new ElapsedEventHandler(m_FwtCheckForStreamingTimer_Elapsed);
