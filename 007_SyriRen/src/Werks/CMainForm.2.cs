@@ -1091,13 +1091,13 @@ namespace SyriRen.Werks
             }
             set
             {
-                // Values below -4000 would map to a control volume under 0, so they become the
-                // silence value -10000 instead.
+                // Values below -4000 would map to a control volume under 0, so they set the
+                // control volume to 0, which the getter reports as silence (-10000).
                 if(value < -4000L)
                 {
-                    if(m_controlsPanel.VolumeController.Volume != -10000)
+                    if(m_controlsPanel.VolumeController.Volume != 0)
                     {
-                        m_controlsPanel.VolumeController.Volume = -10000;
+                        m_controlsPanel.VolumeController.Volume = 0;
                     }
                 }
                 else
