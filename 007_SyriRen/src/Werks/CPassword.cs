@@ -244,19 +244,16 @@ namespace SyriRen.Werks {
                         DPAPI.KeyType.MachineKey, strPassword, 
                         strOptionalEntropy, "Plain Text Pwd");
                 }
-                // In other modes the encrypted copy may change but nothing is sent to cameras and
-                // no PasswordChanged event is raised here, so m_bPasswordChangeInProgress stays
-                // set until a later FirePasswordChangedEventAsync call.
-                if (setPasswordMode == SetPasswordModes.SetOnlyDefaultPasswordDevices) {
-                    // Add-sink handling is switched off while cameras are being updated and
-                    // switched back on right after.
-                    G.Password.bAddSinkDisable = true;
-                    bool bSuccess = SetSoftwarePasswordOnAllCameras(strPassword,
-                        setPasswordMode);
-                    G.Password.bAddSinkDisable = false;
+                // Every mode goes to SetSoftwarePasswordOnAllCameras, which handles each mode itself,
+                // and the PasswordChanged event ends the change.
+                // Add-sink handling is switched off while cameras are being updated and
+                // switched back on right after.
+                G.Password.bAddSinkDisable = true;
+                bool bSuccess = SetSoftwarePasswordOnAllCameras(strPassword,
+                    setPasswordMode);
+                G.Password.bAddSinkDisable = false;
 
-                    FirePasswordChangedEventAsync((bSuccess==true) ? PasswordChangedEventArgs.Status.Success : PasswordChangedEventArgs.Status.Failed);
-                }
+                FirePasswordChangedEventAsync((bSuccess==true) ? PasswordChangedEventArgs.Status.Success : PasswordChangedEventArgs.Status.Failed);
             }
             catch (Exception ee) {
                 while (ee != null) {
