@@ -347,8 +347,12 @@ namespace SyriRen.Werks {
 
                 case MenuItem_PB.VideoSegmentProperties:
                     #region Properties
-                    // This is shown modeless. Unlike the other actions it does not check theCamera
-                    // for null first.
+                    // This is shown modeless. The form reads the camera's segments when it loads,
+                    // so like the other actions it needs theCamera.
+                    if (theCamera == null)
+                    {
+                        goto default;
+                    }
                     VideoSegmentPropertiesForm form_props = new VideoSegmentPropertiesForm(null)
                     {
                         Camera = theCamera,
