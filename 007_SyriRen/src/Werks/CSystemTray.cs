@@ -20,7 +20,7 @@ namespace SyriRen.Werks {
     /// </summary>
     public class CSystemTray : Form, CommonTypes.IObjectCreateDestroyObserver {
         /// <summary>
-        /// Each value is the index of its item in m_MenuItems. Gaps (2, 5, 7) are separator slots,
+        /// Each value is the index of its item in m_MenuItems. Gaps (2, 5, 7, 9) are separator slots,
         /// so adding or reordering menu items must keep these numbers in step.
         /// </summary>
         public enum MenuItemId {
@@ -30,7 +30,7 @@ namespace SyriRen.Werks {
             MuteAllDesktopAlerts = 4,
             ChangeSite = 6,
             Logout = 8,
-            Exit = 9
+            Exit = 10
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace SyriRen.Werks {
                 // state would allow it.
                 mnuShowCommand.Enabled = !(m_mainForm.bKeepHidden == true) && !m_itemsToDisable.Contains(MenuItemId.ShowCommander);
                 string stopMsg;
-                mnuHideCommand.Enabled = m_windowManager.IsVideoWindowAreaVisible && m_mainForm.AllowExitOrHide(out stopMsg) && !m_itemsToDisable.Contains(MenuItemId.HideCommander);
+                mnuHideCommand.Enabled = m_windowManager != null && m_windowManager.IsVideoWindowAreaVisible && m_mainForm.AllowExitOrHide(out stopMsg) && !m_itemsToDisable.Contains(MenuItemId.HideCommander);
             }
 
             bool enableAlertMenuItem = AlertsManager.IsDesktopAlertsEnabled;
@@ -356,7 +356,7 @@ namespace SyriRen.Werks {
             logoutMenuItem.Enabled = (G.MainForm != null) && (G.MainForm.bFirstRunWizardComplete == true) && (G.bAppInitializing == false)
                 && !m_itemsToDisable.Contains(MenuItemId.Logout);
             // The same item becomes Login when no online account is in use.
-            logoutMenuItem.Text = m_onlineManager.NoOnlineAccountMode ? global::SyriRen.Werks.Properties.Resources.SystemTray_Login : global::SyriRen.Werks.Properties.Resources.SystemTray_LogOut;
+            logoutMenuItem.Text = (m_onlineManager != null && m_onlineManager.NoOnlineAccountMode) ? global::SyriRen.Werks.Properties.Resources.SystemTray_Login : global::SyriRen.Werks.Properties.Resources.SystemTray_LogOut;
 
             var changeSiteMenuItem = m_MenuItems[(int)MenuItemId.ChangeSite];
             changeSiteMenuItem.Enabled = ChooseSiteDialog.ReadyToShow(true);
@@ -501,7 +501,7 @@ namespace SyriRen.Werks {
             } else {
                 sb.Append(global::SyriRen.Werks.Properties.Resources.ApplicationName);
                 // only show online status if we are not hiding the LiveView Window (so user doesn't think they should hit LiveView manually!)
-                if ((m_password.AccessControlObject.ProtectShowCommandCenter == false) || (m_password.bUsingPrivatePassword == false) || (m_mainForm.FormInstance.Visible == true)) {
+                if ((m_password == null) || (m_password.AccessControlObject.ProtectShowCommandCenter == false) || (m_password.bUsingPrivatePassword == false) || (m_mainForm != null && m_mainForm.FormInstance.Visible == true)) {
                     sb.Append(Environment.NewLine);
                     sb.Append(m_bConnectedToOnline ? global::SyriRen.Werks.Properties.Resources.SystemTray_OnlineConnected : global::SyriRen.Werks.Properties.Resources.SystemTray_OnlineDisconnected);
                 }
