@@ -129,8 +129,10 @@ namespace SyriRen.Werks
                 // one takes over. Otherwise it would keep the enlarged bounds.
                 if (m_fullViewWindow != null)
                 {
-                    m_fullViewWindow.bIsFullViewWindow = false;
-                    SetWindowSizeAndLocation(m_fullViewWindow, VideoWindowArea);
+                    IImageWindow oldFullViewWindow = m_fullViewWindow;
+                    m_fullViewWindow = null;
+                    oldFullViewWindow.bIsFullViewWindow = false;
+                    SetWindowSizeAndLocation(oldFullViewWindow, VideoWindowArea);
                 }
 
                 m_fullViewWindow = value;
@@ -739,13 +741,13 @@ namespace SyriRen.Werks
                 }
                 else
                 {
-                    FullViewWindow = window;
                     // The one-image strategy is created once and then reused for every later full
                     // view.
                     if (OneImageLayout == null)
                     {
                         OneImageLayout = SymmetricImagesLayoutStrategy.GetStrategyForLayout(ImageLayoutStyle.OneImage);
                     }
+                    FullViewWindow = window;
 
                     UpdateWindowsSizeAndLocation(OneImageLayout);
                     UpdateImagesLayoutGUIElements(ImageLayoutStyle.OneImage);
