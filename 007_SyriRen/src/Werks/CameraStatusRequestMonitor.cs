@@ -165,11 +165,17 @@ namespace SyriRen.Werks
           // posted after shutdown.
           if (m_listener != null)
           {
-            client = m_listener.EndAccept(result);
-            // The next accept is posted before this client is handled, so a slow connection does
-            // not block new ones.
-            if (!G.bAppTerminating)
-              m_listener.BeginAccept(new AsyncCallback(AcceptConnection), null);
+            try
+            {
+              client = m_listener.EndAccept(result);
+            }
+            finally
+            {
+              // The next accept is posted before this client is handled, so a slow connection does
+              // not block new ones.
+              if (!G.bAppTerminating)
+                m_listener.BeginAccept(new AsyncCallback(AcceptConnection), null);
+            }
           }
         } // lock (m_lock)
 
