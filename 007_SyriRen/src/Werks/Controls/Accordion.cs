@@ -150,9 +150,9 @@ namespace SyriRen.Werks.Controls
                     {
                         ctrl.Expanded = true;
                         m_currentSection = section;
-                        // Assumes the expanded section has at least one item; an empty Items array
-                        // throws here.
-                        m_currentSectionItem = section.Items[0];
+                        // The current item is the first item, or null when the section has none.
+                        m_currentSectionItem = (section.Items != null && section.Items.Length > 0) ?
+                            section.Items[0] : null;
                     }
                     ctrl.Text = section.Text;
                     ctrl.Tag = section;
@@ -181,7 +181,7 @@ namespace SyriRen.Werks.Controls
         {
             int index = 0;
             int expandedIndex = 0;
-            foreach (AccordionSectionControl ctrl in EnumSectionControls())
+            foreach (AccordionSectionControl ctrl in EnumSectionControls().ToList())
             {
                 ctrl.Expand -= Section_Expand;
                 ctrl.CurrentItemChanging -= Section_CurrentItemChanging;
@@ -194,8 +194,7 @@ namespace SyriRen.Werks.Controls
                 index++;
             }
             m_toolTip.RemoveAll();
-            // Clearing is needed because disposed controls are not removed from Controls while it
-            // is being enumerated.
+            // Clearing removes any remaining children that are not section controls.
             Controls.Clear();
             return expandedIndex;
         }
@@ -305,7 +304,8 @@ namespace SyriRen.Werks.Controls
                             // Keeps the same page position where possible. For example, PageIndex
                             // 5 with a new length of 3 becomes item 2; an empty array makes the
                             // current item null.
-                            int currentIndex = m_currentSectionItem.PageIndex;
+                            int currentIndex = (m_currentSectionItem != null) ?
+                                m_currentSectionItem.PageIndex : 0;
                             if (currentIndex >= section.Items.Length)
                             {
                                 currentIndex = section.Items.Length - 1;
