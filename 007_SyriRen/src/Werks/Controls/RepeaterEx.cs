@@ -57,6 +57,7 @@ namespace SyriRen.Werks.Controls
 		private IBindingList               m_dataList;
 		private readonly UIItemsListUpdater<Control, IItemViewModel> m_itemsUpdater;
 		private readonly List<Control>     m_tmpCreatedItems  = new List<Control>(INITIAL_SIZE);
+		private bool                       m_addBtnShown;
 
 		#endregion // Private Members
 
@@ -127,11 +128,12 @@ namespace SyriRen.Werks.Controls
 		// AddButton visibility
 		public bool AddButton
 		{
-			get { return m_addBtn.Visible; }
+			get { return m_addBtnShown; }
 			set
 			{
-				if (m_addBtn.Visible != value)
+				if (m_addBtnShown != value)
 				{
+					m_addBtnShown = value;
 					m_addBtn.Visible = value;
 					if( value )
 						m_itemsPanel.Controls.Add( m_addBtn );
@@ -242,7 +244,7 @@ namespace SyriRen.Werks.Controls
 		{
 			// Changes inside an item are left to the item's own bindings. Only structural changes
 			// such as add, delete, reset or move rebuild the views.
-			if( e.ListChangedType == ListChangedType.ItemChanged ) return;
+			if( e.ListChangedType == ListChangedType.ItemChanged && e.PropertyDescriptor != null ) return;
 
 			UpdateItems();
 			// Adds or removes that follow the initial bind put the add link back at the end of the
