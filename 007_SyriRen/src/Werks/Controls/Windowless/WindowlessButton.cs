@@ -253,6 +253,7 @@ namespace SyriRen.Werks.Controls.Windowless
 
       private static unsafe GraphicsPath GetImageOutline(Bitmap bitmap, Rectangle bounds)
       {
+         if (bitmap == null) return null;
          var result = new GraphicsPath();
 
          int depth = Image.GetPixelFormatSize(bitmap.PixelFormat);
@@ -266,7 +267,7 @@ namespace SyriRen.Werks.Controls.Windowless
 
          int width = bitmap.Width;
          int height = bitmap.Height;
-         int stepSize = depth / 8;
+         int stepSize = 4;
 
          BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
          int start = 0;
