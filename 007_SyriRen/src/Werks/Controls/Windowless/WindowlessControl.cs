@@ -86,7 +86,12 @@ namespace SyriRen.Werks.Controls.Windowless
         if (m_cursor != value && !IsDisposed)
         {
           m_cursor = value;
-          m_owner.Cursor = value;
+          if (IsMouseOver)
+          {
+            if (m_oldCursor == null)
+              m_oldCursor = m_owner.Cursor;
+            m_owner.Cursor = value ?? m_oldCursor;
+          }
         }
       }
     }
@@ -579,8 +584,8 @@ namespace SyriRen.Werks.Controls.Windowless
         case ContentAlignment.TopRight:
         case ContentAlignment.MiddleRight:
         case ContentAlignment.BottomRight:
-          rect = new RectangleF(r.Right - r.Height, r.Top, r.Width, r.Height);
-          format.Alignment = StringAlignment.Center;
+          rect = new RectangleF(r.Left, r.Top, r.Width, r.Height);
+          format.Alignment = StringAlignment.Far;
           break;
 
         case ContentAlignment.TopCenter:
