@@ -320,7 +320,7 @@ namespace SyriRen.Werks.Controls.Windowless
                         // When a different object now sits at this position, the old Tag is
                         // disposed if it is IDisposable before the button is updated with the new
                         // item.
-                        if( !Object.ReferenceEquals( info, control.Tag ) )
+                        if( !Object.ReferenceEquals( info, control.Tag ) && !m_dataSource.Contains( control.Tag as T ) )
                         {
                             (control.Tag as IDisposable).TryDispose();
                         }
@@ -336,9 +336,11 @@ namespace SyriRen.Werks.Controls.Windowless
                 }
                 else if( control != null )
                 {
-                    // Removing at index i while still counting up relies on the excess buttons
-                    // being at the end of the list; each removal shifts the rest down.
+                    // Removing at index i shifts the rest down, so i and maxCount step back to
+                    // revisit this position.
                     RemoveMenuButton( control, i );
+                    i--;
+                    maxCount--;
 
                     menuChangedXCount++;
                 }
