@@ -365,7 +365,7 @@ namespace SyriRen.Werks.Controls.Windowless
                     m_shiftSize = new Point(value.X, 0);
                 }
                 else
-                    if (m_shiftSize.Y < scrollRange && scrollRange < value.Y)
+                    if (m_shiftSize.Y < scrollRange && scrollRange <= value.Y)
                     {
                         m_shiftSize = new Point(value.X, scrollRange);
                     }
@@ -462,7 +462,7 @@ namespace SyriRen.Werks.Controls.Windowless
                 // change reallocates, with contents lost until the next paint.
                 m_scrollContentImage.TryDispose();
 
-                m_scrollContentImage = new Bitmap(size.Width, size.Height);
+                m_scrollContentImage = new Bitmap(Math.Max(1, size.Width), Math.Max(1, size.Height));
             }
         }
         /// <summary>
