@@ -460,9 +460,15 @@ namespace SyriRen.Werks.Diagnostics
 				}
 
 				RefreshValues_Cameras_NewThread();
-				// The e-mail refresh fills only the current thread culture's map. It does not loop
-				// over the documents.
-				RefreshValues_EmailNotifications_NewThread();
+				// The e-mail refresh fills only the current thread culture's map, so it runs once
+				// under each document's culture.
+				foreach (CultureInfo culture in _summaryDocuments.Keys)
+				{
+					using (var cultureSwitch = new CultureSwitch(culture))
+					{
+						RefreshValues_EmailNotifications_NewThread();
+					}
+				}
 				RefreshValues_CameraDiskUsage_NewThread();
 
 				sw.Stop();
@@ -1372,20 +1378,23 @@ namespace SyriRen.Werks.Diagnostics
 								{
 									lock (_pendingUpdateItemsPowerlinePerformance)
 									{
-										foreach (object o in _pendingUpdateItemsPowerlinePerformance.Values)
+										foreach (Dictionary<CultureInfo, XmlElement> pendingElements in _pendingUpdateItemsPowerlinePerformance.Values)
 										{
-											var xmlElement = o as XmlElement;
-											if (xmlElement != null)
+											XmlElement xmlElement;
+											if (pendingElements.TryGetValue(culture, out xmlElement) && xmlElement != null)
 											{
 												xmlElement.SetAttribute(_valueAttr, DiagnosticsResources.DiagnosticsSummary_UnknownValue);
 												xmlElement.SetAttribute(_resultAttr, ResultType.Error.ToString());
 												EventHelper.FireEventAsync(CategoryChanged, this, new CategoryChangedEventArgs(xmlElement), G.WerksEventLog);
 											}
 										}
-										_pendingUpdateItemsPowerlinePerformance.Clear();
 									}
 								}
 							}	
+						}
+						lock (_pendingUpdateItemsPowerlinePerformance)
+						{
+							_pendingUpdateItemsPowerlinePerformance.Clear();
 						}
 					}
 					catch (Exception ex)
@@ -2092,13 +2101,8 @@ namespace SyriRen.Werks.Diagnostics
 				{
 					using (var sw = new CultureSwitch(culture))
 					{
+						// A true result is a pass for every test, as in the initial display.
 						bool bSuccess = test.bTestResult;
-						// The software update test reports its result inverted, so a true result
-						// counts as failed. This matches how the initial display treats it.
-						if (test == G.BkgdErrorChecker.Test_SoftwareUpdate)
-						{
-							bSuccess = !bSuccess;
-						}
 						elementBuilder[culture].SetAttribute(_valueAttr, bSuccess ? DiagnosticsResources.DiagnosticsSummary_ErrorTests_TestPassed : DiagnosticsResources.DiagnosticsSummary_ErrorTests_TestFailed);
 						elementBuilder[culture].SetAttribute(_resultAttr, bSuccess ? ResultType.Success.ToString() : ResultType.Error.ToString());
 						EventHelper.FireEventAsync(CategoryChanged, this, new CategoryChangedEventArgs(elementBuilder[culture]), G.WerksEventLog);
