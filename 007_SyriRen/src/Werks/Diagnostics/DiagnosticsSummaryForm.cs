@@ -751,18 +751,20 @@ namespace SyriRen.Werks.Diagnostics
 
                 ListViewItem item = this.m_xmlNodeToListViewItem[e.Parent] as ListViewItem;
 
-                if (item != null)
+                XmlDocument doc = (m_summary != null)
+                    ? m_summary.SummaryDocument(System.Threading.Thread.CurrentThread.CurrentUICulture)
+                    : null;
+                bool isTopLevel = (doc != null && e.Parent == doc.DocumentElement);
+
+                if (item != null || isTopLevel)
                 {
                     // Start batch insert operation.
                     this.m_ListView_Summary.BeginUpdate();
 
-                    XmlDocument doc =
-                        m_summary.SummaryDocument(System.Threading.Thread.CurrentThread.CurrentUICulture);
-
                     // Children of the document element are top-level rows with indent 0 and are
                     // appended at the end. Any other parent gets the new row under its own
                     // subtree.
-                    if (m_summary != null && e.Parent == doc.DocumentElement)
+                    if (isTopLevel)
                     {
                         AddCategory(e.Category, 0);
                     }
