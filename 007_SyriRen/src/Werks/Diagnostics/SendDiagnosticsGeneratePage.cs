@@ -381,6 +381,7 @@ namespace SyriRen.Werks.Diagnostics
                 G.MsgToEventLog(String.Format(System.Globalization.CultureInfo.InvariantCulture,
 					"Unexpected exception in GenerateZipFile_NewThread. {0}",
 					ex), true);
+                this.BeginInvoke(new OnThreadCompleteEventHandler(this.OnThreadComplete_Abort));
             }
             finally
             {
