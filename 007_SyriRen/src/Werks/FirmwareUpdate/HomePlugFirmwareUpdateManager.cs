@@ -374,10 +374,10 @@ namespace SyriRen.Werks.FirmwareUpdate
                             {
                                 using (System.IO.Stream nvmStream = updateFile.GetInputStream(entryNvm))
                                 {
-                                    // The buffer is sized from the entry header, and a single Read
-                                    // call is expected to fill it.
+                                    // The buffer is sized from the entry header, and reads repeat
+                                    // until it is filled.
                                     m_homePlugUpdateNvm = new byte[entryNvm.Size];
-                                    nvmStream.Read(m_homePlugUpdateNvm, 0, (int)entryNvm.Size);
+                                    ReadEntryFully(nvmStream, m_homePlugUpdateNvm);
                                 }
                             }
                             ZipEntry entryPib = updateFile.GetEntry(_templatePibZipEntryName);
@@ -386,7 +386,7 @@ namespace SyriRen.Werks.FirmwareUpdate
                                 using (System.IO.Stream pibStream = updateFile.GetInputStream(entryPib))
                                 {
                                     m_homePlugTemplatePib = new byte[entryPib.Size];
-                                    pibStream.Read(m_homePlugTemplatePib, 0, (int)entryPib.Size);
+                                    ReadEntryFully(pibStream, m_homePlugTemplatePib);
                                 }
                             }
                             ZipEntry entryVersion = updateFile.GetEntry(_versionZipEntryName);
@@ -438,6 +438,20 @@ namespace SyriRen.Werks.FirmwareUpdate
             }
 
             return false;
+        }
+
+        private static void ReadEntryFully(System.IO.Stream stream, byte[] buffer)
+        {
+            int offset = 0;
+            while (offset < buffer.Length)
+            {
+                int read = stream.Read(buffer, offset, buffer.Length - offset);
+                if (read <= 0)
+                {
+                    throw new System.IO.EndOfStreamException();
+                }
+                offset += read;
+            }
         }
         #endregion Private Methods
     }
