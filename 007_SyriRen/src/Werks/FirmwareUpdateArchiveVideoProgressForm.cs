@@ -407,7 +407,7 @@ namespace SyriRen.Werks
                 minutesRemaining = minutesRemaining / 60 / 60;
 
                 hour = Math.Floor(minutesRemaining);
-                minute = minutesRemaining * 100;
+                minute = (minutesRemaining - hour) * 60;
                 minute = Math.Round(minute, 2);
 
 
