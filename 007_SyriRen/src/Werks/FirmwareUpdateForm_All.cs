@@ -406,10 +406,11 @@ namespace SyriRen.Werks
                                 camera.DiscoveryState == CCamera.DiscovState.DetectedButDisabled)
                             {
                                 System.Version currentVersion = camera.GetFwVersion();
-                                // System.Version throws on text that is not a dotted number. The
-                                // outer catch then logs it and restores the form through
-                                // CleanUpForExit(false).
-                                System.Version targetVersion = new System.Version((string)r.Cells["NewRev"].FormattedValue);
+                                // A target that is not a dotted number (empty, or "None") has no
+                                // file, so only that camera is skipped.
+                                System.Version targetVersion;
+                                if (!System.Version.TryParse((string)r.Cells["NewRev"].FormattedValue, out targetVersion))
+                                    continue;
 
                                 if (currentVersion < m_NTFSFirmwareUpdateVersion &&
                                     targetVersion >= m_NTFSFirmwareUpdateVersion)
@@ -473,11 +474,13 @@ namespace SyriRen.Werks
                         }
                         catch (Exception ex)
                         {
-                            // An archive failure is only logged. bOKToProceedWithUpdate stays
-                            // true, so the update still starts.
+                            // An archive failure is logged, the update does not start, and the
+                            // form is restored for another attempt.
                             G.WerksEventLog.Write(SyriRen.Logging.LogLevel.Error, string.Format(CultureInfo.InvariantCulture,
                                 "Unexpected exception in {0}.{1}:\r\n{2}", MethodBase.GetCurrentMethod().DeclaringType,
                                 MethodBase.GetCurrentMethod().Name, ex));
+                            bOKToProceedWithUpdate = false;
+                            CleanUpForExit(false);
                         }
                         finally
                         {
@@ -538,6 +541,11 @@ namespace SyriRen.Werks
 
         private void fum_OnOneCameraUpdateComplete(object sender, FirmwareUpdateManager.OneCameraUpdateCompleteEventArgs e)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MethodInvoker(delegate { fum_OnOneCameraUpdateComplete(sender, e); }));
+                return;
+            }
             var camera = e.CamUpdateInfo.camera;
             if (camera != null)
             {
@@ -549,6 +557,11 @@ namespace SyriRen.Werks
 
         private void fum_OnProgressStatusUpdate(object sender, FirmwareUpdateManager.StatusEventArgs e)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MethodInvoker(delegate { fum_OnProgressStatusUpdate(sender, e); }));
+                return;
+            }
             var statusList = e.GetStatus();
             if (statusList.Count > 0)
             {
@@ -627,7 +640,12 @@ namespace SyriRen.Werks
             }
                 // Firmware updates are aborted!
             if (m_fum != null)
+            {
+                m_fum.OnProgressStatusUpdate -= fum_OnProgressStatusUpdate;
+                m_fum.OnOneCameraUpdateComplete -= fum_OnOneCameraUpdateComplete;
+                m_fum.OnAllCameraUpdatesComplete -= m_fum_OnAllCameraUpdatesComplete;
                 m_fum.ClearUpdates();
+            }
             
             m_Button_Close.Enabled = true;
             m_Button_Update.Enabled = true;
