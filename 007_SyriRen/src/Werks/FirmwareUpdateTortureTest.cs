@@ -285,6 +285,11 @@ namespace SyriRen.Werks
 			//-------------------------------------------------------------------
 			if (Monitor.TryEnter(m_Lock_FirmwareUpdate, 10000))
 			{
+				if (m_bFirmwareUpdateTortureTestInProgress)
+				{
+					Monitor.Exit(m_Lock_FirmwareUpdate);
+					return;
+				}
 				// The flag is set here but not cleared in this method, because the updates run on
 				// another thread and finish later.
 				m_bFirmwareUpdateTortureTestInProgress = true;
