@@ -82,13 +82,13 @@ namespace SyriRen.Werks.FirstRunWizard
 
             public override void Refresh(IItemViewModel other, bool fullRefresh = false)
             {
-                // The cast throws if other is not a CameraData. Image is shared by reference, so a
-                // later image change on either copy disposes the bitmap the other still shows.
+                // The cast throws if other is not a CameraData. Image is copied unless it is the
+                // shared placeholder, so each copy owns and disposes its own bitmap.
                 CameraData data = (CameraData)other;
                 base.Refresh(other, fullRefresh);
                 Name = data.Name;
                 Number = data.Number;
-                Image = data.Image;
+                Image = (data.Image == null || object.ReferenceEquals(data.Image, _nullImage)) ? data.Image : (System.Drawing.Image)data.Image.Clone();
                 IsDiscovered = data.IsDiscovered;
                 AudioEnabled.Value = data.AudioEnabled.Value;
             }
