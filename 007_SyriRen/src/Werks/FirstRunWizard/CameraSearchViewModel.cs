@@ -246,7 +246,7 @@ namespace SyriRen.Werks.FirstRunWizard
 			// Throws InvalidCastException if other is not a CameraData.
 			var typed = (CameraData)other;
 			base.Refresh(other, fullRefresh);
-			Image = typed.Image;
+			Image = typed.Image != null ? (Image)typed.Image.Clone() : null;
 			// State is applied after Image and may load its own image in place of the copied one.
 			State = typed.State;
 		}
