@@ -556,9 +556,13 @@ namespace SyriRen.Werks.FirstRunWizard
             if (m_s64FreeSpace_Bytes < C.s64FreeSpaceLowerLimit)
             {
                 DisplayWarningMessage(string.Format(CultureInfo.CurrentCulture, FirstRunWizardResources.FRW_NoSpaceAndSelectDifferentDrive, strFormattedGBytes(m_s64FreeSpace_Bytes)));
-                // Falls back to the recommended folder. Because that handler empties m_videoPath
+                // Falls back to the recommended folder unless that folder is already the chosen
+                // one. Because that handler empties m_videoPath
                 // first, the fallback path always goes through full validation again.
-                m_Button_RestoreRecommendedSettings_Click(null, null); //Due to error message box popups, this function ensures a valid status.
+                if (!String.Equals(m_videoPath, NormalizePath(G.VideoFileManager.RecommendedVideoDirectory), StringComparison.OrdinalIgnoreCase))
+                {
+                    m_Button_RestoreRecommendedSettings_Click(null, null); //Due to error message box popups, this function ensures a valid status.
+                }
                 return false;
             }
 
