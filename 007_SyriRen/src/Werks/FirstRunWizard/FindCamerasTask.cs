@@ -227,9 +227,8 @@ namespace SyriRen.Werks.FirstRunWizard
 
 				byte camerasExpected = 0;
 
-				// Counted as a byte; if more are detected than expected, the subtraction wraps to
-				// a large value and step 2 runs to its time limit.
-				camerasExpected = (byte)(G.CameraMgr.u8NumCamerasExpected - G.CameraMgr.u8NumCameras_Detected);
+				// The detected count is global, so step 2 targets the full expected count.
+				camerasExpected = G.CameraMgr.u8NumCamerasExpected;
 
 				DormeRaManager.Client.DeviceManager.StartDeviceSearch(DeviceSearchType.Default, null);
 				finished = FindCameras(taskStatus, camerasExpected, step2TimeSpan, step1Range, step2Range);
