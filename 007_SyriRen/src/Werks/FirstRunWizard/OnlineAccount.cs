@@ -255,10 +255,10 @@ namespace SyriRen.Werks.FirstRunWizard
 
         public bool IsValid
         {
-            // IsValid returns HasErrorMessage as it stands, so it is true while an error message
+            // IsValid is the inverse of HasErrorMessage, so it is false while an error message
             // is shown.
-            get { return HasErrorMessage; }
-            set { HasErrorMessage = value; }
+            get { return !HasErrorMessage; }
+            set { HasErrorMessage = !value; }
         }
 
         public void ClearErrors()
@@ -311,10 +311,8 @@ namespace SyriRen.Werks.FirstRunWizard
 
             m_loginResultEvent.Reset();
             m_remoteViewing.StartLogin(m_userName, m_password, 5, true, true);
-            // The event is reset again after StartLogin, so a result raised while StartLogin was
-            // still running is discarded and only a later OnRVLastResultTypeChanged ends the wait
-            // below.
-            m_loginResultEvent.Reset();
+            // The event is reset only before StartLogin, so a result raised while StartLogin was
+            // still running still ends the wait below.
 
             CancelableWaitForResult(taskStatus);
         }
