@@ -29,12 +29,13 @@ namespace SyriRen.Werks.FirstRunWizard
         {
             base.RunCompleted(sender, e);
 
-            // Cancellation leaves this false, so a cancelled check still reports AllPassed as
+            // Cancellation sets this too, so a cancelled check does not report AllPassed as
             // true.
             bool anyErrors = false;
 
             if (e.Cancelled)
             {
+                anyErrors = true;
                 ProgressMessage = FirstRunWizardResources.SystemCheckCancelledProgress;
                 G.WerksEventLog.Write(LogLevel.Warn, "First run wizard system check cancelled.");
             }
