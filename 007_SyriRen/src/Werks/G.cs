@@ -824,7 +824,7 @@ namespace SyriRen.Werks
             try
             {
                 ptr = System.Runtime.InteropServices.Marshal.AllocHGlobal(arr.Length);
-                System.Runtime.InteropServices.Marshal.StructureToPtr(obj, ptr, true);
+                System.Runtime.InteropServices.Marshal.StructureToPtr(obj, ptr, false);
                 System.Runtime.InteropServices.Marshal.Copy(ptr, arr, 0, arr.Length);
                 return ConvertToBinHex(arr);
             }
@@ -1185,7 +1185,7 @@ namespace SyriRen.Werks
                         }
                     }
 
-                    while (str != null && lineWidth < maxWidth && pos < s.Length);
+                    while (str != null && pos < s.Length);
 
                     result.Append(line);
                 }
