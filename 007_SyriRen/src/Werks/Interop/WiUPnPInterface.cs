@@ -683,7 +683,7 @@ namespace SyriRen.Werks.Interop
         /// <param name="DebugInfo">Debug/Event Log Information</param>
         public static void WiUPnPDebugInfoCallback(string DebugInfo, bool bAbnormal)
         {
-            G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, DebugInfo), bAbnormal);
+            G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "{0}", DebugInfo), bAbnormal);
         }
 
         /// <summary>
