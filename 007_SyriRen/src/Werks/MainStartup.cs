@@ -235,6 +235,7 @@ namespace SyriRen.Werks
             else
             {
                 TerminateWerks();
+                return;
             }
 
             if (G.bWantSplashScreen)		// update splash screen
