@@ -264,8 +264,9 @@ namespace SyriRen.Werks.PanTiltZoom {
 
                 G.WerksEventLog.Write(LogLevel.WARNING, string.Format(CultureInfo.InvariantCulture,
                     "Error loading PTZ from camera {0} ({1}), {2}. {3}",
-                    camera.strCamNameNotNullOrEmpty, camera.strMacAddress_Camera,
-                    camera.IsDetected ? "detected" : "not detected", ex));
+                    camera != null ? camera.strCamNameNotNullOrEmpty : string.Empty,
+                    camera != null ? camera.strMacAddress_Camera : string.Empty,
+                    camera != null && camera.IsDetected ? "detected" : "not detected", ex));
             }
 
             ((BackgroundWorker)sender).Dispose();
