@@ -162,9 +162,9 @@ namespace SyriRen.Werks.PanTiltZoom
 			// PTZ units per pixel across the width. For example, a 1920-wide zoom-out range in a
 			// 480-pixel control gives 4. A zero Width makes this infinite.
 			m_ptzScaleFactor = (float)m_maxZoomOutPtz.Width / (float)Width;
-			// One zoom step is an eighth of the full range, in pixels. For example, 1920 / (8 * 4)
-			// = 60 pixels. Zoom in and out each inflate by half a step on every side.
-			m_ptzZoomStep = new SizeF((float)m_maxZoomOutPtz.Width / (8.0f * m_ptzScaleFactor), (float)m_maxZoomOutPtz.Height / (8.0f * m_ptzScaleFactor));
+			// One zoom step is an eighth of the full range, in PTZ units. For example, 1920 / 8
+			// = 240 units. Zoom in and out each inflate by half a step on every side.
+			m_ptzZoomStep = new SizeF((float)m_maxZoomOutPtz.Width / 8.0f, (float)m_maxZoomOutPtz.Height / 8.0f);
 			// A delay of 0 is raised to 10 ms by QueuePtzChanged, so even the position set on
 			// selection raises the changed event.
 			SetPtzPreviewPosition((RectangleF)ptz.CurrentPosition, 0);
@@ -726,8 +726,8 @@ namespace SyriRen.Werks.PanTiltZoom
 		{
 			base.SetBounds(value);
 			m_clientRect = Rectangle.FromLTRB(value.Left + 1, value.Top + 1, value.Right - 1, value.Bottom - 1);
-			// Only the pixel mapping is recomputed here; the scale factor keeps its old width
-			// until the next SetPtz.
+			// The scale factor and the pixel mapping are recomputed for the new width.
+			m_ptzScaleFactor = (float)m_maxZoomOutPtz.Width / (float)value.Width;
 			m_currentPtzScaledAndPositioned = new RectangleF(m_clientRect.Left + m_currentPtzPosition.X / m_ptzScaleFactor, m_clientRect.Top + m_currentPtzPosition.Y / m_ptzScaleFactor, m_currentPtzPosition.Width / m_ptzScaleFactor, m_currentPtzPosition.Height / m_ptzScaleFactor);
 		}
 
