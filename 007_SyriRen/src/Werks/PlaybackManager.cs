@@ -94,7 +94,15 @@ namespace SyriRen.Werks
 
                 lock (_timerLock)
                 {
-                    _elapsedTime.Reset();
+                    if (_elapsedTime.IsRunning)
+                    {
+                        _elapsedTime.Reset();
+                        _elapsedTime.Start();
+                    }
+                    else
+                    {
+                        _elapsedTime.Reset();
+                    }
                 }
             }
         }
