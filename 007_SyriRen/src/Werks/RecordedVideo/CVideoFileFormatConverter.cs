@@ -279,7 +279,7 @@ namespace SyriRen.Werks.RecordedVideo
                     // Final progress updates for the active phase are suppressed when inactive
                     // cameras follow and the form shows all cameras. This stops a "finished"
                     // message appearing between the two phases.
-                    bool bShowProgressForInactiveCam = InactivateCamOldDirInfos.Count == 0 || !(G.VideoConvertProgressForm.bDisplayForAllCameras);
+                    bool bShowProgressForInactiveCam = InactivateCamOldDirInfos.Count == 0 || G.VideoConvertProgressForm == null || !(G.VideoConvertProgressForm.bDisplayForAllCameras);
                     m_fileProgressString = String.Empty;
                     m_fileProgressCount = -1;
                     m_fileProgressTotalCount = -1;
@@ -322,7 +322,7 @@ namespace SyriRen.Werks.RecordedVideo
                                 strAssignedName = String.Format(CultureInfo.CurrentCulture, Properties.Resources.LongCameraNameFromCameraNumber, camera.s8CameraNumber);
                         }
                         m_cameraProgressString = String.Format(CultureInfo.CurrentCulture, Properties.Resources.Converter_MigratingInactiveCameras, strMacAddress, ++m_cameraProgressCount, m_cameraProgressTotalCount, ActivateCamOldDirInfos.Count);
-                        if (G.VideoConvertProgressForm.bDisplayForAllCameras && G.VideoConvertProgressForm != null && G.VideoConvertProgressForm.bFormVisible)
+                        if (G.VideoConvertProgressForm != null && G.VideoConvertProgressForm.bDisplayForAllCameras && G.VideoConvertProgressForm.bFormVisible)
                         {
                             G.VideoConvertProgressForm.UpdateProgress_CamInfo(m_cameraProgressString, m_cameraProgressCount - 1, m_cameraProgressTotalCount);
                         }
@@ -332,14 +332,14 @@ namespace SyriRen.Werks.RecordedVideo
                     m_fileProgressString = String.Empty;
                     m_fileProgressCount = -1;
                     m_fileProgressTotalCount = -1;
-                    if (G.VideoConvertProgressForm.bDisplayForAllCameras && G.VideoConvertProgressForm != null && G.VideoConvertProgressForm.bFormVisible)
+                    if (G.VideoConvertProgressForm != null && G.VideoConvertProgressForm.bDisplayForAllCameras && G.VideoConvertProgressForm.bFormVisible)
                     {
                         G.VideoConvertProgressForm.UpdateProgress_FileInfo(m_fileProgressString, m_fileProgressCount, m_fileProgressTotalCount);
                     }
                     m_cameraProgressString = String.Format(CultureInfo.CurrentCulture, Properties.Resources.Converter_FinishedMigrating);
                     m_cameraProgressCount = -1;
                     m_cameraProgressTotalCount = -1;
-                    if (G.VideoConvertProgressForm.bDisplayForAllCameras && G.VideoConvertProgressForm != null && G.VideoConvertProgressForm.bFormVisible)
+                    if (G.VideoConvertProgressForm != null && G.VideoConvertProgressForm.bDisplayForAllCameras && G.VideoConvertProgressForm.bFormVisible)
                     {
                         G.VideoConvertProgressForm.UpdateProgress_CamInfo(m_cameraProgressString, m_cameraProgressCount, m_cameraProgressTotalCount);
                     }
@@ -416,7 +416,7 @@ namespace SyriRen.Werks.RecordedVideo
 
                                     VideoSegmentsIndex videoSegments = GetVideoSegments(strMacAddress);
                                     if (videoSegments == null)
-                                        return;
+                                        continue;
                                     
                                     G.MsgToEventLog(String.Format(CultureInfo.InvariantCulture, "VideoFileFormatConverter: Started to rebuild old orphan clips in old video directory {0}", eachDirInfo.FullName), false);
 
