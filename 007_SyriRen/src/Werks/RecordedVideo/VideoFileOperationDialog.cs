@@ -393,7 +393,7 @@ namespace SyriRen.Werks.RecordedVideo
 
         private void InitializeForSaveListOfCameraIndexFiles(CCameraCollection cameras)
         {
-            this.m_operationAction = Action.SaveAllCameraIndexFiles;
+            this.m_operationAction = Action.SaveListOfCameraIndexFiles;
             this.m_cameras = cameras;
             this.m_cameraCount = (sbyte)this.m_cameras.Count;
         }
@@ -534,6 +534,8 @@ namespace SyriRen.Werks.RecordedVideo
                 {
                     CCamera camera;
                     vidSeg = vidMgr.DeleteEarliestUnprotectedVideoSegment(MediaRecordingDeleteReason.InternalVideoSegBufferQuotaBuild, out camera);
+                    if (vidSeg == null)
+                        lastError = -1;
 
                     if (vidSeg != null)
                     {
