@@ -1573,6 +1573,8 @@ namespace SyriRen.Werks.RecordedVideo
 
                     // Self-explanatory
                     m_rebuildingSegmentsIndex = true;
+                    try
+                    {
 
                     // Tell anyone who might care that the state of this index has changed
                     m_rebuildAction = RebuildAction.Full;
@@ -1595,8 +1597,12 @@ namespace SyriRen.Werks.RecordedVideo
                     benchmarkAck.Stop();
                     G.WerksEventLog.Write(LogLevel.Verbose, String.Format(CultureInfo.InvariantCulture, "RebuildInDateRange: Finished rebuild for camera {0} '{1}' ({2}){3}. {4} media recordings previous, found {5} media recordings in rebuild ({6} previous pending downloads). {7} seconds. /H{8}", m_camera.s8CameraNumber, m_camera.strCamNameNotNullOrEmpty, m_camera.strMacAddress_Camera, infoStr, removedCount, returnValue, reAdded, benchmarkAck.Elapsed, m_camera.s8Index));
 
-                    // Self-explanatory
-                    m_rebuildingSegmentsIndex = false;
+                    }
+                    finally
+                    {
+                        // Self-explanatory
+                        m_rebuildingSegmentsIndex = false;
+                    }
 
                     // Save the index to disk now
                     Save(true, null);
@@ -1930,6 +1936,11 @@ namespace SyriRen.Werks.RecordedVideo
 
                             // Have the swap file written to disk
                             segmentsSaved = SaveSegmentsXmlFileCore(tempFileName);
+                            bool tempFileWritten = segmentsSaved >= 0;
+                            if (!tempFileWritten)
+                            {
+                                segmentsSaved = 0;
+                            }
 
                             // Log the save success
                             if (!m_camera.bIsDeleted)
@@ -1948,25 +1959,28 @@ namespace SyriRen.Werks.RecordedVideo
                                             m_camera.strCamNameNotNullOrEmpty, m_camera.strMacAddress_Camera, segmentsSaved));
                             }
 
-                            try
+                            if (tempFileWritten)
                             {
-                                if (File.Exists(fileName))
+                                try
                                 {
-                                    // Now move the temporary file into the place it originally wanted to go 
-                                    File.Replace(tempFileName, fileName, null, true);
-                                }
-                                else
-                                {
-                                    File.Move(tempFileName, fileName);
-                                }
+                                    if (File.Exists(fileName))
+                                    {
+                                        // Now move the temporary file into the place it originally wanted to go 
+                                        File.Replace(tempFileName, fileName, null, true);
+                                    }
+                                    else
+                                    {
+                                        File.Move(tempFileName, fileName);
+                                    }
 
-                                // Allow additional change counting after successful save
-                                m_changeCountSinceLastSave = 0;
-                                m_timeOfLastSave = DateTime.Now;
-                            }
-                            catch (Exception ex)
-                            {
-                                G.WerksEventLog.Write(LogLevel.Error, String.Format(CultureInfo.InvariantCulture, "Failed to copy temp segment index file to destination '{0}'. {1}", fileName, ex));
+                                    // Allow additional change counting after successful save
+                                    m_changeCountSinceLastSave = 0;
+                                    m_timeOfLastSave = DateTime.Now;
+                                }
+                                catch (Exception ex)
+                                {
+                                    G.WerksEventLog.Write(LogLevel.Error, String.Format(CultureInfo.InvariantCulture, "Failed to copy temp segment index file to destination '{0}'. {1}", fileName, ex));
+                                }
                             }
 
                             // Announce progress to consumer
@@ -2032,6 +2046,7 @@ namespace SyriRen.Werks.RecordedVideo
                                 String.Format(CultureInfo.InvariantCulture,
                                                 "Unhandled exception in {0}.  Aborting write. {1}",
                                                 System.Reflection.MethodBase.GetCurrentMethod().Name, ex));
+                segmentsSaved = -1;
             }
 
             return segmentsSaved;
@@ -2574,11 +2589,21 @@ namespace SyriRen.Werks.RecordedVideo
                 VideoSegment startSegment   = segments[0];
                 VideoSegment endSegment     = segments[segmentCount - 1];
 
-                // The bulk update only handles the case where the first removed segment was the
-                // cached earliest. If a cached segment falls inside the range but is not an end
-                // segment, the cache is left pointing at it.
+                // The first and last removed segments update the earliest and latest caches. An
+                // unprotected cache pointing inside the range is updated by the loop below.
                 OnRemoved_UpdateEarliestCache(startSegment);     // OnRemovedSortedRange()
                 OnRemoved_UpdateLatestCache(endSegment);         // OnRemovedSortedRange()
+                foreach (VideoSegment segment in segments)
+                {
+                    if (object.ReferenceEquals(segment, m_earliestUnprotectedVideoSegment))
+                    {
+                        OnRemoved_UpdateEarliestCache(segment);
+                    }
+                    if (object.ReferenceEquals(segment, m_latestUnprotectedVideoSegment))
+                    {
+                        OnRemoved_UpdateLatestCache(segment);
+                    }
+                }
 
                 if (!m_loadingSegmentsIndex)
                 {
