@@ -98,10 +98,11 @@ namespace SyriRen.Werks.RemoteViewing
 			try
 			{
 				m_response = m_request.EndGetResponse(result);
-				// A cancellation that arrived while waiting stops here without calling the client;
-				// TryDispose still runs in the catch path only.
+				// A cancellation that arrived while waiting stops here without calling the client
+				// and releases the response.
 				if (base.IsCanceled)
 				{
+					this.TryDispose();
 					return;
 				}
 				if (!m_response.AcceptStatusCode(HttpStatusCode.OK))
