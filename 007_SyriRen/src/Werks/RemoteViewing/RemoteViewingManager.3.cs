@@ -842,10 +842,14 @@ namespace SyriRen.Werks.RemoteViewing
             {
                 m_serviceConfigXmppServerName = xmppUrlPropertyElem.GetAttribute("host");
                 var xmppServerPort = xmppUrlPropertyElem.GetAttribute("port");
-                // TryParse writes 0 into the port when the attribute is missing or not a number,
-                // so the default set above does not survive a malformed attribute; the same
-                // applies to the reconnect interval below.
-                int.TryParse(xmppServerPort, out m_serviceConfigXmppServerPort);
+                // The port keeps the default set above when the attribute is missing or not a
+                // number. TryParse writes 0 into the reconnect interval below in that case, so its
+                // default does not survive a malformed attribute.
+                int parsedXmppServerPort;
+                if (int.TryParse(xmppServerPort, out parsedXmppServerPort))
+                {
+                    m_serviceConfigXmppServerPort = parsedXmppServerPort;
+                }
                 string xmppServerReconnectInterval = xmppUrlPropertyElem.GetAttribute("reconnectInterval");
                 int.TryParse(xmppServerReconnectInterval, out m_serviceConfigXmppReconnectInterval);
             }
