@@ -412,8 +412,8 @@ namespace SyriRen.Werks.RemoteViewing
 		#region implementation of IRemoteViewingManager
 
 		/// <summary>
-		/// Each precondition check only sets retStatus. The web call below always runs, and its
-		/// outcome decides the value returned.
+		/// Each failed precondition check returns its status at once. Otherwise the web call below
+		/// runs, and its outcome decides the value returned.
 		/// </summary>
 		public AuthenticationStatusCode Authenticate(string username, string password)
 		{
@@ -424,14 +424,17 @@ namespace SyriRen.Werks.RemoteViewing
 			if (!CCamMaint.CheckInternet())
 			{
 				retStatus = AuthenticationStatusCode.NoInternetConnection;
+				return retStatus;
 			}
-			if (string.IsNullOrEmpty(this.UserName))
+			if (string.IsNullOrEmpty(username))
 			{
 				retStatus = AuthenticationStatusCode.InvalidUserName;
+				return retStatus;
 			}
 			if (string.IsNullOrEmpty(password))
 			{
 				retStatus = AuthenticationStatusCode.InvalidPassword;
+				return retStatus;
 			}
 
 			try
