@@ -140,7 +140,7 @@ namespace SyriRen.Werks.RemoteViewing
             }
 
 
-            if (CPers.CompareFileVersionToVersion(3, 4, 7) >= 0)
+            if (CPers.CompareFileVersionToVersion(3, 0, 0) >= 0)
             {
                 if (CPers.GetParamsFromNextLine(sr, out cId, out keyword, out pType, out value))
                 // no online account mode
