@@ -186,7 +186,19 @@ namespace SyriRen.Werks.RemoteViewing
                 else if (NodeType == XmlNodeType.Element)
                 {
                     Read();
-                    ReadUnknownElement();
+                    while (!EOF && NodeType != XmlNodeType.EndElement)
+                    {
+                        if (NodeType == XmlNodeType.Element)
+                        {
+                            ReadUnknownElement();
+                        }
+                        else
+                        {
+                            Read();
+                        }
+                    }
+                    Read();
+                    return;
                 }
                 else
                 {
