@@ -54,6 +54,7 @@ namespace SyriRen.Werks
             set
             {
                 _uiCultureInfo = value;
+                _satelliteAssembly = null;
 
                 var enUsCultureInfo = new CultureInfo("en-US");
                 CultureInfo culture = _uiCultureInfo;
@@ -328,7 +329,7 @@ namespace SyriRen.Werks
             try
             {
                 // Not cached, because this stream is read to its end.
-                var resourceStream = TryLoadLocalizedStreamResource(embeddedResourceName, false);
+                var resourceStream = TryLoadLocalizedStreamResourceCore(embeddedResourceName);
 
                 if (resourceStream == null)
                 {
