@@ -68,9 +68,8 @@ namespace SyriRen.Werks.Settings
                     m_tempCameras.Clear();
                     for (sbyte camNum = 1; camNum <= 16; ++camNum)
                     {
-                        // Reads from G.CameraMgr, not from m_cameraManager, even when a manager
-                        // was injected.
-                        CCamera camera = G.CameraMgr.CameraNumber2Camera(camNum);
+                        // Reads from m_cameraManager, the same manager whose events are observed.
+                        CCamera camera = m_cameraManager.CameraNumber2Camera(camNum) as CCamera;
                         if (camera != null)
                         {
                             m_tempCameras.Add(m_factory(camera));
