@@ -82,9 +82,9 @@ namespace SyriRen.Werks.Settings
         public virtual bool IsDetected
         {
             get { return m_isDetected; }
-            // One change raises both IsDetected and IsNotDetected, so listeners on either one
+            // One change raises IsDetected, IsNotDetected and Icon, so listeners on any of them
             // update.
-            set { CheckAndNotifyIfValueChanged(ref m_isDetected, value, Property.IsDetected, Property.IsNotDetected); }
+            set { CheckAndNotifyIfValueChanged(ref m_isDetected, value, Property.IsDetected, Property.IsNotDetected, Property.Icon); }
         }
 
         /// <summary>
