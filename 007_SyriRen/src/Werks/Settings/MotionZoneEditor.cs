@@ -23,6 +23,7 @@ namespace SyriRen.Werks.Settings
 		public MotionZoneEditor()
 		{
 			m_motionZones = new BindingList<Rectangle>();
+			m_motionZones.ListChanged += OnMotionZonesListChanged;
 
 			m_alphaRegion = new Region();
 			m_alphaBrush = new SolidBrush(_alphaColor);
