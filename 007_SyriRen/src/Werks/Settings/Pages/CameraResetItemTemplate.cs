@@ -143,7 +143,7 @@ namespace SyriRen.Werks.Settings.Pages
                             model.CurrentState = CameraActionState.Default;
                             model.StateDescription = string.Empty;
                         }
-                        else if (model.CurrentState != CameraActionState.Running)
+                        else if (model.CurrentState != CameraActionState.Running && model.CurrentState != CameraActionState.Disabled)
                         {
                             RebootLink.Enabled = true;
                             ResetLink.Enabled = true;
