@@ -242,8 +242,9 @@ namespace SyriRen.Werks.Settings.ViewModels
         /// <param name="onError">The delegate to invoke when the operation completes with an error</param>
         public void SaveToModelAsync(Action onSuccess, Action<Exception> onError)
         {
-            // With no changes there is nothing to save; callbacks are not invoked.
-            if (!IsDirty)
+            // With no changes there is nothing to save, and a call made while a load or save is
+            // running is dropped; callbacks are not invoked.
+            if (!IsDirty || IsBusy)
             {
                 return;
             }
@@ -253,7 +254,7 @@ namespace SyriRen.Werks.Settings.ViewModels
                 return;
             }
             // Cleared up front so edits made while the save runs can mark the model dirty again.
-            // Only IsDirty and SavingToModel gate a save; IsBusy is not checked.
+            // IsDirty, IsBusy and SavingToModel gate a save.
             IsDirty = false;
             IsBusy = true;
             IsLoaded = false;
