@@ -275,6 +275,7 @@ namespace SyriRen.Werks.TimeLine
 
 			m_cursor.Position = CursorPosition;
 
+			newBounds = new Rectangle(m_cursor.Bounds.Left, m_cursor.Bounds.Top, m_cursor.Bounds.Width + 1, m_cursor.Bounds.Height + 1);
 			Invalidate(newBounds);
 		}
 
