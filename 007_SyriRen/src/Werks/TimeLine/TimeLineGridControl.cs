@@ -302,9 +302,8 @@ namespace SyriRen.Werks.TimeLine
             var oldInterpolationMode = graphics.InterpolationMode;
             graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
 
-            // The index is an sbyte, so the loop counts at most 127 cameras. A larger count would
-            // overflow and loop forever.
-            for (sbyte cameraIndex = 0; cameraIndex < m_dataProvider.GetTimeLineCamerasCount(); cameraIndex++)
+            // The index is an int, so the loop covers every camera the provider reports.
+            for (int cameraIndex = 0; cameraIndex < m_dataProvider.GetTimeLineCamerasCount(); cameraIndex++)
             {
                 if (!m_dataProvider.IsCameraSegmentsVisible(cameraIndex))
                 {
