@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 // Disable XML doc warnings
@@ -15,6 +16,8 @@ namespace SyriRen.Werks.Utilities
 	public static class ControlHelpers
 	{
 		#region Instance Methods
+
+		private static readonly ConditionalWeakTable<Control, Action> visibleUnhooks = new ConditionalWeakTable<Control, Action>();
 
 		/// <summary>
 		///   Creates a binding to a dataSource and dataMember
@@ -91,6 +94,17 @@ namespace SyriRen.Werks.Utilities
 				}
 
 				control.DataBindings.Clear();
+				RemoveVisibleHandlers(control);
+			}
+		}
+
+		private static void RemoveVisibleHandlers(Control control)
+		{
+			Action unhook;
+			if (visibleUnhooks.TryGetValue(control, out unhook))
+			{
+				visibleUnhooks.Remove(control);
+				unhook();
 			}
 		}
 
@@ -105,10 +119,9 @@ namespace SyriRen.Werks.Utilities
 			INotifyPropertyChanged propertyChanged = dataSource as INotifyPropertyChanged;
 			if (propertyChanged != null)
 			{
-				// The lambda captures both control and dataSource, and nothing ever removes the
-				// handler. The source therefore keeps the control alive for as long as the source
-				// itself lives.
-				propertyChanged.PropertyChanged += (s, e) =>
+				// The lambda captures both control and dataSource. The handler is removed when the
+				// control is disposed or its bindings are cleared.
+				PropertyChangedEventHandler handler = (s, e) =>
 				{
 					// A PropertyChanged with a null or empty name means all properties.
 					if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == dataMember)
@@ -120,6 +133,15 @@ namespace SyriRen.Werks.Utilities
 						control.Visible = visible;
 					}
 				};
+				propertyChanged.PropertyChanged += handler;
+				Action unhook;
+				visibleUnhooks.TryGetValue(control, out unhook);
+				visibleUnhooks.Remove(control);
+				visibleUnhooks.Add(control, unhook + (() => propertyChanged.PropertyChanged -= handler));
+				if (unhook == null)
+				{
+					control.Disposed += (s, e) => RemoveVisibleHandlers(control);
+				}
 			}
 			
 			// Control.Visible is "Browsable(false)"- Work around this
