@@ -79,7 +79,18 @@ namespace SyriRen.Werks.Utilities
 			{
 				try
 				{
-					InternalFireEvent(j, sender, eventArgs, log, "FireCancelableEventSync");
+					Control control = j.Target as Control;
+
+					// The handler must finish before Cancel is read, so a live control target is
+					// invoked on its UI thread and waited for.
+					if (control != null && control.IsHandleCreated && !control.IsDisposed)
+					{
+						control.Invoke(j, new object[] { sender, eventArgs });
+					}
+					else
+					{
+						InternalFireEvent(j, sender, eventArgs, log, "FireCancelableEventSync");
+					}
 
 					// Cancel is checked after each handler, and the first handler that sets it
 					// stops the rest. A handler that throws does not end the loop.
