@@ -63,14 +63,14 @@ namespace SyriRen.Werks.Utilities
 		public static void StrongDirectoryMove(string rootSourceDir, string rootDestDir, bool bOverwrite)
 		{
 			// A missing source, or a source equal to the destination, does nothing. The equality
-			// check is an exact ordinal string match, so differing case or trailing slashes get
-			// past it.
+			// check compares full paths ignoring case and trailing separators.
 			if (!Directory.Exists(rootSourceDir))
 			{
 				return;
 			}
 
-			if (rootSourceDir == rootDestDir)
+			if (string.Equals(Path.GetFullPath(rootSourceDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar),
+				Path.GetFullPath(rootDestDir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
 			{
 				return;
 			}
@@ -137,12 +137,11 @@ namespace SyriRen.Werks.Utilities
 					}
 				}
 
-				// The recursive delete removes whatever the merge left behind in the source,
-				// including files skipped when bOverwrite is false or files whose move failed.
-				// Those files are lost.
-				if (Directory.Exists(rootSourceDir))
+				// The source is removed only when the merge left nothing behind in it. Files
+				// skipped when bOverwrite is false, or whose move failed, stay in the source.
+				if (Directory.Exists(rootSourceDir) && IsDirectoryEmpty(rootSourceDir))
 				{
-					Directory.Delete(rootSourceDir, true);
+					Directory.Delete(rootSourceDir, false);
 				}
 			}
 		}
