@@ -154,6 +154,9 @@ namespace SyriRen.Werks.Wasatch
                 Thread downloadThread;
                 lock (m_lock)
                 {
+                    if (m_restartTimer != null)
+                        m_restartTimer.Dispose();
+                    m_restartTimer = null;
                     // Clearing the queue under the lock means a restarted archiver never works
                     // from stale ids. They are found again by the find and prioritize threads.
                     m_items.Clear();
@@ -237,8 +240,9 @@ namespace SyriRen.Werks.Wasatch
                     // a fresh timer instead of changing a disposed one.
                     lock (m_lock)
                     {
-                        if (m_restartTimer != null)
-                            m_restartTimer.Dispose();
+                        if (m_restartTimer == null)
+                            return;
+                        m_restartTimer.Dispose();
                         m_restartTimer = null;
                     }
                     // Order matters: stop first, then clear m_restarting, then Start. Otherwise
@@ -467,7 +471,7 @@ namespace SyriRen.Werks.Wasatch
                     deviceIdSearchField.Values.Add(clientCamera.DeviceUniqueId);
                     IMeldeToMediaRecordingSearchDataRangeField startTimeSearchField = searchFilters.AddNewByFieldType("StartTime", MediaRecordingSearchFieldType.GreaterThanSearch) as IMeldeToMediaRecordingSearchDataRangeField;
                     startTimeSearchField.SortOrder = 1;
-                    startTimeSearchField.SortDirection = MediaRecordingSearchSortDirection.Descending;
+                    startTimeSearchField.SortDirection = MediaRecordingSearchSortDirection.Ascending;
                     bool firstSearchCompleted = false;
                     int failureCount = 0;
                     var zero = new DateTime(2010, 1, 1, 0, 0, 0, 0, DateTimeKind.Local);
