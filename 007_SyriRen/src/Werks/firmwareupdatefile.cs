@@ -32,9 +32,14 @@ namespace SyriRen.Werks
 
         /// <include file='doc\FirmwareUpdateFile.uex' path='docs/doc[@for="FirmwareUpdateFile.GetHashCode"]/*' />
         public override int GetHashCode() {
-            // The hash stays reference-based even though Equals compares fields, so two equal
-            // files can have different hash codes.
-            return base.GetHashCode ();
+            // The hash is built from the same fields that Equals compares, so equal files share a
+            // hash code.
+            unchecked {
+                int hash = DeviceType.GetHashCode();
+                hash = hash * 31 + (null != FirmwareVersion ? FirmwareVersion.GetHashCode() : 0);
+                hash = hash * 31 + (null != FirmwareFileName ? FirmwareFileName.GetHashCode() : 0);
+                return hash;
+            }
         }
         
         public bool AppliesToDeviceType(FirmwareDeviceType deviceType) {
