@@ -235,7 +235,7 @@ namespace SyriRen.WindowsMedia.MetaData
                     else
                     {
                         // The attribute name does exist; modify it.
-                        ModifyAttribute(Attribute);
+                        return ModifyAttribute(Attribute);
                     }
                     return true;
 
