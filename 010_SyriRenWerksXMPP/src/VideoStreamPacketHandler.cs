@@ -314,7 +314,10 @@ namespace SyriRen.Werks.XMPP
 						
 						sw.Stop();
 						
-						m_werksLog.Write( LogLevel.Debug, "XMPP", string.Format( CultureInfo.InvariantCulture,  "XMPP Session Manager, {0}, video request handler took {1} ms", MethodBase.GetCurrentMethod().Name, sw.ElapsedMilliseconds ) );
+						if ( m_werksLog != null ) 
+						{
+							m_werksLog.Write( LogLevel.Debug, "XMPP", string.Format( CultureInfo.InvariantCulture,  "XMPP Session Manager, {0}, video request handler took {1} ms", MethodBase.GetCurrentMethod().Name, sw.ElapsedMilliseconds ) );
+						}
 
 						SendAndForget( response );
 					}
