@@ -842,16 +842,19 @@ namespace SyriRen.Werks.RemoteViewing
             {
                 m_serviceConfigXmppServerName = xmppUrlPropertyElem.GetAttribute("host");
                 var xmppServerPort = xmppUrlPropertyElem.GetAttribute("port");
-                // The port keeps the default set above when the attribute is missing or not a
-                // number. TryParse writes 0 into the reconnect interval below in that case, so its
-                // default does not survive a malformed attribute.
+                // The port and the reconnect interval keep the defaults set above when the
+                // attribute is missing or not a number.
                 int parsedXmppServerPort;
                 if (int.TryParse(xmppServerPort, out parsedXmppServerPort))
                 {
                     m_serviceConfigXmppServerPort = parsedXmppServerPort;
                 }
                 string xmppServerReconnectInterval = xmppUrlPropertyElem.GetAttribute("reconnectInterval");
-                int.TryParse(xmppServerReconnectInterval, out m_serviceConfigXmppReconnectInterval);
+                int parsedXmppReconnectInterval;
+                if (int.TryParse(xmppServerReconnectInterval, out parsedXmppReconnectInterval))
+                {
+                    m_serviceConfigXmppReconnectInterval = parsedXmppReconnectInterval;
+                }
             }
 
             var brareniaUrlPropertyElem = m_serviceConfig.SelectSingleNode("/Services/Service[@type='brarenia-service']") as XmlElement;
