@@ -339,22 +339,21 @@ namespace SyriRen.Werks.RemoteViewing
         }
 
         /// <summary>
-        /// Skips the rest of the current element, including nested children, and stops after its
-        /// end tag or after a self-closing element. Recursion depth follows the nesting depth of
-        /// the skipped XML.
+        /// Called just inside a non-empty element: skips the rest of it, including nested children
+        /// (empty ones too), and stops after its end tag. Recursion depth follows the nesting
+        /// depth of the skipped XML.
         /// </summary>
         private void ReadUnknownElement()
         {
             while (!EOF)
             {
-                if (NodeType == XmlNodeType.EndElement ||
-                    (NodeType == XmlNodeType.Element && IsEmptyElement))
+                if (NodeType == XmlNodeType.EndElement)
                 {
 
                     Read();
                     return;
                 }
-                if (NodeType == XmlNodeType.Element)
+                if (NodeType == XmlNodeType.Element && !IsEmptyElement)
                 {
                     Read();  //read the child element
                     ReadUnknownElement();
