@@ -304,14 +304,13 @@ namespace SyriRen.Werks.RemoteViewing
         {
             while (!EOF)
             {
-                if (NodeType == XmlNodeType.EndElement ||
-                    (NodeType == XmlNodeType.Element && IsEmptyElement))
+                if (NodeType == XmlNodeType.EndElement)
                 {
 
                     Read();
                     return;
                 }
-                if (NodeType == XmlNodeType.Element)
+                if (NodeType == XmlNodeType.Element && !IsEmptyElement)
                 {
                     Read();  //read the child element
                     ReadUnknownElement();
