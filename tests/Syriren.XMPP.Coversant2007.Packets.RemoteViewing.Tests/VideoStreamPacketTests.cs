@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Xml;
 using Coversant.SoapBox.Base;
 using Syriren.Core.Interfaces.RemoteViewing;
 using Syriren.Core.Types;
@@ -48,6 +49,22 @@ namespace Syriren.XMPP.Coversant2007.Packets.RemoteViewing.Tests
 
             VideoRequestResultResponse result = new VideoRequestResultResponse(request) { State = StateCodes.ErrorInvalidMACAddressRequested };
             Assert.Equal(StateCodes.ErrorInvalidMACAddressRequested, Wire.RoundTrip(result).State);
+        }
+
+        [Fact]
+        public void VideoRequestWithoutTimeLimitIsReadWithNoLimit()
+        {
+            VideoRequestGetPacket request = new VideoRequestGetPacket(new JabberID("site@example.test/Werks"))
+            {
+                StreamName = "stream1", Url = Url, RequestIP = IPAddress.Parse("127.0.0.1"),
+            };
+            XmlDocument xml = Wire.Xml(request.GetXML());
+            XmlNode timeLimit = xml.GetElementsByTagName("TimeLimit")[0];
+            timeLimit.ParentNode.RemoveChild(timeLimit);
+
+            request = (VideoRequestGetPacket)new Wire().CreatePacket(xml);
+            Assert.Equal("stream1", request.StreamName);
+            Assert.Equal(TimeSpan.Zero, request.TimeLimit);
         }
 
         [Fact]
