@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Mail;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -101,6 +102,27 @@ namespace SyriRen.Tests
 
             Assert.Equal(ResponseType.OK, m_manager.LastResponseType);
             Assert.Equal(new[] { OnlineStandIns.User, "Pat", "Owner" }, new[] { info.UserName, info.FirstName, info.LastName });
+        }
+
+        [Fact]
+        public void UserInfoWithAnEmptyFieldTheProgramDoesNotKnowIsReadWhole()
+        {
+            // The account's info as a newer service keeps it: an empty field unknown to the program first.
+            Assert.Null(LogIn(OnlineStandIns.Password));
+            using (WebClient client = new WebClient())
+            {
+                string service = m_manager.ServiceConfigUrl.Replace("services/config.svc", string.Empty);
+                client.Headers[HttpRequestHeader.ContentType] = "application/xml";
+                client.UploadString(service + "Membership.svc/authenticate", "<AuthInfo><UserName>" + OnlineStandIns.User + "</UserName><Password>" + OnlineStandIns.Password + "</Password></AuthInfo>");
+                client.Headers["Authorization"] = client.ResponseHeaders["X-Authorization-Token"];
+                client.Headers[HttpRequestHeader.ContentType] = "application/xml";
+                client.UploadString(service + "Membership.svc/users/" + OnlineStandIns.User, "PUT", "<UserInfo><Phone /><UserId>user-1</UserId><UserName>" + OnlineStandIns.User
+                    + "</UserName><LastName>Owner</LastName><FirstName>Pat</FirstName></UserInfo>");
+            }
+            UserInfo info = new UserInfo();
+            m_manager.GetUserInfo(info);
+
+            Assert.Equal(new[] { "user-1", OnlineStandIns.User, "Pat", "Owner" }, new[] { info.UserId, info.UserName, info.FirstName, info.LastName });
         }
 
         [Fact]
