@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Threading;
+using System.Xml.Linq;
 using Calbelia.Brarenia.MeldeTo;
 using SyriRen.Werks;
 using SyriRen.Werks.Alerts;
@@ -48,7 +51,38 @@ namespace SyriRen.Tests
         [Fact]
         public void EmailAlertSettings_LoadForANewSiteOnTheScheduleItStartsWith()
         {
-            // The program's models of the online data (internal), as G makes them.
+            OnlineSiteCamera porch = LoadEmailAlertPageCameras().Single();
+            Assert.Equal(Porch, porch.MacAddress);
+            Assert.NotEqual(Guid.Empty, porch.ScheduleId);
+            Assert.False(porch.IsEditable);
+        }
+
+        [Fact]
+        public void EmailAlertSettings_LoadWithAnEmptyElementTheProgramDoesNotKnowBeforeTheCameras()
+        {
+            // The site's alert settings as a newer service keeps them: an empty element unknown to the
+            // program before the cameras.
+            using (WebClient client = new WebClient())
+            {
+                string service = m_manager.ServiceConfigUrl.Replace("services/config.svc", string.Empty);
+                string alerts = service + "Site.svc/" + m_manager.SiteManager.ActiveSite.SiteIdString + "/alerts";
+                client.Headers[HttpRequestHeader.ContentType] = "application/xml";
+                client.UploadString(service + "Membership.svc/authenticate", "<AuthInfo><UserName>" + OnlineStandIns.User + "</UserName><Password>" + OnlineStandIns.Password + "</Password></AuthInfo>");
+                client.Headers["Authorization"] = client.ResponseHeaders["X-Authorization-Token"];
+                XElement alertInfo = XElement.Parse(client.DownloadString(alerts));
+                alertInfo.Element("Cameras").AddBeforeSelf(new XElement("Quiet"));
+                client.Headers[HttpRequestHeader.ContentType] = "application/xml";
+                client.UploadString(alerts, alertInfo.ToString(SaveOptions.DisableFormatting));
+            }
+            Assert.Equal(Porch, LoadEmailAlertPageCameras().Single().MacAddress);
+        }
+
+        /// <summary>
+        /// The cameras of the e-mail alert page loaded from the program's models of the online data (internal), as
+        /// G makes them.
+        /// </summary>
+        private static List<OnlineSiteCamera> LoadEmailAlertPageCameras()
+        {
             Func<string, object> model = name => Activator.CreateInstance(typeof(G).Assembly.GetType(name), true);
             G.AlertDomainModel = (IAlertModel)model("SyriRen.Werks.Alerts.AlertModel");
             G.ScheduleDomainModel = (IScheduleModel)model("SyriRen.Werks.Scheduler.ScheduleModel");
@@ -61,10 +95,7 @@ namespace SyriRen.Tests
                 ProgramSetUp.WaitFor(() => loaded == 1 || error != null, Timeout);
 
                 Assert.Null(error);
-                OnlineSiteCamera porch = page.Cameras.Single();
-                Assert.Equal(Porch, porch.MacAddress);
-                Assert.NotEqual(Guid.Empty, porch.ScheduleId);
-                Assert.False(porch.IsEditable);
+                return page.Cameras.ToList();
             }
         }
 
