@@ -126,6 +126,19 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void AccountOfA346SettingsFileIsReadFromItsOwnLines()
+        {
+            // A 3.4.6 file: the no-account flag before the account, then the ten sync lines later versions dropped.
+            string online = "CalbeliaAlertOnline:1:Enabled:False\nCalbeliaAlertOnline:1:ServiceConfigUrl:" + m_manager.ServiceConfigUrl + "\nCalbeliaAlertOnline:1:NoOnlineAccountMode:False\n"
+                + "CalbeliaAlertOnline:1:UserName:" + OnlineStandIns.User + "\nCalbeliaAlertOnline:1:Password:\nCalbeliaAlertOnline:1:DeviceCredentialsUserName:\n"
+                + "CalbeliaAlertOnline:1:DeviceCredentialsPassword:\n" + string.Concat(Enumerable.Repeat("CalbeliaAlertOnline:1:Synchronized:\n", 10));
+            ProgramSetUp.Restore("Version:3:4:6\n" + online + SettingsTests.SitesBlock(false, true), m_manager.RestoreState);
+
+            Assert.Equal(OnlineStandIns.User, m_manager.UserName);
+            Assert.Equal("Home", m_manager.SiteManager.FindSiteByStringId(SettingsTests.Home).SiteName);
+        }
+
+        [Fact]
         public void LoginIsUnderWayUntilTheSitesSessionIsConnected()
         {
             // Signed in to the service, no site chosen yet: no XMPP session, so not connected.
