@@ -430,8 +430,11 @@ namespace SyriRen.Werks.Controls.Windowless
         void RemoveMenuButton( WindowlessControl control, int index )
         {
             // The derived class gets the button and its item before the button is disposed and
-            // removed.
-            RemoveMenuControl( (WindowlessButton) control, (T) control.Tag );
+            // removed, unless the item only moved to another button and is still in the data.
+            if( !m_dataSource.Contains( control.Tag as T ) )
+            {
+                RemoveMenuControl( (WindowlessButton) control, (T) control.Tag );
+            }
             control.Dispose();
             m_menu.RemoveAt( index );
             WindowlessControls.RemoveAt( index );
