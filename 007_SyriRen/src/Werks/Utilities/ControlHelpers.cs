@@ -68,13 +68,17 @@ namespace SyriRen.Werks.Utilities
 				bool writing = false;
 				controlBinding.Parse += (s, e) => writing = true;
 				controlBinding.BindingComplete += (s, e) => writing = false;
-				propertyChanged.PropertyChanged += (s, e) =>
+				PropertyChangedEventHandler handler = (s, e) =>
 				{
 					if (!writing && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == dataMember))
 					{
 						controlBinding.ReadValue();
 					}
 				};
+				propertyChanged.PropertyChanged += handler;
+				// Removed with the Visible handlers, when the control is disposed or its bindings
+				// are cleared.
+				AddUnhook(control, () => propertyChanged.PropertyChanged -= handler);
 			}
 		}
 
@@ -95,6 +99,18 @@ namespace SyriRen.Werks.Utilities
 
 				control.DataBindings.Clear();
 				RemoveVisibleHandlers(control);
+			}
+		}
+
+		private static void AddUnhook(Control control, Action remove)
+		{
+			Action unhook;
+			visibleUnhooks.TryGetValue(control, out unhook);
+			visibleUnhooks.Remove(control);
+			visibleUnhooks.Add(control, unhook + remove);
+			if (unhook == null)
+			{
+				control.Disposed += (s, e) => RemoveVisibleHandlers(control);
 			}
 		}
 
@@ -134,14 +150,7 @@ namespace SyriRen.Werks.Utilities
 					}
 				};
 				propertyChanged.PropertyChanged += handler;
-				Action unhook;
-				visibleUnhooks.TryGetValue(control, out unhook);
-				visibleUnhooks.Remove(control);
-				visibleUnhooks.Add(control, unhook + (() => propertyChanged.PropertyChanged -= handler));
-				if (unhook == null)
-				{
-					control.Disposed += (s, e) => RemoveVisibleHandlers(control);
-				}
+				AddUnhook(control, () => propertyChanged.PropertyChanged -= handler);
 			}
 			
 			// Control.Visible is "Browsable(false)"- Work around this
