@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Windows.Forms;
 using System.Xml;
 using ICSharpCode.SharpZipLib.Zip;
 using OnlineService;
@@ -126,6 +127,25 @@ namespace SyriRen.Tests
             DiagnosticsSummary again = DiagnosticsSummary.Connect(first, new List<CultureInfo> { German });
             Assert.Equal(new[] { German }, again.Cultures);
             DiagnosticsSummary.Disconnect(first);
+        }
+
+        [Fact]
+        public void SupportPackage_AZipThatCannotBeWrittenEndsShowingCancelled()
+        {
+            var info = new SendDiagnosticsWizardInfo();
+            info.ZipFileName = Path.Combine(NewFolder(), "removed folder", "support.zip");
+            SendDiagnosticsGeneratePage page = null;
+            UiThread.Post(() =>
+            {
+                var created = new SendDiagnosticsGeneratePage(null, info);
+                Assert.NotEqual(IntPtr.Zero, created.Handle);
+                created.OnSetActive();
+                page = created;
+            });
+            ProgramSetUp.WaitFor(() => page != null);
+            Control status = page.Controls.Find("m_Label_StatusText", true).Single();
+            ProgramSetUp.WaitFor(() => status.Text == ProgramSetUp.Text(Diagnostics, "DiagnosticsSummaryForm_Status_Cancelled"));
+            UiThread.Post(page.Dispose);
         }
 
         [Fact]
