@@ -255,6 +255,7 @@ namespace SyriRen.Werks
                 if (!loginManager.TryLogin())
                 {
                     TerminateWerks();
+                    return;
                 }
             }
 
