@@ -432,6 +432,30 @@ namespace SyriRen.Tests
             Assert.Equal("old@example.org", m_online.Values["get_UserName"]);
             account.Dispose();
         }
+
+        [Fact]
+        public void SignIn_AnAnswerGivenWhileTheLoginStartsEndsTheTask()
+        {
+            m_online.Values["ValidateEmailUsername"] = true;
+            m_online.Values["ValidatePassword"] = true;
+            m_online.Values["get_LastResponseType"] = ResponseType.Success;
+            // The service answers before StartLogin has returned.
+            m_online.Values["StartLogin"] = (Func<object[], object>)(args =>
+            {
+                m_online.Raise("OnRVLastResultTypeChanged", m_online.Object, EventArgs.Empty);
+                return null;
+            });
+            var account = new OnlineAccount(true, m_online.Object);
+            account.Initialize();
+            account.UserName = "ann@example.org";
+            account.Password = "s3cret";
+
+            var run = new Thread(() => account.Run(new Fake<ITaskStatus>().Object)) { IsBackground = true };
+            run.Start();
+            Assert.True(run.Join(10000));
+            Assert.Equal(TaskStatus.RanToCompletion, account.Status);
+            account.Dispose();
+        }
     }
 
     /// <summary>
