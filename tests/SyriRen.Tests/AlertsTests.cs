@@ -89,6 +89,24 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void CameraMotionSettings_TakeTheSitesSoundSwitchedOff()
+        {
+            AlertTypeSettings site = AlertsManager.SiteAlertSettings[AlertType.MotionDetected];
+            site.EnableSoundAlert = false;
+            try
+            {
+                AlertsManager.IsMotionDetectedNotificationEnabled("00-12-AB-0A-0B-05");
+                AlertTypeSettings camera = AlertsManager.CameraAlertSettings["00-12-AB-0A-0B-05"][AlertType.MotionDetected];
+                Assert.False(camera.EnableSoundAlert);
+                Assert.Same(site.Sound, camera.Sound);
+            }
+            finally
+            {
+                site.EnableSoundAlert = true;
+            }
+        }
+
+        [Fact]
         public void DesktopAlerts_StayOffWithoutAPaidProduct()
         {
             Assert.False(G.RemoteViewing.IsPlatinum);
