@@ -281,6 +281,28 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void SettingsDialog_MotionPageOfACameraOpensWhenNoCameraIsListed()
+        {
+            IPassword previous = G.Password;
+            G.Password = new CPassword();
+            try
+            {
+                var view = new Fake<ISettingsView>();
+                view.Values["get_Controls"] = new System.Collections.ArrayList();
+                view.Values["get_NullPage"] = new SettingsPage();
+                var factory = new Fake<ISettingsViewFactory>();
+                factory.Values["CreateView"] = view.Object;
+                var presenter = new SettingsPresenter(factory.Object, new CameraCollection<CameraInfo>(null, null, true, new Fake<ICameraManager>().Object), null, new Fake<IMainForm>().Object, new Fake<ICameraManager>().Object);
+                presenter.ShowDialog(SettingsPageId.Motion, 1);
+                Assert.Equal(ProgramSetUp.Text("SyriRen.Werks.Properties.Resources", "SetupControls_NoCamerasDetected"), ((SyriRen.Werks.Controls.AccordionSectionItem)view.Values["get_CurrentSectionItem"]).Text);
+            }
+            finally
+            {
+                G.Password = previous;
+            }
+        }
+
+        [Fact]
         public void AudioDisclaimer_AskedUntilAcceptedThenRemembered()
         {
             var mainForm = new Fake<IMainForm>();
