@@ -1,4 +1,5 @@
 using System;
+using Syriren.Core.Interfaces.VideoSearch;
 using Syriren.Core.Types.VideoSearch;
 using Xunit;
 
@@ -24,6 +25,15 @@ namespace Syriren.Core.Types.Tests
             Assert.Null(fields[FieldName.Title]);
             Assert.IsType<VideoSearchDataField>(fields.AddNew("list-multi"));
             Assert.Equal("Duration", fields[FieldName.Duration].Label);
+        }
+
+        [Fact]
+        public void DoubleField_KeepsADoublesDigits()
+        {
+            VideoSearchFieldCollection<VideoSearchDataField> fields = new VideoSearchFieldCollection<VideoSearchDataField>();
+            IVideoSearchDataRangeField ratio = (IVideoSearchDataRangeField)fields.AddNew("double");
+            ratio.SetMinInclusiveFromString("0.123456789");
+            Assert.Equal("0.123456789", ratio.MinInclusiveToString());
         }
     }
 }
