@@ -257,6 +257,23 @@ namespace SyriRen.Tests
             Assert.Same(segments[3], index.EarliestUnprotectedVideoSegment);
         }
 
+        [Fact]
+        public void DayRebuild_WithARecordingGoneFromDisk_NoLongerOffersItForDeletion()
+        {
+            CCamera camera = NewCamera();
+            VideoSegment first = Seg(Day, isProtected: true), gone = Seg(Day.AddMinutes(5)), last = Seg(Day.AddMinutes(10), isProtected: true), nextDay = Seg(Day.AddDays(1));
+            foreach (VideoSegment segment in new[] { first, gone, last, nextDay })
+            {
+                camera.VideoSegments.Add(segment);
+            }
+            new FileInfo(Store(camera, first)).IsReadOnly = true;
+            new FileInfo(Store(camera, last)).IsReadOnly = true;
+
+            camera.VideoSegments.RebuildInDateRange(Day.Date, Day.Date.AddDays(1).AddTicks(-1), null);
+
+            Assert.Same(nextDay, camera.VideoSegments.EarliestUnprotectedVideoSegment);
+        }
+
         [Theory]
         [InlineData(200, -1)]
         [InlineData(100000, 3)]
