@@ -302,6 +302,33 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void OldLayoutFolderOfAnInactiveCamera_IsConvertedAndTheConversionEnds()
+        {
+            CCamera camera = NewCamera();
+            camera.VideoSegments.Add(Seg(Day));
+            camera.VideoSegments.Save(null);
+            m_manager.LoadAllSegmentsIndexes(null);
+            string oldFolder = Directory.CreateDirectory(Path.Combine(m_manager.RootVideoDirectory, Mac)).FullName;
+            File.WriteAllText(Path.Combine(oldFolder, "F_000001.wmv"), "video");
+            File.WriteAllText(Path.Combine(oldFolder, "SegmentList.txt"), "");
+            try
+            {
+                CVideoFileFormatConverter converter = CVideoFileFormatConverter.GetInstance();
+                Assert.True(converter.HasOldVideoFolders());
+                converter.CreateNewVideoFolders();
+                Assert.True(G.bConvertingAllCameras);
+
+                converter.ConvertOldVideoFiles();
+
+                Assert.False(G.bConvertingAllCameras);
+            }
+            finally
+            {
+                G.bConvertingAllCameras = G.bConvertingActiveCameras = false;
+            }
+        }
+
+        [Fact]
         public void FileSystemAudit_DropsTheRecordingsMissingFromDisk()
         {
             CCameraMgr cameras = G.CameraMgr;
