@@ -1236,7 +1236,7 @@ namespace SyriRen.Werks.RecordedVideo
 
             // && binds tighter than ||. File progress is shown whenever active cameras are
             // converting, and for inactive cameras only when the form displays all cameras.
-            bool bDisplayForAllCameras = G.bConvertingActiveCameras || G.VideoConvertProgressForm.bDisplayForAllCameras && G.bConvertingAllCameras;
+            bool bDisplayForAllCameras = G.bConvertingActiveCameras || G.VideoConvertProgressForm != null && G.VideoConvertProgressForm.bDisplayForAllCameras && G.bConvertingAllCameras;
             if (bDisplayForAllCameras && G.VideoConvertProgressForm != null && G.VideoConvertProgressForm.bFormVisible)
             {
                 // Count minus one is passed because the count was already incremented for the file
