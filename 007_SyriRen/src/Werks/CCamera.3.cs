@@ -101,8 +101,7 @@ namespace SyriRen.Werks
                     {
                         // This overload is called without a size, so the image comes back at
                         // whatever size is cached, and the draw below scales it into place.
-                        Bitmap vmrImage = CMeldeToDxCam.GetCurrentVMRImage(strMacAddress_Camera);
-
+                        using (Bitmap vmrImage = CMeldeToDxCam.GetCurrentVMRImage(strMacAddress_Camera))
                         if (vmrImage != null)
                         {
                             image = new Bitmap(resolutionRequest.Width, resolutionRequest.Height);
