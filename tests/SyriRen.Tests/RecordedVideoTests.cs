@@ -257,6 +257,23 @@ namespace SyriRen.Tests
             Assert.Same(segments[3], index.EarliestUnprotectedVideoSegment);
         }
 
+        [Fact]
+        public void DayRebuild_WithARecordingGoneFromDisk_NoLongerOffersItForDeletion()
+        {
+            CCamera camera = NewCamera();
+            VideoSegment first = Seg(Day, isProtected: true), gone = Seg(Day.AddMinutes(5)), last = Seg(Day.AddMinutes(10), isProtected: true), nextDay = Seg(Day.AddDays(1));
+            foreach (VideoSegment segment in new[] { first, gone, last, nextDay })
+            {
+                camera.VideoSegments.Add(segment);
+            }
+            new FileInfo(Store(camera, first)).IsReadOnly = true;
+            new FileInfo(Store(camera, last)).IsReadOnly = true;
+
+            camera.VideoSegments.RebuildInDateRange(Day.Date, Day.Date.AddDays(1).AddTicks(-1), null);
+
+            Assert.Same(nextDay, camera.VideoSegments.EarliestUnprotectedVideoSegment);
+        }
+
         [Theory]
         [InlineData(200, -1)]
         [InlineData(100000, 3)]
@@ -282,6 +299,33 @@ namespace SyriRen.Tests
             }
 
             Assert.Equal(new[] { segments[0].StartTime, segments[3].StartTime }, All(index).Select(s => s.StartTime));
+        }
+
+        [Fact]
+        public void OldLayoutFolderOfAnInactiveCamera_IsConvertedAndTheConversionEnds()
+        {
+            CCamera camera = NewCamera();
+            camera.VideoSegments.Add(Seg(Day));
+            camera.VideoSegments.Save(null);
+            m_manager.LoadAllSegmentsIndexes(null);
+            string oldFolder = Directory.CreateDirectory(Path.Combine(m_manager.RootVideoDirectory, Mac)).FullName;
+            File.WriteAllText(Path.Combine(oldFolder, "F_000001.wmv"), "video");
+            File.WriteAllText(Path.Combine(oldFolder, "SegmentList.txt"), "");
+            try
+            {
+                CVideoFileFormatConverter converter = CVideoFileFormatConverter.GetInstance();
+                Assert.True(converter.HasOldVideoFolders());
+                converter.CreateNewVideoFolders();
+                Assert.True(G.bConvertingAllCameras);
+
+                converter.ConvertOldVideoFiles();
+
+                Assert.False(G.bConvertingAllCameras);
+            }
+            finally
+            {
+                G.bConvertingAllCameras = G.bConvertingActiveCameras = false;
+            }
         }
 
         [Fact]

@@ -235,6 +235,7 @@ namespace SyriRen.Werks
             else
             {
                 TerminateWerks();
+                return;
             }
 
             if (G.bWantSplashScreen)		// update splash screen
@@ -254,6 +255,7 @@ namespace SyriRen.Werks
                 if (!loginManager.TryLogin())
                 {
                     TerminateWerks();
+                    return;
                 }
             }
 

@@ -64,8 +64,12 @@ namespace SyriRen.Werks.RemoteViewing
 						}
 						else
 						{
+							bool isEmpty = IsEmptyElement;
 							Read();
-							ReadUnknownElement();
+							if (!isEmpty)
+							{
+								ReadUnknownElement();
+							}
 						}
 				}
 				else
@@ -158,7 +162,12 @@ namespace SyriRen.Werks.RemoteViewing
 					}
                     else
                     {
-                        ReadUnknownElement();
+                        bool isEmpty = IsEmptyElement;
+                        Read();
+                        if (!isEmpty)
+                        {
+                            ReadUnknownElement();
+                        }
                     }
                 }
                 else
@@ -185,14 +194,13 @@ namespace SyriRen.Werks.RemoteViewing
         {
             while (!EOF)
             {
-                if (NodeType == XmlNodeType.EndElement ||
-                    (NodeType == XmlNodeType.Element && IsEmptyElement))
+                if (NodeType == XmlNodeType.EndElement)
                 {
 
                     Read();
                     return;
                 }
-                if (NodeType == XmlNodeType.Element)
+                if (NodeType == XmlNodeType.Element && !IsEmptyElement)
                 {
                     Read();  //read the child element
                     ReadUnknownElement();

@@ -103,8 +103,12 @@ namespace SyriRen.Werks.RemoteViewing
                                 {
                                     // Unknown children are skipped by stepping inside and
                                     // consuming up to their matching end tag.
+                                    bool emptyUnknown = IsEmptyElement;
                                     Read();
-                                    ReadUnknownElement();
+                                    if (!emptyUnknown)
+                                    {
+                                        ReadUnknownElement();
+                                    }
                                 }
                             }
                         }
@@ -197,10 +201,14 @@ namespace SyriRen.Werks.RemoteViewing
                     }
                     else
                     {
-                        // The reader stays on the unknown element itself. The skipper then returns
-                        // after that element only if it is empty. Otherwise it consumes the
-                        // element's content and its end tag.
-                        ReadUnknownElement();
+                        // An unknown element is stepped over; a non-empty one is stepped into
+                        // first and the skipper consumes its content and its end tag.
+                        bool emptyUnknown = IsEmptyElement;
+                        Read();
+                        if (!emptyUnknown)
+                        {
+                            ReadUnknownElement();
+                        }
                     }
 
                     //no Read
@@ -302,7 +310,12 @@ namespace SyriRen.Werks.RemoteViewing
 					}
                     else
                     {
-                        ReadUnknownElement();
+                        bool emptyUnknown = IsEmptyElement;
+                        Read();
+                        if (!emptyUnknown)
+                        {
+                            ReadUnknownElement();
+                        }
                     }
                 }
                 else
@@ -326,22 +339,21 @@ namespace SyriRen.Werks.RemoteViewing
         }
 
         /// <summary>
-        /// Skips the rest of the current element, including nested children, and stops after its
-        /// end tag or after a self-closing element. Recursion depth follows the nesting depth of
-        /// the skipped XML.
+        /// Called just inside a non-empty element: skips the rest of it, including nested children
+        /// (empty ones too), and stops after its end tag. Recursion depth follows the nesting
+        /// depth of the skipped XML.
         /// </summary>
         private void ReadUnknownElement()
         {
             while (!EOF)
             {
-                if (NodeType == XmlNodeType.EndElement ||
-                    (NodeType == XmlNodeType.Element && IsEmptyElement))
+                if (NodeType == XmlNodeType.EndElement)
                 {
 
                     Read();
                     return;
                 }
-                if (NodeType == XmlNodeType.Element)
+                if (NodeType == XmlNodeType.Element && !IsEmptyElement)
                 {
                     Read();  //read the child element
                     ReadUnknownElement();

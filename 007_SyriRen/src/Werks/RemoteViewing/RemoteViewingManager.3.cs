@@ -842,12 +842,19 @@ namespace SyriRen.Werks.RemoteViewing
             {
                 m_serviceConfigXmppServerName = xmppUrlPropertyElem.GetAttribute("host");
                 var xmppServerPort = xmppUrlPropertyElem.GetAttribute("port");
-                // TryParse writes 0 into the port when the attribute is missing or not a number,
-                // so the default set above does not survive a malformed attribute; the same
-                // applies to the reconnect interval below.
-                int.TryParse(xmppServerPort, out m_serviceConfigXmppServerPort);
+                // The port and the reconnect interval keep the defaults set above when the
+                // attribute is missing or not a number.
+                int parsedXmppServerPort;
+                if (int.TryParse(xmppServerPort, out parsedXmppServerPort))
+                {
+                    m_serviceConfigXmppServerPort = parsedXmppServerPort;
+                }
                 string xmppServerReconnectInterval = xmppUrlPropertyElem.GetAttribute("reconnectInterval");
-                int.TryParse(xmppServerReconnectInterval, out m_serviceConfigXmppReconnectInterval);
+                int parsedXmppReconnectInterval;
+                if (int.TryParse(xmppServerReconnectInterval, out parsedXmppReconnectInterval))
+                {
+                    m_serviceConfigXmppReconnectInterval = parsedXmppReconnectInterval;
+                }
             }
 
             var brareniaUrlPropertyElem = m_serviceConfig.SelectSingleNode("/Services/Service[@type='brarenia-service']") as XmlElement;
