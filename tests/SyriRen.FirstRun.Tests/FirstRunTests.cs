@@ -22,7 +22,7 @@ namespace SyriRen.FirstRun.Tests
     }
 
     /// <summary>
-    /// A first start (issue 24): the first-run wizard, which a new user goes through by its buttons; finishing it
+    /// A first start: the first-run wizard, which a new user goes through by its buttons; finishing it
     /// writes Commander.ini.
     /// </summary>
     public class FirstRunTests : IClassFixture<FirstStart>

@@ -19,7 +19,7 @@ namespace SyriRen.HiddenStart.Tests
     }
 
     /// <summary>
-    /// A hidden start (issue 25) leaves only the tray icon, from which the main window is shown with the cameras'
+    /// A hidden start leaves only the tray icon, from which the main window is shown with the cameras'
     /// image windows in it (not on their own, where they were made while the main window was hidden).
     /// </summary>
     public class HiddenStartTests : IClassFixture<HiddenProgram>

@@ -9,7 +9,7 @@ using Xunit;
 namespace SyriRen.Start.Tests
 {
     /// <summary>
-    /// The cameras of the camera host stand-in (issue 17) as the started program finds and drives them: DormeRa
+    /// The cameras of the camera host stand-in as the started program finds and drives them: DormeRa
     /// discovery into the camera manager, a name written to the camera, a recording archived from its SD card.
     /// </summary>
     public partial class StartTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace SyriRen.Start.Tests
 {
     /// <summary>
-    /// The still frame of a camera e-mailed from the started program (issue 27): its JPEG file is written in the
+    /// The still frame of a camera e-mailed from the started program: its JPEG file is written in the
     /// camera's video folder, at the path the e-mail attaches.
     /// </summary>
     public partial class StartTests

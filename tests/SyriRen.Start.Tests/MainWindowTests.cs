@@ -10,8 +10,7 @@ using Xunit;
 namespace SyriRen.Start.Tests
 {
     /// <summary>
-    /// The main window's playback mode, the tray icon and the playback image menu of the started program (issues 25
-    /// and 27).
+    /// The main window's playback mode, the tray icon and the playback image menu of the started program.
     /// </summary>
     public partial class StartTests
     {

@@ -15,7 +15,7 @@ using Xunit;
 namespace SyriRen.Start.Tests
 {
     /// <summary>
-    /// The settings dialog of the started program with its two cameras (issues 22 and 23), opened with the main
+    /// The settings dialog of the started program with its two cameras, opened with the main
     /// window's settings button and driven through its accordion the way the mouse does (a click on a section
     /// header, then on an item).
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace SyriRen.Start.Tests
 {
     /// <summary>
-    /// The program's start (issue 14): it creates G and shows the main window, the tray form loaded behind it.
+    /// The program's start: it creates G and shows the main window, the tray form loaded behind it.
     /// </summary>
     public partial class StartTests : IClassFixture<RunningProgram>
     {

@@ -18,7 +18,7 @@ using Xunit;
 namespace SyriRen.Tests
 {
     /// <summary>
-    /// The e-mail alert page of the settings dialog (issues 22 and 27): its address dialog, and the recipients it
+    /// The e-mail alert page of the settings dialog: its address dialog, and the recipients it
     /// saves to the online service stand-in (on loopback, free ports) and reads back; the desktop alert page's sounds.
     /// </summary>
     [Collection("Program")]

@@ -191,7 +191,7 @@ namespace SyriRen.Werks
     }
 
 
-    #region Code to save the current camera image(UT Bug 1790, Requirement 8)
+    #region Code to save the current camera image
     public void PromptToSaveCurrentImage( Control dialogOwner )
     {
       string fullFilePath = null;
