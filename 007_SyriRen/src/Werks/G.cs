@@ -79,7 +79,7 @@ namespace SyriRen.Werks
         public static CFirmwareUpdateDLL FwUpdateDll = null;
         public static CFirmwareUpdateCheck FirmwareUpdateCheck = null;
         public static CInitComplete InitComplete = null;
-        public static FirmwareUpdateTortureTest futt = null;
+        public static FirmwareUpdateTortureTest FirmwareTortureTest = null;
         // convert rv file at startup if necessary
         public static CVideoFileFormatConverter VideoFileFormatConverter = null;
         public static string FirmwareUpdateTortureTest_FwVersion = "";

@@ -264,7 +264,7 @@ namespace SyriRen.Werks
             {
                 // The firmware torture test is started last, once the main form, login and splash
                 // handling are all finished.
-                G.futt = new FirmwareUpdateTortureTest();
+                G.FirmwareTortureTest = new FirmwareUpdateTortureTest();
             }
 
         }		// CInitComplete
