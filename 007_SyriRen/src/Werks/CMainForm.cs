@@ -291,15 +291,15 @@ public partial class CMainForm : Form, IMainForm, IModalMessagesManager,
                 // The handler subscribes before the check starts, so a result that arrives at once
                 // is not missed. The handler unsubscribes itself, so each call to this method gets
                 // exactly one callback.
-                m_NTPTimeChecker.OnPcTimeInfoReady += new NTPTimeChecker.PcTimeInfoEvent(ntpts_OnPcTimeInfoReady);
+                m_NTPTimeChecker.OnPcTimeInfoReady += new NTPTimeChecker.PcTimeInfoEvent(NTPTimeChecker_OnPcTimeInfoReady);
                 m_NTPTimeChecker.GetPcTimeInfo();
                 m_dtTimeOfLastPcTimeCheck = DateTime.Now;
             }
         }
 
-        private void ntpts_OnPcTimeInfoReady(Object sender, NTPTimeChecker.PcTimeInfoEventArgs e)
+        private void NTPTimeChecker_OnPcTimeInfoReady(Object sender, NTPTimeChecker.PcTimeInfoEventArgs e)
         {
-            m_NTPTimeChecker.OnPcTimeInfoReady -= new NTPTimeChecker.PcTimeInfoEvent(ntpts_OnPcTimeInfoReady);
+            m_NTPTimeChecker.OnPcTimeInfoReady -= new NTPTimeChecker.PcTimeInfoEvent(NTPTimeChecker_OnPcTimeInfoReady);
             // The info is stored even when the check fails, so NTPTimeCheckInfo always reflects
             // the latest attempt.
             m_NTPTimeCheckInfo = e.info;
