@@ -136,10 +136,10 @@ namespace SyriRen.Werks.FirstRunWizard
 				// step3 -- local -- default  remote -- private
 
 
-				var holmePlug = securityService.NetworkInterfaceHomePlug;
+				var homePlug = securityService.NetworkInterfaceHomePlug;
 				// Without HomePlug, or when the key already is the default, only step 1 runs, so
 				// it gets the whole bar.
-				if (securityService.UsingDefaultSecurityKey || !holmePlug.IsHomePlugDeviceFound)
+				if (securityService.UsingDefaultSecurityKey || !homePlug.IsHomePlugDeviceFound)
 				{
 					step1Range = 100;
 				}
@@ -163,7 +163,7 @@ namespace SyriRen.Werks.FirstRunWizard
 						"FRW FindCameras: Step1, find cameras with current password which is private password."));
 				}
 
-					if (!holmePlug.IsHomePlugDeviceFound)
+					if (!homePlug.IsHomePlugDeviceFound)
 					{
 						G.WerksEventLog.Write(LogLevel.Info, string.Format(CultureInfo.InvariantCulture,
 						   "FRW FindCameras: Step1, search cameras without HomePlugAV device."));
@@ -197,7 +197,7 @@ namespace SyriRen.Werks.FirstRunWizard
 							G.WerksEventLog.Write(LogLevel.Info, string.Format(CultureInfo.InvariantCulture,
 								"FRW FindCameras: Step1, current password is the same as default password. can't find all cameras. task exit."));
 						}
-						else if (!holmePlug.IsHomePlugDeviceFound)
+						else if (!homePlug.IsHomePlugDeviceFound)
 						{
 							taskStatus.ReportProgress(FirstRunWizardResources.FindingCamerasFail, step1Range);
 							G.WerksEventLog.Write(LogLevel.Info, string.Format(CultureInfo.InvariantCulture,
@@ -213,7 +213,7 @@ namespace SyriRen.Werks.FirstRunWizard
 
 				// Steps 2 and 3 only make sense when a private key is in use over a HomePlug
 				// device and step 1 neither finished nor was cancelled.
-				if (securityService.UsingDefaultSecurityKey || !holmePlug.IsHomePlugDeviceFound || m_isCancelled || finished)
+				if (securityService.UsingDefaultSecurityKey || !homePlug.IsHomePlugDeviceFound || m_isCancelled || finished)
 				{
 					return;
 				}
