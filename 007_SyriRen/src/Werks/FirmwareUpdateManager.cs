@@ -482,14 +482,14 @@ namespace SyriRen.Werks
       */
       public class OneCameraUpdateCompleteEventArgs : EventArgs
       {
-        private CameraUpdateInfo m_cui;
+        private CameraUpdateInfo m_camUpdateInfo;
         public OneCameraUpdateCompleteEventArgs(CameraUpdateInfo cui)
         {
-          m_cui = cui;  // Remember this camera update info
+          m_camUpdateInfo = cui;  // Remember this camera update info
         }
 
         // Public read-only access to one camera update info (camera & file combined)
-        public CameraUpdateInfo CamUpdateInfo { get { return m_cui; } }
+        public CameraUpdateInfo CamUpdateInfo { get { return m_camUpdateInfo; } }
 
       }
 
