@@ -26,8 +26,8 @@ namespace SyriRen.Werks
         {
             return;
         }
-        public static IMainForm Instance { get { return m_instanse; }}
-        private static IMainForm m_instanse = new NullMainForm();
+        public static IMainForm Instance { get { return m_instance; }}
+        private static IMainForm m_instance = new NullMainForm();
 
         public bool IsSDCardReady { get { return true; } set { return; } }
         public bool RestoreState() { return true; }
@@ -133,8 +133,8 @@ namespace SyriRen.Werks
             u8NumCameraObjects = 16;
             return;
         }
-        public static NullCameraManager Instance  { get { return m_instanse; }}
-        private static NullCameraManager m_instanse = new NullCameraManager();
+        public static NullCameraManager Instance  { get { return m_instance; }}
+        private static NullCameraManager m_instance = new NullCameraManager();
            #pragma warning disable 67
 
         public event CCameraMgr.AnyCameraSDCardReadyChangedEvent             OnAnyCameraSDCardReadyChanged { add { } remove { } }
@@ -174,8 +174,8 @@ public event System.EventHandler<SyriRen.Werks.Wasatch.BoolPropertyChangedEventA
         {
             return;
         }
-        public static IPlaybackManager Instance { get { return m_instanse; } }
-        private static IPlaybackManager m_instanse = new NullPlaybackManager();
+        public static IPlaybackManager Instance { get { return m_instance; } }
+        private static IPlaybackManager m_instance = new NullPlaybackManager();
 
         public long CurrentReferenceTime
         {
@@ -191,8 +191,8 @@ public event System.EventHandler<SyriRen.Werks.Wasatch.BoolPropertyChangedEventA
 
     public class NullVideoFileManager : SyriRen.Werks.RecordedVideo.IVideoFileManager
     {
-        public static NullVideoFileManager Instance { get { return m_instanse; } }
-        private static NullVideoFileManager m_instanse = new NullVideoFileManager();
+        public static NullVideoFileManager Instance { get { return m_instance; } }
+        private static NullVideoFileManager m_instance = new NullVideoFileManager();
 
         private NullVideoFileManager()
             :base()
