@@ -631,7 +631,7 @@ namespace SyriRen.Werks
         private UInt16 m_u16MinMotionForEmail_Manual = 1;
         private UInt16 m_u16MaxFrequencyForEmail_Manual = 300;
         private DateTime m_dtLastEmailNotification = DateTime.MinValue;
-        private FirmwareUpdateResult m_FirwmareUpdateCurrentState = FirmwareUpdateResult.RESULT_NONE;
+        private FirmwareUpdateResult m_FirmwareUpdateCurrentState = FirmwareUpdateResult.RESULT_NONE;
         /// <summary>
         /// The default minimum motion duration is one second.
         /// </summary>

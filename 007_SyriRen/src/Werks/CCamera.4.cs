@@ -244,14 +244,14 @@ namespace SyriRen.Werks {
                     // While data is still transferring, every change in percentage restarts the 60
                     // s timeout. Only a stall longer than 60 s, not a slow transfer, triggers
                     // RESULT_DATA_TRANSFER_TIMEOUT.
-                    if (m_FirwmareUpdateCurrentState == FirmwareUpdateResult.RESULT_DATA_TRANSFER_IN_PROGRESS) {
+                    if (m_FirmwareUpdateCurrentState == FirmwareUpdateResult.RESULT_DATA_TRANSFER_IN_PROGRESS) {
                         // reset the timeout now that it looks like its really working
                         if (m_Timer_FwUpdate_DataXferTimeout != null) {
                             m_Timer_FwUpdate_DataXferTimeout.Stop();
                             m_Timer_FwUpdate_DataXferTimeout.Start();
                         }
                     }
-                    if (m_FirwmareUpdateCurrentState == FirmwareUpdateResult.RESULT_FLASH_IN_PROGRESS) {
+                    if (m_FirmwareUpdateCurrentState == FirmwareUpdateResult.RESULT_FLASH_IN_PROGRESS) {
                         // At 99% or more during flashing, a one-shot 40 s timer starts. If
                         // RESULT_FLASH_SUCCESSFUL does not arrive first, the state becomes
                         // RESULT_FLASH_WRITE_TIMEOUT.
@@ -318,13 +318,13 @@ namespace SyriRen.Werks {
         }
 
         public FirmwareUpdateResult FirmwareUpdate_CurrentState {
-            get { return m_FirwmareUpdateCurrentState; }
+            get { return m_FirmwareUpdateCurrentState; }
             set {
                 // Setting the same value again is a no-op. Repeated IN_PROGRESS notifications with
                 // the same value therefore do not restart the timer here; the percentage setter
                 // handles that instead.
-                if (value != m_FirwmareUpdateCurrentState) {
-                	m_FirwmareUpdateCurrentState = value;
+                if (value != m_FirmwareUpdateCurrentState) {
+                	m_FirmwareUpdateCurrentState = value;
                     G.MsgToEventLog(string.Format("Cam {0}, changing FW update state to {1}", s8CameraNumber, value.ToString()), false);
                     switch (value) {
                         case FirmwareUpdateResult.RESULT_DATA_TRANSFER_IN_PROGRESS: {
