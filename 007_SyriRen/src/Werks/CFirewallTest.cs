@@ -109,7 +109,7 @@ namespace SyriRen.Werks
         {
             public bool m_bFirewallBlockingXmpp;
             public bool m_bFirewallBlockingTcp;
-            public bool m_bFirewellBlockingUPnP;
+            public bool m_bFirewallBlockingUPnP;
             public bool m_bFirewallBlockingUdpBroadcast;
             public bool m_bFirewallBlockingUdpPointToPoint;
             public bool m_bFilterDetectedBadLayeredServiceProviders;
@@ -120,7 +120,7 @@ namespace SyriRen.Werks
             {
                 m_bFirewallBlockingXmpp = false;
                 m_bFirewallBlockingTcp = false;
-                m_bFirewellBlockingUPnP = false;
+                m_bFirewallBlockingUPnP = false;
                 m_bFirewallBlockingUdpBroadcast = false;
                 m_bFirewallBlockingUdpPointToPoint = false;
                 m_bFilterDetectedBadLayeredServiceProviders = false;
@@ -138,7 +138,7 @@ namespace SyriRen.Werks
                         s32Result++;
                     if (m_bFirewallBlockingTcp)
                         s32Result++;
-                    if (m_bFirewellBlockingUPnP)
+                    if (m_bFirewallBlockingUPnP)
                         s32Result++;
                     if (m_bFirewallBlockingUdpBroadcast)
                         s32Result++;
@@ -631,7 +631,7 @@ namespace SyriRen.Werks
                         m_bNonWindowsTestsPassed = false;
                     if (m_Results.m_bFirewallBlockingUdpPointToPoint)
                         m_bNonWindowsTestsPassed = false;
-                    if (m_Results.m_bFirewellBlockingUPnP)
+                    if (m_Results.m_bFirewallBlockingUPnP)
                         m_bNonWindowsTestsPassed = false;
                     if (m_Results.m_bFilterDetectedBadLayeredServiceProviders)
                         m_bNonWindowsTestsPassed = false;
@@ -848,7 +848,7 @@ namespace SyriRen.Werks
                     strMessage += Resources.FirewallTest_DisplayResult_UdpbBlocked;
                 if (m_Results.m_bFirewallBlockingUdpPointToPoint)
                     strMessage += Resources.FirewallTest_DisplayResult_UdppBlocked;
-                if (m_Results.m_bFirewellBlockingUPnP)
+                if (m_Results.m_bFirewallBlockingUPnP)
                     strMessage += Resources.FirewallTest_DisplayResult_UPnPBlocked;
                 strMessage = strMessage.TrimEnd(',', ' ');
             }
@@ -963,14 +963,14 @@ namespace SyriRen.Werks
             // set user then machine culture on thread
             SyriRenCultureManager.SetThreadCulture();
 
-            m_Results.m_bFirewellBlockingUPnP = CCamMaint.FwUpnpTest();
+            m_Results.m_bFirewallBlockingUPnP = CCamMaint.FwUpnpTest();
 
             //fake test
             if (m_bForceFail_UPnP == true)
-                m_Results.m_bFirewellBlockingUPnP = true;
+                m_Results.m_bFirewallBlockingUPnP = true;
 
             m_bTestComplete_UPnP = true;
-            if (m_Results.m_bFirewellBlockingUPnP == true)
+            if (m_Results.m_bFirewallBlockingUPnP == true)
             {
                 G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "Firewall blocking UPnP traffic"), true);
             }
