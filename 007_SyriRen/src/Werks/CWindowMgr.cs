@@ -192,7 +192,7 @@ namespace SyriRen.Werks
                 if (Interlocked.Increment(ref m_freezeLayoutRequests) == 1)
                 {
                     DetachEventHandlers(m_cameraMgr);
-                    ResetWindowsAssignmentsAndStopSteam();
+                    ResetWindowsAssignmentsAndStopStream();
                 }
             }
         }
@@ -224,7 +224,7 @@ namespace SyriRen.Werks
         /// This unbinds every camera from its window in both directions and stops live video.
         /// SetupWindowForIndex with a null camera only clears the window side.
         /// </summary>
-        private void ResetWindowsAssignmentsAndStopSteam()
+        private void ResetWindowsAssignmentsAndStopStream()
         {
             int assignmentsCount = 0;
             this.DoForAllWindows(
