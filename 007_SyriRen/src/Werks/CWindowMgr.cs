@@ -61,7 +61,7 @@ namespace SyriRen.Werks
         private long m_freezeLayoutRequests;
         private Size m_lastProcessedContainerSize = Size.Empty;
         private readonly Object m_pagesLock = new Object();
-        private readonly object m_lock_ComputeWindowAssigments = new object();
+        private readonly object m_lock_ComputeWindowAssignments = new object();
         #endregion Private Fields
 
         #region Constructor & Destructor
@@ -980,7 +980,7 @@ namespace SyriRen.Werks
                 {
                     // Waits up to 100 ms for the lock. Without forced, a busy lock means this call
                     // is skipped. With forced, it retries until the lock is acquired.
-                    System.Threading.Monitor.TryEnter(m_lock_ComputeWindowAssigments, 100, ref lockAcquired);
+                    System.Threading.Monitor.TryEnter(m_lock_ComputeWindowAssignments, 100, ref lockAcquired);
 
                     // The assignment loop repeats if ActiveLayout changed while windows were being
                     // assigned, so the final pass always matches the current layout.
@@ -1011,7 +1011,7 @@ namespace SyriRen.Werks
             {
                 if (lockAcquired)
                 {
-                    System.Threading.Monitor.Exit(m_lock_ComputeWindowAssigments);
+                    System.Threading.Monitor.Exit(m_lock_ComputeWindowAssignments);
                     G.WerksEventLog.WriteInvariant("WindowMgr: ComputeWindowAssignmentsForActiveLayout exiting, {0} assignments for {1}", assignmentsCount, oldLayout);
                     // Window states are refreshed only when the lock was actually held, so skipped
                     // calls do no UI work.
