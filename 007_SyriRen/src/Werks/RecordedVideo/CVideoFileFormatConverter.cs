@@ -235,7 +235,7 @@ namespace SyriRen.Werks.RecordedVideo
                     // Refreshes file progress every 200 ms from a separate thread while conversion
                     // runs. It is always stopped and disposed in the finally block below.
                     ProgressTimer = new System.Timers.Timer(200);
-                    ProgressTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnProgessTimedEvent);
+                    ProgressTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnProgressTimedEvent);
                     ProgressTimer.AutoReset = true;
                     ProgressTimer.Enabled = true;
                     ProgressTimer.Start();
@@ -1219,7 +1219,7 @@ namespace SyriRen.Werks.RecordedVideo
             }
         }
     
-        private void OnProgessTimedEvent(Object source, ElapsedEventArgs e)
+        private void OnProgressTimedEvent(Object source, ElapsedEventArgs e)
         {
             // Timer callbacks run on a thread-pool thread, so the culture must be set there before
             // formatting localized resource strings.
