@@ -2982,7 +2982,7 @@ namespace SyriRen.Werks.RecordedVideo
                 bool ok = this.OnVideoSegmentPropertyChanged_RenameForFlagChange(camera, segment, oldFile, newFile);
                 if (ok)
                 {
-                    this.OnVideoSegmentPropertyChanged_UpdateMetaDataAtrribute(camera, segment, newFile, "MeldeToTriggeredEmailAlert", testSegment.TriggeredEmailAlert);
+                    this.OnVideoSegmentPropertyChanged_UpdateMetaDataAttribute(camera, segment, newFile, "MeldeToTriggeredEmailAlert", testSegment.TriggeredEmailAlert);
                 }
 
                 return ok;
@@ -3388,7 +3388,7 @@ namespace SyriRen.Werks.RecordedVideo
             return false;
         }
 
-        private bool OnVideoSegmentPropertyChanged_UpdateMetaDataAtrribute(CCamera camera, VideoSegment segment, FileInfo fileInfo, string metaDataAttributeName, bool metaDataAttributeValue)
+        private bool OnVideoSegmentPropertyChanged_UpdateMetaDataAttribute(CCamera camera, VideoSegment segment, FileInfo fileInfo, string metaDataAttributeName, bool metaDataAttributeValue)
         {
             bool retVal = false;
 			// Only WMV files get metadata written. Any other type returns false, but the rename
@@ -3396,13 +3396,13 @@ namespace SyriRen.Werks.RecordedVideo
 			switch (segment.SegmentType)
 			{
 				case VideoSegment.VideoSegmentType.WMV:
-				    retVal = this.OnVideoSegmentPropertyChanged_UpdateMetaDataAtrribute_WMV(camera, segment, fileInfo, metaDataAttributeName, metaDataAttributeValue);
+				    retVal = this.OnVideoSegmentPropertyChanged_UpdateMetaDataAttribute_WMV(camera, segment, fileInfo, metaDataAttributeName, metaDataAttributeValue);
 					break;
 			}
             return retVal;
         }
 
-        private bool OnVideoSegmentPropertyChanged_UpdateMetaDataAtrribute_WMV(CCamera camera, VideoSegment segment, FileInfo fileInfo, string metaDataAttributeName, bool metaDataAttributeValue)
+        private bool OnVideoSegmentPropertyChanged_UpdateMetaDataAttribute_WMV(CCamera camera, VideoSegment segment, FileInfo fileInfo, string metaDataAttributeName, bool metaDataAttributeValue)
         {
             try
             {
