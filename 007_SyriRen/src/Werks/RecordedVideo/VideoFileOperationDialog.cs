@@ -59,7 +59,7 @@ namespace SyriRen.Werks.RecordedVideo
         /// <summary>
         /// For the load actions this holds lines processed rather than files.
         /// </summary>
-        private long m_filesEffected = 0;
+        private long m_filesAffected = 0;
         private sbyte m_cameraCount = 0;
         private CCameraCollection m_cameras = null;
         /// <summary>
@@ -476,7 +476,7 @@ namespace SyriRen.Werks.RecordedVideo
         }
         public long FilesEffected
         {
-            get { return this.m_filesEffected; }
+            get { return this.m_filesAffected; }
         }
         public Action OperationAction
         {
@@ -601,7 +601,7 @@ namespace SyriRen.Werks.RecordedVideo
                         m_cameras.Count, 0);
                 callback.VideoFileOperationDlog = this;
                 vidMgr.RebuildAll(callback);
-                m_filesEffected = callback.FilesProcessed;
+                m_filesAffected = callback.FilesProcessed;
             }
             catch (Exception e)
             {
@@ -627,14 +627,14 @@ namespace SyriRen.Werks.RecordedVideo
             {
                 for (int i = 0; i < this.m_cameras.Count; i++)
                 {
-                    // A new callback for each camera carries that camera's index. m_filesEffected
+                    // A new callback for each camera carries that camera's index. m_filesAffected
                     // is overwritten on each pass and ends with the last camera's count.
                     VideoFileOperationDialog_RebuildSegmentsIndexProgressCallback callback =
                         new VideoFileOperationDialog_RebuildSegmentsIndexProgressCallback(
                         m_cameras.Count, i);
                     callback.VideoFileOperationDlog = this;
                     this.m_cameras[i].VideoSegments.Rebuild(callback);
-                    m_filesEffected = callback.FilesProcessed;
+                    m_filesAffected = callback.FilesProcessed;
                 }
             }
             catch (Exception e)
@@ -664,7 +664,7 @@ namespace SyriRen.Werks.RecordedVideo
                     m_cameras.Count, this.m_cameras[0].s8CameraNumber);
                 callback.VideoFileOperationDlog = this;
                 G.VideoFileManager.SaveAllSegmentsIndexes(callback);
-                m_filesEffected = callback.FilesProcessed;
+                m_filesAffected = callback.FilesProcessed;
             }
             catch (Exception e)
             {
@@ -695,7 +695,7 @@ namespace SyriRen.Werks.RecordedVideo
                         m_cameras.Count, camera.s8CameraNumber);
                     callback.VideoFileOperationDlog = this;
                     G.VideoFileManager.SaveAllSegmentsIndexes(callback);
-                    m_filesEffected = callback.FilesProcessed;
+                    m_filesAffected = callback.FilesProcessed;
                 }
             }
             catch (Exception e)
@@ -727,7 +727,7 @@ namespace SyriRen.Werks.RecordedVideo
                     m_cameras.Count, this.m_cameras[0].s8CameraNumber);
                 callback.VideoFileOperationDlog = this;
                 G.VideoFileManager.LoadAllSegmentsIndexes(callback);
-                m_filesEffected = callback.LinesProcessed;
+                m_filesAffected = callback.LinesProcessed;
             }
             catch (Exception e)
             {
@@ -758,7 +758,7 @@ namespace SyriRen.Werks.RecordedVideo
                         this.m_cameras.Count, this.m_cameras[0].s8CameraNumber);
                     callback.VideoFileOperationDlog = this;
                     camera.VideoSegments.Load(callback);
-                    m_filesEffected = callback.LinesProcessed;
+                    m_filesAffected = callback.LinesProcessed;
                 }
             }
             catch (Exception e)
@@ -1024,7 +1024,7 @@ namespace SyriRen.Werks.RecordedVideo
         public void OnProgress_Delete(long workDone, long totalWork, string fileName, DateTime fileTime, long fileCount)
         {
             this.m_totalBytesDeleted = workDone;
-            this.m_filesEffected = fileCount;
+            this.m_filesAffected = fileCount;
             int range = this.Progress.Maximum - this.Progress.Minimum;
             double onePercent = (((double)workDone) / (double)totalWork);
             int val = (int)(onePercent * range);
