@@ -202,7 +202,7 @@ namespace SyriRen.Werks.TimeLine
 			
 			// Camera buttons must exist before LayoutCameraLabel runs, because label width is
 			// derived from m_camButtons[0].ImageNormal.Width.
-			RefreshCameraContols();
+			RefreshCameraControls();
 			
 			m_scaleSlider.ScaleChanged += (s, e) => Rescale();
 			m_leftScroller.Click += (s, e) => ScrollLeft();
@@ -371,9 +371,9 @@ namespace SyriRen.Werks.TimeLine
 		/// </summary>
 		private void RecalculateCameraButtons()
 		{
-			RefreshCameraContols();
+			RefreshCameraControls();
 			
-			// Bounded by both counts in case RefreshCameraContols has not matched the list to the
+			// Bounded by both counts in case RefreshCameraControls has not matched the list to the
 			// model.
 			for (sbyte i = 0; i < m_model.CameraCount && i < m_camButtons.Count; i++)
 			{
@@ -1448,7 +1448,7 @@ namespace SyriRen.Werks.TimeLine
 			}
 		}
 
-		private void RefreshCameraContols()
+		private void RefreshCameraControls()
 		{
 			bool forceResizeControl = false;
 
