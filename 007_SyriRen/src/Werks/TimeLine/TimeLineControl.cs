@@ -19,7 +19,7 @@ namespace SyriRen.Werks.TimeLine
 
 		private const int _initialColumnCount = 10;
 		private const int MinimumGridRowsCount = 6;
-		private const int MaximunGridRowsCount = 16;
+		private const int MaximumGridRowsCount = 16;
 
 		#endregion
 
@@ -164,7 +164,7 @@ namespace SyriRen.Werks.TimeLine
 				m_sizer.GridMarginTop + m_sizer.GridHeaderHeight + MinimumGridRowsCount * m_sizer.GridRowHeight + m_sizer.GridMarginBottom);
 			MaximumSize = new Size(
 				10000,
-				m_sizer.GridMarginTop + m_sizer.GridHeaderHeight + MaximunGridRowsCount * m_sizer.GridRowHeight + m_sizer.GridMarginBottom);
+				m_sizer.GridMarginTop + m_sizer.GridHeaderHeight + MaximumGridRowsCount * m_sizer.GridRowHeight + m_sizer.GridMarginBottom);
 
 			m_scrollableArea.SendToBack();
 
