@@ -45,10 +45,10 @@ namespace SyriRen.Werks.Alerts
          m_availableAlertSounds = new AvailableAlertSoundDictionary();
          // Create an empty "No Sound" entry.
          m_availableAlertSounds.Add("None", new PlaceHolderAlertSound("None", Resources.AlertSoundNone));
-         InititalizeBuiltInSounds();
+         InitializeBuiltInSounds();
       }
 
-      private static void InititalizeBuiltInSounds()
+      private static void InitializeBuiltInSounds()
       {
          foreach (string soundId in Enum.GetNames(typeof(BuiltInAlertSoundId)))
          {

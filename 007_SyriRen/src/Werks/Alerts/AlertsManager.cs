@@ -108,7 +108,7 @@ namespace SyriRen.Werks.Alerts
 
             // The site defaults must exist before any camera settings are cloned or any trigger
             // looks up a type. Every trigger indexes the site dictionary directly.
-            IntializeDefaultSiteAlertSettings();
+            InitializeDefaultSiteAlertSettings();
         }
 
         #endregion
@@ -992,7 +992,7 @@ namespace SyriRen.Werks.Alerts
         /// frequency. ExistingCameraDiscovered is created with all three outputs off and its sound
         /// disabled. Every type a trigger method uses must have an entry here.
         /// </summary>
-        private static void IntializeDefaultSiteAlertSettings()
+        private static void InitializeDefaultSiteAlertSettings()
         {
             AlertTypeSettings alertSettings;
 
@@ -1349,7 +1349,7 @@ namespace SyriRen.Werks.Alerts
                         if (eventSource != null)
                         {
                             // The defaults of 1 s minimum motion and 2 min maximum frequency match
-                            // the site defaults set in IntializeDefaultSiteAlertSettings.
+                            // the site defaults set in InitializeDefaultSiteAlertSettings.
                             TimeSpan timeSpan1 = CameraAlertSettings[camera.strMacAddress_Camera][AlertType.MotionDetected].
                                 GetExtendedParameterValue<TimeSpan>(
                                     AlertTypeExtendedParameterName.MinimumMotion,

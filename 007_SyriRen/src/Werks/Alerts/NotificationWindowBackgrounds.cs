@@ -18,13 +18,13 @@ namespace SyriRen.Werks.Alerts {
         /// </summary>
         static NotificationWindowBackgrounds() {
             m_backgrounds = new Dictionary<NotificationWindowBackgroundType, NotificationWindowBackground>();
-            InititalizeBackgrounds();
+            InitializeBackgrounds();
         }
 
         /// <summary>
         /// Load up the bitmaps and set offsets and orientations.
         /// </summary>
-        private static void InititalizeBackgrounds() {
+        private static void InitializeBackgrounds() {
             NotificationWindowBackground indoor = new NotificationWindowBackground(NotificationWindowBackgroundType.IndoorMotionDetected, @"SyriRen.Werks.Images.Notifications.IndoorMotionDetectedNotification.png");
             // The motion types move text 36 pixels right and expect a thumbnail; the other types
             // keep the defaults.

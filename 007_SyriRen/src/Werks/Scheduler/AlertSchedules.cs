@@ -31,10 +31,10 @@ namespace SyriRen.Werks.Scheduler
         static AlertSchedules()
         {
             m_availableAlertSchedules = new AvailableScheduleDictionary();
-            InititalizeUserSchedules();
+            InitializeUserSchedules();
         }
 
-        private static void InititalizeUserSchedules()
+        private static void InitializeUserSchedules()
         {
             ScheduleCollection schedules = new ScheduleCollection();
             var remoteViewing = SyriRen.Werks.G.RemoteViewing;

@@ -75,10 +75,10 @@ namespace SyriRen.Werks.Scheduler
       public ScheduleDialog()
       {
          InitializeComponent();
-         IntializeScheduleControl();
+         InitializeScheduleControl();
       }
 
-      void IntializeScheduleControl()
+      void InitializeScheduleControl()
       {
          // Initialize from theme.
          string themeFile = Path.Combine(G.GetExecutableDirectory(), "CommanderSchedulerTheme.xml");
@@ -179,7 +179,7 @@ namespace SyriRen.Werks.Scheduler
       void ScheduleDialog_Load(object sender, EventArgs e)
       {
          InitializeBottomRowBorder();
-         IntializeFromSchedule();
+         InitializeFromSchedule();
       }
       
       void Appointments_CollectionChanged(object sender, Telerik.WinControls.Data.NotifyCollectionChangedEventArgs e)
@@ -468,7 +468,7 @@ namespace SyriRen.Werks.Scheduler
          }
       }
 
-      void IntializeFromSchedule()
+      void InitializeFromSchedule()
       {
          // With no schedule there is nothing to delete yet.
          if (Schedule == null)
