@@ -708,7 +708,7 @@ namespace SyriRen.Werks
             // Let player know our playback rate
             CMeldeToDxCam.SetPlaybackRate(G.MainForm.FFPlaybackRate);    // no camera needed
 
-            // The file is only queued here. Playback_StartPlaybackIfNeccessary starts it once the
+            // The file is only queued here. Playback_StartPlaybackIfNecessary starts it once the
             // shared clock reaches the segment.
             PB_State = PlaybackState.State_FileQueued;
         }
@@ -724,7 +724,7 @@ namespace SyriRen.Werks
         /// normal speed, FF or REW).
         /// </summary>
         /// <param name="s64CurrentPbTime">The playback time clock for this camera</param>
-        public void Playback_StartPlaybackIfNeccessary(long s64CurrentPbTime)
+        public void Playback_StartPlaybackIfNecessary(long s64CurrentPbTime)
         {
             // With no segment, or a clock outside the segment, nothing changes, so repeated calls
             // are harmless.

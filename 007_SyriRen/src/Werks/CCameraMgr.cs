@@ -2739,7 +2739,7 @@ namespace SyriRen.Werks
 				{
 					if (aCamera != null)
 					{
-						aCamera.Playback_StartPlaybackIfNeccessary(currPlaybackTime);
+						aCamera.Playback_StartPlaybackIfNecessary(currPlaybackTime);
 					}
 				}
 			}
