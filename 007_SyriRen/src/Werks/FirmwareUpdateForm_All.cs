@@ -685,7 +685,7 @@ namespace SyriRen.Werks
             return theRow;
         }
 
-        private void IncreaseFormWidthByColumn(string CoulmnName)
+        private void IncreaseFormWidthByColumn(string columnName)
         {
             // this adjusts the views width according to the header text of the specified column
             // actually width of datagridview can be extended by this method
@@ -697,18 +697,18 @@ namespace SyriRen.Werks
             int buffer = 10;
             using (Graphics graphics = this.CreateGraphics())
            {
-             headerTextWidth = (int) graphics.MeasureString(this.m_DataGridView.Columns[CoulmnName].HeaderText, Font).Width;
+             headerTextWidth = (int) graphics.MeasureString(this.m_DataGridView.Columns[columnName].HeaderText, Font).Width;
            }
             // For example, a 60 px column with a 75 px header and a 10 px buffer grows by 25. This
             // happens only if the form stays strictly below MaximumSize.Width, and the instruction
             // label widens by the same 25.
-            if (this.m_DataGridView.Columns[CoulmnName].Width < headerTextWidth + buffer)
+            if (this.m_DataGridView.Columns[columnName].Width < headerTextWidth + buffer)
             {
-                resultingIncreaseAmount = headerTextWidth + buffer - this.m_DataGridView.Columns[CoulmnName].Width;
+                resultingIncreaseAmount = headerTextWidth + buffer - this.m_DataGridView.Columns[columnName].Width;
                 if (this.Width + resultingIncreaseAmount < this.MaximumSize.Width)
                 {
 
-                    m_DataGridView.Columns[CoulmnName].Width += resultingIncreaseAmount;
+                    m_DataGridView.Columns[columnName].Width += resultingIncreaseAmount;
                     // Changing Width raises ClientSizeChanged, which can re-enter this method
                     // through the resize handler. By then the column already meets header plus
                     // buffer, so the nested call makes no further change.

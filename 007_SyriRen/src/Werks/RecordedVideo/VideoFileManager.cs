@@ -2249,8 +2249,8 @@ namespace SyriRen.Werks.RecordedVideo
             string recordingFileName = Path.GetFileNameWithoutExtension(fullFileName);
             if (recordingFileName.StartsWith("LMN"))
             {
-                const char recordingFileNamePartSeperator = ' ';
-                string[] recordingFileNameParts = recordingFileName.Split(new char[] { recordingFileNamePartSeperator }, StringSplitOptions.RemoveEmptyEntries);
+                const char recordingFileNamePartSeparator = ' ';
+                string[] recordingFileNameParts = recordingFileName.Split(new char[] { recordingFileNamePartSeparator }, StringSplitOptions.RemoveEmptyEntries);
                 if (recordingFileNameParts != null && recordingFileNameParts.Length >= 3 && recordingFileNameParts[0] == "LMN")
                 {
                     const long startTimePartIndex = 1;

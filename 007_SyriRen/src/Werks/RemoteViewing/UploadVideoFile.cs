@@ -123,9 +123,9 @@ namespace SyriRen.Werks.RemoteViewing
                 CookieContainer     authCookieContainer    = new CookieContainer();
                 // The login request gets five minutes. The upload gets 24 hours, enough for large
                 // files on slow links.
-                TimeSpan            loginRequestHttpTimout = new TimeSpan(0, 5, 0);
+                TimeSpan            loginRequestHttpTimeout = new TimeSpan(0, 5, 0);
                 TimeSpan            uploadRequestTimeout   = new TimeSpan(24, 0, 0);
-                LoginWithFormsAuthentication(authCookieContainer, G.RemoteViewing.UserName, G.RemoteViewing.Password, loginRequestHttpTimout, uploadRequestTimeout);
+                LoginWithFormsAuthentication(authCookieContainer, G.RemoteViewing.UserName, G.RemoteViewing.Password, loginRequestHttpTimeout, uploadRequestTimeout);
                 byte[] returnedBytes = Upload(authCookieContainer, uploadNameValueData, uploadFileData, uploadRequestTimeout);
 
                 // Cleared before UploadCompleted fires, so a completion handler can start the next
