@@ -15,7 +15,7 @@ namespace SyriRen.Werks.RemoteViewing
     public partial class RemoteViewingManager : IRemoteViewingManager, IOnlineStatusChecker, IOnlineUserInfoManager, IDisposable
     {
 
-        #region east users
+        #region users
 
 
         /// <summary>
