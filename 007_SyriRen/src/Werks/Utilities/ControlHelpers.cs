@@ -17,7 +17,7 @@ namespace SyriRen.Werks.Utilities
 	{
 		#region Instance Methods
 
-		private static readonly ConditionalWeakTable<Control, Action> visibleUnhooks = new ConditionalWeakTable<Control, Action>();
+		private static readonly ConditionalWeakTable<Control, Action> bindingUnhooks = new ConditionalWeakTable<Control, Action>();
 
 		/// <summary>
 		///   Creates a binding to a dataSource and dataMember
@@ -76,7 +76,7 @@ namespace SyriRen.Werks.Utilities
 					}
 				};
 				propertyChanged.PropertyChanged += handler;
-				// Removed with the Visible handlers, when the control is disposed or its bindings
+				// Removed with the other binding handlers, when the control is disposed or its bindings
 				// are cleared.
 				AddUnhook(control, () => propertyChanged.PropertyChanged -= handler);
 			}
@@ -98,28 +98,28 @@ namespace SyriRen.Werks.Utilities
 				}
 
 				control.DataBindings.Clear();
-				RemoveVisibleHandlers(control);
+				RemoveBindingHandlers(control);
 			}
 		}
 
 		private static void AddUnhook(Control control, Action remove)
 		{
 			Action unhook;
-			visibleUnhooks.TryGetValue(control, out unhook);
-			visibleUnhooks.Remove(control);
-			visibleUnhooks.Add(control, unhook + remove);
+			bindingUnhooks.TryGetValue(control, out unhook);
+			bindingUnhooks.Remove(control);
+			bindingUnhooks.Add(control, unhook + remove);
 			if (unhook == null)
 			{
-				control.Disposed += (s, e) => RemoveVisibleHandlers(control);
+				control.Disposed += (s, e) => RemoveBindingHandlers(control);
 			}
 		}
 
-		private static void RemoveVisibleHandlers(Control control)
+		private static void RemoveBindingHandlers(Control control)
 		{
 			Action unhook;
-			if (visibleUnhooks.TryGetValue(control, out unhook))
+			if (bindingUnhooks.TryGetValue(control, out unhook))
 			{
-				visibleUnhooks.Remove(control);
+				bindingUnhooks.Remove(control);
 				unhook();
 			}
 		}
