@@ -19,7 +19,7 @@ namespace SyriRen.Werks.TimeLine
 
 		private const int _initialColumnCount = 10;
 		private const int MinimumGridRowsCount = 6;
-		private const int MaximunGridRowsCount = 16;
+		private const int MaximumGridRowsCount = 16;
 
 		#endregion
 
@@ -164,7 +164,7 @@ namespace SyriRen.Werks.TimeLine
 				m_sizer.GridMarginTop + m_sizer.GridHeaderHeight + MinimumGridRowsCount * m_sizer.GridRowHeight + m_sizer.GridMarginBottom);
 			MaximumSize = new Size(
 				10000,
-				m_sizer.GridMarginTop + m_sizer.GridHeaderHeight + MaximunGridRowsCount * m_sizer.GridRowHeight + m_sizer.GridMarginBottom);
+				m_sizer.GridMarginTop + m_sizer.GridHeaderHeight + MaximumGridRowsCount * m_sizer.GridRowHeight + m_sizer.GridMarginBottom);
 
 			m_scrollableArea.SendToBack();
 
@@ -202,7 +202,7 @@ namespace SyriRen.Werks.TimeLine
 			
 			// Camera buttons must exist before LayoutCameraLabel runs, because label width is
 			// derived from m_camButtons[0].ImageNormal.Width.
-			RefreshCameraContols();
+			RefreshCameraControls();
 			
 			m_scaleSlider.ScaleChanged += (s, e) => Rescale();
 			m_leftScroller.Click += (s, e) => ScrollLeft();
@@ -371,9 +371,9 @@ namespace SyriRen.Werks.TimeLine
 		/// </summary>
 		private void RecalculateCameraButtons()
 		{
-			RefreshCameraContols();
+			RefreshCameraControls();
 			
-			// Bounded by both counts in case RefreshCameraContols has not matched the list to the
+			// Bounded by both counts in case RefreshCameraControls has not matched the list to the
 			// model.
 			for (sbyte i = 0; i < m_model.CameraCount && i < m_camButtons.Count; i++)
 			{
@@ -1448,7 +1448,7 @@ namespace SyriRen.Werks.TimeLine
 			}
 		}
 
-		private void RefreshCameraContols()
+		private void RefreshCameraControls()
 		{
 			bool forceResizeControl = false;
 
