@@ -114,7 +114,7 @@ namespace SyriRen.Werks.FirstRunWizard
 
         public DialogResult ShowModalMessageBox(string text, string caption = null, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None, MessageBoxDefaultButton defaultButton = MessageBoxDefaultButton.Button1)
         {
-            return MessageBoxExtensions.ShowModalMessageBox((Control)this, text, caption, buttons, icon, defaultButton);
+            return MessageBoxExtensions.ShowModalMessageBox(this, text, caption, buttons, icon, defaultButton);
         }
 
         public void MoveNextTo(Page page)

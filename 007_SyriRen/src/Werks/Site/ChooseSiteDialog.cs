@@ -100,7 +100,7 @@ namespace SyriRen.Werks.Site
 
         public DialogResult ShowModalMessageBox(string text, string caption = null, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None, MessageBoxDefaultButton defaultButton = MessageBoxDefaultButton.Button1)
         {
-            return MessageBoxExtensions.ShowModalMessageBox((Control)this, text, caption, buttons, icon, defaultButton);
+            return MessageBoxExtensions.ShowModalMessageBox(this, text, caption, buttons, icon, defaultButton);
         }
 
         protected override void Dispose(bool disposing)

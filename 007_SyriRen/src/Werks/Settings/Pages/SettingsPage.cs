@@ -31,7 +31,7 @@ namespace SyriRen.Werks.Settings.Pages
 
         public DialogResult ShowMessageBox(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
         {
-            return MessageBoxExtensions.ShowModalMessageBox((Control)this, text, caption, buttons, icon, defaultButton);
+            return MessageBoxExtensions.ShowModalMessageBox(this, text, caption, buttons, icon, defaultButton);
         }
 
         /// <summary>
