@@ -401,8 +401,8 @@ namespace SyriRen.Werks
 
 				// Both maps have one slot more than the camera count so that camera numbers 1..max
 				// index the number map directly. Slot 0 of that map is never a valid number.
-				m_s8CamNum2CamIndex = new sbyte[(sbyte)(C.s8MaxSyriRenCams + 1)];
-				m_s8CamIndex2CamNum = new sbyte[(sbyte)(C.s8MaxSyriRenCams + 1)];
+				m_s8CamNum2CamIndex = new sbyte[C.s8MaxSyriRenCams + 1];
+				m_s8CamIndex2CamNum = new sbyte[C.s8MaxSyriRenCams + 1];
 				// Expecting one camera means that, until state is restored, all cameras count as
 				// found only after the first one is detected.
 				m_u8NumCamerasExpected = 1;
