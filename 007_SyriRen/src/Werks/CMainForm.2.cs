@@ -712,11 +712,11 @@ namespace SyriRen.Werks
 
                 // The saved width is never less than 935 and the height never less than 690. A
                 // window shrunk to 800 by 600 is saved as 935 by 690.
-                int width = 935 > DesktopBounds.Width ? 935 : DesktopBounds.Width;
+                int width = C.MinimumFormWidth > DesktopBounds.Width ? C.MinimumFormWidth : DesktopBounds.Width;
                 s = string.Format( CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3}", m_PersObj, m_u8InstanceNum, CMainForm.PersSubObj.WinWidth, width );
                 sw.WriteLine( s );
 
-                int height = 690 > DesktopBounds.Height ? 690 : DesktopBounds.Height;
+                int height = C.MinimumFormHeight > DesktopBounds.Height ? C.MinimumFormHeight : DesktopBounds.Height;
                 s = string.Format( CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3}", m_PersObj, m_u8InstanceNum, CMainForm.PersSubObj.WinHeight, height );
                 sw.WriteLine( s );
 

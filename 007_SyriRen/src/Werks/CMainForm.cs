@@ -63,7 +63,7 @@ public partial class CMainForm : Form, IMainForm, IModalMessagesManager,
         UpdateNTPTimeChecker();
         //initialize MainForm before it's being used.
         InitializeComponent();
-        MinimumSize = new Size(935, 690);
+        MinimumSize = new Size(C.MinimumFormWidth, C.MinimumFormHeight);
 
         m_titleBarLogo = Properties.Resources.TitleLogo;
 

@@ -771,10 +771,10 @@ namespace SyriRen.Werks
         {
             // These limits are fixed here and are separate from the form's MinimumSize, which
             // ProcessNewBounds uses to grow the rectangle back.
-            const int formMinWidth = 935;
+            const int formMinWidth = C.MinimumFormWidth;
             bool bWidthOk = formMinWidth <= bounds.Width;
 
-            const int formMinHeight = 690;
+            const int formMinHeight = C.MinimumFormHeight;
             bool bHeightOk = formMinHeight <= bounds.Height;
 
             return bWidthOk && bHeightOk;
