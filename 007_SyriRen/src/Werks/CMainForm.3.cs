@@ -691,8 +691,7 @@ namespace SyriRen.Werks
         {
             // Local mode writes the time as local time with its UTC offset, so the string can be
             // read back unambiguously in another time zone.
-            string convertedString = XmlConvert.ToString(saveTime, XmlDateTimeSerializationMode.Local);
-            return convertedString;
+            return XmlConvert.ToString(saveTime, XmlDateTimeSerializationMode.Local);
         }
 
 

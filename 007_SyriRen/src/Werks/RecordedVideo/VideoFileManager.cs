@@ -885,8 +885,7 @@ namespace SyriRen.Werks.RecordedVideo
 					fileName = fileName.Replace(":", "");
                 }
 
-                string fullPath = Path.Combine(cameraVideoDirectoryValidated, String.Format(CultureInfo.InvariantCulture, "LMN S{0} E.{1}", fileName, Calbelia.Brarenia.MeldeTo.Interop.WelreRexMedia.GetMediaRecordingFileExtension(mediaRecordingType)));
-                return fullPath;
+                return Path.Combine(cameraVideoDirectoryValidated, String.Format(CultureInfo.InvariantCulture, "LMN S{0} E.{1}", fileName, Calbelia.Brarenia.MeldeTo.Interop.WelreRexMedia.GetMediaRecordingFileExtension(mediaRecordingType)));
             }
             return null;
         }
@@ -2910,8 +2909,7 @@ namespace SyriRen.Werks.RecordedVideo
                 FileInfo oldFile = new FileInfo(this.GetFullFilePathForVideoSegment(camera, segment));
                 FileInfo newFile = new FileInfo(this.GetFullFilePathForVideoSegment(camera, testSegment));
 
-                bool ok = this.OnVideoSegmentPropertyChanged_RenameForFlagChange(camera, segment, oldFile, newFile);
-                return ok;
+                return this.OnVideoSegmentPropertyChanged_RenameForFlagChange(camera, segment, oldFile, newFile);
             }
 
             return true;
@@ -3015,8 +3013,7 @@ namespace SyriRen.Werks.RecordedVideo
                 FileInfo oldFile = new FileInfo(this.GetFullFilePathForVideoSegment(camera, segment));
                 FileInfo newFile = new FileInfo(this.GetFullFilePathForVideoSegment(camera, testSegment));
 
-                bool ok = this.OnVideoSegmentPropertyChanged_RenameForFlagChange(camera, segment, oldFile, newFile);
-                return ok;
+                return this.OnVideoSegmentPropertyChanged_RenameForFlagChange(camera, segment, oldFile, newFile);
             }
    
             // done
@@ -3054,8 +3051,7 @@ namespace SyriRen.Werks.RecordedVideo
                 FileInfo oldFile = new FileInfo(this.GetFullFilePathForVideoSegment(camera, segment));
                 FileInfo newFile = new FileInfo(this.GetFullFilePathForVideoSegment(camera, testSegment));
 
-                bool ok = this.OnVideoSegmentPropertyChanged_RenameForFlagChange(camera, segment, oldFile, newFile);
-                return ok;
+                return this.OnVideoSegmentPropertyChanged_RenameForFlagChange(camera, segment, oldFile, newFile);
             }
    
             // done
@@ -3092,8 +3088,7 @@ namespace SyriRen.Werks.RecordedVideo
 				FileInfo oldFile = new FileInfo(this.GetFullFilePathForVideoSegment(camera, segment));
 				FileInfo newFile = new FileInfo(this.GetFullFilePathForVideoSegment(camera, testSegment));
 
-				bool ok = this.OnVideoSegmentPropertyChanged_RenameForFlagChange(camera, segment, oldFile, newFile);
-				return ok;
+				return this.OnVideoSegmentPropertyChanged_RenameForFlagChange(camera, segment, oldFile, newFile);
 			}
    
 			// done

@@ -3202,8 +3202,7 @@ namespace SyriRen.Werks.RecordedVideo
                 {
                     // Unpacks the year by subtracting the month and day parts. For 15072023 that
                     // is 15072023 - 70000 - 15000000 = 2023.
-                    int ym = m_yearAndMonthAndDay - (Month * 10000) - (Day * 1000000);
-                    return ym;
+                    return m_yearAndMonthAndDay - (Month * 10000) - (Day * 1000000);
                 }
                 private set
                 {
@@ -3218,8 +3217,7 @@ namespace SyriRen.Werks.RecordedVideo
                     // Strips the day part and divides by 10000, so 15072023 becomes (15072023 -
                     // 15000000) / 10000 = 7. The year part is below 10000 and drops out in the
                     // integer division.
-                    int ym = (m_yearAndMonthAndDay - (Day * 1000000)) / 10000;
-                    return ym;
+                    return (m_yearAndMonthAndDay - (Day * 1000000)) / 10000;
                 }
                 private set
                 {
@@ -3233,8 +3231,7 @@ namespace SyriRen.Werks.RecordedVideo
                 {
                     // The day sits in the highest digits, so integer division alone recovers it:
                     // 15072023 / 1000000 = 15.
-                    int ym = (m_yearAndMonthAndDay) / 1000000;
-                    return ym;
+                    return (m_yearAndMonthAndDay) / 1000000;
                 }
                 private set
                 {
@@ -4045,8 +4042,7 @@ namespace SyriRen.Werks.RecordedVideo
             {
                 get
                 {
-                    int ym = m_yearAndMonth - (Month * 10000);
-                    return ym;
+                    return m_yearAndMonth - (Month * 10000);
                 }
                 private set
                 {
@@ -4061,8 +4057,7 @@ namespace SyriRen.Werks.RecordedVideo
             {
                 get
                 {
-                    int ym = m_yearAndMonth / 10000;
-                    return ym;
+                    return m_yearAndMonth / 10000;
                 }
                 private set
                 {

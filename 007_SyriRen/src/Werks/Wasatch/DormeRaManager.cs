@@ -1416,8 +1416,7 @@ namespace SyriRen.Werks.Wasatch
             #region IMeldeToLogFactory Members
             public IMeldeToLog CreateMeldeToLog(string categoryName)
             {
-                MeldeToLogToWerksEventLog log = new MeldeToLogToWerksEventLog(categoryName);
-                return log;
+                return new MeldeToLogToWerksEventLog(categoryName);
             }
             #endregion
         }
