@@ -129,7 +129,7 @@ namespace SyriRen.Werks
             this.OnCameraBwTestComplete += new CameraBwTestCompleteEvent(this.OnBwTestComplete);
             G.CameraMgr.OnAnyCameraDiscoveryStatusChanged += new CCameraMgr.AnyCameraDiscoveryStatusChangedEvent(this.CameraMgr_OnAnyCameraDiscoveryStatusChanged);
         
-            for (sbyte s8CamNum = 1; s8CamNum <= 16; s8CamNum++)
+            for (sbyte s8CamNum = 1; s8CamNum <= C.s8MaxSyriRenCams; s8CamNum++)
             {
                 ai[(int) s8CamNum] = -1;
                 CCamera camera = G.CameraMgr.CameraNumber2Camera(s8CamNum);
@@ -293,7 +293,7 @@ namespace SyriRen.Werks
         {
             // Only numbers 1 to 6 have checkboxes, so higher numbers are skipped without ever
             // being selected.
-            while (s8CamNum <= 16)
+            while (s8CamNum <= C.s8MaxSyriRenCams)
             {
                 cb = GetCheckBoxForCamera(s8CamNum);
                 if (cb != null && cb.Checked)
@@ -686,7 +686,7 @@ namespace SyriRen.Werks
             G.CameraMgr.OnAnyCameraDiscoveryStatusChanged -= new CCameraMgr.AnyCameraDiscoveryStatusChangedEvent(this.CameraMgr_OnAnyCameraDiscoveryStatusChanged);
             // Turns test mode off on every detected camera, selected or not, before restoring live
             // video.
-            for (sbyte cn = 1; cn <= 16; cn++)
+            for (sbyte cn = 1; cn <= C.s8MaxSyriRenCams; cn++)
             {
                 CCamera camera = G.CameraMgr.CameraNumber2Camera(cn);
                 if (camera != null)

@@ -833,7 +833,7 @@ namespace SyriRen.Werks {
 
                // Only camera indexes 0 through 15 are checked, and empty slots are skipped. One
                // armed camera is enough to show the armed status.
-               for (sbyte s8CameraIndex = 0; s8CameraIndex < 16; s8CameraIndex++) {
+               for (sbyte s8CameraIndex = 0; s8CameraIndex < C.s8MaxSyriRenCams; s8CameraIndex++) {
                   CCamera camera = G.CameraMgr.CameraIndex2Camera(s8CameraIndex);
                   if (camera != null && camera.bAlertsAreArmed) {
                      bHaveAnyArmedCameras = true;

@@ -74,7 +74,7 @@ namespace SyriRen.Werks
             m_s8Num10FpsCams    = 0;
             // This scans the 16 camera slot indices. Only cameras that are detected and ready are
             // counted, and sbyte counters cannot overflow at 16.
-            for (sbyte s8Cmr = 0; s8Cmr < 16; s8Cmr++)
+            for (sbyte s8Cmr = 0; s8Cmr < C.s8MaxSyriRenCams; s8Cmr++)
             {
                 CCamera objCamera = G.CameraMgr.CameraIndex2Camera(s8Cmr);
                 if (objCamera != null && objCamera.DiscoveryState == CCamera.DiscovState.DetectedAndReady)
@@ -221,7 +221,7 @@ namespace SyriRen.Werks
             if (strUserSelectedOption == m_strLinkLabels[0])
             {
                 G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "Overload management form, user selected resolution reduction"), false);
-                for (sbyte s8Cmr = 0; s8Cmr < 16; s8Cmr++)
+                for (sbyte s8Cmr = 0; s8Cmr < C.s8MaxSyriRenCams; s8Cmr++)
                 {
                     CCamera objCamera = G.CameraMgr.CameraIndex2Camera(s8Cmr);
                     if (objCamera != null && objCamera.DiscoveryState == CCamera.DiscovState.DetectedAndReady)
@@ -250,7 +250,7 @@ namespace SyriRen.Werks
             else if (strUserSelectedOption == m_strLinkLabels[2])
             {
                 G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "Overload management form, user selected frame rate reduction"), false);
-                for (sbyte s8Cmr = 0; s8Cmr < 16; s8Cmr++)
+                for (sbyte s8Cmr = 0; s8Cmr < C.s8MaxSyriRenCams; s8Cmr++)
                 {
                     CCamera objCamera = G.CameraMgr.CameraIndex2Camera(s8Cmr);
                     if (objCamera != null && objCamera.DiscoveryState == CCamera.DiscovState.DetectedAndReady)

@@ -71,7 +71,7 @@ namespace SyriRen.Werks
             // Sized for six rows. For example, a 25 px header and 22 px rows give 25 + 6 × 22 + 2
             // = 159.
             m_DataGridView.Height = m_DataGridView.ColumnHeadersHeight + (m_DataGridView.RowTemplate.Height * numRowsAllowedWithoutExtendingFormHeight) + 2;
-            for (sbyte camNum = 1; camNum <= 16; camNum++)
+            for (sbyte camNum = 1; camNum <= C.s8MaxSyriRenCams; camNum++)
             {
                 var camera = G.CameraMgr.CameraNumber2Camera(camNum);
                 if (camera != null)

@@ -626,7 +626,7 @@ namespace SyriRen.Werks.Alerts
             // this may be redundant as the camera object should already exist and
             // EnsureCameraAlertSettingsInitialized will trigger a callback if one doesn't exist
 
-            for (sbyte camera = 1; camera <= 16; camera++)
+            for (sbyte camera = 1; camera <= C.s8MaxSyriRenCams; camera++)
             {
                 // Cameras are numbered 1 to 16 here. Each existing camera gets a settings entry,
                 // and its minimum-motion setting is pushed to the camera.

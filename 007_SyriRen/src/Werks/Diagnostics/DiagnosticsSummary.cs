@@ -751,7 +751,7 @@ namespace SyriRen.Werks.Diagnostics
 			{
 				_remoteCamerasDiskUsageElements.Add(Thread.CurrentThread.CurrentUICulture, remoteCamerasCategory);
 				// Camera numbers 1 through 16 are scanned, and numbers with no camera are skipped.
-				for (sbyte cameraNumber = 1; cameraNumber <= 16; cameraNumber++)
+				for (sbyte cameraNumber = 1; cameraNumber <= C.s8MaxSyriRenCams; cameraNumber++)
 				{
 					CCamera camera = G.CameraMgr.CameraNumber2Camera(cameraNumber);
 					if (camera != null)
@@ -786,7 +786,7 @@ namespace SyriRen.Werks.Diagnostics
 			{
 				_remotePowerlinePerformance.Add(Thread.CurrentThread.CurrentUICulture, powerlineCategory);
 
-				for (sbyte cameraNumber = 1; cameraNumber <= 16; cameraNumber++)
+				for (sbyte cameraNumber = 1; cameraNumber <= C.s8MaxSyriRenCams; cameraNumber++)
 				{
 					CCamera camera = G.CameraMgr.CameraNumber2Camera(cameraNumber);
 					if (camera != null)
@@ -834,7 +834,7 @@ namespace SyriRen.Werks.Diagnostics
 			XmlElement bandwidthTestCategory = AddNewCategoryElement(doc.DocumentElement, DiagnosticsResources.DiagnosticsSummary_BandwidthTest_CategoryName, string.Format(CultureInfo.CurrentCulture, DiagnosticsResources.DiagnosticsSummary_BandwidthTest_CategoryDescription, _testTimeSeconds));
 			if (bandwidthTestCategory != null)
 			{
-				for (sbyte cameraNumber = 1; cameraNumber <= 16; cameraNumber++)
+				for (sbyte cameraNumber = 1; cameraNumber <= C.s8MaxSyriRenCams; cameraNumber++)
 				{
 					CCamera camera = G.CameraMgr.CameraNumber2Camera(cameraNumber);
 					if (camera != null)
@@ -883,7 +883,7 @@ namespace SyriRen.Werks.Diagnostics
 			var categoryMotionDetection = AddNewCategoryElement(doc.DocumentElement, DiagnosticsResources.DiagnosticsSummary_MotionDetection);
 			if (categoryMotionDetection != null)
 			{
-				for (sbyte cameraNumber = 1; cameraNumber <= 16; cameraNumber++)
+				for (sbyte cameraNumber = 1; cameraNumber <= C.s8MaxSyriRenCams; cameraNumber++)
 				{
 					var camera = G.CameraMgr.CameraNumber2Camera(cameraNumber);
 					if (camera != null)
@@ -1119,7 +1119,7 @@ namespace SyriRen.Werks.Diagnostics
 				_localCamerasDiskUsageElements[culture].RemoveChild(childNode);
 			}
 
-			for (sbyte cameraNumber = 1; cameraNumber <= 16; cameraNumber++)
+			for (sbyte cameraNumber = 1; cameraNumber <= C.s8MaxSyriRenCams; cameraNumber++)
 			{
 				CCamera camera = G.CameraMgr.CameraNumber2Camera(cameraNumber);
 				if (camera != null)
@@ -1142,7 +1142,7 @@ namespace SyriRen.Werks.Diagnostics
 				_remoteCamerasDiskUsageElements[culture].RemoveChild(childNode);
 			}
 
-			for (sbyte cameraNumber = 1; cameraNumber <= 16; cameraNumber++)
+			for (sbyte cameraNumber = 1; cameraNumber <= C.s8MaxSyriRenCams; cameraNumber++)
 			{
 				CCamera camera = G.CameraMgr.CameraNumber2Camera(cameraNumber);
 				if (camera != null)
@@ -1874,7 +1874,7 @@ namespace SyriRen.Werks.Diagnostics
 					}
 
 					// now create up-to-date elements
-					for (sbyte cameraNumber = 1; cameraNumber <= 16; cameraNumber++)
+					for (sbyte cameraNumber = 1; cameraNumber <= C.s8MaxSyriRenCams; cameraNumber++)
 					{
 						CCamera camera = G.CameraMgr.CameraNumber2Camera(cameraNumber);
 						if (camera != null)

@@ -52,7 +52,7 @@ namespace SyriRen.Werks.RemoteViewing
             if (requestedCameras == null || requestedCameras.Count == 0)
             {
                 // Add all cameras to the results.
-                for (sbyte cameraNum = 1; cameraNum <= 16; cameraNum++)
+                for (sbyte cameraNum = 1; cameraNum <= C.s8MaxSyriRenCams; cameraNum++)
                 {
                     // Camera numbers run 1 to 16 here, while CreateResultFieldInfo walks indexes 0
                     // to 15; the two lookups are not interchangeable.
@@ -448,7 +448,7 @@ namespace SyriRen.Werks.RemoteViewing
                         // Options pair each configured camera's display name with its MAC; the MAC
                         // is what a client sends back as a Camera criteria value.
                         newField.Required = true;
-                        for (sbyte cameraIndex = 0; cameraIndex < 16; cameraIndex++)
+                        for (sbyte cameraIndex = 0; cameraIndex < C.s8MaxSyriRenCams; cameraIndex++)
                         {
                             CCamera camera = G.CameraMgr.CameraIndex2Camera(cameraIndex);
                             if (camera != null)

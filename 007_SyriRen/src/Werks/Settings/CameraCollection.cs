@@ -66,7 +66,7 @@ namespace SyriRen.Werks.Settings
                 lock (m_monitor)
                 {
                     m_tempCameras.Clear();
-                    for (sbyte camNum = 1; camNum <= 16; ++camNum)
+                    for (sbyte camNum = 1; camNum <= C.s8MaxSyriRenCams; ++camNum)
                     {
                         // Reads from m_cameraManager, the same manager whose events are observed.
                         CCamera camera = m_cameraManager.CameraNumber2Camera(camNum) as CCamera;
