@@ -68,8 +68,8 @@ namespace SyriRen.Werks
             this.InitializeComponent();
             m_bTestInProgress = false;
             // Indexed by camera number 1 to 16; slot 0 is never filled.
-            m_CamResults = new CamResults[17];
-            for (int i = 1; i <= 16; i++)
+            m_CamResults = new CamResults[C.s8MaxSyriRenCams + 1];
+            for (int i = 1; i <= C.s8MaxSyriRenCams; i++)
             {
                 m_CamResults[i] = new CamResults();
             }
@@ -239,7 +239,7 @@ namespace SyriRen.Werks
         private void EnableAllCameras(bool bEnable)
         {
             // Indexes 0 to 15 here, while camera numbers elsewhere run from 1 to 16.
-            for (sbyte i = 0; i < 16; i++)
+            for (sbyte i = 0; i < C.s8MaxSyriRenCams; i++)
             {
                 CCamera camera = G.CameraMgr.CameraIndex2Camera(i);
                 if (camera != null) 

@@ -769,7 +769,7 @@ namespace SyriRen.Werks
 
         private bool AcceptBoundsByFormMinimumSize( Rectangle bounds )
         {
-            // These limits are fixed here and are separate from the form's MinimumSize, which
+            // These limits are C's minimum form size and are separate from the form's MinimumSize, which
             // ProcessNewBounds uses to grow the rectangle back.
             const int formMinWidth = C.MinimumFormWidth;
             bool bWidthOk = formMinWidth <= bounds.Width;
