@@ -6,7 +6,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/../.."
 standins=(AccountService XmppGateway OnlineService)
-dotnet build 003_SyriRen/SyriRen.csproj -nologo -v q
+dotnet build SyriRen/SyriRen.csproj -nologo -v q
 for s in "${standins[@]}"; do dotnet build "stubs/$s/$s.csproj" -nologo -v q; done
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null || true' EXIT
@@ -14,5 +14,5 @@ for s in "${standins[@]}"; do
   mono "stubs/$s/bin/Debug/net48/$s.exe" & pids+=($!)
 done
 sleep 2
-program=003_SyriRen/bin/Debug/net48/SyriRen.exe
+program=SyriRen/bin/Debug/net48/SyriRen.exe
 if [ -n "${DISPLAY:-}" ]; then mono "$program" "$@"; else xvfb-run -a mono "$program" "$@"; fi

@@ -136,11 +136,11 @@ namespace SyriRen.Tests
         {
             string root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ThisFile()), "..", ".."));
             var faults = new System.Collections.Generic.List<string>();
-            foreach (var assembly in new[] { new { Name = "SyriRen", Sources = new[] { "007_SyriRen", "003_SyriRen" } }, new { Name = "SyriRen.Werks.XMPP", Sources = new[] { "010_SyriRenWerksXMPP" } } })
+            foreach (var assembly in new[] { new { Name = "SyriRen", Sources = new[] { "SyriRen" } }, new { Name = "SyriRen.Werks.XMPP", Sources = new[] { "SyriRen.Werks.XMPP" } } })
             {
                 var classes = Assembly.Load(assembly.Name).GetTypes().Where(t => t.GetProperty("ResourceManager", BindingFlags.Static | BindingFlags.NonPublic) != null).ToList();
                 var use = new Regex(@"\b(?:My)?(" + string.Join("|", classes.Select(t => t.Name)) + @")\s*\.\s*(\w+)\b");
-                var uses = assembly.Sources.SelectMany(folder => Directory.GetFiles(Path.Combine(root, folder, "src"), "*.cs", SearchOption.AllDirectories))
+                var uses = assembly.Sources.SelectMany(folder => Directory.GetFiles(Path.Combine(root, folder), "*.cs", SearchOption.AllDirectories))
                     .SelectMany(file => { string source = File.ReadAllText(file); return use.Matches(source).Cast<Match>().Select(match => new { File = file, Source = source, Match = match }); })
                     .Where(u => u.Source.IndexOf("//", u.Source.LastIndexOf('\n', u.Match.Index) + 1, u.Match.Index - u.Source.LastIndexOf('\n', u.Match.Index) - 1) < 0)
                     .ToLookup(u => u.Match.Groups[1].Value + "." + u.Match.Groups[2].Value);
