@@ -64,12 +64,7 @@ namespace SyriRen.Werks.RemoteViewing
 						}
 						else
 						{
-							bool isEmpty = IsEmptyElement;
-							Read();
-							if (!isEmpty)
-							{
-								ReadUnknownElement();
-							}
+							ReadUnknownElement();
 						}
 				}
 				else
@@ -162,12 +157,7 @@ namespace SyriRen.Werks.RemoteViewing
 					}
                     else
                     {
-                        bool isEmpty = IsEmptyElement;
-                        Read();
-                        if (!isEmpty)
-                        {
-                            ReadUnknownElement();
-                        }
+                        ReadUnknownElement();
                     }
                 }
                 else
@@ -190,27 +180,12 @@ namespace SyriRen.Werks.RemoteViewing
             }
         }
 
+        /// <summary>
+        /// Skips the element the reader is on, with all of its children and its end tag.
+        /// </summary>
         private void ReadUnknownElement()
         {
-            while (!EOF)
-            {
-                if (NodeType == XmlNodeType.EndElement)
-                {
-
-                    Read();
-                    return;
-                }
-                if (NodeType == XmlNodeType.Element && !IsEmptyElement)
-                {
-                    Read();  //read the child element
-                    ReadUnknownElement();
-
-                }
-                else
-                {
-                    Read();
-                }
-            }
+            Skip();
         }
 
         #endregion

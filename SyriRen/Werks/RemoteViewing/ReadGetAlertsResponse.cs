@@ -101,14 +101,8 @@ namespace SyriRen.Werks.RemoteViewing
                                 }
                                 else
                                 {
-                                    // Unknown children are skipped by stepping inside and
-                                    // consuming up to their matching end tag.
-                                    bool emptyUnknown = IsEmptyElement;
-                                    Read();
-                                    if (!emptyUnknown)
-                                    {
-                                        ReadUnknownElement();
-                                    }
+                                    // Unknown children are skipped with their content.
+                                    ReadUnknownElement();
                                 }
                             }
                         }
@@ -201,14 +195,8 @@ namespace SyriRen.Werks.RemoteViewing
                     }
                     else
                     {
-                        // An unknown element is stepped over; a non-empty one is stepped into
-                        // first and the skipper consumes its content and its end tag.
-                        bool emptyUnknown = IsEmptyElement;
-                        Read();
-                        if (!emptyUnknown)
-                        {
-                            ReadUnknownElement();
-                        }
+                        // An unknown element is skipped with its content and its end tag.
+                        ReadUnknownElement();
                     }
 
                     //no Read
@@ -310,12 +298,7 @@ namespace SyriRen.Werks.RemoteViewing
 					}
                     else
                     {
-                        bool emptyUnknown = IsEmptyElement;
-                        Read();
-                        if (!emptyUnknown)
-                        {
-                            ReadUnknownElement();
-                        }
+                        ReadUnknownElement();
                     }
                 }
                 else
@@ -339,31 +322,11 @@ namespace SyriRen.Werks.RemoteViewing
         }
 
         /// <summary>
-        /// Called just inside a non-empty element: skips the rest of it, including nested children
-        /// (empty ones too), and stops after its end tag. Recursion depth follows the nesting
-        /// depth of the skipped XML.
+        /// Skips the element the reader is on, with all of its children and its end tag.
         /// </summary>
         private void ReadUnknownElement()
         {
-            while (!EOF)
-            {
-                if (NodeType == XmlNodeType.EndElement)
-                {
-
-                    Read();
-                    return;
-                }
-                if (NodeType == XmlNodeType.Element && !IsEmptyElement)
-                {
-                    Read();  //read the child element
-                    ReadUnknownElement();
-
-                }
-                else
-                {
-                    Read();
-                }
-            }
+            Skip();
         }
 
         #endregion

@@ -272,26 +272,7 @@ namespace SyriRen.Werks.RemoteViewing
         /// </summary>
         private void ReadUnknownElement()
         {
-            while (!EOF)
-            {
-                if (NodeType == XmlNodeType.EndElement ||
-                    (NodeType == XmlNodeType.Element && IsEmptyElement))
-                {
-
-                    Read();
-                    return;
-                }
-                if (NodeType == XmlNodeType.Element)
-                {
-                    Skip();  //skip the element and its children
-                    return;
-
-                }
-                else
-                {
-                    Read();
-                }
-            }
+            Skip();
         }
 
         #endregion

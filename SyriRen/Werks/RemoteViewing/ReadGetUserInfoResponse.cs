@@ -111,13 +111,8 @@ namespace SyriRen.Werks.RemoteViewing
                             ReadOptInsElement(userInfo);
                         }
                     }
-                    else if (IsEmptyElement)
-                    {
-                        Read();
-                    }
                     else
                     {
-                        Read();
                         ReadUnknownElement();
                     }
                 }
@@ -188,13 +183,8 @@ namespace SyriRen.Werks.RemoteViewing
                     {
                         userInfo.LocationDisplayName = ReadElementContentAsString();
                     }
-                    else if (IsEmptyElement)
-                    {
-                        Read();
-                    }
                     else
                     {
-                        Read();
                         ReadUnknownElement();
                     }
 
@@ -270,13 +260,8 @@ namespace SyriRen.Werks.RemoteViewing
                     {
                         optInValue = ReadElementContentAsBoolean();
                     }
-                    else if (IsEmptyElement)
-                    {
-                        Read();
-                    }
                     else
                     {
-                        Read();
                         ReadUnknownElement();
                     }
 
@@ -298,29 +283,11 @@ namespace SyriRen.Werks.RemoteViewing
         }
 
         /// <summary>
-        /// Skips to just past the end of the current element, including nested children.
+        /// Skips the element the reader is on, with all of its children and its end tag.
         /// </summary>
         private void ReadUnknownElement()
         {
-            while (!EOF)
-            {
-                if (NodeType == XmlNodeType.EndElement)
-                {
-
-                    Read();
-                    return;
-                }
-                if (NodeType == XmlNodeType.Element && !IsEmptyElement)
-                {
-                    Read();  //read the child element
-                    ReadUnknownElement();
-
-                }
-                else
-                {
-                    Read();
-                }
-            }
+            Skip();
         }
 
         #endregion

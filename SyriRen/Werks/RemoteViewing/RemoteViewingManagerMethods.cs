@@ -169,42 +169,12 @@ namespace SyriRen.Werks.RemoteViewing
         }
 
         /// <summary>
-        /// Skips an element and everything inside it, recursing once for each nested start tag, and
-        /// stops after the matching end tag or a self-closing tag.
+        /// Skips the element the reader is on and everything inside it, and stops after the
+        /// matching end tag or a self-closing tag.
         /// </summary>
         private void ReadUnknownElement()
         {
-            while (!EOF)
-            {
-                if (NodeType == XmlNodeType.EndElement
-                    || (NodeType == XmlNodeType.Element && IsEmptyElement)
-                    )
-                {
-                    Read();
-                    return;
-                }
-                else if (NodeType == XmlNodeType.Element)
-                {
-                    Read();
-                    while (!EOF && NodeType != XmlNodeType.EndElement)
-                    {
-                        if (NodeType == XmlNodeType.Element)
-                        {
-                            ReadUnknownElement();
-                        }
-                        else
-                        {
-                            Read();
-                        }
-                    }
-                    Read();
-                    return;
-                }
-                else
-                {
-                    Read();
-                }
-            }
+            Skip();
         }
 
     }
