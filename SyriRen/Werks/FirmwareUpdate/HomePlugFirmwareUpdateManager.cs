@@ -5,6 +5,7 @@ using System.Threading;
 using Calbelia.Brarenia.DormeRa;
 using SyriRen.Logging;
 using SyriRen.Werks.Utilities;
+using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace SyriRen.Werks.FirmwareUpdate
@@ -377,7 +378,7 @@ namespace SyriRen.Werks.FirmwareUpdate
                                     // The buffer is sized from the entry header, and reads repeat
                                     // until it is filled.
                                     m_homePlugUpdateNvm = new byte[entryNvm.Size];
-                                    ReadEntryFully(nvmStream, m_homePlugUpdateNvm);
+                                    StreamUtils.ReadFully(nvmStream, m_homePlugUpdateNvm);
                                 }
                             }
                             ZipEntry entryPib = updateFile.GetEntry(_templatePibZipEntryName);
@@ -386,7 +387,7 @@ namespace SyriRen.Werks.FirmwareUpdate
                                 using (System.IO.Stream pibStream = updateFile.GetInputStream(entryPib))
                                 {
                                     m_homePlugTemplatePib = new byte[entryPib.Size];
-                                    ReadEntryFully(pibStream, m_homePlugTemplatePib);
+                                    StreamUtils.ReadFully(pibStream, m_homePlugTemplatePib);
                                 }
                             }
                             ZipEntry entryVersion = updateFile.GetEntry(_versionZipEntryName);
@@ -438,20 +439,6 @@ namespace SyriRen.Werks.FirmwareUpdate
             }
 
             return false;
-        }
-
-        private static void ReadEntryFully(System.IO.Stream stream, byte[] buffer)
-        {
-            int offset = 0;
-            while (offset < buffer.Length)
-            {
-                int read = stream.Read(buffer, offset, buffer.Length - offset);
-                if (read <= 0)
-                {
-                    throw new System.IO.EndOfStreamException();
-                }
-                offset += read;
-            }
         }
         #endregion Private Methods
     }
