@@ -1664,13 +1664,7 @@ namespace SyriRen.Werks.Alerts
 
                 if (G.bAppTerminating == false && DisableAllNotificationWindows == false)
                 {
-                    Thread notificationWindowThread = new Thread(DisplayNotificationWindowCallback);
-                    notificationWindowThread.IsBackground = false;
-                    notificationWindowThread.Name = "Notification Window Thread - " + parameters.Headline;
-                    lock (G.Lock_ThreadCreation)
-                    {
-                        notificationWindowThread.Start(parameters);
-                    }
+                    StartNotificationWindowThread(parameters);
                 }
             }
         }
@@ -2877,21 +2871,26 @@ namespace SyriRen.Werks.Alerts
                 // The master switch and the per-type flag are checked again here, even though the
                 // trigger methods already test them. This keeps every call path under the same
                 // rules.
-                Thread notificationWindowThread = new Thread(DisplayNotificationWindowCallback);
-                // IsBackground is false, so an open notification window keeps the process alive
-                // until the window is closed.
-                notificationWindowThread.IsBackground = false;
-                // The headline is put in the thread name so each window's thread can be told apart
-                // in a debugger or log.
-                notificationWindowThread.Name = "Notification Window Thread - " + parameters.Headline;
-                // The thread is started under the shared creation lock used elsewhere for thread
-                // starts.
-                lock (G.Lock_ThreadCreation)
-                {
-                    notificationWindowThread.Start(parameters);
-                }
+                StartNotificationWindowThread(parameters);
 
                 alertTypeInfo.LastAlertTime = DateTime.Now;
+            }
+        }
+
+        private static void StartNotificationWindowThread(NotificationWindowParameters parameters)
+        {
+            Thread notificationWindowThread = new Thread(DisplayNotificationWindowCallback);
+            // IsBackground is false, so an open notification window keeps the process alive
+            // until the window is closed.
+            notificationWindowThread.IsBackground = false;
+            // The headline is put in the thread name so each window's thread can be told apart
+            // in a debugger or log.
+            notificationWindowThread.Name = "Notification Window Thread - " + parameters.Headline;
+            // The thread is started under the shared creation lock used elsewhere for thread
+            // starts.
+            lock (G.Lock_ThreadCreation)
+            {
+                notificationWindowThread.Start(parameters);
             }
         }
 
