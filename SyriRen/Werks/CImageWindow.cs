@@ -679,6 +679,10 @@ namespace SyriRen.Werks
         /// </summary>
         private void ProcessNewWindowState(CVideoWindowState newState, ICamera camera)
         {
+            // Computed before any part is copied. If it were computed after, a change in bounds or
+            // in what to show with the same camera would never invalidate the window or retarget
+            // the video.
+            bool shouldInvalidate = !newState.SameCameraState(m_currentState) || !newState.SameBounds(m_currentState) || !newState.SameWhatToShow(m_currentState);
 
             if (!newState.SameBounds(m_currentState))
             {
@@ -729,10 +733,6 @@ namespace SyriRen.Werks
                 m_currentState.MyWhatToShow = newState.MyWhatToShow;
             } // if (!newState.SameWhatToShow(m_currentState))
 
-            // Computed before the camera fields are copied. If it were computed after, a change in
-            // camera index or detection alone would never invalidate the window or retarget the
-            // video.
-            bool shouldInvalidate = !newState.SameCameraState(m_currentState) || !newState.SameBounds(m_currentState) || !newState.SameWhatToShow(m_currentState);
             if (shouldInvalidate)
             {
                 Invalidate();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -8,6 +9,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using SyriRen.Werks;
 using SyriRen.Werks.ImageWindows;
+using SyriRen.Werks.RecordedVideo;
 using Xunit;
 
 namespace SyriRen.Tests
@@ -120,6 +122,57 @@ namespace SyriRen.Tests
             // A window under 480 x 360 in either direction takes the low-resolution stream.
             Assert.True(older.IsLowResolution(new Size(640, 300)));
             Assert.False(older.IsLowResolution(new Size(480, 360)));
+        }
+
+        /// <summary>
+        /// In playback, the camera's recording being queued turns its window from "no recording" to video with
+        /// the same camera: the video is then pointed at the window, once.
+        /// </summary>
+        [Fact]
+        public void ImageWindow_PlaybackGoingFromNoRecordingToVideo_PointsTheVideoAtTheWindow()
+        {
+            DateTime now = DateTime.Now;
+            var dvss = new Fake<IDvssController>();
+            dvss.Values["get_DvssMode"] = DvssModes.Search;
+            var mainForm = new Fake<IMainForm>();
+            mainForm.Values["get_DvssController"] = dvss.Object;
+            mainForm.Values["get_FormInstance"] = new Form();
+            var playback = new Fake<IPlaybackManager>();
+            playback.Values["get_CurrentReferenceTime"] = now.ToFileTime();
+            var cameras = new Fake<ICameraManager>();
+            cameras.Values["get_PBTimeManager"] = playback.Object;
+            var windows = new Fake<IWindowManager>();
+            windows.Values["get_FullViewWindow"] = null;
+
+            var targets = new List<IntPtr>();
+            var camera = new Fake<ICamera>();
+            camera.Values["get_strMacAddress_Camera"] = "00-12-AB-01-02-09";
+            camera.Values["get_IsDetected"] = true;
+            camera.Values["get_bEnabled_Playback"] = true;
+            camera.Values["get_PlaybackSegment"] = new VideoSegment(now.AddMinutes(-1).ToFileTime(), 120 * 10000000L, 0, 1000,
+                false, false, false, false, true, false, VideoSegment.VideoSegmentType.H264InMP4);
+            camera.Values["get_PB_State"] = CCamera.PlaybackState.State_NoFile;
+            camera.Values["SetTargetWindow"] = new Func<object[], object>(args =>
+            {
+                if (!(bool)args[1])
+                {
+                    targets.Add((IntPtr)args[0]);
+                }
+                return null;
+            });
+
+            using (var window = new CImageWindow(0, windows.Object, mainForm.Object, cameras.Object))
+            {
+                window.TiledSize = new Size(320, 240);
+                window.MyCamera = camera.Object;
+                window.UpdateWindowState();
+                Assert.Empty(targets);
+
+                camera.Values["get_PB_State"] = CCamera.PlaybackState.State_FileQueued;
+                window.UpdateWindowState();
+                window.UpdateWindowState();
+                Assert.Equal(new[] { window.Handle }, targets);
+            }
         }
 
         [Fact]
