@@ -257,6 +257,29 @@ namespace SyriRen.Tests
             Assert.Same(segments[3], index.EarliestUnprotectedVideoSegment);
         }
 
+        /// <summary>
+        /// Deleting a camera's recordings as the delete dialog's worker does, with the dialog's progress callback,
+        /// while the dialog is not on screen (not shown yet, or hidden): every unprotected recording goes.
+        /// </summary>
+        [Fact]
+        public void DeleteInDateRange_WithTheDeleteDialogNotOnScreen_DeletesTheRecordings()
+        {
+            VideoSegmentsIndex index = NewCamera().VideoSegments;
+            VideoSegment[] segments = { Seg(Day), Seg(Day.AddMinutes(5), isProtected: true), Seg(Day.AddMinutes(10)) };
+            foreach (VideoSegment segment in segments)
+            {
+                index.Add(segment);
+            }
+
+            using (var dialog = new VideoFileOperationDialog())
+            {
+                var callback = new VideoFileOperationDialog_DeleteCameraUnprotectedVideoFilesProgressCallback(1, 0) { VideoFileOperationDlog = dialog };
+                Assert.Equal(2, index.DeleteInDateRange(DateTime.MinValue, DateTime.Now, MediaRecordingDeleteReason.UserInitiatedTotal, callback));
+                Assert.Equal(2, callback.FilesProcessed);
+            }
+            Assert.Equal(new[] { segments[1] }, All(index));
+        }
+
         [Fact]
         public void DayRebuild_WithARecordingGoneFromDisk_NoLongerOffersItForDeletion()
         {

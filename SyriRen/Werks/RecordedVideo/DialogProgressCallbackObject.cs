@@ -594,7 +594,7 @@ namespace SyriRen.Werks.RecordedVideo
             if ((false == VideoFileOperationDlog.CancelWorkerThread) && (VideoFileOperationDlog.IsHandleCreated) && (VideoFileOperationDlog.Visible))
             {
                 // This is integer division like the per-segment text, so it truncates toward zero.
-                m_percent = (finishWorkPercent * (m_segmentsDeleted)) / m_segmentsCount;
+                m_percent = (finishWorkPercent * (m_segmentsDeleted)) / Math.Max(m_segmentsCount, 1);
                 string cameraDescriptionText =
                         string.Format(
                         CultureInfo.CurrentCulture,
@@ -620,12 +620,12 @@ namespace SyriRen.Werks.RecordedVideo
             // The counter is reset per camera before the cancel check, so a cancelled camera does
             // not carry over the previous camera's deletions.
             m_segmentsDeleted = 0;
+            // The segment count is captured even when the dialog is not showing, because the
+            // percentage calculations in later callbacks divide by it.
+            m_segmentsCount = segmentsToDelete.Count;
             if ((false == cancel) && VideoFileOperationDlog.IsHandleCreated && VideoFileOperationDlog.Visible)
             {
 
-                // The segment count is captured only when the dialog is showing. The percentage
-                // calculations in later callbacks divide by it.
-                m_segmentsCount = segmentsToDelete.Count;
                 VideoFileOperationDlog.Invoke(new VideoFileOperationDialog.OnProgressMessageEventHandler(
                     VideoFileOperationDlog.OnProgress_Message),
                     new object[]{ 3, finishWorkPercent, camera.strAssignedName,
@@ -667,7 +667,7 @@ namespace SyriRen.Werks.RecordedVideo
                             m_totalCameraCount);
                     // This is integer percent for the status text only, and it truncates. For
                     // example, 7 of 9 gives 700 / 9 = 77.
-                    m_percent = (finishWorkPercent * (m_segmentsDeleted)) / m_segmentsCount;
+                    m_percent = (finishWorkPercent * (m_segmentsDeleted)) / Math.Max(m_segmentsCount, 1);
                     string line2 = string.Format(
                         CultureInfo.CurrentCulture,
                         Resources.VideoFileOperationDialog_0of1Deleted2PctComplete_Format,
@@ -693,7 +693,7 @@ namespace SyriRen.Werks.RecordedVideo
         {
             // The per-camera summary is computed before m_camerasProcessed advances, so the
             // 1-based camera number shown still matches this camera.
-            m_percent = (finishWorkPercent * (m_segmentsDeleted)) / m_segmentsCount;
+            m_percent = (finishWorkPercent * (m_segmentsDeleted)) / Math.Max(m_segmentsCount, 1);
             if ((false == VideoFileOperationDlog.CancelWorkerThread) && (VideoFileOperationDlog.IsHandleCreated) &&
                 (VideoFileOperationDlog.Visible))
             {
