@@ -273,14 +273,18 @@ namespace SyriRen.WindowsMedia.MetaData
 
             MemoryStream ms = new MemoryStream(array);
             BinaryReader br = new BinaryReader(ms);
+            // The pointers were kept as offsets into the value when it was read (see the WM/Picture
+            // case there); they are followed where the value lies now, pinned until the end.
+            GCHandle pinned = GCHandle.Alloc(array, GCHandleType.Pinned);
+            Func<long, IntPtr> address = offset => offset == 0 ? IntPtr.Zero : new IntPtr(pinned.AddrOfPinnedObject().ToInt64() + offset);
      
             switch (IntPtr.Size)
             {
                 case 4:
-                    picture.MIMEType = Marshal.PtrToStringUni(new IntPtr(br.ReadInt32()));
+                    picture.MIMEType = Marshal.PtrToStringUni(address(br.ReadInt32()));
                     break;
                 case 8:
-                    picture.MIMEType = Marshal.PtrToStringUni(new IntPtr(br.ReadInt64()));
+                    picture.MIMEType = Marshal.PtrToStringUni(address(br.ReadInt64()));
                     break;
                 default: break;
             }
@@ -295,10 +299,10 @@ namespace SyriRen.WindowsMedia.MetaData
             switch (IntPtr.Size)
             {
                 case 4:
-                    picture.description = Marshal.PtrToStringUni(new IntPtr(br.ReadInt32()));
+                    picture.description = Marshal.PtrToStringUni(address(br.ReadInt32()));
                     break;
                 case 8:
-                    picture.description = Marshal.PtrToStringUni(new IntPtr(br.ReadInt64()));
+                    picture.description = Marshal.PtrToStringUni(address(br.ReadInt64()));
                     break;
                 default: break;
 
@@ -308,13 +312,14 @@ namespace SyriRen.WindowsMedia.MetaData
             switch (IntPtr.Size)
             {
                 case 4:
-                    Marshal.Copy(new IntPtr(br.ReadInt32()),picture.data,0,(int)picture.dataLen);
+                    Marshal.Copy(address(br.ReadInt32()),picture.data,0,(int)picture.dataLen);
                     break;
                 case 8:
-                    Marshal.Copy(new IntPtr(br.ReadInt64()), picture.data, 0, (int)picture.dataLen);
+                    Marshal.Copy(address(br.ReadInt64()), picture.data, 0, (int)picture.dataLen);
                     break;
                 default: break;
             }
+            pinned.Free();
             br.Close();
             ms.Close();
 
@@ -509,14 +514,34 @@ namespace SyriRen.WindowsMedia.MetaData
                         attributeName = new StringBuilder((int)valueLength);
                         attributeValue = new byte[attributeValueLength];
 
-                        HeaderInfo3.GetAttributeByIndexEx(StreamNumber,
-                                                             i,
-                                                             attributeName,
-                                                             ref valueLength,
-                                                             out attributeType,
-                                                             out language,
-                                                             attributeValue,
-                                                             ref attributeValueLength);
+                        // A WM/Picture value is a WM_PICTURE whose pointers point into the value itself,
+                        // where it lies during the call; pinned, that place is known, and the pointers
+                        // are kept as offsets into the value, which may move once unpinned.
+                        GCHandle pinnedValue = GCHandle.Alloc(attributeValue, GCHandleType.Pinned);
+                        try
+                        {
+                            HeaderInfo3.GetAttributeByIndexEx(StreamNumber,
+                                                                 i,
+                                                                 attributeName,
+                                                                 ref valueLength,
+                                                                 out attributeType,
+                                                                 out language,
+                                                                 attributeValue,
+                                                                 ref attributeValueLength);
+                            if (AttributeName == "WM/Picture")
+                            {
+                                IntPtr address = pinnedValue.AddrOfPinnedObject();
+                                foreach (int field in new int[] { 0, IntPtr.Size + 1, 2 * IntPtr.Size + 5 })
+                                {
+                                    long pointer = Marshal.ReadIntPtr(address, field).ToInt64();
+                                    Marshal.WriteIntPtr(address, field, new IntPtr(pointer == 0 ? 0 : pointer - address.ToInt64()));
+                                }
+                            }
+                        }
+                        finally
+                        {
+                            pinnedValue.Free();
+                        }
                         AttributesWithSpecifiedName[count] = new WMFSDKAttribute(StreamNumber, attributeName.ToString(), attributeType, language, attributeValue, i);
                         count++;
                     }
