@@ -922,7 +922,7 @@ namespace SyriRen.Werks
 
 			if (aCamera == null)
 			{
-				if (G.MainForm.bInitComplete)
+				if (G.MainForm != null && G.MainForm.bInitComplete)
 				{
 					G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "ClearCameraObject called for index {0}, but the camera object was null", s8CamIndex), true);
 				}

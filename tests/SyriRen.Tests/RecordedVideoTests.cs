@@ -329,6 +329,21 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void CameraManager_BuiltBeforeTheMainForm_StartsWithNoCameras()
+        {
+            CMainForm mainForm = G.MainForm;
+            G.MainForm = null;
+            try
+            {
+                Assert.Equal(0, new CCameraMgr().u8NumCameraObjects);
+            }
+            finally
+            {
+                G.MainForm = mainForm;
+            }
+        }
+
+        [Fact]
         public void FileSystemAudit_DropsTheRecordingsMissingFromDisk()
         {
             CCameraMgr cameras = G.CameraMgr;
