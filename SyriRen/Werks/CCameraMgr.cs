@@ -1503,7 +1503,7 @@ namespace SyriRen.Werks
 		/// <summary>
 		/// A slot is reused if it is empty, in which case a new object is built and counts as first
 		/// seen, or if it holds an object without a valid MAC, which does not count as first seen.
-		/// Cameras with valid MACs are never overwritten.
+		/// Cameras with valid MACs are never overwritten; with no such slot, null is returned.
 		/// </summary>
 		private CCamera CreateNewCameraObjectInActiveArray(string strMacAddress)
 		{
@@ -1564,7 +1564,7 @@ namespace SyriRen.Werks
 
 				return aCamera;
 			}
-			return aCamera;
+			return null;
 		}
 
 		public string CameraNumber2MacAddress(sbyte s8CamNumber)

@@ -343,6 +343,39 @@ namespace SyriRen.Tests
             }
         }
 
+        /// <summary>
+        /// Two cameras added at once while one slot is free: the add that finds the slot taken gets no camera.
+        /// </summary>
+        [Fact]
+        public void CameraManager_AddWhileTheLastSlotIsTaken_GivesNoCamera()
+        {
+            CCameraMgr cameras = G.CameraMgr;
+            CCameraMgr manager = G.CameraMgr = new CCameraMgr();
+            try
+            {
+                for (int i = 1; i < C.s8MaxSyriRenCams; i++)
+                {
+                    manager.GetOrAddCamera(string.Format("00-12-AB-00-00-{0:X2}", i));
+                }
+                object assignment = typeof(CCameraMgr).GetField("m_Lock_NewCameraAssignment", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(manager);
+                CCamera other = null;
+                Thread adding = new Thread(() => other = manager.GetOrAddCamera("00-12-AB-00-00-FE"));
+                lock (assignment)
+                {
+                    adding.Start();
+                    Assert.True(SpinWait.SpinUntil(() => adding.ThreadState == ThreadState.WaitSleepJoin, 10000));
+                    Assert.NotNull(manager.GetOrAddCamera("00-12-AB-00-00-FF"));
+                }
+                adding.Join();
+
+                Assert.Null(other);
+            }
+            finally
+            {
+                G.CameraMgr = cameras;
+            }
+        }
+
         [Fact]
         public void FileSystemAudit_DropsTheRecordingsMissingFromDisk()
         {
