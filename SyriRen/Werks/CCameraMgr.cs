@@ -806,14 +806,15 @@ namespace SyriRen.Werks
 		public event EventHandler OnClearCameraObjectsComplete;
 
 		/// <summary>
-		/// Only cameras that are not undetected are cleared asynchronously and counted. If none are
-		/// waiting, completion runs immediately; otherwise it runs from the last clear-complete
-		/// callback.
+		/// Only cameras that are not undetected are cleared asynchronously and counted. The count
+		/// starts at one, held by this loop until every camera is counted, so completions arriving
+		/// meanwhile cannot bring it to zero early. Completion runs here if none are still waiting
+		/// then; otherwise it runs from the last clear-complete callback.
 		/// </summary>
 		public void ClearCameraObjects()
 		{
 			// Find the total number of cameras that we are waiting for to finish clearing before we think we're done.
-			m_s8NumCamerasWaitingForClear = 0;
+			m_s8NumCamerasWaitingForClear = 1;
 			string camList = "";
 			for (SByte i = 0; i < C.s8MaxSyriRenCams; i++)
 			{
@@ -824,13 +825,13 @@ namespace SyriRen.Werks
 					// The handler is attached before UPnPDetected_Clear is called, so a completion
 					// raised synchronously inside that call is still counted.
 					aCamera.OnUPnPDetected_ClearComplete += new EventHandler(aCamera_OnUPnPDetected_ClearComplete);
-					m_s8NumCamerasWaitingForClear++;
+					Interlocked.Increment(ref m_s8NumCamerasWaitingForClear);
 					camList += aCamera.s8CameraNumber + ", ";
 					aCamera.UPnPDetected_Clear();
 				}
 			}
 
-			if (m_s8NumCamerasWaitingForClear == 0)
+			if (Interlocked.Decrement(ref m_s8NumCamerasWaitingForClear) == 0)
 			{
 				ClearCameraObjects_Complete();
 			}
@@ -842,8 +843,9 @@ namespace SyriRen.Werks
 		}
 
 		/// <summary>
-		/// Each camera detaches itself when its completion arrives. The "&lt;= 0" test makes
-		/// completion run when the last awaited camera reports.
+		/// Each camera detaches itself when its completion arrives. The decrement is interlocked
+		/// because completions arrive on different threads; completion runs when the last awaited
+		/// camera reports.
 		/// </summary>
 		void aCamera_OnUPnPDetected_ClearComplete(object sender, EventArgs e)
 		{
@@ -851,8 +853,7 @@ namespace SyriRen.Werks
 			aCamera.OnUPnPDetected_ClearComplete -= new EventHandler(aCamera_OnUPnPDetected_ClearComplete);
 			G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "Cam {0}, UPnP Detected Clear complete, /H{1}", aCamera.s8CameraNumber, aCamera.s8Index), false);
 
-			m_s8NumCamerasWaitingForClear--;
-			if (m_s8NumCamerasWaitingForClear <= 0)
+			if (Interlocked.Decrement(ref m_s8NumCamerasWaitingForClear) == 0)
 			{
 				G.MsgToEventLog("UPnP Detected Clear received by all cameras", false);
 				ClearCameraObjects_Complete();
@@ -2823,7 +2824,7 @@ namespace SyriRen.Werks
 		private double m_dRecordTimeAfterMotion_Msec;
 
 		private Dictionary<string, SyriRenCameraUPnPNotificationInfo> m_CameraNotificationInfo;
-		private byte m_s8NumCamerasWaitingForClear;
+		private int m_s8NumCamerasWaitingForClear;
 
 		private enum PersSubObj
 		{
