@@ -1985,8 +1985,9 @@ namespace SyriRen.Werks
 		/// <summary>
 		/// Interval values are kept only when negative, and the most negative one wins, so the jump
 		/// goes back by the largest keyframe offset reported. With no offset at all, the jump goes
-		/// to just before the end of the previous segment, and the method repeats until some camera
-		/// reports an offset or no earlier segment exists.
+		/// to just before the end of the previous segment, if that is earlier than the time, and
+		/// the method repeats from there until some camera reports an offset or the jump would
+		/// not go back.
 		/// </summary>
 		public void Playback_BackupOneKeyframeInterval()
 		{
@@ -2022,12 +2023,17 @@ namespace SyriRen.Werks
 			{
 				RecordedVideo.VideoSegment prevSeg;
 				G.CameraMgr.Playback_GetSegmentWithLatestStartTimeBefore(G.CameraMgr.PBTimeManager.CurrentReferenceTime, out prevSeg);
-				if (prevSeg != null)
+				if (prevSeg != null && prevSeg.EndFileTime - 1 < G.CameraMgr.PBTimeManager.CurrentReferenceTime)
 				{
 					// One 100-ns tick before the end lands the time inside the previous segment
-					// rather than on its boundary.
+					// rather than on its boundary. The jump is made only if it goes back, and the
+					// method repeats only once the time is there; otherwise the next search finds
+					// the same segment again.
 					G.CameraMgr.Playback_SetToTime(prevSeg.EndFileTime - 1);
-					Playback_BackupOneKeyframeInterval();
+					if (G.CameraMgr.PBTimeManager.ReferenceTime == prevSeg.EndFileTime - 1)
+					{
+						Playback_BackupOneKeyframeInterval();
+					}
 				}
 			}
 		}

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using SyriRen.Werks;
+using SyriRen.Werks.RecordedVideo;
 using Xunit;
 
 namespace SyriRen.Start.Tests
@@ -51,6 +52,36 @@ namespace SyriRen.Start.Tests
                 RunningProgram.OnUi(() => { G.MainForm.PlaybackController.SetCalendarDate(day, true); return true; });
                 Assert.Equal(day, DateTime.FromFileTime(G.CameraMgr.PBTimeManager.CurrentReferenceTime).Date);
             });
+        }
+
+        /// <summary>
+        /// A recording whose file is gone cannot be played: a step back a keyframe from after it, with no camera
+        /// playing, lands at its end and stays there.
+        /// </summary>
+        [Fact]
+        public void Playback_KeyframeBackWithNoCameraPlaying_StopsAtTheEndOfTheEarlierRecording()
+        {
+            CCamera camera = DetectedCamera(RunningProgram.BackYard);
+            VideoSegment gone = new VideoSegment(DateTime.Today.AddDays(-2).ToFileTime(), 600000000, 0, 1000, false, false, false, false, true, false, VideoSegment.VideoSegmentType.H264InMP4);
+            camera.VideoSegments.Add(gone);
+            try
+            {
+                InPlayback(() =>
+                {
+                    long time = RunningProgram.OnUi(() =>
+                    {
+                        G.MainForm.PlaybackController.PlaybackState = PlaybackStates.Paused_Fwd;
+                        G.CameraMgr.Playback_SetToTime(gone.EndFileTime + TimeSpan.TicksPerHour);
+                        G.CameraMgr.Playback_BackupOneKeyframeInterval();
+                        return G.CameraMgr.PBTimeManager.CurrentReferenceTime;
+                    });
+                    Assert.Equal(gone.EndFileTime - 1, time);
+                });
+            }
+            finally
+            {
+                camera.VideoSegments.Remove(gone);
+            }
         }
 
         /// <summary>
