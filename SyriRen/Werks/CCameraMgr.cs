@@ -806,14 +806,15 @@ namespace SyriRen.Werks
 		public event EventHandler OnClearCameraObjectsComplete;
 
 		/// <summary>
-		/// Only cameras that are not undetected are cleared asynchronously and counted. If none are
-		/// waiting, completion runs immediately; otherwise it runs from the last clear-complete
-		/// callback.
+		/// Only cameras that are not undetected are cleared asynchronously and counted. The count
+		/// starts at one, held by this loop until every camera is counted, so completions arriving
+		/// meanwhile cannot bring it to zero early. Completion runs here if none are still waiting
+		/// then; otherwise it runs from the last clear-complete callback.
 		/// </summary>
 		public void ClearCameraObjects()
 		{
 			// Find the total number of cameras that we are waiting for to finish clearing before we think we're done.
-			m_s8NumCamerasWaitingForClear = 0;
+			m_s8NumCamerasWaitingForClear = 1;
 			string camList = "";
 			for (SByte i = 0; i < C.s8MaxSyriRenCams; i++)
 			{
@@ -824,13 +825,13 @@ namespace SyriRen.Werks
 					// The handler is attached before UPnPDetected_Clear is called, so a completion
 					// raised synchronously inside that call is still counted.
 					aCamera.OnUPnPDetected_ClearComplete += new EventHandler(aCamera_OnUPnPDetected_ClearComplete);
-					m_s8NumCamerasWaitingForClear++;
+					Interlocked.Increment(ref m_s8NumCamerasWaitingForClear);
 					camList += aCamera.s8CameraNumber + ", ";
 					aCamera.UPnPDetected_Clear();
 				}
 			}
 
-			if (m_s8NumCamerasWaitingForClear == 0)
+			if (Interlocked.Decrement(ref m_s8NumCamerasWaitingForClear) == 0)
 			{
 				ClearCameraObjects_Complete();
 			}
@@ -842,8 +843,9 @@ namespace SyriRen.Werks
 		}
 
 		/// <summary>
-		/// Each camera detaches itself when its completion arrives. The "&lt;= 0" test makes
-		/// completion run when the last awaited camera reports.
+		/// Each camera detaches itself when its completion arrives. The decrement is interlocked
+		/// because completions arrive on different threads; completion runs when the last awaited
+		/// camera reports.
 		/// </summary>
 		void aCamera_OnUPnPDetected_ClearComplete(object sender, EventArgs e)
 		{
@@ -851,8 +853,7 @@ namespace SyriRen.Werks
 			aCamera.OnUPnPDetected_ClearComplete -= new EventHandler(aCamera_OnUPnPDetected_ClearComplete);
 			G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "Cam {0}, UPnP Detected Clear complete, /H{1}", aCamera.s8CameraNumber, aCamera.s8Index), false);
 
-			m_s8NumCamerasWaitingForClear--;
-			if (m_s8NumCamerasWaitingForClear <= 0)
+			if (Interlocked.Decrement(ref m_s8NumCamerasWaitingForClear) == 0)
 			{
 				G.MsgToEventLog("UPnP Detected Clear received by all cameras", false);
 				ClearCameraObjects_Complete();
@@ -922,7 +923,7 @@ namespace SyriRen.Werks
 
 			if (aCamera == null)
 			{
-				if (G.MainForm.bInitComplete)
+				if (G.MainForm != null && G.MainForm.bInitComplete)
 				{
 					G.MsgToEventLog(string.Format(CultureInfo.InvariantCulture, "ClearCameraObject called for index {0}, but the camera object was null", s8CamIndex), true);
 				}
@@ -1503,7 +1504,7 @@ namespace SyriRen.Werks
 		/// <summary>
 		/// A slot is reused if it is empty, in which case a new object is built and counts as first
 		/// seen, or if it holds an object without a valid MAC, which does not count as first seen.
-		/// Cameras with valid MACs are never overwritten.
+		/// Cameras with valid MACs are never overwritten; with no such slot, null is returned.
 		/// </summary>
 		private CCamera CreateNewCameraObjectInActiveArray(string strMacAddress)
 		{
@@ -1564,7 +1565,7 @@ namespace SyriRen.Werks
 
 				return aCamera;
 			}
-			return aCamera;
+			return null;
 		}
 
 		public string CameraNumber2MacAddress(sbyte s8CamNumber)
@@ -1984,8 +1985,9 @@ namespace SyriRen.Werks
 		/// <summary>
 		/// Interval values are kept only when negative, and the most negative one wins, so the jump
 		/// goes back by the largest keyframe offset reported. With no offset at all, the jump goes
-		/// to just before the end of the previous segment, and the method repeats until some camera
-		/// reports an offset or no earlier segment exists.
+		/// to just before the end of the previous segment, if that is earlier than the time, and
+		/// the method repeats from there until some camera reports an offset or the jump would
+		/// not go back.
 		/// </summary>
 		public void Playback_BackupOneKeyframeInterval()
 		{
@@ -2021,12 +2023,17 @@ namespace SyriRen.Werks
 			{
 				RecordedVideo.VideoSegment prevSeg;
 				G.CameraMgr.Playback_GetSegmentWithLatestStartTimeBefore(G.CameraMgr.PBTimeManager.CurrentReferenceTime, out prevSeg);
-				if (prevSeg != null)
+				if (prevSeg != null && prevSeg.EndFileTime - 1 < G.CameraMgr.PBTimeManager.CurrentReferenceTime)
 				{
 					// One 100-ns tick before the end lands the time inside the previous segment
-					// rather than on its boundary.
+					// rather than on its boundary. The jump is made only if it goes back, and the
+					// method repeats only once the time is there; otherwise the next search finds
+					// the same segment again.
 					G.CameraMgr.Playback_SetToTime(prevSeg.EndFileTime - 1);
-					Playback_BackupOneKeyframeInterval();
+					if (G.CameraMgr.PBTimeManager.ReferenceTime == prevSeg.EndFileTime - 1)
+					{
+						Playback_BackupOneKeyframeInterval();
+					}
 				}
 			}
 		}
@@ -2823,7 +2830,7 @@ namespace SyriRen.Werks
 		private double m_dRecordTimeAfterMotion_Msec;
 
 		private Dictionary<string, SyriRenCameraUPnPNotificationInfo> m_CameraNotificationInfo;
-		private byte m_s8NumCamerasWaitingForClear;
+		private int m_s8NumCamerasWaitingForClear;
 
 		private enum PersSubObj
 		{
