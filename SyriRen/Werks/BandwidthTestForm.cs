@@ -357,6 +357,16 @@ namespace SyriRen.Werks
                 m_NumCamsWaitingFor_ThisCycle++;
                 LaunchCameraTestOnWorkerThread(c);
             }
+
+            // With no camera in test mode no completion will come, so the run ends here as after
+            // its last cycle.
+            if (m_NumCamsWaitingFor_ThisCycle == 0)
+            {
+                EnableAllCameras(true);
+                m_bTestInProgress = false;
+                m_button_Run_Individual.Enabled = true;
+                m_Button_StartSimultaneous.Enabled = true;
+            }
         }
 
         private bool EnableBwTest(CCamera camera, int enable)

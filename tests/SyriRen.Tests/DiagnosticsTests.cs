@@ -149,6 +149,44 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void BandwidthTest_ACycleWhereNoCameraTakesTheTestModeEndsTheRun()
+        {
+            CameraSetUp.Init();
+            CCameraMgr cameras = G.CameraMgr;
+            G.CameraMgr = new CCameraMgr();
+            BandwidthTestForm form = null;
+            try
+            {
+                // A detected UPnP camera whose device does not answer, so its test mode cannot be switched on.
+                CCamera camera = G.CameraMgr.GetOrAddCamera("00-1D-7E-10-00-03");
+                camera.DeviceUDN = "uuid:CameraHost-000000000000";
+                camera.DiscoveryState = CCamera.DiscovState.DetectedAndReady;
+                bool clicked = false;
+                UiThread.Post(() =>
+                {
+                    var created = new BandwidthTestForm();
+                    created.Show();
+                    form = created;
+                    ((Button)form.Controls.Find("m_Button_StartSimultaneous", true).Single()).PerformClick();
+                    clicked = true;
+                });
+                ProgramSetUp.WaitFor(() => clicked);
+                Control individual = form.Controls.Find("m_button_Run_Individual", true).Single();
+                Control together = form.Controls.Find("m_Button_StartSimultaneous", true).Single();
+                ProgramSetUp.WaitFor(() => individual.Enabled && together.Enabled && camera.bEnabled_Live);
+            }
+            finally
+            {
+                if (form != null)
+                {
+                    UiThread.Post(form.Close);
+                    ProgramSetUp.WaitFor(() => form.IsDisposed);
+                }
+                G.CameraMgr = cameras;
+            }
+        }
+
+        [Fact]
         public void FirewallData_LanguageSectionChosenAndItsFirewallsFoundAmongRunningPrograms()
         {
             string running = Process.GetCurrentProcess().ProcessName.ToUpperInvariant();
