@@ -191,6 +191,31 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void DiagnosticsPage_ListsEachCameraWithItsNameAndNumber()
+        {
+            CameraSetUp.Init();
+            CCameraMgr cameras = G.CameraMgr;
+            G.CameraMgr = new CCameraMgr();
+            try
+            {
+                CCamera camera = G.CameraMgr.GetOrAddCamera("00-12-AB-0A-0B-06");
+                camera.strAssignedName = "Porch";
+                using (var page = new DiagnosticsSettings())
+                {
+                    object model = page.ViewModel;
+                    Await(page.ViewModel.LoadFromModelAsync);
+                    object entry = ((System.Collections.IList)model.GetType().GetProperty("Cameras").GetValue(model)).Cast<object>().Single();
+                    Assert.Equal("Porch", entry.GetType().GetProperty("Name").GetValue(entry));
+                    Assert.Equal((int)camera.s8CameraNumber, entry.GetType().GetProperty("Number").GetValue(entry));
+                }
+            }
+            finally
+            {
+                G.CameraMgr = cameras;
+            }
+        }
+
+        [Fact]
         public void StoragePage_AFolderTypedKeyByKeyIsTakenAsTyped()
         {
             var previous = G.VideoFileManager;

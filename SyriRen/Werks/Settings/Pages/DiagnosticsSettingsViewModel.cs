@@ -107,7 +107,7 @@ namespace SyriRen.Werks.Settings.Pages
                 if (camera != null)
                 {
                 
-                    m_cameras.Add(new CameraDiagnosticInfo());
+                    m_cameras.Add(new CameraDiagnosticInfo { Name = camera.strCamNameNotNullOrEmpty, Number = camera.s8CameraNumber });
                 }
             }
         }
