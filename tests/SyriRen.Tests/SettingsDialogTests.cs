@@ -216,6 +216,31 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void CameraStoragePage_LoadsWhenACameraIsRemovedAsThePageListsIt()
+        {
+            CameraSetUp.Init();
+            CCameraMgr cameras = G.CameraMgr;
+            G.CameraMgr = new CCameraMgr();
+            try
+            {
+                CCamera camera = G.CameraMgr.GetOrAddCamera("00-12-AB-0A-0B-05");
+                using (var page = new CameraStorageSettings())
+                {
+                    object model = page.ViewModel;
+                    var list = (System.ComponentModel.IBindingList)model.GetType().GetProperty("Cameras").GetValue(model);
+                    // The camera is taken away just after the page has listed it, before its card is asked about.
+                    list.ListChanged += (sender, e) => G.CameraMgr.ClearCameraObject(camera.s8Index);
+
+                    Await(page.ViewModel.LoadFromModelAsync);
+                }
+            }
+            finally
+            {
+                G.CameraMgr = cameras;
+            }
+        }
+
+        [Fact]
         public void StoragePage_AFolderTypedKeyByKeyIsTakenAsTyped()
         {
             var previous = G.VideoFileManager;

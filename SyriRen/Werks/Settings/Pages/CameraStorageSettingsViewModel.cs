@@ -97,50 +97,51 @@ namespace SyriRen.Werks.Settings.Pages {
             if ( cameraInfo != null ) {
                 // The sbyte cast keeps only the low 8 bits of Number; for example 300 becomes 44.
                 CCamera camera = G.CameraMgr.CameraNumber2Camera( (sbyte)cameraInfo.Number );
-                if ( camera != null ) {
-                    bool? ready;
-                    ready = null;
-                    // MinValue stays the oldest clip when the camera is not detected, has no
-                    // recordings, or the query fails.
-                    DateTime oldestClipUtc = DateTime.MinValue;
-                    try {
-                        if ( camera.IsDetected ) {
-                            var wasatchCamera = camera.WasatchCamera as IDormeRaWasatchCameraDevice;
-                            if ( wasatchCamera != null ) {
-                                var recordingManager = wasatchCamera.NvrCoreClient as IMeldeToMediaRecordingManagement;
-                                IMeldeToMediaRecordingFileSystemInformation mediafs = null;
-                                // mediafs is assigned only through this out parameter and is read
-                                // below for IsReady.
-                                IMeldeToMediaRecordingSearchCameraCollection searchResult = recordingManager.ProduceMediaRecordingSummary( true, 0, 0, null, null, out mediafs );
-                                IMeldeToMediaRecordingSearchCamera searchCamera = searchResult[wasatchCamera.DeviceUniqueId];
-                                IMeldeToMediaRecording oldestRec = searchCamera.EarliestMediaRecording;
-                                if (oldestRec != null) {
-                                    oldestClipUtc = CALENDAR_TIME.ToDateTime( oldestRec.StartTimeUtc );
+                try {
+                    if ( camera != null ) {
+                        bool? ready;
+                        ready = null;
+                        // MinValue stays the oldest clip when the camera is not detected, has no
+                        // recordings, or the query fails.
+                        DateTime oldestClipUtc = DateTime.MinValue;
+                        try {
+                            if ( camera.IsDetected ) {
+                                var wasatchCamera = camera.WasatchCamera as IDormeRaWasatchCameraDevice;
+                                if ( wasatchCamera != null ) {
+                                    var recordingManager = wasatchCamera.NvrCoreClient as IMeldeToMediaRecordingManagement;
+                                    IMeldeToMediaRecordingFileSystemInformation mediafs = null;
+                                    // mediafs is assigned only through this out parameter and is read
+                                    // below for IsReady.
+                                    IMeldeToMediaRecordingSearchCameraCollection searchResult = recordingManager.ProduceMediaRecordingSummary( true, 0, 0, null, null, out mediafs );
+                                    IMeldeToMediaRecordingSearchCamera searchCamera = searchResult[wasatchCamera.DeviceUniqueId];
+                                    IMeldeToMediaRecording oldestRec = searchCamera.EarliestMediaRecording;
+                                    if (oldestRec != null) {
+                                        oldestClipUtc = CALENDAR_TIME.ToDateTime( oldestRec.StartTimeUtc );
+                                    }
+                                    ready = mediafs.IsReady;
                                 }
-                                ready = mediafs.IsReady;
                             }
+                        } catch (System.IO.DirectoryNotFoundException e) {
+                            // A missing directory is reported as a card that is not ready, while any
+                            // other failure leaves Ready as null, meaning unknown.
+                            ready = false;
+                            FormatInvariantLogger.WriteInvariant(G.WerksEventLog, LogLevel.Warning, "Unable to get Media Recording Summary information for {0} ({1}): {2}", camera.strMacAddress_Camera, camera.strAssignedName, e);
+                        }  catch (Exception e) {
+                            FormatInvariantLogger.WriteInvariant( G.WerksEventLog, LogLevel.Warning, "Unable to get Media Recording Summary information for {0} ({1}): {2}", camera.strMacAddress_Camera, camera.strAssignedName, e );
                         }
-                    } catch (System.IO.DirectoryNotFoundException e) {
-                        // A missing directory is reported as a card that is not ready, while any
-                        // other failure leaves Ready as null, meaning unknown.
-                        ready = false;
-                        FormatInvariantLogger.WriteInvariant(G.WerksEventLog, LogLevel.Warning, "Unable to get Media Recording Summary information for {0} ({1}): {2}", camera.strMacAddress_Camera, camera.strAssignedName, e);
-                    }  catch (Exception e) {
-                        FormatInvariantLogger.WriteInvariant( G.WerksEventLog, LogLevel.Warning, "Unable to get Media Recording Summary information for {0} ({1}): {2}", camera.strMacAddress_Camera, camera.strAssignedName, e );
-                    }
-                    try {
                         cameraInfo.OldestClip = oldestClipUtc;
                         cameraInfo.Ready = ready;
                     }
-                    finally {
-                        // The decrement sits in finally so a failing property setter cannot leave
-                        // LoadFromModel waiting forever. m_signal is copied to a local because
-                        // Dispose may set the field to null on another thread.
-                        if ( Interlocked.Decrement( ref m_runningOperations ) == 0 && !IsDisposed) {
-                            ManualResetEventSlim signal = m_signal;
-                            if (signal != null)
-                                signal.Set();
-                        }
+                }
+                finally {
+                    // The decrement sits in finally so a camera number that no longer maps to a
+                    // camera, or a failing property setter, cannot leave LoadFromModel waiting
+                    // forever. m_signal is copied to a local because Dispose may set the field to
+                    // null on another thread.
+                    if ( Interlocked.Decrement( ref m_runningOperations ) == 0 && !IsDisposed) {
+                        ManualResetEventSlim signal = m_signal;
+                        if (signal != null)
+                            signal.Set();
                     }
                 }
             }
