@@ -275,7 +275,8 @@ namespace Win32StandIn
                 {
                     if (set)
                     {
-                        row.ImageIndex = item.iImage;
+                        // I_IMAGENONE (-2) is no image, as -1 is to Windows Forms.
+                        row.ImageIndex = Math.Max(item.iImage, -1);
                     }
                     item.iImage = row.ImageIndex;
                 }
