@@ -378,7 +378,8 @@ namespace SyriRen.Werks
 			{
 				m_Timer_AutoClose.Enabled = false;
 				m_AutoCloseTimeout = true;
-				this.Hide();
+				// Ends the dialog as its Cancel button does: Mono enables again the forms ShowDialog disabled (the owner among them) only once a result is set, not on Hide.
+				this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 				return;
 			}
 			m_Label_AutoClose.Text = string.Format(

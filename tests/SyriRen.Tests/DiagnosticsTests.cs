@@ -130,6 +130,33 @@ namespace SyriRen.Tests
         }
 
         [Fact]
+        public void TestWarning_ClosingByItsCountdownLeavesTheFormBelowEnabled()
+        {
+            Form below = null;
+            DialogResult result = DialogResult.None;
+            UiThread.Post(() =>
+            {
+                below = new Form();
+                below.Show();
+                bool doNotShowAgain = false;
+                result = CDoNotShowAgainDialog.CreateAndShowDialog(below, System.Drawing.SystemIcons.Information,
+                    ProgramSetUp.Text(Diagnostics, "DiagnosticsSummaryForm_MessageBoxTitle"),
+                    ProgramSetUp.Text(Diagnostics, "DiagnosticsSummaryForm_VideoDisabledTemporarilyWarning"),
+                    true, ref doNotShowAgain, true, 1, true, null);
+            });
+            ProgramSetUp.WaitFor(() => result != DialogResult.None);
+            try
+            {
+                Assert.True(CDoNotShowAgainDialog.AutoCloseTimeout);
+                Assert.True(below.Enabled);
+            }
+            finally
+            {
+                UiThread.Post(below.Dispose);
+            }
+        }
+
+        [Fact]
         public void SupportPackage_AZipThatCannotBeWrittenEndsShowingCancelled()
         {
             var info = new SendDiagnosticsWizardInfo();
