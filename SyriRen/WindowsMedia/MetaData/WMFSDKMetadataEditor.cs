@@ -518,30 +518,24 @@ namespace SyriRen.WindowsMedia.MetaData
                         // where it lies during the call; pinned, that place is known, and the pointers
                         // are kept as offsets into the value, which may move once unpinned.
                         GCHandle pinnedValue = GCHandle.Alloc(attributeValue, GCHandleType.Pinned);
-                        try
+                        HeaderInfo3.GetAttributeByIndexEx(StreamNumber,
+                                                             i,
+                                                             attributeName,
+                                                             ref valueLength,
+                                                             out attributeType,
+                                                             out language,
+                                                             attributeValue,
+                                                             ref attributeValueLength);
+                        if (AttributeName == "WM/Picture")
                         {
-                            HeaderInfo3.GetAttributeByIndexEx(StreamNumber,
-                                                                 i,
-                                                                 attributeName,
-                                                                 ref valueLength,
-                                                                 out attributeType,
-                                                                 out language,
-                                                                 attributeValue,
-                                                                 ref attributeValueLength);
-                            if (AttributeName == "WM/Picture")
+                            IntPtr address = pinnedValue.AddrOfPinnedObject();
+                            foreach (int field in new int[] { 0, IntPtr.Size + 1, 2 * IntPtr.Size + 5 })
                             {
-                                IntPtr address = pinnedValue.AddrOfPinnedObject();
-                                foreach (int field in new int[] { 0, IntPtr.Size + 1, 2 * IntPtr.Size + 5 })
-                                {
-                                    long pointer = Marshal.ReadIntPtr(address, field).ToInt64();
-                                    Marshal.WriteIntPtr(address, field, new IntPtr(pointer == 0 ? 0 : pointer - address.ToInt64()));
-                                }
+                                long pointer = Marshal.ReadIntPtr(address, field).ToInt64();
+                                Marshal.WriteIntPtr(address, field, new IntPtr(pointer == 0 ? 0 : pointer - address.ToInt64()));
                             }
                         }
-                        finally
-                        {
-                            pinnedValue.Free();
-                        }
+                        pinnedValue.Free();
                         AttributesWithSpecifiedName[count] = new WMFSDKAttribute(StreamNumber, attributeName.ToString(), attributeType, language, attributeValue, i);
                         count++;
                     }
