@@ -81,6 +81,12 @@ namespace SyriRen.Tests
         {
             Assert.Null(LogIn(OnlineStandIns.Password));
             ProgramSetUp.WaitFor(() => m_manager.SiteManager.Sites.Count == 1, Timeout);
+            // The login's own attempt holds the manager's lock until it ends and connects a site chosen
+            // meanwhile, whose choice then drops that session and logs in again. Chosen once the attempt
+            // is over, as the user chooses it, the site is connected by its choice alone.
+            lock (typeof(RemoteViewingManager).GetField("m_threadlock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_manager))
+            {
+            }
             m_manager.SiteManager.ActiveSite = m_manager.SiteManager.Sites[0];
         }
 
