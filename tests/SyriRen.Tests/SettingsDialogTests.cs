@@ -156,13 +156,28 @@ namespace SyriRen.Tests
             }
         }
 
-        [Fact]
-        public void DesktopAlertPage_ShowsTheSoundsNameAndKeepsTheChosenSound()
+        /// <summary>
+        /// Runs a test with a camera manager of its own in place of the program's, which is put back afterwards.
+        /// </summary>
+        private static void WithOwnCameraManager(Action test)
         {
             CameraSetUp.Init();
             CCameraMgr cameras = G.CameraMgr;
             G.CameraMgr = new CCameraMgr();
             try
+            {
+                test();
+            }
+            finally
+            {
+                G.CameraMgr = cameras;
+            }
+        }
+
+        [Fact]
+        public void DesktopAlertPage_ShowsTheSoundsNameAndKeepsTheChosenSound()
+        {
+            WithOwnCameraManager(() =>
             {
                 CCamera camera = G.CameraMgr.GetOrAddCamera("00-12-AB-0A-0B-04");
                 using (var form = new Form())
@@ -183,20 +198,13 @@ namespace SyriRen.Tests
                     Await(page.ViewModel.SaveToModelAsync);
                 }
                 Assert.Equal("CameraFound", AlertsManager.CameraAlertSettings[camera.strMacAddress_Camera][AlertType.MotionDetected].Sound.Id);
-            }
-            finally
-            {
-                G.CameraMgr = cameras;
-            }
+            });
         }
 
         [Fact]
         public void DiagnosticsPage_ListsEachCameraWithItsNameAndNumber()
         {
-            CameraSetUp.Init();
-            CCameraMgr cameras = G.CameraMgr;
-            G.CameraMgr = new CCameraMgr();
-            try
+            WithOwnCameraManager(() =>
             {
                 CCamera camera = G.CameraMgr.GetOrAddCamera("00-12-AB-0A-0B-06");
                 camera.strAssignedName = "Porch";
@@ -208,20 +216,13 @@ namespace SyriRen.Tests
                     Assert.Equal("Porch", entry.GetType().GetProperty("Name").GetValue(entry));
                     Assert.Equal((int)camera.s8CameraNumber, entry.GetType().GetProperty("Number").GetValue(entry));
                 }
-            }
-            finally
-            {
-                G.CameraMgr = cameras;
-            }
+            });
         }
 
         [Fact]
         public void CameraStoragePage_LoadsWhenACameraIsRemovedAsThePageListsIt()
         {
-            CameraSetUp.Init();
-            CCameraMgr cameras = G.CameraMgr;
-            G.CameraMgr = new CCameraMgr();
-            try
+            WithOwnCameraManager(() =>
             {
                 CCamera camera = G.CameraMgr.GetOrAddCamera("00-12-AB-0A-0B-05");
                 using (var page = new CameraStorageSettings())
@@ -233,11 +234,7 @@ namespace SyriRen.Tests
 
                     Await(page.ViewModel.LoadFromModelAsync);
                 }
-            }
-            finally
-            {
-                G.CameraMgr = cameras;
-            }
+            });
         }
 
         [Fact]
